@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoadStepMng : MonoBehaviour {
+
+	public GameObject[] GOs;
+}

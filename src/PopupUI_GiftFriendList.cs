@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class PopupUI_GiftFriendList : Singleton_PrefabUI<PopupUI_GiftFriendList> 
+{
+}

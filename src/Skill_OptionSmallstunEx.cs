@@ -1,0 +1,19 @@
+using UnityEngine;
+using Utility.Game;
+
+public class Skill_OptionSmallstunEx : Skill_Smallstun//스턴 증가
+{
+
+	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
+	{
+		base.Init( rs, strAnim, InOwner, InGC );
+		fForSeconds = rs.Param_1;
+
+		iStunRate = (int)(InOwner.equipmentList.GetItemStatusValue(EItemStatus.Stun) * 1000.0f);
+	}
+
+	protected override void InitParam( ResSkill rs )
+	{
+	}
+	
+}

@@ -1,0 +1,10 @@
+using GameEnum;
+using UnityEngine;
+using SimpleJSON;
+
+public class WebProtocol_AntiqueBuyInit : WebProtocol
+{
+	public WebProtocol_AntiqueBuyInit() 
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WebProtocol_GetDeck : WebProtocol
+{
+    public WebProtocol_GetDeck()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WebProtocol_GetHeroes : WebProtocol
+{
+    public WebProtocol_GetHeroes()
+    {
+    }
+}

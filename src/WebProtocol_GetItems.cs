@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WebProtocol_GetItems : WebProtocol
+{
+    public WebProtocol_GetItems()
+    {
+    }
+}

@@ -1,0 +1,151 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class WebProtocol_ItemUnEquip : WebProtocol
+{
+    public enum EReqType : int
+    {
+        Equipment = 0,
+        Badge = 1,
+    }
+
+    private enum FailedReason : int
+    {
+        None = 0,
+        FullBadgeItem = 1,
+    }
+
+    public EReqType reqType;
+
+    private FailedReason Reason;
+
+    private string HeroUID;
+    public string heroUID { set { HeroUID = value; } }
+    private string ItemUID;
+    public string itemUID { set { ItemUID = value; } }
+    private int SlotIndex;
+    public int slotIndex { set { SlotIndex = value; } }
+
+    protected override void Reset()
+    {
+        base.Reset();
+        Reason = FailedReason.None;
+    }
+
+    protected override void Completed(bool bError, string result)
+    {
+        base.Completed(bError, result);
+        switch (Reason)
+        {
+            case FailedReason.FullBadgeItem:
+                Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorBadgeFull2"));
+                break;
+        }
+    }
+
+
+    #region Request
+
+    public override bool Request(OnAckDelegate InOnSucceed = null, OnAckDelegate InOnFailed = null)
+    {
+        if (!base.Request(InOnSucceed, InOnFailed)) return false;
+
+        List<WebProtocol.Parameter> lst = new List<WebProtocol.Parameter>();
+        lst.Add(new WebProtocol.Parameter("hero_seq", HeroUID));
+
+        switch(reqType)
+        {
+            case EReqType.Equipment:
+                lst.Add(new WebProtocol.Parameter("item_seq", ItemUID));
+                lst.Add(new WebProtocol.Parameter("slot", SlotIndex.ToString()));
+                lst.Add(new WebProtocol.Parameter("packet_type", "24"));
+                StartCoroutine(httpPost(lst, Ack_UnEquipEquipment));
+                break;
+
+            case EReqType.Badge:
+                lst.Add(new WebProtocol.Parameter("badge_index", ItemUID));
+                lst.Add(new WebProtocol.Parameter("packet_type", "172"));
+                StartCoroutine(httpPost(lst, Ack_UnEquipBadge));
+                break;
+        }
+        return true;
+    }
+
+    private void Ack_UnEquipEquipment(bool bError, string result)
+    {
+        Ack(bError, result);
+        if (ErrorCode != 0)
+        {
+            Succeed(result);
+            return;
+        }
+        string heroSeq = JsonData_Ack["hero_seq"].Value;
+
+        string weaponSeq = JsonData_Ack["weapon_seq"].Value; if (weaponSeq == "0") weaponSeq = string.Empty;
+        string armorSeq = JsonData_Ack["armor_seq"].Value; if (armorSeq == "0") armorSeq = string.Empty;
+        string accessorySeq = JsonData_Ack["accessory_seq"].Value; if (accessorySeq == "0") accessorySeq = string.Empty;
+
+        HeroInfo hero = Singleton<AccountInfo>.instance.GetHero(heroSeq);
+        hero.WeaponID = weaponSeq;
+        hero.ArmorID = armorSeq;
+        hero.AccessoryID = accessorySeq;
+
+        EquipmentInfo equipment = Singleton<AccountInfo>.instance.GetEquipment(ItemUID);
+        if (equipment != null)
+            equipment.isEquip = 0;
+
+        Succeed(result);
+    }
+
+    private void Ack_UnEquipBadge(bool bError, string result)
+    {
+        Ack(bError, result);
+        if (ErrorCode != 0)
+        {
+            Succeed(result);
+            return;
+        }
+
+        HeroInfo hero = Singleton<AccountInfo>.instance.GetHero(JsonData_Ack["hero_seq"].Value);
+        if (hero != null)
+        {
+            BadgeInfo badge = Singleton<AccountInfo>.instance.GetBadge(JsonData_Ack["unequip_badge_index"].Value);
+            if (badge != null)
+                hero.UnEquip(badge);
+        }
+
+        Succeed(result);
+    }
+
+    protected override int Ack(bool bError, string result)
+    {
+        if (bError)
+        {
+            ErrorCode = ErrorCode_CannotConnect;
+            Failed(result);
+            return ErrorCode_CannotConnect;
+        }
+
+        ErrorCode = WebProtocol.GetResultToJsonData(result, out JsonData_Ack);
+        switch (ErrorCode)
+        {
+            case 0:
+                break; // 성공
+
+            case 1272:
+                Reason = FailedReason.FullBadgeItem;
+                break; // 종마 수용 한도 초과로 파견소에서 종마요정을 분리 할수 없습니다.
+
+            default:
+                Failed(ErrorCode.ToString());
+                return ErrorCode;
+        }
+
+        if (ErrorCode != 0)
+            ErrorCode = ErrorCode_HandledException;
+
+        return ErrorCode;
+    }
+
+    #endregion // Request
+}

@@ -1,0 +1,9 @@
+using SimpleJSON;
+
+public class WebProtocol_LoadStoryModeExp : WebProtocol
+{
+
+    public WebProtocol_LoadStoryModeExp()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class WebProtocol_RefreshKakaoFriends : WebProtocol
+{
+	public WebProtocol_RefreshKakaoFriends()
+		: base()
+	{
+	}
+}

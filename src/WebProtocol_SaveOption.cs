@@ -1,0 +1,6 @@
+public class WebProtocol_SaveOption : WebProtocol
+{
+	public WebProtocol_SaveOption()
+	{
+	}
+}
