@@ -1,4 +1,3 @@
-using AssetBundles;
 using System;
 using System.Collections;
 using System.Collections.Generic;

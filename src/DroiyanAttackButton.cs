@@ -1,5 +1,3 @@
-using KingsRoadPacket.Common.Dungeon;
-using KingsRoadPacket.Common.Item;
 using UnityEngine;
 
 public class DroiyanAttackButton : MonoBehaviour

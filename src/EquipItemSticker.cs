@@ -1,5 +1,3 @@
-using KingsRoadPacket.Common.Account;
-using KingsRoadPacket.Protocols;
 using UnityEngine;
 
 public class EquipItemSticker : MonoBehaviour

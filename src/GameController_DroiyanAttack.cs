@@ -403,7 +403,7 @@ public class GameController_DroiyanAttack : GameController_Arena7
 			unit.SetHeroInfo(heroInfo);
 
 			// 아군
-			MyUnitsInfo.Add(new SUnitInfo(unit, 0.0f, type: addType, startIndex: i));
+			MyUnitsInfo.Add(new SUnitInfo(unit, 0.0f, addType, i));
 		}
 		AllySpawnedCount = AllyStartPartyNum;
 	}
@@ -545,7 +545,7 @@ public class GameController_DroiyanAttack : GameController_Arena7
 			// 마지막에 prefab 세팅
 			unit.SetHeroInfo(heroInfo);
 
-			EnemysInfo.Add(new SUnitInfo(unit, 0.0f, type : addType, startIndex: slotIdx));
+			EnemysInfo.Add(new SUnitInfo(unit, 0.0f, addType, slotIdx));
 		}
 		EnemyStartPartyNum = 5 - emptySpawnCnt;
 

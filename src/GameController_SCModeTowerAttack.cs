@@ -632,7 +632,7 @@ public class GameController_SCModeTowerAttack : GameController {
         float range = 50f;
 
         Vector3 position = Vector3.zero;
-        if (AddMyHeros[iIndex].GetNearestPositionTarget(baseRayPos, out position, range)) {
+        if (AddMyHeros[iIndex].GetNearestPositionTarget(baseRayPos, ref position, range)) {
             position.y += 1f;
             AddMyHeros[iIndex].SetPosition(position);
         }

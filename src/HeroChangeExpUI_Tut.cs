@@ -1,5 +1,3 @@
-using LitJson;
-using Nettention.Proud;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

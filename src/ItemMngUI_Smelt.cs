@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System;
 
-using HeroRank = Protocol_Item.HeroRank;
-using ItemKind = Protocol_Item.ItemKind;
 
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Main Lobby

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Base_Serializer;
 
 public class ModeChampLeagueUI : MainUIParent
 {

@@ -67,6 +67,7 @@ public class ModeHeroUI : MainUIParent
 		HeroBattle = 0,
 		TowerDefence,
 		GuildTowerDefence,
+		PlayBallController,
 	}
 
 	public EModeUIType UIType;

@@ -307,8 +307,8 @@ public class PlayerController : MonoBehaviour
             {
                 if (Singleton<AccountInfo>.instance.gBuffArray[i].consumeType == 0) continue;
 
-                ResGlobalBuff gRes = ResouceManager.instance.GetResGlobalBuff(int.Parse(Singleton<AccountInfo>.instance.gBuffArray[i].BuffIndex));
-                if (gRes != null && gRes.BuffType == ResGlobalBuff.BuffEffectType.IncreaseSpeed)
+                ResGlobalBuff gBuffRes = ResouceManager.instance.GetResGlobalBuff(int.Parse(Singleton<AccountInfo>.instance.gBuffArray[i].BuffIndex));
+                if (gBuffRes != null && gBuffRes.BuffType == ResGlobalBuff.BuffEffectType.IncreaseSpeed)
                 {
                     if (Singleton<AccountInfo>.instance.CheckGlobalBuffCool(i))
                     {

@@ -144,7 +144,7 @@ public class PlayerController_Arena7 : PlayerController
                     continue;
 
                 ResGlobalBuff info = ResouceManager.instance.GetResGlobalBuff(int.Parse(Singleton<AccountInfo>.instance.gBuffArray[i].BuffIndex));
-                if (info.BuffType == water.BuffType.ArenaMoveFast && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(i))
+                if (info.BuffType == ResGlobalBuff.BuffEffectType.IncreaseSpeed && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(i))
                 {
                     SpeedCashUser = "1";
                 }

@@ -182,8 +182,8 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
        
         this.gameObject.SetActive(false);
 
-        if (dg != null)
-            dg(true);
+        if (delegateFunc != null)
+            delegateFunc(true);
 
         Singleton<AccountInfo>.instance.Account.CombineCount = 0;
 

@@ -15,6 +15,8 @@ public class PopupUI_Achieve : Singleton_PrefabUI<PopupUI_Achieve>
 	List<UIAchieveInfo>[] QuestList = new List<UIAchieveInfo>[4];
 
 	int iTabIndex;
+
+	public enum EWindowMode { Daily = (int)ResQuest.EQuestType.Day, Event = (int)ResQuest.EQuestType.QEvent }
 	WebProtocol_QuestGetInfo QuestPtc = null;
 
 	//=========================================================
@@ -95,6 +97,11 @@ public class PopupUI_Achieve : Singleton_PrefabUI<PopupUI_Achieve>
 	//=========================================================
 	//		최신 공식
 	//=========================================================
+	public void OpenWindow(EWindowMode eMode)
+	{
+		OpenWindow((int)eMode);
+	}
+
 	public void OpenWindow(int InTabIndex = 0, ResultDelegate resultDele = null)
 	{
 		iTabIndex = InTabIndex;
@@ -106,7 +113,7 @@ public class PopupUI_Achieve : Singleton_PrefabUI<PopupUI_Achieve>
 
 		UIButton.DisableAll = false;
 
-		resultDelegate = resultDele;
+		delegateFunc = resultDele;
 
 	}
 

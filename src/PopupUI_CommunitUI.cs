@@ -120,7 +120,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		if( !gameObject.activeSelf )
 			gameObject.SetActive(true);
 
-		ResultCallback = InResultDelegate;
+		delegateFunc = InResultDelegate;
 
 		if( !SpHeroIcon.gameObject.activeSelf )
 			SpHeroIcon.gameObject.SetActive(true);
@@ -155,7 +155,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		if( !gameObject.activeSelf )
 			gameObject.SetActive(true);
 
-		ResultCallback = InResultDelegate;
+		delegateFunc = InResultDelegate;
 		
 		if( SpHeroIcon.gameObject.activeSelf )
 			SpHeroIcon.gameObject.SetActive(false);

@@ -115,7 +115,7 @@ public class PopupUI_FriendHeroView : Singleton_PrefabUI<PopupUI_FriendHeroView>
 	{
 		UIButton.DisableAll = false;
 		
-		ResultFunction	= InResultDelegate;
+		delegateFunc	= InResultDelegate;
 
 		FriendUID = InFriendUID;
 		uiType	= InUIType;

@@ -1,6 +1,5 @@
 using System.Text;
 using UnityEngine;
-using lgameserverretry;
 
 /* class : PopupUI_SCModeTower
  * ui script for Tower mode selecting floor

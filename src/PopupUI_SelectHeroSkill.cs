@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using lgameserverretry;
 using Utility;
 
 public class PopupUI_SelectHeroSkill : Singleton_PrefabUI<PopupUI_SelectHeroSkill>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using lgameserverretry;
 using Utility;
 
 public class PopupUI_SelectPartyAndBoss : Singleton_PrefabUI<PopupUI_SelectPartyAndBoss>
@@ -92,7 +91,7 @@ public class PopupUI_SelectPartyAndBoss : Singleton_PrefabUI<PopupUI_SelectParty
 		
 		UpdateBossDeck();
 		
-		xj = rd;
+		delegateFunc = rd;
 		if(gameObject.activeSelf == false){ gameObject.SetActive(true); }
 
 		ItemRes itemRes = ResouceManager.instance.GetWeeklyRewardItem((int)eBossType, (int)eDungeonLevel);

@@ -115,7 +115,7 @@ public class PopupUI_SelectPartyAndHeros : Singleton_PrefabUI<PopupUI_SelectPart
 		iSelectMapIndex = iMapIndex;
 		bDeckOption = false;
 		eModeType = modeType;
-		this.ResultDelegateFunc = rd;
+		this.delegateFunc = rd;
 		CampLevel = camplevel;
 
 		SetData(modeType);

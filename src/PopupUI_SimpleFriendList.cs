@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameDataEditor;
 
 public class PopupUI_SimpleFriendList : Singleton_PrefabUI<PopupUI_SimpleFriendList>
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 
 public class PopupUI_SimpleMonsterInfoView : Singleton_PrefabUI<PopupUI_SimpleMonsterInfoView>
 {
@@ -22,7 +21,7 @@ public class PopupUI_SimpleMonsterInfoView : Singleton_PrefabUI<PopupUI_SimpleMo
 		OnCloseButton();
 	}
 	
-	public void OpenWindow(ResCreature res, int Level,  ResultDelegate InResultDelegate = null)
+	public void OpenWindow(ResCreature res, int Level = 1,  ResultDelegate InResultDelegate = null)
 	{
 		base.OpenWindow(InResultDelegate);
 		bool bMaster = false;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 
 public class PopupUI_SimpleMonsterInfoViewEx : Singleton_PrefabUI<PopupUI_SimpleMonsterInfoViewEx>
 {

@@ -112,7 +112,7 @@ public class PopupUI_TimeLevelReward : Singleton_PrefabUI<PopupUI_TimeLevelRewar
 
 		UIButton.DisableAll = false;
 	
-		ResultCallbackDele = InResultDelegate;
+		delegateFunc = InResultDelegate;
 		InitData();
 	}
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Utility;
-using LitJson;
 
 [System.Serializable]
 public class ResWeeklyDungeonInfo
@@ -121,6 +120,7 @@ public class ResCostumeInfo
 	public enum ECostumeType
 	{
 		ECT_NONE = 0,
+		ECT_None = ECT_NONE,
 		ECT_Done,			// 착용 가능
 		ECT_PutOn,			// 착용 중 
 		ECT_PurchaseON,		// 구매 가능

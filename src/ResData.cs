@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using Utility;
-using LitJson;
 
 [Serializable]
 public class ResCreature
@@ -100,7 +99,8 @@ public class ResCreature
 		Chinacharacter,
 		TDBoss_Tower,
 		Costume,
-		TranscendMaterial
+		TranscendMaterial,
+		None = -1
 	}
 
 	public enum eClassType
@@ -114,8 +114,12 @@ public class ResCreature
 		Ranged_Explosion,
 		Support_Mix,
 		Support_Heal,
-		Summon_Object
+		Summon_Object,
+		Melee_Assassin,
+		NONE = -1
 	}
+
+	public static class ECharType { public const eCharacterType Transcend = eCharacterType.TranscendMaterial; }
 
 	public enum eArmorType
 	{
@@ -422,8 +426,11 @@ public class ItemRes
 		ExpUpBigPotion,
 		FreeHero,
 		Runes,
-		NoneType
+		NoneType,
+		Disposable = Weapon
 	}
+
+	public enum EEquipmentSlotType { Weapon, Armor, Accessory }
 
 	public enum EConsumeType
 	{
@@ -741,8 +748,11 @@ public class ResShop
 		MonthlyCard,
 		CostumeItem,
 		GuildCoin,
-		Runes
+		Runes,
+		JewelPoint
 	}
+
+	public enum eBuyType { Coin = EBuyType.Gold }
 }
 
 [Serializable]
@@ -843,8 +853,11 @@ public class ResGlobalBuff
 		Domination,
 		Event,
 		Conquer,
-		Etc
+		Etc,
+		Simple
 	}
+
+	public static class BuffEffectType { public const EBuffType IncreaseSpeed = EBuffType.BattleSpeedUp; }
 }
 
 [Serializable]

@@ -10,6 +10,7 @@ public class ResSkill
 		Auto,
 		Race_Stay,
 	};
+	public static class SkillType { public const eActionType NORMAL = eActionType.Action; }
 	public enum eBuffType {
 		None = 0,
 		Buff,

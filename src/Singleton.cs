@@ -29,6 +29,8 @@ public class Singleton<T> : SingletonInterface where T : SingletonInterface
         }
     }
 
+    public static T Instance { get { return instance; } }
+
     public override void Init() { }
 
     public virtual void OnDestroy()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Utility.Game;
 
 public class Skill_OptionPerfectCurse : Skill//저주확률 증가
 {
@@ -22,7 +21,7 @@ public class Skill_OptionPerfectCurse : Skill//저주확률 증가
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-        fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.Curse) * 1000.0f;
+        fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Curse) * 1000.0f;
 		fForSeconds = rs.Param_1;
 	}
 

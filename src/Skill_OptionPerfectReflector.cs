@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Utility.Game;
 
 public class Skill_OptionPerfectReflector : Skill//피해반사격 증가
 {
@@ -32,7 +31,7 @@ public class Skill_OptionPerfectReflector : Skill//피해반사격 증가
 		base.Init( rs, strAnim, InOwner, InGC );
 		fForSeconds = rs.Param_1;
 		fReflectRate = rs.Param_2/100.0f;
-		fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.Reflect)*1000.0f;
+		fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Reflect)*1000.0f;
 	}
 	
 	public override void Action(){}

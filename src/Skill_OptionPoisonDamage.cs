@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Utility.Game;
 
 public class Skill_OptionPoisonDamage : Skill //중독 데미지 증가
 {
@@ -42,7 +41,7 @@ public class Skill_OptionPoisonDamage : Skill //중독 데미지 증가
 		base.Init( rs, strAnim, InOwner, InGC );
 		fForSeconds = rs.Param_1;
 		fTickDamageRate = rs.Param_2/100.0f;
-		fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.PoisonDamage)*1000.0f;
+		fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.PoisonDamage)*1000.0f;
 		fTickTime = rs.Param_3;
 
 		Singleton<EffectPool>.instance.ForcePrecache( (int)EIndexEffect.CaseOptionPoisonDamage, 2 );

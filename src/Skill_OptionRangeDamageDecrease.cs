@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 
 public class Skill_OptionRangeDamageDecrease : Skill // 원거리 공격 받을 시 피해 감소
@@ -19,7 +18,7 @@ public class Skill_OptionRangeDamageDecrease : Skill // 원거리 공격 받을 
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-		fDamageDecRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.RangeDecrease);
+		fDamageDecRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.RangeDecrease);
 	}
 
 	

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 
 public class Skill_OptionRemoveBuffOfEnemy : Skill //상대 버프 제거+ 상대에 대한 공격
@@ -15,7 +14,7 @@ public class Skill_OptionRemoveBuffOfEnemy : Skill //상대 버프 제거+ 상�
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
 		
-		fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.RemoveBuffOfEnemy)*1000.0f;
+		fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.RemoveBuffOfEnemy)*1000.0f;
 		
 	}
 	

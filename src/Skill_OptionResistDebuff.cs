@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionResistDebuff : Skill//디버프 저항 증가
 {
@@ -14,7 +13,7 @@ public class Skill_OptionResistDebuff : Skill//디버프 저항 증가
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-		fResistRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.DebuffResistance);
+		fResistRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.DebuffResistance);
 	}
 
 	protected override void StartSkill()

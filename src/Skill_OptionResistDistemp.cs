@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionResistDistemp : Skill//상태이상 무효
 {
@@ -29,7 +28,7 @@ public class Skill_OptionResistDistemp : Skill//상태이상 무효
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-		fResistDistempRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.Immune)*1000.0f;
+		fResistDistempRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Immune)*1000.0f;
 		fForSeconds = rs.Param_1;
 		fCurResistDistemp = 0;
 		

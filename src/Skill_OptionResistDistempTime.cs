@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionResistDistempTime : Skill//이상상태 지속시간 감소
 {
@@ -14,7 +13,7 @@ public class Skill_OptionResistDistempTime : Skill//이상상태 지속시간 �
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-		fResistDistempTime = InOwner.equipmentList.GetItemStatusValue(EItemStatus.ImmuneDecrease);
+		fResistDistempTime = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.ImmuneDecrease);
 	}
 	
 	public override void Action(){}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionSeal : Skill//적 봉인
 {
@@ -23,7 +22,7 @@ public class Skill_OptionSeal : Skill//적 봉인
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
 
-		fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.Seal)*1000.0f;
+		fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Seal)*1000.0f;
 		fForSeconds = rs.Param_1;
 
 		Singleton<EffectPool>.instance.ForcePrecache( (int)EIndexEffect.CaseOptionSeal, 1 );

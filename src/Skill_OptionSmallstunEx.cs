@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionSmallstunEx : Skill_Smallstun//스턴 증가
 {
@@ -9,7 +8,7 @@ public class Skill_OptionSmallstunEx : Skill_Smallstun//스턴 증가
 		base.Init( rs, strAnim, InOwner, InGC );
 		fForSeconds = rs.Param_1;
 
-		iStunRate = (int)(InOwner.equipmentList.GetItemStatusValue(EItemStatus.Stun) * 1000.0f);
+		iStunRate = (int)(InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Stun) * 1000.0f);
 	}
 
 	protected override void InitParam( ResSkill rs )

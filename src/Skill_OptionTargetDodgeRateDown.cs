@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility.Game;
 
 public class Skill_OptionTargetDodgeRateDown : Skill//타겟 회피율 감소
 {
@@ -14,7 +13,7 @@ public class Skill_OptionTargetDodgeRateDown : Skill//타겟 회피율 감소
 	public override void Init( ResSkill rs, string strAnim, Unit InOwner, GameController InGC )
 	{
 		base.Init( rs, strAnim, InOwner, InGC );
-		iDodgeRateDown = (int)(InOwner.equipmentList.GetItemStatusValue(EItemStatus.Target)*1000.0f);
+		iDodgeRateDown = (int)(InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.Target)*1000.0f);
 	}
 
 	public override void Action(){}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Utility.Game;
 
 public class Skill_OptionThunderDamage : Skill//뇌전격 데미지 추가
 {
@@ -23,7 +22,7 @@ public class Skill_OptionThunderDamage : Skill//뇌전격 데미지 추가
 		
 		fDamageRate = rs.Param_1/100f;
 		
-		fActiveRate = InOwner.equipmentList.GetItemStatusValue(EItemStatus.ThunderDamage)*1000.0f;
+		fActiveRate = InOwner.equipmentList.GetItemStatusValue(Utility.Game.EItemStatus.ThunderDamage)*1000.0f;
 		Singleton<EffectPool>.instance.ForcePrecache( (int)EIndexEffect.CaseOptionThunderDamage, 1 );
 	}
 	public override void Action(){}

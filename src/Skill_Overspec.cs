@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Utility.Game;
 
 public class Skill_Overspec : Skill//과성능
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Utility.Game;
 
 public class Skill_Perfectbalance : Skill//완벽한 균형
 {

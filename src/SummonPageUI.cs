@@ -1,7 +1,5 @@
 using UnityEngine;
-using JsonFx.Json;
 using System.Collections.Generic;
-using ProtocolHelper;
 
 public class SummonPageUI : MainUIParent
 {

@@ -19,6 +19,7 @@ public class UITextListChat : UITextList
 		Summon = 10,
 		WorldBossKill = 11,
 		EventDungeon = 12,
+		GuildTower,
 		Max,
 	}
 	public static bool bIsRaiding = false;

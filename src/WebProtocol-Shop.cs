@@ -151,4 +151,24 @@ public class WebProtocol_ShopListGet : WebProtocol
 public class WebProtocol_ShopPackListGet : WebProtocol
 {
 	public WebProtocol_ShopPackListGet() : base() { }
+
+	public override bool Request( OnAckDelegate InOnSucceed = null, OnAckDelegate InOnFailed = null )
+	{
+		if( !base.Request( InOnSucceed, InOnFailed ) )
+			return false;
+
+		List<Parameter> postParams = new List<Parameter>();
+		postParams.Add( new Parameter( "packet_type", "250" ) );
+		StartCoroutine( httpPost( postParams, Ack_PackList ) );
+		return true;
+	}
+
+	void Ack_PackList( bool bError, string result )
+	{
+		Ack( bError, result );
+		if( ErrorCode != 0 )
+			return;
+
+		Succeed( result );
+	}
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using SimpleJSON;
-using GameEnum;
 using UnityEngine;
-using Launch;
 
 public class WebProtocol_AccountWithdrawal : WebProtocol
 {

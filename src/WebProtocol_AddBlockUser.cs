@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using GameEnum;
-using Launch;
 using SimpleJSON;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
-using GameEnum;
 using Utility;
 
 public class WebProtocol_AntiqueEnd : WebProtocol

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using JsonFx.Json;
-using LitJson;
 using SimpleJSON;
 
 // 길드멤버 정보 가져오기

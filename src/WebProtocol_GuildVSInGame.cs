@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
-using LitJson;
 
 public class WebProtocol_GuildVSInGame : WebProtocol
 {

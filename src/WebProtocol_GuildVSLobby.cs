@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
-using JsonFx.Json;
 /// <summary>
 /// 공성전 로비 정보를 요청한다.
 /// </summary>

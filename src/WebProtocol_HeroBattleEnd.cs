@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
-using JsonFx.Json;
 
 public class WebProtocol_HeroBattleEnd : WebProtocol 
 {	

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Json;
-using GameDefine;
 using SimpleJSON;
 
 public class WebProtocol_InfiniteTowerEnter : WebProtocol {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using LitJson;
 
 public class WebProtocol_ItemSmeltReqress : WebProtocol
 {

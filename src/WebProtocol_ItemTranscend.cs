@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using LitJson;
 using SimpleJSON;
 
 public class WebProtocol_ItemTranscend : WebProtocol

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LitJson;
 using SimpleJSON;
 
 public class WebProtocol_LoadBadgeInventory : WebProtocol

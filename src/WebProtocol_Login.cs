@@ -1,7 +1,5 @@
 using SimpleJSON;
-using Nettention.Proud;
 using Utility;
-using ClientCommon;
 
 public class WebProtocol_Login : WebProtocol
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Network;
 using SimpleJSON;
 /// <summary>
 /// 자동 닉네임

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network;
 using SimpleJSON;
 public class WebProtocol_NoticeGetInfo : WebProtocol
 {

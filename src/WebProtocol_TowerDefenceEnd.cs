@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LitJson;
 using SimpleJSON;
 
 public class WebProtocol_TowerDefenceEnd : WebProtocol

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LitJson;
 
 public class WebProtocol_TowerDefenceStart : WebProtocol
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Json;
-using GameDefine;
 using SimpleJSON;
 
 public class WebProtocol_WeeklyDungeon : WebProtocol {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using JsonFx.Json;
-using GameDefine;
 using SimpleJSON;
 using Utility;
 

@@ -1,0 +1,5 @@
+public class CostumeInfo
+{
+	public string UID = string.Empty;
+	public int CostumeID;
+}

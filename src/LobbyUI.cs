@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LobbyUI : MainUIParent
+{
+	public void OpenUI()
+	{
+		if (!gameObject.activeSelf)
+			gameObject.SetActive(true);
+		UpdateLobbyUI();
+		UpdateUIEventDungeon();
+	}
+
+	public void UpdateLobbyUI()
+	{
+		Account account = Singleton<AccountInfo>.instance.Account;
+		transform.FindChild("Anchor_TopLeft/LB_NickName").GetComponent<UILabel>().text = account.NickName;
+		transform.FindChild("Anchor_TopLeft/LB_Level").GetComponent<UILabel>().text = string.Format("Lv.{0}", account.Level);
+		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Gold").GetComponent<UILabel>().text = account.Gold;
+		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Key").GetComponent<UILabel>().text = account.Key;
+		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Heart").GetComponent<UILabel>().text = string.Format("{0}/{1}", account.Heart, account.Heart_Max);
+	}
+
+	public void UpdateUIEventDungeon()
+	{
+		bool bEventOn = Singleton<AccountInfo>.instance.eventState == AccountInfo.EEventDungeonState.Event_On;
+		transform.FindChild("Anchor_Right/Bt_EventDungeon").gameObject.SetActive(bEventOn);
+	}
+}

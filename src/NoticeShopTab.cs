@@ -1,0 +1,5 @@
+public enum NoticeShopTab
+{
+	Normal = 0,
+	Half_Price,
+}

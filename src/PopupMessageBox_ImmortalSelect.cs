@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox_ImmortalSelect>
+{
+	public enum eImmortalSelectType
+	{
+		ImmortalTranscend,
+		ImmortalChange,
+	}
+
+	public HeroInfo selectedHeroInfo;
+
+	private HeroInfo[] Heroes;
+	private UILabel LbTitle;
+	private Transform HeroGrid;
+
+	public override void Init()
+	{
+		LbTitle = transform.FindChild("Anchor_Center/Panel/Label_Title").GetComponent<UILabel>();
+		HeroGrid = transform.FindChild("Anchor_Center/Panel/HeroGrid");
+		gameObject.SetActive(false);
+	}
+
+	public override void PressBackKey()
+	{
+		OnClose();
+	}
+
+	public void MessageBox(HeroInfo[] InHeroes, ResultDelegate result, eImmortalSelectType InType)
+	{
+		OpenWindow(result);
+		Heroes = InHeroes;
+		selectedHeroInfo = InHeroes.Length > 0 ? InHeroes[0] : null;
+		LbTitle.text = Localization.Get(InType == eImmortalSelectType.ImmortalTranscend ? "UITopInfoHeroTranscendImmortal" : "ImmortalChange");
+		for (int i = 0; i < InHeroes.Length; ++i)
+		{
+			Transform slot = HeroGrid.FindChild(string.Format("Hero{0:D2}", i + 1));
+			slot.GetComponent<FormationButton>().SetHeroInfo(InHeroes[i]);
+			slot.GetComponent<UIButtonTabIndex>().TabIndex = i;
+		}
+	}
+
+	public void OnClickHero()
+	{
+		selectedHeroInfo = Heroes[UIButton.current.GetComponent<UIButtonTabIndex>().TabIndex];
+	}
+
+	public void OnClickConfirm()
+	{
+		CloseWindow(true);
+	}
+
+	public void OnClose()
+	{
+		CloseWindow(false);
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PopupUI_Prison : Singleton_PrefabUI<PopupUI_Prison>
+{
+	private UILabel LbDesc;
+
+	public override void Init()
+	{
+		LbDesc = transform.FindChild("Anchor_Center/Panel/LB_Desc").GetComponent<UILabel>();
+		gameObject.SetActive(false);
+	}
+
+	public override void PressBackKey()
+	{
+	}
+
+	public override void OpenWindow(ResultDelegate resultDele = null)
+	{
+		base.OpenWindow(resultDele);
+		LbDesc.text = Localization.Get("PrisonDesc");
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShopItemRecharge : ShopItem
+{
+	public void Init()
+	{
+		Init(null);
+	}
+}

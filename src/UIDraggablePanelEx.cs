@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIDraggablePanelEx : UIScrollView
+{
+	public delegate void deleNotifyChangeIndex(UIListItem item, int index);
+	public delegate void deleNotifyCreateItem(UIListItem item);
+	public delegate void deleNotifyDragFinished();
+
+	public GameObject ItemPrefab;
+	public deleNotifyDragFinished onDragFinished;
+
+	private List<UIListItem> Items = new List<UIListItem>();
+	private deleNotifyChangeIndex NotifyChangeIndex;
+	private deleNotifyCreateItem NotifyCreateItem;
+	private int ItemCount;
+
+	public GameObject cachedGameObject { get { return gameObject; } }
+
+	private Transform GetGrid()
+	{
+		for (int i = 0; i < transform.childCount; ++i)
+		{
+			if (transform.GetChild(i).name.Contains("Grid"))
+				return transform.GetChild(i);
+		}
+		return transform;
+	}
+
+	public void Init(int Count, deleNotifyChangeIndex InChangeIndex, deleNotifyCreateItem InCreateItem, GameObject InPrefab = null)
+	{
+		NotifyChangeIndex = InChangeIndex;
+		NotifyCreateItem = InCreateItem;
+		if (InPrefab != null)
+			ItemPrefab = InPrefab;
+		Refresh(Count);
+		ResetPosition();
+	}
+
+	public void Refresh(int Count)
+	{
+		ItemCount = Count;
+		Transform grid = GetGrid();
+		while (Items.Count < Count)
+		{
+			ItemPrefab.SetActive(false);
+			GameObject obj = Object.Instantiate(ItemPrefab) as GameObject;
+			obj.transform.parent = grid;
+			obj.transform.localScale = Vector3.one;
+			obj.SetActive(true);
+			UIListItem item = new UIListItem();
+			item.Target = obj;
+			item.nIndex = Items.Count;
+			(obj.GetComponent<UIScrollListItem>() ?? obj.AddComponent<UIScrollListItem>()).ListItem = item;
+			Items.Add(item);
+			if (NotifyCreateItem != null)
+				NotifyCreateItem(item);
+		}
+		RefreshAll();
+		UIGrid uiGrid = grid.GetComponent<UIGrid>();
+		if (uiGrid != null)
+			uiGrid.Reposition();
+	}
+
+	public void RefreshAll()
+	{
+		for (int i = 0; i < Items.Count; ++i)
+			RefreshItem(i);
+	}
+
+	public void RefreshItem(int index)
+	{
+		if (index < 0 || index >= Items.Count)
+			return;
+		UIListItem item = Items[index];
+		item.nIndex = index;
+		item.Target.SetActive(index < ItemCount);
+		if (index < ItemCount && NotifyChangeIndex != null)
+			NotifyChangeIndex(item, index);
+	}
+
+	public void RemoveItem(int index)
+	{
+		if (index < 0 || index >= ItemCount)
+			return;
+		--ItemCount;
+		for (int i = index; i < Items.Count; ++i)
+			RefreshItem(i);
+	}
+
+	public void RemoveAllItem()
+	{
+		for (int i = 0; i < Items.Count; ++i)
+			Object.Destroy(Items[i].Target);
+		Items.Clear();
+		ItemCount = 0;
+	}
+}

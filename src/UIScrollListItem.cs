@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIScrollListItem : MonoBehaviour
+{
+	public UIListItem ListItem;
+}

@@ -1,0 +1,23 @@
+public struct UserBattleInfo
+{
+	public enum EState
+	{
+		None,
+		Ready,
+		Win,
+		Lose,
+		Unknown
+	}
+
+	public string UID;
+	public string NickName;
+	public string URL;
+	public int Level;
+	public long Point;
+	public int Rank;
+	public int RankPer;
+	public byte ArenaGrade;
+	public byte allyTeamScore;
+	public byte enemyTeamScore;
+	public EState State;
+}

@@ -1,0 +1,191 @@
+// Stands in for the game's server: sign-in, the account's load, settings, mail, quests and events.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		void RegisterAccount()
+		{
+			On(r => new JObject { ["auth_seq"] = (string)(Acc["auth_seq"] = r.S("auth_seq") != "" ? r.S("auth_seq") : "guest-" + Guid.NewGuid().ToString("N")) }, 231);
+			On(r => new JObject
+			{
+				["server_list"] = new JArray(new JObject
+				{
+					["server_index"] = 1, ["db_index"] = 1, ["server_name"] = "Local",
+					["server_url"] = "http://127.0.0.1:" + Port + "/", ["chatserver_url"] = "127.0.0.1", ["iscreate"] = (int)Acc["created"],
+				}),
+				["push_name"] = "", ["push_hub"] = "", ["push_tag"] = "",
+			}, 84);
+			// 160 is both NicknameAuto (reads name) and SyncServerTime (reads time).
+			On(r => new JObject { ["name"] = "Guest" + Uid, ["time"] = Now }, 160);
+			On(AccountAuth, 230);
+			On(StartLoadInfo, 9);
+			On(r => ValueState(new JObject()), 120);
+			On(r => new JObject { ["need_update"] = 0 }, 233);
+			On(DailyCheck, 236);
+			On(TutorialUpdate, 43);
+			On(r => { Acc["account_state"] = 1; return null; }, 96);
+			On(r => { Acc["account_state"] = 0; return null; }, 97);
+			On(r => new JObject { ["crystal"] = Get("crystal") }, 199, 95, 2003, 5006, 128);
+			On(r => new JObject { ["message_new_value"] = Arr("mail").Count, ["updated_megaphone_count"] = Get("megaphone"), ["b_guildwar_request"] = 0 }, 114);
+			On(r => new JObject { ["load_userbuff"] = Arr("buffs") }, 75);
+			On(r => new JObject { ["growthplan"] = 0, ["live"] = new JObject { ["add_cry_stal_event"] = 0, ["charge_event"] = 0, ["user_point"] = 0, ["recv"] = 0 }, ["charge_info"] = new JArray() }, 220);
+			// 165 is both EventCashPlan (recv_index) and ImmortalWarrior_SkillTransfer (sends base_hero_seq).
+			On(r => r.S("base_hero_seq") != "" ? SkillTransfer(r) : new JObject { ["recv_index"] = 0 }, 165);
+			On(r => { Add("megaphone", -1); return null; }, 85);
+			On(r => null, 108, 119, 249, 198, 101, 129, 130, 135, 2001, 250, 87, 193, 157);
+			On(r => r.S("coupon_seq") == "" ? new JObject { ["result"] = 1613 } : Mail(2, "Coupon", 1, 1000), 235);
+			On(r => new JObject { ["quest_list"] = Arr("quests") }, 248);
+			On(r => new JObject { ["storyquest"] = Arr("story_quests") }, 195);
+			On(r => new JObject { ["user_story_quest"] = Arr("story_quests") }, 194);
+			On(r => { Acc["levelup_reward"] = r.I("complete"); return new JObject { ["insert_items"] = new JArray(Grant(1, 1000)) }; }, 166);
+			On(InventoryExpand, 189);
+			On(r => new JObject { ["message_list"] = Arr("mail") }, 70);
+			On(MessageTake, 71);
+			On(MessageTakeAll, 76);
+			On(r => new JObject { ["account_invite_count"] = 0, ["invite_count"] = 0, ["invite_list"] = new JObject() }, 93);
+			On(r => new JObject { ["account_invite_count"] = 0, ["invite_count"] = 1, ["game_key"] = Get("game_key") }, 94);
+			On(r => new JObject { ["event_id"] = "1", ["start_date"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"), ["end_date"] = DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), ["state"] = 1, ["value"] = 0, ["max_count"] = 3 }, 180);
+		}
+
+		JObject AccountAuth(Req r)
+		{
+			string nick = r.S("nickname");
+			if (nick != "")
+			{
+				if (nick.Length < 2)
+					return new JObject { ["result"] = 1603 };
+				if (nick.Any(c => !char.IsLetterOrDigit(c)))
+					return new JObject { ["result"] = 1604 };
+				Acc["nickname"] = nick;
+				Acc["created"] = 1;
+			}
+			return new JObject
+			{
+				["user_seq"] = Uid, ["nickname"] = Acc["nickname"], ["time"] = Now,
+				["account_state"] = Get("account_state"), ["black_list"] = 0, ["prison_end_time"] = "",
+			};
+		}
+
+		// Fixed play settings (ValueState, also inside StartLoadInfo's user_info).
+		static JObject ValueState(JObject o)
+		{
+			o["client_ver"] = 1; o["boss_defence_gold"] = 100; o["battle_hero_melee_rate"] = 50; o["battle_hero_range_rate"] = 50;
+			o["melee_changed_seconds"] = 10; o["range_changed_seconds"] = 10; o["arena_melee_rate"] = 50; o["arena_range_rate"] = 50;
+			o["arena_melee_changed_seconds"] = 10; o["arena_range_changed_seconds"] = 10; o["reinforce_daily"] = 0;
+			o["mindmg_multiply"] = "0.5"; o["lv_10_maxdmg"] = "100000"; o["lv_20_maxdmg"] = "1000000"; o["lv_33_maxdmg"] = "10000000";
+			o["cri_thing_multiply"] = "10"; o["speed_hack_multiply"] = "3"; o["auto_restart_level"] = 5;
+			foreach (var k in new[] { "atk", "def", "hp", "max_hp", "atk_speed", "cri_damage", "cri_rate", "dodge", "level", "Enchant" })
+				o["hack_unit_" + k] = "1000000";
+			return o;
+		}
+
+		JObject StartLoadInfo(Req r)
+		{
+			var u = ValueState((JObject)Acc.DeepClone());
+			string week = ((int)DateTime.Now.DayOfWeek).ToString();
+			foreach (var k in new[] { "domination_apply", "domination_battle" })
+			{
+				u[k + "_start_time"] = "00:00:00"; u[k + "_end_time"] = "23:59:59"; u[k + "_week"] = week;
+			}
+			foreach (var k in new[] { "request", "matching", "battle", "keep" })
+			{
+				u["guild_war_" + k + "_time_start"] = "00:00:00"; u["guild_war_" + k + "_time_end"] = "00:00:01";
+				u["guild_war_" + k + "_week_start"] = 0; u["guild_war_" + k + "_week_end"] = 0;
+			}
+			u["key_time"] = 0;
+			u["free_shop_cooltime"] = new JArray();
+			var g = Obj("guild");
+			bool inGuild = (string)Acc["guild_seq"] != "";
+			return new JObject
+			{
+				["user_info"] = u,
+				["hero_deck_info"] = new JObject { ["load_hero_deck"] = Arr("deck") },
+				["rankinfo"] = Arr("map_exp"),
+				["guild"] = new JObject
+				{
+					["guild_info"] = inGuild ? new JArray(GuildInfo(g)) : new JArray(),
+					["enter_guild"] = inGuild ? new JArray(g["members"].Select(m => new JObject { ["user_seq"] = m["user_seq"], ["memberaccountid"] = m["user_seq"] })) : new JArray(),
+				},
+				["picktorialbook"] = new JObject { ["load_pictorialbook"] = Arr("book") },
+				["notice_event"] = new JObject { ["url_event_list"] = new JArray(), ["notice_list"] = new JArray() },
+			};
+		}
+
+		JObject DailyCheck(Req r)
+		{
+			string today = DateTime.Now.ToString("yyyy-MM-dd");
+			int day = 0;
+			if ((string)Acc["daily_check_date"] != today)
+			{
+				Acc["daily_check_date"] = today;
+				day = (int)Add("daily_check_total", 1);
+				Mail(7, "Attendance", 1, 1000);
+			}
+			return new JObject { ["day_count"] = day, ["total_day_count"] = Get("daily_check_total"), ["monthly_card_end"] = "" };
+		}
+
+		JObject TutorialUpdate(Req r)
+		{
+			Acc["tutorial_step"] = r.S("step");
+			Acc["tutorial_re_step"] = r.I("step2");
+			var rewards = new JArray();
+			// The hero chosen at the start of the tutorial: the client shows it from reward_info.
+			if (r.I("step") == 2 && !Arr("heroes").Any())
+			{
+				var h = NewHero(1001);
+				rewards.Add(new JObject { ["type"] = 0, ["hero_seq"] = h["hero_seq"], ["hero_index"] = h["hero_index"], ["hero_type"] = "0",
+					["transcend"] = 0, ["level"] = 1, ["grade"] = h["grade"], ["enchant"] = 0, ["make_time"] = h["make_time"] });
+			}
+			return new JObject { ["reward_info"] = rewards };
+		}
+
+		JObject InventoryExpand(Req r)
+		{
+			if (r.I("request_type") == 0)
+				return new JObject { ["required_crystal"] = 10 };
+			string key = r.I("inventory_type") switch { 0 => "hero_ext_inventory_count", 1 => "item_ext_inventory_count", _ => "badge_ext_inventory_count" };
+			if (Get("crystal") < 10)
+				return new JObject { ["result"] = 1 };
+			Add("crystal", -10);
+			return new JObject { ["updated_inventory_type"] = r.I("inventory_type"), ["updated_inventory_count"] = Add(key, 5), ["updated_crystal"] = Get("crystal") };
+		}
+
+		// Puts a present in the mailbox (ResMessage category/type; item_index of ItemRes with amount in message_body).
+		JObject Mail(int category, string sender, int itemIndex, int amount)
+		{
+			Arr("mail").Add(new JObject { ["id"] = NewSeq(), ["category"] = category, ["sender"] = sender, ["message_type"] = 1,
+				["message_body"] = amount.ToString(), ["item_index"] = itemIndex, ["amount"] = amount, ["recv_time"] = Now });
+			return null;
+		}
+
+		JObject MessageTake(Req r)
+		{
+			var m = Find(Arr("mail"), "id", r.S("message_id"));
+			if (m == null)
+				return new JObject { ["result"] = 1 };
+			m.Remove();
+			var got = Grant((int)m["item_index"], (int?)m["amount"] ?? 1);
+			got["type"] = m["item_index"];
+			return new JObject { ["reward_info"] = got };
+		}
+
+		JObject MessageTakeAll(Req r)
+		{
+			var sum = new JObject { ["crystal_amount"] = 0, ["heart_amount"] = 0, ["key_amount"] = 0, ["gold_amount"] = 0, ["anc_amount"] = 0, ["magic_amount"] = 0 };
+			foreach (var m in Arr("mail").OfType<JObject>().ToList())
+			{
+				string key = (int)m["item_index"] switch { 1 => "gold_amount", 2 => "crystal_amount", 3 => "heart_amount", 4 => "key_amount", 6 => "magic_amount", _ => null };
+				if (key == null)
+					continue;
+				m.Remove();
+				Grant((int)m["item_index"], (int)m["amount"]);
+				sum[key] = (int)sum[key] + (int)m["amount"];
+			}
+			return new JObject { ["reward_info"] = sum };
+		}
+	}
+}
