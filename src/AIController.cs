@@ -48,7 +48,7 @@ public class AIController : MonoBehaviour
 
 	public virtual void ChangeState(State InState, bool bForce = false)
 	{
-		if (!bForce && state == State.Died && InState != State.None)
+		if (!bForce && state == State.Died && GetOwner() != null && GetOwner().bIsDied)
 		{
 			return;
 		}

@@ -99,9 +99,9 @@ public class Account
 	public float MedicineAtkCount;
 	public float MedicineDefCount;
 	public float MedicineHPCount;
-	public int BigExpPotionCount;
-	public int MiddleExpPotionCount;
-	public int SmallExpPotionCount;
+	public float BigExpPotionCount;
+	public float MiddleExpPotionCount;
+	public float SmallExpPotionCount;
 	public int NewbieRewardIndex;
 	public int Relic_CurrentStep;
 	public int Relic_Ancient_Num;

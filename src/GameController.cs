@@ -241,7 +241,7 @@ public class GameController : MonoBehaviour
 	{
 		for (int i = 0; i < ListSpawnPoints.Count; ++i)
 		{
-			if (ListSpawnPoints[i].bPlayerStart && ListSpawnPoints[i].TeamIndex == iTeamIndex && ListSpawnPoints[i].Index == iSlot)
+			if (ListSpawnPoints[i].TeamIndex == iTeamIndex && ListSpawnPoints[i].Index == iSlot && (ListSpawnPoints[i].bPlayerStart || iTeamIndex == 0))
 			{
 				return ListSpawnPoints[i];
 			}
@@ -351,8 +351,27 @@ public class GameController : MonoBehaviour
 		}
 	}
 
+	//// 함께 싸울 친구 영웅 (버튼으로 불러낼 때까지 숨어 있음)
 	protected virtual void InitMyFriends()
 	{
+		for (int i = 0; i < Singleton<AccountInfo>.instance.battleFriends.Count; ++i)
+		{
+			FriendBattleInfo fbi = Singleton<AccountInfo>.instance.battleFriends[i];
+			HeroInfo hero = fbi.heroInfo;
+			ResCreature res = (hero != null) ? ResouceManager.instance.GetRes(hero.ResID) : null;
+			if (res == null)
+			{
+				continue;
+			}
+			Unit ut = CreateUnit("MyFriend_" + i, res);
+			ut.Init(UnitIndex++, hero.ResID, hero.Level, hero.Grade, hero.Enchant, hero.MedicineUseAtk, hero.MedicineUseDef, hero.MedicineUseHp,
+				0, 0, 0, Vector3.zero, Quaternion.identity, this, 0, 0f, hero);
+			ListUnits.Add(ut);
+			MyFriends.Add(ut);
+			ut.SetFriendInfo(fbi);
+			ut.SetHeroInfo(hero);
+			ut.Spawn(false);
+		}
 	}
 
 	protected virtual void InitAddMyHeros()

@@ -126,7 +126,7 @@ public class GameController_WeeklyDungeon : GameController
             Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm,
                                                                     Localization.Get("NotTimeWeeklyDungeon"),
                                                                     MessageBoxCallback_ReturnLobby,
-                                                                    buttonSoundName: "Sound_Ui_lobby_button_click");
+                                                                    InConfirmSound: "Sound_Ui_lobby_button_click");
         }
         else if (iErrorCode == (int)ErrorCode.COUNTER_VALIENASS_HERO_BEFORE_USE ||
                     iErrorCode == (int)ErrorCode.COUNTER_VALIENASS_HERO_AFTER_USE)
@@ -134,7 +134,7 @@ public class GameController_WeeklyDungeon : GameController
             Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm,
                                                                     Localization.Get("ErrorHackHeroBattle"),
                                                                     MessageBoxCallback_ReturnLobby,
-                                                                    buttonSoundName: "Sound_Ui_lobby_button_click");
+                                                                    InConfirmSound: "Sound_Ui_lobby_button_click");
         }
 
         return false;

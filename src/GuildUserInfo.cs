@@ -10,7 +10,7 @@ public class GuildUserInfo
 	public FriendInfo fInfo = new FriendInfo();
 	public EGrade GuildGrade = EGrade.Normal;
 	public int GiveHeartCount;
-	public long GtdPoint;
+	public int GtdPoint;
 	public int GuildRaidJoinCount;
 	public string LastConnectTime = string.Empty;
 }

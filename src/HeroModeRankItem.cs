@@ -99,7 +99,7 @@ public class HeroModeRankItem : MonoBehaviour {
         BtVisit.SetActive(UID != Singleton<AccountInfo>.instance.Account.UID);
     }
 
-    public void SetData(UserRankInfo InInfo, int Rank, bool bMyInfo) {
+    public void SetData(UserRankInfo InInfo, int Rank, bool bMyInfo = false) {
         UID = InInfo.UID;
         InInfo.Rank = Rank;
 

@@ -81,8 +81,8 @@ public class HeroViewWithItem : MonoBehaviour {
 		{
 			if(null != PassiveEffect)
 			{
-				ResSkill res_sk1 = ResouceManager.instance.GetResSkill(heroInfo.ImmortalSkillIndex1);
-				ResSkill res_sk2 = ResouceManager.instance.GetResSkill(heroInfo.ImmortalSkillIndex2);
+				ResSkill res_sk1 = ResouceManager.instance.GetResSkill((int)heroInfo.ImmortalSkillIndex1);
+				ResSkill res_sk2 = ResouceManager.instance.GetResSkill((int)heroInfo.ImmortalSkillIndex2);
 				if (null != res_sk1 && null != res_sk2)
 				{
 					uiPassiveSkill.spriteName = Utility.Game.DefaultHeroSkillIconName_LevelUP;
@@ -271,8 +271,8 @@ public class HeroViewWithItem : MonoBehaviour {
 		}
 		else
 		{
-			ResSkill res_sk1 = ResouceManager.instance.GetResSkill(heroInfo.ImmortalSkillIndex1);
-			ResSkill res_sk2 = ResouceManager.instance.GetResSkill(heroInfo.ImmortalSkillIndex2);
+			ResSkill res_sk1 = ResouceManager.instance.GetResSkill((int)heroInfo.ImmortalSkillIndex1);
+			ResSkill res_sk2 = ResouceManager.instance.GetResSkill((int)heroInfo.ImmortalSkillIndex2);
 			if (null != res_sk1 && null != res_sk2)
 			{
 				uiPassiveSkill.spriteName = Utility.Game.DefaultHeroSkillIconName_LevelUP;
@@ -520,13 +520,13 @@ public class HeroViewWithItem : MonoBehaviour {
 
 		if (SkillSlot == 0 && heroInfo.IsImmortalWarrior)
 		{
-			skillIndex = heroInfo.ImmortalSkillIndex1;
-			skillIndex2 = heroInfo.ImmortalSkillIndex2;
+			skillIndex = (int)heroInfo.ImmortalSkillIndex1;
+			skillIndex2 = (int)heroInfo.ImmortalSkillIndex2;
 		}
 		else if (SkillSlot == 101)
 		{
-			skillIndex = heroInfo.TreeSkillIndex;
-			skillIndex2 = heroInfo.TreeSkillIndex_Raid;
+			skillIndex = (int)heroInfo.TreeSkillIndex;
+			skillIndex2 = (int)heroInfo.TreeSkillIndex_Raid;
 		}
 		else
 		{

@@ -17,5 +17,5 @@ public class MessageInfo
 	public int ItemIndex;
 	public string MsgBody = string.Empty;
 	public string SenderInfo = string.Empty;
-	public string CoolTime = string.Empty;
+	public System.TimeSpan CoolTime;
 }

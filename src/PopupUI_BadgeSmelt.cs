@@ -58,7 +58,7 @@ public class PopupUI_BadgeSmelt : Singleton_PrefabUI<PopupUI_BadgeSmelt>
 
         if(Count > int.Parse(Singleton<AccountInfo>.instance.Account.Hammer))//소지 재료 확인
         {
-            Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("NoSmeltMaterial"), null, sound: "Sound_Ui_lobby_button_click");
+            Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("NoSmeltMaterial"), null, InConfirmSound: "Sound_Ui_lobby_button_click");
         }
         else
         {

@@ -229,7 +229,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 	{	
 		if( PostCool > Time.time )
 		{
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommPostCool"), sound: "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommPostCool"), InConfirmSound: "Sound_Ui_lobby_button_click");
 			return;
 		}
 
@@ -244,7 +244,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		
 		if( bLowLength == true )
 		{
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommLowLength"), sound: "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommLowLength"), InConfirmSound: "Sound_Ui_lobby_button_click");
 			return;
 		}
 
@@ -252,7 +252,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		
 		if ( Utility.Game.CheckFilterNickWord(uiInput.value) == false )
 		{
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FilterString"), sound: "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FilterString"), InConfirmSound: "Sound_Ui_lobby_button_click");
 			return;
 		}
 
@@ -290,7 +290,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		PtcCommunity.ReqeustType = WebProtocol_CommunityBoard.ERequestType.Delete;
 		PtcCommunity.RequestPageNum = PostInfos[CurPostIndex].PostID;
 		
-		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Both, Localization.Get("CommHeroDeletePost"), CallbackDelete, sound: "Sound_Ui_lobby_button_click");
+		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Both, Localization.Get("CommHeroDeletePost"), CallbackDelete, InConfirmSound: "Sound_Ui_lobby_button_click");
 	}
 	
 	//-------------------------------------------------------------------------------
@@ -324,7 +324,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
 		
 		if( PostInfos[CurPostIndex].UserSeq == Singleton<AccountInfo>.instance.Account.UID )
 		{
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommCantLikeMyPost"), sound: "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("CommCantLikeMyPost"), InConfirmSound: "Sound_Ui_lobby_button_click");
 			return;
 		}
 

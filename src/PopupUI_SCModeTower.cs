@@ -91,11 +91,11 @@ public class PopupUI_SCModeTower : Singleton_PrefabUI<PopupUI_SCModeTower>
 		}
 		if(eModeType == ResSCModeInfo.ESCModeType.ESCMode_HeavenTowerAttack)
 		{
-			CurrentMyLevel = Singleton<AccountInfo>.instance.Account.SCModeTowerStageHeaven;
+			CurrentMyLevel = (int)Singleton<AccountInfo>.instance.Account.SCModeTowerStageHeaven;
 		}
 		else if(eModeType == ResSCModeInfo.ESCModeType.ESCMode_HellTowerAttack)
 		{
-			CurrentMyLevel = Singleton<AccountInfo>.instance.Account.SCModeTowerStageHell;
+			CurrentMyLevel = (int)Singleton<AccountInfo>.instance.Account.SCModeTowerStageHell;
 		}
 	}
 

@@ -752,7 +752,7 @@ public class ResShop
 		JewelPoint
 	}
 
-	public enum eBuyType { Coin = EBuyType.Gold }
+	public enum eBuyType { Coin = EBuyType.Hero }
 }
 
 [Serializable]

@@ -164,9 +164,9 @@ public class ResouceManager : Singleton<ResouceManager>
 		return list[Mathf.Min(level - 2, list.Count - 1)].Exp_Accrue;
 	}
 
-	public float GetExp(int level, bool bImmortal)
+	public int GetExp(int level, bool bImmortal)
 	{
-		return level <= 1 ? 0 : At(Rule(bImmortal ? "ImmortalHeroExp" : "HeroExp"), level - 2);
+		return level <= 1 ? 0 : (int)At(Rule(bImmortal ? "ImmortalHeroExp" : "HeroExp"), level - 2);
 	}
 
 	public int GetHeroPrice(int grade, int enchant, int level)

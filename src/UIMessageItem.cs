@@ -9,7 +9,7 @@ public class UIMessageItem : MonoBehaviour
 		Index = InIndex;
 		transform.FindChild("LB_Body").GetComponent<UILabel>().text = Info.MsgBody;
 		transform.FindChild("LB_Sender").GetComponent<UILabel>().text = Info.SenderInfo;
-		transform.FindChild("LB_CoolTime").GetComponent<UILabel>().text = Info.CoolTime;
+		transform.FindChild("LB_CoolTime").GetComponent<UILabel>().text = Info.CoolTime.ToString();
 	}
 
 	public void OnClickTake()

@@ -365,11 +365,6 @@ public class Unit : MonoBehaviour
 		return Mathf.Max(1f, fCriticalDamageRate - SumBuffer(s => s.GetCriticalDamageRateDecrease(this)));
 	}
 
-	public int GetDodgeRate()
-	{
-		return Mathf.RoundToInt(Res_Creature.DodgeRateDecrease * 1000) - Mathf.RoundToInt(SumBuffer(s => s.GetDodgeRateDecrease(this)));
-	}
-
 	public float GetHealAmountRate()
 	{
 		return 1f + SumBuffer(s => s.GetHealAmountRate(this));
@@ -892,7 +887,7 @@ public class Unit : MonoBehaviour
 		{
 			return false;
 		}
-		float fResist = SumBuffer(s => s.GetResistDistemperatureRate(this));
+		float fResist = SumBuffer(s => s.GetResistDistemperatureRate(this)) + GetResistDebuffRate();
 		if (fResist > 0 && Random.Range(0f, 1f) < fResist)
 		{
 			return false;

@@ -13,7 +13,7 @@ public struct UserBattleInfo
 	public string NickName;
 	public string URL;
 	public int Level;
-	public long Point;
+	public int Point;
 	public int Rank;
 	public int RankPer;
 	public byte ArenaGrade;

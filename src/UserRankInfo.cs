@@ -4,7 +4,7 @@ public class UserRankInfo
 	public string NickName = string.Empty;
 	public int Level;
 	public int LevelSub;
-	public long Point;
+	public int Point;
 	public int Rank;
 	public int RankPer;
 	public int ResIndex;

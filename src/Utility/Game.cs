@@ -73,7 +73,7 @@ namespace Utility
 		public const float DOMINION_MODE_BUFF_MAX = 15.0f;
 		public const int GUILD_VS_MAX_TEAM_SCORE = 30;
 		public const int GUILD_VS_MAX_GUARDIAN_COUNT = 10;
-		public const int GUILD_VS_MAX_BATTLE_COUNT = 5;
+		public static int GUILD_VS_MAX_BATTLE_COUNT = 5;
 		public const int GUILD_VS_MAX_FORTRESS_COUNT = 5;
 		public static int GUILD_VS_TOTAL_BATTLE_COUNT = 10;		// 서버 값.
 		public const int GUILD_RAID_SCORE_CAL_COUNT_MAX = 20;

@@ -1,0 +1,319 @@
+// Stands in for the game's server: the hero inventory, the deck, and what is done to heroes (enchant, transcend, combine, sell...).
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		void RegisterHeroes()
+		{
+			On(r => new JObject { ["hero_list"] = new JArray(Arr("heroes").Select(h => new JObject { ["hero_seq"] = h["hero_seq"] })) }, 141);
+			On(r => new JObject { ["load_hero_inventory"] = new JArray(r.Seq("hero").Select(Hero).Where(h => h != null)) }, 142);
+			On(r => new JObject { ["load_pictorialbook"] = Arr("book"), ["cur_immortal_count"] = 0, ["max_immortal_count"] = 10 }, 56);
+			On(r => Party(r, () => { LeaveSlot(r.I("party"), r.I("slot")); LeaveHero(r.S("hero_seq"), r.I("party")); Arr("deck").Add(new JObject { ["hero_seq"] = r.S("hero_seq"), ["party"] = r.I("party"), ["slot"] = r.I("slot") }); }), 25);
+			On(r => Party(r, () => LeaveSlot(r.I("party"), r.I("slot"))), 26);
+			On(r => Party(r, () => { foreach (var d in Arr("deck").Where(d => (string)d["hero_seq"] == r.S("hero_seq")).ToList()) d.Remove(); }), 42);
+			On(r => Party(r, () =>
+			{
+				foreach (var d in Arr("deck").Where(d => (int)d["party"] == r.I("party")))
+					d["slot"] = (int)d["slot"] == r.I("from_slot") ? r.I("to_slot") : (int)d["slot"] == r.I("to_slot") ? r.I("from_slot") : (int)d["slot"];
+			}), 44);
+			On(HeroEnchant, 14);
+			On(r => HeroTranscend(r, ""), 15);
+			On(r => HeroTranscend(r, "2nd"), 140);
+			On(HeroDivide, 16);
+			On(HeroSell, 17);
+			On(HeroCombine, 45);
+			On(HeroCombineSelected, 46);
+			On(r => new JObject { ["hero_index"] = 1005, ["crystal"] = Get("crystal"), ["gold"] = Get("gold"), ["heart"] = Get("heart"), ["evloution_point"] = (Acc["evolution_point"] = 0), ["evloution_count"] = Get("evolution_count") }, 154);
+			On(r => new JObject { ["share_hero_seq"] = (string)(Acc["hero_share_seq"] = r.S("hero_seq")) }, 47);
+			On(HeroResurrect, 136);
+			On(MedicineDivide, 158);
+			On(MedicineUse, 159);
+			On(HeroChangeExp, 5003);
+			On(UpdateExpPotion, 191);
+			On(ImmortalWarrior, 163);
+			On(ImmortalReward, 164);
+			On(ImmortalReinforce, 174);
+			On(r => new JObject { ["hero_list"] = new JArray(new[] { 1001, 1002, 1003, 1004, 1005 }.Where(i => i != r.I("hero_index")).Select(i => new JObject { ["hero_index"] = i })) }, 200);
+			On(ImmortalChange, 201);
+			On(HeroCostume, 176);
+			On(SkillEnchant, 126);
+			On(r => new JObject { ["pay_charge_fee"] = new JObject(), ["crystal"] = Get("crystal"), ["gold"] = Get("gold"), ["skill_index"] = 0 }, 146);
+		}
+
+		JObject Party(Req r, Action change)
+		{
+			change();
+			return new JObject { ["load_hero_deck"] = Arr("deck") };
+		}
+
+		void LeaveSlot(int party, int slot)
+		{
+			foreach (var d in Arr("deck").Where(d => (int)d["party"] == party && (int)d["slot"] == slot).ToList())
+				d.Remove();
+		}
+
+		void LeaveHero(string seq, int party)
+		{
+			foreach (var d in Arr("deck").Where(d => (int)d["party"] == party && (string)d["hero_seq"] == seq).ToList())
+				d.Remove();
+		}
+
+		// The plainest outcome: every enchant succeeds, one step a material.
+		JObject HeroEnchant(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			var ack = new JObject { ["is_success"] = "true" };
+			RemoveHero(r.S("material_seq"), ack, "delete_", false);
+			Add("gold", -100);
+			h["enchant"] = (int)h["enchant"] + 1;
+			h["reinforce_count"] = (int)h["reinforce_count"] + 1;
+			ack["user_gold"] = Get("gold");
+			ack["hero_enchant"] = h["enchant"];
+			ack["hero_enchant_point"] = h["enchant_point"];
+			ack["hero_reinforce_count"] = h["reinforce_count"];
+			return ack;
+		}
+
+		JObject HeroTranscend(Req r, string kind)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			var ack = new JObject();
+			RemoveHero(r.S("material_seq"), ack);
+			h["transcend"] = (int)h["transcend"] + 1;
+			ack["transcend_hero_seq"] = h["hero_seq"];
+			ack["transcend_value"] = h["transcend"].ToString();
+			ack["transcend_hero_enchant"] = h["enchant"].ToString();
+			ack["transcend_hero_enchant_point"] = h["enchant_point"];
+			ack["transcend_hero_enchant_exp"] = h["exp"];
+			ack["transcend_hero_enchant_level"] = h["level"];
+			return ack;
+		}
+
+		// A hero divided gives back a level-1 hero of the same kind.
+		JObject HeroDivide(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			var ack = new JObject();
+			RemoveHero(r.S("hero_seq"), ack);
+			var n = NewHero((int)h["hero_index"], Math.Max(1, (int)h["grade"] - 1));
+			ack["insert_heros"] = new JArray(n);
+			return ack;
+		}
+
+		JObject HeroSell(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			var ack = new JObject();
+			RemoveHero(r.S("hero_seq"), ack);
+			ack["gold"] = Add("gold", 100 * (int)h["grade"] * (int)h["level"]);
+			return ack;
+		}
+
+		JObject HeroCombine(Req r)
+		{
+			var ack = new JObject { ["reward_hero_index1"] = "1005", ["reward_hero_index2"] = "1004" };
+			int n = 1;
+			foreach (var seq in new[] { r.S("hero_seq"), r.S("material_seq") })
+			{
+				var tmp = new JObject();
+				RemoveHero(seq, tmp);
+				ack["remove_hero_seq" + n] = tmp["remove_hero_seq"];
+				ack["remove_hero_weapon" + n] = tmp["remove_weapon_seq"];
+				ack["remove_hero_armor" + n] = tmp["remove_armor_seq"];
+				ack["remove_hero_accessory" + n++] = tmp["remove_accessory_seq"];
+			}
+			ack["evolution_point"] = Add("evolution_point", 1).ToString();
+			return ack;
+		}
+
+		JObject HeroCombineSelected(Req r)
+		{
+			var h = NewHero(r.I("hero_index") > 0 ? r.I("hero_index") : 1005, 4);
+			return new JObject
+			{
+				["reward_hero_seq"] = h["hero_seq"], ["reward_hero_index"] = h["hero_index"].ToString(), ["reward_hero_type"] = h["type"],
+				["reward_hero_transcend"] = 0, ["reward_hero_level"] = "1", ["reward_hero_grade"] = h["grade"].ToString(), ["reward_hero_enchant"] = "0",
+				["reward_hero_make_time"] = h["make_time"],
+			};
+		}
+
+		JObject HeroResurrect(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			h["rebirth_count"] = (int)h["rebirth_count"] + 1;
+			return new JObject { ["hero_seq"] = h["hero_seq"], ["hero_index"] = h["hero_index"], ["rebirth_count"] = h["rebirth_count"], ["transcend"] = h["transcend"] };
+		}
+
+		// Each divided hero gives one potion of each kind.
+		JObject MedicineDivide(Req r)
+		{
+			if (Hero(r.S("hero_seq")) == null)
+				return new JObject { ["result"] = 1 };
+			RemoveHero(r.S("hero_seq"), new JObject());
+			return new JObject
+			{
+				["remove_hero_seq"] = r.S("hero_seq"), ["medicine_attack"] = 1, ["medicine_defense"] = 1, ["medicine_hp"] = 1,
+				["medicine_attack_added"] = Add("medicine_attack", 1), ["medicine_defense_added"] = Add("medicine_defense", 1), ["medicine_hp_added"] = Add("medicine_hp", 1),
+			};
+		}
+
+		// medicine_type: HeroInfo.EMedicineType 0 attack, 1 defense, 2 hp.
+		JObject MedicineUse(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			string kind = r.I("medicine_type") switch { 0 => "attack", 1 => "defense", _ => "hp" };
+			if (h == null || Get("medicine_" + kind) <= 0)
+				return new JObject { ["result"] = 1 };
+			Add("medicine_" + kind, -1);
+			h["medicine_" + kind + "_use"] = (int)h["medicine_" + kind + "_use"] + 1;
+			return new JObject
+			{
+				["hero_seq"] = h["hero_seq"], ["medicine_type"] = r.I("medicine_type"),
+				["hero_medicine_attack"] = h["medicine_attack_use"], ["hero_medicine_defense"] = h["medicine_defense_use"], ["hero_medicine_hp"] = h["medicine_hp_use"],
+				["user_medicine_attack"] = Get("medicine_attack"), ["user_medicine_defense"] = Get("medicine_defense"), ["user_medicine_hp"] = Get("medicine_hp"),
+			};
+		}
+
+		// The material hero is used up and its level's exp goes to the target.
+		JObject HeroChangeExp(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			var m = Hero(r.S("material_seq"));
+			if (h == null || m == null)
+				return new JObject { ["result"] = 1 };
+			AddHeroExp(h, (long)m["level"] * 50 + (long)m["exp"]);
+			m["level"] = 1;
+			m["exp"] = 0;
+			return new JObject { ["target_level"] = h["level"], ["target_exp"] = h["exp"], ["hero_level"] = m["level"], ["hero_exp"] = m["exp"] };
+		}
+
+		// Potions: small 100, middle 500, big 2000 exp.
+		JObject UpdateExpPotion(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			int b = Math.Min(r.I("big_potion"), (int)Get("potion_b")), m = Math.Min(r.I("mid_potion"), (int)Get("potion_m")), s = Math.Min(r.I("sml_potion"), (int)Get("potion_s"));
+			Add("potion_b", -b);
+			Add("potion_m", -m);
+			Add("potion_s", -s);
+			AddHeroExp(h, b * 2000 + m * 500 + s * 100);
+			return new JObject { ["hero_level"] = h["level"], ["hero_exp"] = h["exp"], ["potion_b"] = Get("potion_b"), ["potion_m"] = Get("potion_m"), ["potion_s"] = Get("potion_s") };
+		}
+
+		// Immortal warrior: the material is used up; the base gets the first relic skill and feature skills 1 and 2.
+		JObject ImmortalWarrior(Req r)
+		{
+			var h = Hero(r.S("base_hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			RemoveHero(r.S("material_hero_seq"), new JObject());
+			h["feature_skill_1"] = 1;
+			h["feature_skill_2"] = 2;
+			return new JObject
+			{
+				["base_hero_seq"] = h["hero_seq"], ["material_hero_seq"] = r.S("material_hero_seq"), ["relic_skill_index"] = "1",
+				["feature_skill_1"] = "1", ["feature_skill_2"] = "2", ["immortal_warrior_list"] = new JArray(),
+			};
+		}
+
+		JObject ImmortalReward(Req r)
+		{
+			var h = NewHero(int.TryParse(r.S("choice_index"), out int c) && c > 1000 ? c : 1005, 6);
+			h["feature_skill_1"] = 1;
+			h["feature_skill_2"] = 2;
+			var ack = new JObject();
+			foreach (var (k, v) in new[] { ("hero_seq", h["hero_seq"]), ("hero_index", h["hero_index"]), ("hero_type", h["type"]), ("hero_level", h["level"]),
+				("hero_grade", h["grade"]), ("hero_enchant", h["enchant"]), ("hero_make_time", h["make_time"]), ("skill_index", 0), ("skill_point", 0),
+				("skill_index2", 0), ("skill_point2", 0), ("medicine_attack_use", 0), ("medicine_defense_use", 0), ("medicine_hp_use", 0),
+				("feature_skill_1", 1), ("feature_skill_2", 2) })
+				ack["reward_" + k] = v.ToString();
+			return ack;
+		}
+
+		JObject SkillTransfer(Req r)
+		{
+			var h = Hero(r.S("base_hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			RemoveHero(r.S("material_hero_seq"), new JObject());
+			return new JObject { ["base_seq"] = h["hero_seq"], ["material_seq"] = r.S("material_hero_seq"), ["base_feature_skill_1_after"] = h["feature_skill_1"].ToString(), ["base_feature_skill_2_after"] = h["feature_skill_2"].ToString() };
+		}
+
+		// Badges given to an immortal warrior are used up: one enchant step.
+		JObject ImmortalReinforce(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			var ack = new JObject();
+			var used = r.Seq("badge_seq_", 0, 5);
+			for (int i = 0; i < used.Count; i++)
+			{
+				Badge(used[i])?.Remove();
+				ack["badge_seq_" + (i + 1)] = used[i];
+			}
+			h["enchant"] = (int)h["enchant"] + 1;
+			ack["hero_seq"] = h["hero_seq"];
+			ack["hero_enchant"] = h["enchant"].ToString();
+			ack["hero_enchant_point"] = h["enchant_point"];
+			ack["gold"] = Add("gold", -1000);
+			return ack;
+		}
+
+		JObject ImmortalChange(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			h["hero_index"] = r.I("chang_hero_index");
+			h["immortal_change_time"] = DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+			return new JObject
+			{
+				["hero_seq"] = h["hero_seq"], ["after_hero_index"] = h["hero_index"], ["after_skill_index"] = h["skill_index"], ["after_skill_index_2"] = h["skill_index_2"],
+				["cooltime"] = h["immortal_change_time"], ["user_gold"] = Add("gold", -1000),
+			};
+		}
+
+		// type: 1 list, 2 equip, 3 take off.
+		JObject HeroCostume(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (r.I("type") == 2 && h != null)
+				h["costume_index"] = (int?)Find(Arr("costumes"), "etc_item_seq", r.S("costume_seq"))?["etc_item_index"] ?? 0;
+			if (r.I("type") == 3 && h != null)
+				h["costume_index"] = 0;
+			return new JObject { ["costume_list"] = Arr("costumes"), ["hero_seq"] = r.S("hero_seq"), ["hero_index"] = (int?)h?["hero_index"] ?? 0 };
+		}
+
+		// Relic skill enchant: always succeeds, one point more.
+		JObject SkillEnchant(Req r)
+		{
+			var h = Hero(r.S("hero_seq"));
+			if (h == null)
+				return new JObject { ["result"] = 1 };
+			string sfx = r.I("skill_type") == 1 ? "_2" : "";
+			h["skill_index" + sfx] = r.I("skill_index");
+			h["skill_point" + sfx] = (int)h["skill_point" + sfx] + 1;
+			return new JObject
+			{
+				["is_success"] = 1, ["skill_index"] = h["skill_index"], ["skill_point"] = h["skill_point"], ["skill_index_2"] = h["skill_index_2"], ["skill_point_2"] = h["skill_point_2"],
+				["refresh_relic_count"] = Get("relic_explore_anc_relic_count"), ["refresh_powder_count"] = Get("relic_explore_magic_meal_count"),
+			};
+		}
+	}
+}

@@ -1,0 +1,110 @@
+// Stands in for the game's server: the shop (rows from seed.json), buying, and the treasure shop.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		void RegisterShop()
+		{
+			On(r => new JObject { ["product_list"] = new JArray(Arr("shop").Where(p => r.S("category") == "" || (string)p["category"] == r.S("category"))),
+				["free_shop_cooltime"] = new JArray(), ["lottery_reward_hero"] = 0, ["lottery_reward_item"] = 0 }, 78);
+			On(ShopBuy, 77);
+			On(r => new JObject { ["server_time"] = Now, ["item_index_pay_charge_fee"] = 2, ["items"] = Arr("treasure_shop") }, 197);
+			On(TreasureShop, 192);
+		}
+
+		// consume_type: ResShop.ECashType order; 0 crystal (Jewel), 1 gold, 2 heart, others free here.
+		JObject ShopBuy(Req r)
+		{
+			var p = Find(Arr("shop"), "product_index", r.S("product_index"));
+			if (p == null)
+				return new JObject { ["result"] = 1 };
+			string cost = (string)p["cost"];
+			int price = (int)p["price"];
+			if (cost != null && Get(cost) < price)
+				return new JObject { ["result"] = 1 };
+			if (cost != null)
+				Add(cost, -price);
+			int res = (int)p["item_index"];
+			var ack = new JObject { ["type"] = p["buy_type"] };
+			var got = Grant(res, (int?)p["amount"] ?? 1);
+			switch ((int)p["buy_type"])
+			{
+			case 0:
+				ack["insert_info"] = new JArray(Hero((string)got["item_seq"]));
+				break;
+			case 1:
+				ack["insert_info"] = new JArray(Item((string)got["item_seq"]) ?? NewItem(201));
+				break;
+			case 23:
+				ack["insert_info"] = new JArray(Badge((string)got["item_seq"]));
+				break;
+			case 14:
+				ack["insert_info"] = new JObject { ["hammer"] = Get("hammer") };
+				break;
+			case 3:
+				var buff = new JObject { ["slot"] = 0, ["buff_index"] = 1, ["consumetype"] = 0, ["count"] = 1, ["expire"] = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") };
+				Arr("buffs").Clear();
+				Arr("buffs").Add(buff);
+				ack["insert_info"] = buff;
+				break;
+			case 9:
+				Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] + 10;
+				ack["insert_info"] = new JObject { ["add_guild_heart"] = 10 };
+				break;
+			case 7:
+				Acc["nickname"] = r.S("nickname");
+				ack["insert_info"] = new JObject { ["change_user_name"] = r.S("nickname") };
+				break;
+			case 8:
+				Obj("guild")["guildname"] = r.S("guildname");
+				ack["insert_info"] = new JObject { ["change_guild_name"] = r.S("guildname") };
+				break;
+			case 24:
+				var c = new JObject { ["etc_item_seq"] = NewSeq(), ["etc_item_index"] = res };
+				Arr("costumes").Add(c);
+				ack["insert_info"] = new JObject { ["item_seq"] = c["etc_item_seq"], ["item_index"] = res };
+				break;
+			default:
+				ack["insert_info"] = new JObject();
+				break;
+			}
+			ack["gold"] = Get("gold");
+			ack["heart"] = Get("heart");
+			ack["crystal"] = Get("crystal");
+			ack["magic_powder"] = Get("relic_explore_magic_meal_count");
+			ack["gauge"] = 0;
+			ack["honor_point"] = Get("honor_point");
+			return ack;
+		}
+
+		// type 1 refresh (for crystals), 2 buy a slot.
+		JObject TreasureShop(Req r)
+		{
+			var ack = new JObject { ["server_time"] = Now, ["item_index_pay_charge_fee"] = 2, ["consume_type"] = 0 };
+			if (r.I("type") == 2)
+			{
+				var row = Arr("treasure_shop").FirstOrDefault(t => (string)t["slot_index"] == r.S("slot_index"));
+				if (row == null || (string)row["payment_date"] != "" || Get("crystal") < (int)row["price"])
+					return new JObject { ["result"] = 1 };
+				ack["before_amount"] = Get("crystal");
+				ack["remain_amount"] = Add("crystal", -(int)row["price"]);
+				row["payment_date"] = Now;
+				ack["add_items"] = Grant((int)row["item_index"]);
+			}
+			else
+			{
+				ack["before_amount"] = Get("crystal");
+				ack["remain_amount"] = Add("crystal", -5);
+				ack["refresh_money"] = 5;
+				foreach (var t in Arr("treasure_shop"))
+					t["payment_date"] = "";
+			}
+			ack["items"] = Arr("treasure_shop");
+			return ack;
+		}
+	}
+}

@@ -1,0 +1,260 @@
+// Stands in for the Unity player (the host): scene table and typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+using Mode = SceneController.EBattleMode;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string prefs = null;
+			for (int i = 0; i < args.Length; i++)
+				if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
+			Boot(prefs);
+			Console.WriteLine("ready: scene " + Host.LoadedLevelName);
+			string line;
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				if (line.Trim().Length == 0) continue;
+				Console.WriteLine(Execute(line));
+				Console.Out.Flush();
+			}
+			return 0;
+		}
+
+		// Prefs go to a fresh temp folder unless a file is given; scene 0 is loaded and a few frames run.
+		public static void Boot(string prefsPath = null)
+		{
+			Host.PrefsPath = prefsPath ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"), "PlayerPrefs.json");
+			if (Host.Scenes.Count == 0) AddScenes();
+			Host.LoadScene(0);
+			for (int i = 0; i < 5 && !Host.QuitRequested; i++) Host.Step();
+		}
+
+		// click PATH | type PATH TEXT | wait SECONDS | dump [PATH] | quit
+		public static string Execute(string line)
+		{
+			line = line.Trim();
+			int sp = line.IndexOf(' ');
+			string cmd = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+			string result;
+			try
+			{
+				switch (cmd)
+				{
+				case "click":
+					result = Click(rest);
+					break;
+				case "type":
+					result = Type(rest);
+					break;
+				case "wait":
+					if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) || s < 0f)
+						return "error: wait SECONDS";
+					Host.Run(s);
+					return "ok";
+				case "dump":
+					result = Dump(rest);
+					break;
+				case "quit":
+					Application.Quit();
+					return "ok";
+				default:
+					return "error: unknown command '" + cmd + "' (click PATH, type PATH TEXT, wait SECONDS, dump [PATH], quit)";
+				}
+			}
+			catch (Exception ex)
+			{
+				result = "error: " + ex.GetType().Name + ": " + ex.Message;
+			}
+			if (!Host.QuitRequested) Host.Step();
+			return result;
+		}
+
+		static string Click(string path)
+		{
+			GameObject go = Resolve(path);
+			if (go == null) return "error: no active object " + path;
+			bool taken = go.GetComponents<MonoBehaviour>().Any(m => HasMethod(m.GetType(), "OnClick"));
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			return taken ? "ok" : "ok (nothing on " + go.name + " takes a click)";
+		}
+
+		static string Type(string args)
+		{
+			string path, text;
+			if (args.StartsWith("\""))
+			{
+				int end = args.IndexOf('"', 1);
+				if (end < 0) return "error: type PATH TEXT";
+				path = args.Substring(1, end - 1);
+				text = args.Substring(end + 1).TrimStart();
+			}
+			else
+			{
+				int sp = args.IndexOf(' ');
+				path = sp < 0 ? args : args.Substring(0, sp);
+				text = sp < 0 ? "" : args.Substring(sp + 1);
+			}
+			GameObject go = Resolve(path);
+			if (go == null) return "error: no active object " + path;
+			UIInput input = go.GetComponents<UIInput>().FirstOrDefault() ?? go.GetComponentsInChildren<UIInput>().FirstOrDefault();
+			if (input == null) return "error: no input field on " + path;
+			input.value = text;
+			return "ok";
+		}
+
+		static string Dump(string path)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (path.Length > 0)
+			{
+				GameObject go = Resolve(path);
+				if (go == null) return "error: no active object " + path;
+				DumpTree(go.transform, 0, sb);
+			}
+			else
+			{
+				foreach (GameObject root in Host.Roots().Where(g => g.activeInHierarchy)) DumpTree(root.transform, 0, sb);
+			}
+			return sb.ToString().TrimEnd('\n');
+		}
+
+		static void DumpTree(Transform t, int depth, StringBuilder sb)
+		{
+			sb.Append(' ', depth * 2).Append(t.gameObject.name);
+			UILabel label = t.gameObject.GetComponents<UILabel>().FirstOrDefault();
+			if (label != null) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+			sb.Append('\n');
+			foreach (Transform c in t)
+				if (c.gameObject.activeInHierarchy) DumpTree(c, depth + 1, sb);
+		}
+
+		// Like GameObject.Find, but only walks what exists: a lookup here makes nothing.
+		static GameObject Resolve(string path)
+		{
+			string[] parts = path.Trim().Trim('/').Split('/');
+			if (parts[0].Length == 0) return null;
+			foreach (GameObject go in Host.SceneObjects().Where(g => g.name == parts[0] && g.activeInHierarchy).OrderBy(g => g.transform.parent == null ? 0 : 1))
+			{
+				Transform t = go.transform;
+				for (int i = 1; i < parts.Length && t != null; i++)
+					t = t.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == parts[i] && c.gameObject.activeInHierarchy);
+				if (t != null) return t.gameObject;
+			}
+			return null;
+		}
+
+		static bool HasMethod(System.Type t, string name)
+		{
+			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == name)) return true;
+			return false;
+		}
+
+		// The scene table: what the code finds in each scene, and nothing else (the rest is made on lookup).
+		static void AddScenes()
+		{
+			Host.AddScene("Title", () =>
+			{
+				GameObject cam = MakeUICamera();
+				Child(cam, "Label_Version").AddComponent<UILabel>();
+				new GameObject("TitleController").AddComponent<TitleController>();
+			});
+			Host.AddScene("Loading", () =>
+			{
+				MakeUICamera();
+				new GameObject("LoadingController").AddComponent<LoadingController>();
+			});
+			Host.AddScene("MainLobby", () =>
+			{
+				MakeUICamera();
+				Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
+				for (int i = 0; i < 4; i++) new GameObject("Display_Slot" + i);
+				new GameObject("UIStickerManager");
+				new GameObject("MainLobbyController").AddComponent<MainLobbyController>();
+			});
+			foreach (string name in MapScenes())
+				if (!Host.Scenes.Any(s => s.name == name)) Host.AddScene(name, Battle);
+		}
+
+		// Every map's SceneName (enciphered in the map table) loads the battle scene.
+		static IEnumerable<string> MapScenes()
+		{
+			string dir = Path.Combine(Host.ResourcesPath, "Tables");
+			if (!Directory.Exists(dir)) yield break;
+			HashSet<string> seen = new HashSet<string>();
+			foreach (string file in Directory.GetFiles(dir, "ResMap*.json"))
+			{
+				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+				{
+					if (doc.RootElement.ValueKind != JsonValueKind.Array) continue;
+					foreach (JsonElement row in doc.RootElement.EnumerateArray())
+					{
+						if (row.ValueKind != JsonValueKind.Object || !row.TryGetProperty("encryptedSceneName", out JsonElement e)) continue;
+						string name = Utility.AES.AESDecrypt128(e.GetString());
+						if (name.Length > 0 && seen.Add(name)) yield return name;
+					}
+				}
+			}
+		}
+
+		static void Battle()
+		{
+			GameObject root = Tagged("UI Root", "UIRoot");
+			root.AddComponent<UIRoot>();
+			GameObject cam = MakeUICamera();
+			cam.transform.parent = root.transform;
+			foreach (string n in new[] { "UnitInfoPanel", "Panel_Party", "Panel_PartyWaitAlly", "Panel_PartyEnemy", "Anchor_BottomRight/Panel_BottomRight/Button_CallFriend" })
+				Child(cam, n);
+			Child(cam, "Panel_SkillTooltip").AddComponent<UIPanel>();
+			GameObject msg = Tagged("UIMsgCamera", "UIMsgCamera");
+			msg.AddComponent<Camera>();
+			Child(msg, "SP_BattleMapNameBG").AddComponent<UISprite>();
+			Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
+			GameObject go = new GameObject("GameController");
+			foreach (System.Type t in Controllers(SceneController.Mode)) go.AddComponent(t);
+		}
+
+		static System.Type[] Controllers(Mode mode)
+		{
+			switch (mode)
+			{
+			case Mode.Tutorial_BasicBattle: return new[] { typeof(GameController_Tutorial_BasicBattle), typeof(PlayerController_Tutorial_BasicBattle) };
+			case Mode.VS: case Mode.FriendVS: case Mode.HeroVS: return new[] { typeof(GameController_BattleHero), typeof(PlayerController) };
+			case Mode.Arena7: case Mode.Friend7vs7: return new[] { typeof(GameController_Arena7), typeof(PlayerController_Arena7) };
+			case Mode.GuildVS: return new[] { typeof(GameController_GuildVS), typeof(PlayerController_Arena7) };
+			case Mode.DroiyanAttack: return new[] { typeof(GameController_DroiyanAttack), typeof(PlayerController_DroiyanAttack) };
+			case Mode.TowerDefence: return new[] { typeof(GameController_TowerDefence), typeof(PlayerController_TowerDefence) };
+			case Mode.GuildTowerDefence: return new[] { typeof(GameController_TowerDefence), typeof(PlayerController_GuildTowerDefence) };
+			case Mode.Antique: return new[] { typeof(GameController), typeof(PlayerController_Antique) };
+			case Mode.InfiniteTower: return new[] { typeof(GameController_InfiniteTower), typeof(PlayerController) };
+			case Mode.WeeklyDungeon: return new[] { typeof(GameController_WeeklyDungeon), typeof(PlayerController) };
+			case Mode.EventDungeon: return new[] { typeof(GameController_EventDungeon), typeof(PlayerController) };
+			case Mode.ModeSCTimeAttack: return new[] { typeof(GameController_SCModeTimeAttack), typeof(PlayerController_SCModeTimeAttack) };
+			case Mode.ModeSCTowerAttack: return new[] { typeof(GameController_SCModeTowerAttack), typeof(PlayerController_SCModeTowerAttack) };
+			default: return new[] { typeof(GameController), typeof(PlayerController) };
+			}
+		}
+
+		static GameObject MakeUICamera()
+		{
+			GameObject cam = Tagged("UICamera", "UICamera");
+			cam.AddComponent<Camera>();
+			return cam;
+		}
+
+		static GameObject Tagged(string name, string tag) => new GameObject(name) { tag = tag };
+
+		// A scene object's child path, made on lookup (scene objects are host-made).
+		static GameObject Child(GameObject parent, string path) => parent.transform.FindChild(path).gameObject;
+	}
+}
