@@ -47,6 +47,7 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
         EGoPage_Gold,
         EGoPage_Jem,
     }
+    public static class MBC_State { public const GoPageState None = GoPageState.EGoPage_None; }
 
     public HeroInfo selectedHeroInfo
     {

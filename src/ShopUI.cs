@@ -21,6 +21,7 @@ public class ShopUI : MainUIParent
 		
 		GuildCoin = 10 ,
 	}
+	public enum EShopTab { GuildCoinLimited = ETabShop.GuildCoin }
 	
 	public EShopType eShopType = EShopType.GameShop ;
 	

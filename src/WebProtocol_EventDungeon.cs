@@ -141,7 +141,7 @@ public class WebProtocol_EventDungeon : WebProtocol
 
 			break;
 		case FailedReason.InvalidEventPeriod:
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("EventDungeonNotice05"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("EventDungeonNotice05"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click");
 			break;
 		}
 	}

@@ -24,13 +24,13 @@ public class WebProtocol_EventRegister : WebProtocol
 		switch( Reason )
 		{
 		case FailedReason.RegisteredID:
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrprEventRegisteredID"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrprEventRegisteredID"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click");
 			break;
 		case FailedReason.FailedEventID:
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorEventFailed"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorEventFailed"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click");
 			break;
 		case FailedReason.EndEvent:
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorEventEnd"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorEventEnd"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click");
 			break;
 		}
 	}

@@ -152,10 +152,10 @@ public class WebProtocol_FriendAccept : WebProtocol
 
 		switch (Reason)
 		{
-			case FailedReason.FriendMax:		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorMyFull"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
-			case FailedReason.HasFriend:		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorMyFriend"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
-			case FailedReason.TargetFriendMax:	Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorFull"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
-			case FailedReason.TargetFriendWaitMax:	Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorFull2"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
+			case FailedReason.FriendMax:		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorMyFull"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
+			case FailedReason.HasFriend:		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorMyFriend"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
+			case FailedReason.TargetFriendMax:	Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorFull"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
+			case FailedReason.TargetFriendWaitMax:	Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("FriendErrorFull2"), null, null, null, null, UnityEngine.TextAlignment.Center, "Sound_Ui_lobby_button_click"); break;
 		}
 	}
 }

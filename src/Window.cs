@@ -7,6 +7,7 @@ public abstract class Window : MonoBehaviour
 	public delegate void ResultDelegate(bool bResult);
 
 	protected ResultDelegate delegateFunc;
+	protected GameObject target;	// 결과를 알릴 대상 (창마다 지정)
 
 	public virtual void Init()
 	{

@@ -1,0 +1,4 @@
+public enum ERROR_GLOBAL
+{
+	NONE = WebProtocol.ErrorCode_Success,
+}

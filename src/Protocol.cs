@@ -1,0 +1,7 @@
+public static class Protocol
+{
+	public enum Result
+	{
+		Success = WebProtocol.ErrorCode_Success,
+	}
+}

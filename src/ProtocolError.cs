@@ -1,0 +1,4 @@
+public enum ProtocolError
+{
+	Success = WebProtocol.ErrorCode_Success,
+}

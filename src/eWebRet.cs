@@ -1,0 +1,4 @@
+public enum eWebRet
+{
+	SUCCEEDED = WebProtocol.ErrorCode_Success,
+}
