@@ -79,13 +79,64 @@ namespace Player
 			return result;
 		}
 
-		static string Click(string path)
+		// A tap sends OnClick to the object. A button's wiring set in the Inspector (a UIButtonMessage's target and
+		// function) is not written: when nothing on the object is wired, the handler named after the click
+		// (`click PATH HANDLER`) or after the button (Button_Cancel: OnClick_Cancel, TouchScreen: OnClickTouchScreen)
+		// is called on the nearest object up the parents, then in the scene, that has it.
+		static string Click(string args)
 		{
-			GameObject go = Resolve(path);
-			if (go == null) return "error: no active object " + path;
-			bool taken = go.GetComponents<MonoBehaviour>().Any(m => HasMethod(m.GetType(), "OnClick"));
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			return taken ? "ok" : "ok (nothing on " + go.name + " takes a click)";
+			string handler = null;
+			GameObject go = Resolve(args);
+			int sp = args.LastIndexOf(' ');
+			if (go == null && sp > 0 && (go = Resolve(args.Substring(0, sp))) != null) handler = args.Substring(sp + 1);
+			if (go == null) return "error: no active object " + args;
+			if (handler == null && go.GetComponents<MonoBehaviour>().Any(Wired))
+			{
+				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				return "ok";
+			}
+			string core = new[] { "Button_", "Button", "Btn_", "Btn", "Bt_", "Bt" }.Where(go.name.StartsWith).Select(p => go.name.Substring(p.Length)).FirstOrDefault() ?? go.name;
+			foreach (string name in handler != null ? new[] { handler } : new[] { "OnClick_" + core, "OnClick" + core })
+			{
+				foreach (GameObject target in Ancestors(go).Concat(Host.SceneObjects().Where(g => g.activeInHierarchy)))
+				{
+					foreach (MonoBehaviour m in target.GetComponents<MonoBehaviour>())
+					{
+						MethodInfo mi = Handler(m.GetType(), name);
+						if (mi == null) continue;
+						ParameterInfo[] ps = mi.GetParameters();
+						object[] values = ps.Select(p => p.HasDefaultValue ? p.DefaultValue : go).ToArray();
+						if (!UIButton.DisableAll)
+						{
+							try { mi.Invoke(m, values); }
+							catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+						}
+						return "ok (" + name + " on " + target.name + ")";
+					}
+				}
+			}
+			return handler != null ? "error: nothing has " + handler : "ok (nothing on " + go.name + " is wired; name its handler: click PATH HANDLER)";
+		}
+
+		// A handler the wiring can call: no parameter, the clicked object, or parameters that all have defaults.
+		static MethodInfo Handler(System.Type t, string name)
+		{
+			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					ParameterInfo[] ps = m.GetParameters();
+					if (m.Name == name && (ps.All(p => p.HasDefaultValue) || (ps.Length == 1 && ps[0].ParameterType.IsAssignableFrom(typeof(GameObject))))) return m;
+				}
+			return null;
+		}
+
+		static bool Wired(MonoBehaviour m) => m is UIButton b ? b.onClick.Count > 0
+			: m is UIButtonMessage bm ? !string.IsNullOrEmpty(bm.functionName) && bm.trigger == UIButtonMessage.Trigger.OnClick
+			: Handler(m.GetType(), "OnClick") != null;
+
+		static IEnumerable<GameObject> Ancestors(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent) yield return t.gameObject;
 		}
 
 		static string Type(string args)
@@ -151,13 +202,6 @@ namespace Player
 				if (t != null) return t.gameObject;
 			}
 			return null;
-		}
-
-		static bool HasMethod(System.Type t, string name)
-		{
-			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == name)) return true;
-			return false;
 		}
 
 		// The scene table: what the code finds in each scene, and nothing else (the rest is made on lookup).
