@@ -6,6 +6,11 @@ using SimpleJSON;
 // 내 계정 : 프로토콜이 받은 값을 쌓아 두고 화면에 알려 준다
 public class AccountInfo : Singleton<AccountInfo>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	public enum EAuthType
 	{
 		Guest,

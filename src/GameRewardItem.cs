@@ -4,6 +4,11 @@ using SimpleJSON;
 // 서버가 준 보상 한 건(영웅, 장비, 뱃지, 재화)을 계정에 넣고, 마지막으로 받은 것을 결과창/메시지 박스에 보여 주려고 기억한다.
 public class GameRewardItem : Singleton<GameRewardItem>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	public string gainedHeroes;			// 받은 영웅 UID
 	public string gainedEquipments;		// 받은 장비(또는 뱃지) UID
 	public bool IsEquipmentType;		// gainedEquipments 가 장비면 true, 뱃지면 false

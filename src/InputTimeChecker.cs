@@ -3,6 +3,11 @@ using UnityEngine;
 // 로비에서 입력이 오래 없으면 프레임을 낮춰 배터리를 아끼고, 입력이 오면 되돌린다.
 public class InputTimeChecker : Singleton<InputTimeChecker>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	private const float MAX_IDLE_TIME = 300.0f;		// 초.
 	private const int IDLE_FRAME_RATE = 15;
 	private const int NORMAL_FRAME_RATE = 60;

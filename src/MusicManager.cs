@@ -4,6 +4,11 @@ using System.Collections.Generic;
 // 배경음: 재생 중인 곡과 그 볼륨(페이드 포함)을 관리한다 (소리는 내지 않는다).
 public class MusicManager : Singleton<MusicManager>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	private class MusicState
 	{
 		public float fVolume;

@@ -74,6 +74,7 @@ public class ResouceManager : Singleton<ResouceManager>
 
 	public override void Init()
 	{
+		DontDestroyOnLoad(gameObject);
 		GetCreatureDic();
 		GetResShopDic();
 	}

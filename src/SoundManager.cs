@@ -4,6 +4,11 @@ using System.Collections.Generic;
 // 효과음: 재생 요청을 받아 (소리는 내지 않고) 재생 중인 효과음과 그 끝나는 시각을 기록한다.
 public class SoundManager : Singleton<SoundManager>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	private const float SOUND_LENGTH = 1.0f;		// 효과음 하나가 재생 중으로 남는 시간(초).
 
 	private Dictionary<string, float> m_PlayingSounds = new Dictionary<string, float>();

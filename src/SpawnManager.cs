@@ -4,6 +4,11 @@ using System.Collections.Generic;
 //// 전투에 들어갈 맵의 적 등장 정보 (ResMap.SpawnIndex 로 고른다)
 public class SpawnManager : Singleton<SpawnManager>
 {
+	public override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	public int iCurrentIndex = -1;
 	List<SpawnData> CurrentData = new List<SpawnData>();
 	static List<int[]> SpawnGroups;

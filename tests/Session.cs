@@ -1,0 +1,54 @@
+// The game run as its users run it: the server stand-in on a free port, the player in-process on its fixed time step.
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Session
+{
+	public static GameServer.Server Server;
+
+	// A fresh server and the title screen (scene 0).
+	public static void Boot()
+	{
+		Server?.Stop();
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Server = new GameServer.Server(port).Start();
+		WebProtocol.url = "http://127.0.0.1:" + port + "/";
+		WebProtocol.url2 = string.Empty;
+		Player.Program.Boot();
+	}
+
+	// Typed commands, as on the player's standard input; the last one's answer.
+	public static string Do(params string[] lines)
+	{
+		string answer = null;
+		foreach (string line in lines)
+			answer = Player.Program.Execute(line);
+		return answer;
+	}
+
+	// Title to lobby as a new guest, once; later calls find the lobby and close what is open on it.
+	public static void ToLobby()
+	{
+		if (Application.loadedLevelName != "MainLobby")
+		{
+			Boot();
+			Do("click Language01", "click PopupUI_LanguageSet CloseWindow", "wait 3",
+				"type PopupMessageBox_NickName/Anchor_Center/Panel/Input Hero", "click PopupMessageBox_NickName OnClick_Confirm", "wait 3",
+				"click PopupMessageBox_MentorRegister OnClick_Close", "wait 3", "click Button_Cancel", "wait 5");
+		}
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+	}
+
+	public static string Label(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+}
