@@ -29,7 +29,7 @@ public class AccountInfo : Singleton<AccountInfo>
 
 	const int DECK_COUNT = 6;
 	const int ARENA_DECK = 4;
-	const int GLOBAL_BUFF_SLOT = 6;
+	const int GLOBAL_BUFF_SLOT = 7;
 
 	public static EAuthType AuthType = EAuthType.Guest;
 	public static string UniqueIdentifier = string.Empty;

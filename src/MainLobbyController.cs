@@ -1888,7 +1888,13 @@ public class MainLobbyController : MonoBehaviour
 
     public void OnClickHeroBookUI()
     {
-        screenChanger.PushUItack(new ActiveDelegate(SetActiveHeroBook), ScreenChanger.ECurrentUIState.HeroBook);
+        Singleton<WebClientController>.instance.RequestProtocol(typeof(WebProtocol_HeroBookLoad), AckHeroBookLoad, AckHeroBookLoad);
+    }
+
+    void AckHeroBookLoad(int iErrorCode)
+    {
+        if (iErrorCode == 0)
+            screenChanger.PushUItack(new ActiveDelegate(SetActiveHeroBook), ScreenChanger.ECurrentUIState.HeroBook);
     }
 
     public void OnClick_CostumeItem( int targetID )

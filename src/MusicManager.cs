@@ -26,6 +26,7 @@ public class MusicManager : Singleton<MusicManager>
 			return;
 		}
 
+		fVolume *= PlayerPrefs.GetInt("OptionBGM", 1);		// 옵션에서 끈 배경음은 볼륨 0
 		MusicState state;
 		if (!m_Musics.TryGetValue(InMusicName, out state))
 		{

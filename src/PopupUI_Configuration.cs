@@ -34,6 +34,8 @@ public class PopupUI_Configuration : Singleton_PrefabUI<PopupUI_Configuration>
 	public void OnClickBGM()
 	{
 		PlayerPrefs.SetInt("OptionBGM", 1 - PlayerPrefs.GetInt("OptionBGM", 1));
+		if (PlayerPrefs.GetInt("OptionBGM", 1) == 0)
+			Singleton<MusicManager>.instance.StopAllMusic();
 		UpdateLabels();
 	}
 
@@ -41,6 +43,39 @@ public class PopupUI_Configuration : Singleton_PrefabUI<PopupUI_Configuration>
 	{
 		PlayerPrefs.SetInt("OptionEffect", 1 - PlayerPrefs.GetInt("OptionEffect", 1));
 		UpdateLabels();
+	}
+
+	public void OnClickLanguage()
+	{
+		PopupUI_LanguageSet.instance.OpenWindow(null);
+	}
+
+	public void OnClickCoupon()
+	{
+		Singleton_PrefabUI<PopupMessageBox_Coupon>.instance.OpenWindow();
+	}
+
+	public void OnClickReview()
+	{
+		Singleton<WebClientController>.instance.RequestProtocol(typeof(WebProtocol_ReviewGift));
+	}
+
+	// 탈퇴: 확인 후 요청, 성공하면 타이틀로 (다음 로그인에서 복구를 묻는다)
+	public void OnClickWithdrawal()
+	{
+		Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Both, Localization.Get("AccountWithdrawal"), OnConfirmWithdrawal);
+	}
+
+	private void OnConfirmWithdrawal(bool bResult)
+	{
+		if (bResult)
+			Singleton<WebClientController>.instance.RequestProtocol(typeof(WebProtocol_AccountWithdrawal), AckWithdrawal);
+	}
+
+	private void AckWithdrawal(int iErrorCode)
+	{
+		if (iErrorCode == 0)
+			Application.LoadLevel(0);
 	}
 
 	public void OnClose()

@@ -255,6 +255,7 @@ public class PopupUI_FriendHeroView : Singleton_PrefabUI<PopupUI_FriendHeroView>
 
     private void SetActiveHeroList(bool b) {
         if (b == true) {
+            gameObject.SetActive(true);
             PrecacheHeroList(Heros.Count);
 
             if (uiType == UIType.Friends) {

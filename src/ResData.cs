@@ -100,7 +100,7 @@ public class ResCreature
 		TDBoss_Tower,
 		Costume,
 		TranscendMaterial,
-		None = -1
+		None = Character
 	}
 
 	public enum eClassType

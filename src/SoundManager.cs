@@ -16,7 +16,7 @@ public class SoundManager : Singleton<SoundManager>
 	// InOwner 가 있으면 그 위치에서, 없으면 화면(2D)에서 재생한다.
 	public void Active(GameObject InOwner, string InSoundName)
 	{
-		if (string.IsNullOrEmpty(InSoundName))
+		if (string.IsNullOrEmpty(InSoundName) || PlayerPrefs.GetInt("OptionEffect", 1) == 0)
 		{
 			return;
 		}

@@ -11,7 +11,7 @@ public class UIButton_Tab : MonoBehaviour
 
 	private MethodInfo Method;
 
-	public void Init(int InIndex, bool bNotify = true)
+	public void Init(int InIndex, bool bNotify = false)
 	{
 		Buttons = new GameObject[transform.childCount];
 		for (int i = 0; i < Buttons.Length; ++i)
@@ -77,8 +77,10 @@ public class UIButton_Tab : MonoBehaviour
 	{
 		int old = SelectedTabIndex < 0 ? Index : SelectedTabIndex;
 		SetSelected(Index);
+		if (Method == null)
+			FindReceiver();
 		if (Method != null)
-			Method.Invoke(EventReceiver, new object[] { Index, old });
+			Method.Invoke(EventReceiver, BindingFlags.DoNotWrapExceptions, null, new object[] { Index, old }, null);
 	}
 
 	public void OnClickTabButton()

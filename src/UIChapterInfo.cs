@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class UIChapterInfo : MonoBehaviour
 {
+	public const int MAPS_PER_CHAPTER = 21;		// 7 맵씩 3 페이지
+
 	private UILabel LbChapter;
 	private int Chapter;
 
@@ -14,11 +16,14 @@ public class UIChapterInfo : MonoBehaviour
 	{
 		Chapter = InChapter;
 		LbChapter.text = Localization.Get(string.Format("Chapter{0:D2}", Chapter + 1));
-		for (int i = 0; i < transform.childCount; ++i)
+		// 단계의 맵 버튼 (Map01 ...): 맵 번호가 탭 번호, 아직 열리지 않은 맵은 잠금.
+		for (int iMap = Chapter * MAPS_PER_CHAPTER + 1; iMap <= (Chapter + 1) * MAPS_PER_CHAPTER; ++iMap)
 		{
-			UIButtonTabIndex bt = transform.GetChild(i).GetComponent<UIButtonTabIndex>();
-			if (bt != null && bt.TabIndex > 0)
-				transform.GetChild(i).FindChild("SP_Lock").gameObject.SetActive(bt.TabIndex > Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap + 1);
+			Transform map = ResouceManager.instance.GetResMap(iMap) != null ? transform.FindChild(string.Format("Map{0:D2}", iMap)) : null;
+			if (map == null)
+				continue;
+			map.GetComponent<UIButtonTabIndex>().TabIndex = iMap;
+			map.FindChild("SP_Lock").gameObject.SetActive(iMap > Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap + 1);
 		}
 	}
 

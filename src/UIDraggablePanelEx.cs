@@ -83,6 +83,10 @@ public class UIDraggablePanelEx : UIScrollView
 	{
 		if (index < 0 || index >= ItemCount)
 			return;
+		// 지운 줄의 오브젝트는 맨 뒤로 가서 꺼진다 (남은 줄은 제 오브젝트에 그대로 있다).
+		UIListItem removed = Items[index];
+		Items.RemoveAt(index);
+		Items.Add(removed);
 		--ItemCount;
 		for (int i = index; i < Items.Count; ++i)
 			RefreshItem(i);

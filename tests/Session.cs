@@ -34,11 +34,13 @@ public static class Session
 	}
 
 	// Title to lobby as a new guest, once; later calls find the lobby and close what is open on it.
-	public static void ToLobby()
+	// With a seed, a fresh server whose account state the seed changes first, and a fresh sign-in.
+	public static void ToLobby(System.Action<Newtonsoft.Json.Linq.JObject> seed = null)
 	{
-		if (Application.loadedLevelName != "MainLobby")
+		if (seed != null || Application.loadedLevelName != "MainLobby")
 		{
 			Boot();
+			seed?.Invoke(Server.State);
 			Do("click Language01", "click PopupUI_LanguageSet CloseWindow", "wait 3",
 				"type PopupMessageBox_NickName/Anchor_Center/Panel/Input Hero", "click PopupMessageBox_NickName OnClick_Confirm", "wait 3",
 				"click PopupMessageBox_MentorRegister OnClick_Close", "wait 3", "click Button_Cancel", "wait 5");

@@ -305,8 +305,15 @@ namespace Utility
 
 		public static int GetChapterIndex(int iMapIndex)
 		{
+			// 맵의 막(ActIdx)을 담은 단계 (0 부터)
 			ResMap map = ResouceManager.instance.GetResMap(iMapIndex);
-			return (map != null) ? map.ActIdx : 0;
+			for (int i = 0; map != null && i < ResouceManager.instance.GetChapterCount(); ++i)
+			{
+				ResChapter chapter = ResouceManager.instance.GetResChapter(i);
+				if (chapter != null && chapter.iStartAct <= map.ActIdx && map.ActIdx <= chapter.iEndAct)
+					return i;
+			}
+			return 0;
 		}
 
 		// 맵의 보스 (맵의 스폰 번호가 보스의 번호다)와 맵 번호.

@@ -27,17 +27,26 @@ namespace GameServer
 			On(r => new JObject { ["need_update"] = 0 }, 233);
 			On(DailyCheck, 236);
 			On(TutorialUpdate, 43);
-			On(r => { Acc["account_state"] = 1; return null; }, 96);
+			// A guild's master cannot leave (727).
+			On(r => { if (InGuild && Members().Any(m => (string)m["user_seq"] == Uid && (int)m["membergrade"] == 2)) return new JObject { ["result"] = 727 }; Acc["account_state"] = 1; return null; }, 96);
 			On(r => { Acc["account_state"] = 0; return null; }, 97);
-			On(r => new JObject { ["crystal"] = Get("crystal") }, 199, 95, 2003, 5006, 128);
+			// Block (flag 1: a day, 2: a week, 3: for good): the next sign-in finds the account in prison.
+			On(r => { Acc["black_list"] = r.I("flag") == 3 ? 1 : 0; Acc["prison_end_time"] = DateTime.Now.AddDays(r.I("flag") == 1 ? 1 : 7).ToString("yyyy-MM-dd HH:mm:ss"); return null; }, 101);
+			On(r => new JObject { ["crystal"] = Get("crystal") }, 199, 2003, 5006, 128);
 			On(r => new JObject { ["message_new_value"] = Arr("mail").Count, ["updated_megaphone_count"] = Get("megaphone"), ["b_guildwar_request"] = 0 }, 114);
 			On(r => new JObject { ["load_userbuff"] = Arr("buffs") }, 75);
 			On(r => new JObject { ["growthplan"] = 0, ["live"] = new JObject { ["add_cry_stal_event"] = 0, ["charge_event"] = 0, ["user_point"] = 0, ["recv"] = 0 }, ["charge_info"] = new JArray() }, 220);
 			// 165 is both EventCashPlan (recv_index) and ImmortalWarrior_SkillTransfer (sends base_hero_seq).
 			On(r => r.S("base_hero_seq") != "" ? SkillTransfer(r) : new JObject { ["recv_index"] = 0 }, 165);
 			On(r => { Add("megaphone", -1); return null; }, 85);
-			On(r => null, 108, 119, 249, 198, 101, 129, 130, 135, 2001, 250, 87, 193, 157);
-			On(r => r.S("coupon_seq") == "" ? new JObject { ["result"] = 1613 } : Mail(2, "Coupon", 1, 1000), 235);
+			On(r => null, 108, 119, 249, 198, 129, 130, 135, 2001, 250, 87, 193, 157);
+			On(r =>
+			{
+				if (r.S("coupon_seq") == "") return new JObject { ["result"] = 1613 };
+				if (Arr("used_coupons").Any(c => (string)c == r.S("coupon_seq"))) return new JObject { ["result"] = 1615 };
+				Arr("used_coupons").Add(r.S("coupon_seq"));
+				return Mail(2, "Coupon", 1, 1000);
+			}, 235);
 			On(r => new JObject { ["quest_list"] = Arr("quests") }, 248);
 			On(r => new JObject { ["storyquest"] = Arr("story_quests") }, 195);
 			On(r => new JObject { ["user_story_quest"] = Arr("story_quests") }, 194);
@@ -66,7 +75,7 @@ namespace GameServer
 			return new JObject
 			{
 				["user_seq"] = Uid, ["nickname"] = Acc["nickname"], ["time"] = Now,
-				["account_state"] = Get("account_state"), ["black_list"] = 0, ["prison_end_time"] = "",
+				["account_state"] = Get("account_state"), ["black_list"] = Get("black_list"), ["prison_end_time"] = (string)Acc["prison_end_time"] ?? "",
 			};
 		}
 
@@ -173,13 +182,14 @@ namespace GameServer
 			return new JObject { ["reward_info"] = got };
 		}
 
+		// all_type 1: the hearts; 2: the other currencies.
 		JObject MessageTakeAll(Req r)
 		{
 			var sum = new JObject { ["crystal_amount"] = 0, ["heart_amount"] = 0, ["key_amount"] = 0, ["gold_amount"] = 0, ["anc_amount"] = 0, ["magic_amount"] = 0 };
 			foreach (var m in Arr("mail").OfType<JObject>().ToList())
 			{
 				string key = (int)m["item_index"] switch { 1 => "gold_amount", 2 => "crystal_amount", 3 => "heart_amount", 4 => "key_amount", 6 => "magic_amount", _ => null };
-				if (key == null)
+				if (key == null || (key == "heart_amount") != (r.S("all_type") == "1"))
 					continue;
 				m.Remove();
 				Grant((int)m["item_index"], (int)m["amount"]);

@@ -23,7 +23,7 @@ namespace GameServer
 			On(ItemEvolution, 21);
 			On(ItemSmelt, 137);
 			On(BadgeSmelt, 170);
-			On(r => new JObject { ["stat1_value"] = (string)Item(r.S("item_seq"))?["stat1"] ?? "0", ["stat2_value"] = (string)Item(r.S("item_seq"))?["stat2"] ?? "0" }, 138);
+			On(SmeltRevert, 138);
 			On(ItemTranscend, 202);
 			On(BadgeCombine, 232);
 		}
@@ -34,7 +34,7 @@ namespace GameServer
 			if (i == null || (int)i["is_equip"] != 0)
 				return new JObject { ["result"] = 1 };
 			i.Remove();
-			return new JObject { ["gold"] = Add("gold", 200 * (int)i["grade"]), ["remove_item_seq"] = i["item_seq"] };
+			return new JObject { ["gold"] = Add("gold", 100 * ((int)i["grade"] + (int)i["enchant"])), ["remove_item_seq"] = i["item_seq"] };
 		}
 
 		JObject BadgeSell(Req r)
@@ -121,15 +121,28 @@ namespace GameServer
 			return ack;
 		}
 
-		// Smelting raises both stats of an item by one, for a hammer.
+		// Smelting raises both stats of an item by one, for a hammer (the former stats are kept for a revert).
 		JObject ItemSmelt(Req r)
 		{
 			var i = Item(r.S("item_seq"));
 			if (i == null || Get("hammer") <= 0)
 				return new JObject { ["result"] = 1 };
+			i["last_stat1"] = i["stat1"];
+			i["last_stat2"] = i["stat2"];
 			i["stat1"] = (float.Parse((string)i["stat1"]) + 1).ToString();
 			i["stat2"] = (float.Parse((string)i["stat2"]) + 1).ToString();
 			return new JObject { ["hammer"] = Add("hammer", -1), ["stat1"] = i["stat1"], ["stat2"] = i["stat2"] };
+		}
+
+		// Reverting gives the item back the stats it had before its last smelting.
+		JObject SmeltRevert(Req r)
+		{
+			var i = Item(r.S("item_seq"));
+			if (i == null)
+				return new JObject { ["result"] = 739 };
+			i["stat1"] = i["last_stat1"] ?? i["stat1"];
+			i["stat2"] = i["last_stat2"] ?? i["stat2"];
+			return new JObject { ["stat1_value"] = i["stat1"], ["stat2_value"] = i["stat2"] };
 		}
 
 		JObject BadgeSmelt(Req r)

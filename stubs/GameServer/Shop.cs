@@ -12,6 +12,7 @@ namespace GameServer
 			On(r => new JObject { ["product_list"] = new JArray(Arr("shop").Where(p => r.S("category") == "" || (string)p["category"] == r.S("category"))),
 				["free_shop_cooltime"] = new JArray(), ["lottery_reward_hero"] = 0, ["lottery_reward_item"] = 0 }, 78);
 			On(ShopBuy, 77);
+			On(PurchaseCrystal, 95);
 			On(r => new JObject { ["server_time"] = Now, ["item_index_pay_charge_fee"] = 2, ["items"] = Arr("treasure_shop") }, 197);
 			On(TreasureShop, 192);
 		}
@@ -20,8 +21,8 @@ namespace GameServer
 		JObject ShopBuy(Req r)
 		{
 			var p = Find(Arr("shop"), "product_index", r.S("product_index"));
-			if (p == null)
-				return new JObject { ["result"] = 1 };
+			if (p == null || (int)p["consume_type"] == 3)
+				return new JObject { ["result"] = 896 };
 			string cost = (string)p["cost"];
 			int price = (int)p["price"];
 			if (cost != null && Get(cost) < price)
@@ -81,25 +82,41 @@ namespace GameServer
 			return ack;
 		}
 
-		// type 1 refresh (for crystals), 2 buy a slot.
+		// A store receipt for a crystal product (product_id): its crystals and bonus are credited once the store says paid.
+		JObject PurchaseCrystal(Req r)
+		{
+			var p = Find(Arr("shop"), "product_id", r.S("productid"));
+			if (p == null || r.S("receipt") == "")
+				return new JObject { ["result"] = 896 };
+			Add("crystal", (int)p["amount"] + (int)p["add_crystal"]);
+			Acc["first_buy_cash"] = 1;
+			return new JObject { ["crystal"] = Get("crystal") };
+		}
+
+		// type 1 the list, 2 a refresh (5 crystals, all slots on sale again), 3 buy a slot with crystals (1334 bought, 1333 too few).
 		JObject TreasureShop(Req r)
 		{
-			var ack = new JObject { ["server_time"] = Now, ["item_index_pay_charge_fee"] = 2, ["consume_type"] = 0 };
-			if (r.I("type") == 2)
+			var ack = new JObject { ["server_time"] = Now, ["item_index_pay_charge_fee"] = 2 };
+			if (r.I("type") == 3)
 			{
 				var row = Arr("treasure_shop").FirstOrDefault(t => (string)t["slot_index"] == r.S("slot_index"));
-				if (row == null || (string)row["payment_date"] != "" || Get("crystal") < (int)row["price"])
-					return new JObject { ["result"] = 1 };
-				ack["before_amount"] = Get("crystal");
-				ack["remain_amount"] = Add("crystal", -(int)row["price"]);
+				if (row == null || (string)row["product_index"] != r.S("product_index"))
+					return new JObject { ["result"] = 1332 };
+				if ((string)row["payment_date"] != "")
+					return new JObject { ["result"] = 1334 };
+				if (Get("crystal") < (int)row["price"])
+					return new JObject { ["result"] = 1333 };
+				ack["money"] = new JObject { ["consume_type"] = 0, ["before_amount"] = Get("crystal"), ["remain_amount"] = Add("crystal", -(int)row["price"]) };
 				row["payment_date"] = Now;
-				ack["add_items"] = Grant((int)row["item_index"]);
+				ack["payment_item"] = row.DeepClone();
+				ack["add_items"] = new JArray(Grant((int)row["item_index"]));
+				return ack;
 			}
-			else
+			if (r.I("type") == 2)
 			{
-				ack["before_amount"] = Get("crystal");
-				ack["remain_amount"] = Add("crystal", -5);
-				ack["refresh_money"] = 5;
+				if (Get("crystal") < 5)
+					return new JObject { ["result"] = 1333 };
+				ack["refresh_money"] = new JObject { ["consume_type"] = 0, ["before_amount"] = Get("crystal"), ["remain_amount"] = Add("crystal", -5) };
 				foreach (var t in Arr("treasure_shop"))
 					t["payment_date"] = "";
 			}

@@ -35,11 +35,12 @@ namespace Player
 		{
 			Host.PrefsPath = prefsPath ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"), "PlayerPrefs.json");
 			if (Host.Scenes.Count == 0) AddScenes();
+			Prefabs();
 			Host.LoadScene(0);
 			for (int i = 0; i < 5 && !Host.QuitRequested; i++) Host.Step();
 		}
 
-		// click PATH | type PATH TEXT | wait SECONDS | dump [PATH] | quit
+		// click PATH | type PATH TEXT | wait SECONDS | dump [PATH] | quit (a PATH part NAME#N: the Nth child of that name)
 		public static string Execute(string line)
 		{
 			line = line.Trim();
@@ -82,7 +83,8 @@ namespace Player
 		// A tap sends OnClick to the object. A button's wiring set in the Inspector (a UIButtonMessage's target and
 		// function) is not written: when nothing on the object is wired, the handler named after the click
 		// (`click PATH HANDLER`) or after the button (Button_Cancel: OnClick_Cancel, TouchScreen: OnClickTouchScreen)
-		// is called on the nearest object up the parents, then in the scene, that has it.
+		// is called on the nearest object up the parents, then in the scene, that has it, with the clicked object's
+		// button as UIButton.current.
 		static string Click(string args)
 		{
 			string handler = null;
@@ -108,8 +110,10 @@ namespace Player
 						object[] values = ps.Select(p => p.HasDefaultValue ? p.DefaultValue : go).ToArray();
 						if (!UIButton.DisableAll)
 						{
+							UIButton.current = go.GetComponent<UIButton>();
 							try { mi.Invoke(m, values); }
 							catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+							finally { UIButton.current = null; }
 						}
 						return "ok (" + name + " on " + target.name + ")";
 					}
@@ -198,7 +202,12 @@ namespace Player
 			{
 				Transform t = go.transform;
 				for (int i = 1; i < parts.Length && t != null; i++)
-					t = t.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == parts[i] && c.gameObject.activeInHierarchy);
+				{
+					// NAME#N: the Nth (from 0) active child of that name, for lists of like cells.
+					int hash = parts[i].LastIndexOf('#'), n = 0;
+					string name = hash > 0 && int.TryParse(parts[i].Substring(hash + 1), out n) ? parts[i].Substring(0, hash) : parts[i];
+					t = t.Cast<Transform>().Where(c => c.gameObject.name == name && c.gameObject.activeInHierarchy).Skip(name == parts[i] ? 0 : n).FirstOrDefault();
+				}
 				if (t != null) return t.gameObject;
 			}
 			return null;
@@ -220,7 +229,16 @@ namespace Player
 			});
 			Host.AddScene("MainLobby", () =>
 			{
-				MakeUICamera();
+				GameObject lobbyCam = MakeUICamera();
+				DroiyanMap(lobbyCam);
+				ItemLists(lobbyCam);
+				// The friend screen's five tabs (game friends, find, Kakao, invite, mentees): UIButton_Tab takes its children as them;
+				// the find tab's script, which the screen never asks for, and its search field.
+				for (int i = 0; i < 5; i++) Plain(Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngMain/FriendTabs"), "Tab" + i).AddComponent<UIButton>();
+				Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend").AddComponent<FriendMng_FindUI>();
+				Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend/FindFriend/InputFindFriend/Label").transform.parent.gameObject.AddComponent<UIInput>();
+				// The hero list's first cell is the shop sign (DeckManager takes child 0 as it, the rest are heroes).
+				Child(lobbyCam, "DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroShopSign/LbFreePick").transform.parent.gameObject.hostMade = false;
 				Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
 				for (int i = 0; i < 4; i++) new GameObject("Display_Slot" + i);
 				new GameObject("UIStickerManager");
@@ -228,6 +246,12 @@ namespace Player
 			});
 			foreach (string name in MapScenes())
 				if (!Host.Scenes.Any(s => s.name == name)) Host.AddScene(name, Battle);
+		}
+
+		// The prefab table: prefabs whose script is called by message (SendMessage "Init") before any lookup adds it.
+		static void Prefabs()
+		{
+			((GameObject)Resources.Load("Prefabs/UI/UIGuildUserItem")).GetComponent<UIGuildUserInfo>();
 		}
 
 		// Every map's SceneName (enciphered in the map table) loads the battle scene.
@@ -287,6 +311,51 @@ namespace Player
 			case Mode.ModeSCTowerAttack: return new[] { typeof(GameController_SCModeTowerAttack), typeof(PlayerController_SCModeTowerAttack) };
 			default: return new[] { typeof(GameController), typeof(PlayerController) };
 			}
+		}
+
+		// The Droiyan attack map walks its group's children: a button per step of the map button table (Index = step)
+		// beside the battle marker and the fog, which carry no button.
+		static void DroiyanMap(GameObject cam)
+		{
+			GameObject group = Child(cam, "ModeDroiyanAttackUI/Anchor_Center/PN_BattleMapList/PN_ClipFrame/PN_ScrollView/Grid/EnterMapButtonGroup");
+			Child(group, "Battle_Point").AddComponent<UICenterOnClick>();
+			Child(group, "Battle_Point/BattleIcon/Background").AddComponent<UISprite>();
+			for (int i = 1; i <= 3; i++) Child(group, "Fog/Sprite_Fog_" + i);
+			Child(group, "Battle_Point").hostMade = Child(group, "Fog").hostMade = false;
+			for (int step = 1; step <= ResouceManager.instance.GetDroiyanAttackMaxStep(); step++)
+			{
+				DroiyanAttackButton b = Child(group, "BT_Step" + step).AddComponent<DroiyanAttackButton>();
+				b.Index = step;
+				b.eButtonType = ResouceManager.instance.GetDroiyanAttackMapButtonInfo(step).Type == ResDroiyanAttackMapButtonInfo.EButtonType.EButton_RewardBox
+					? DroiyanAttackButton.EDAButtonType.EBT_RewardBoxNormal : DroiyanAttackButton.EDAButtonType.EBT_EnterMap;
+			}
+		}
+
+		// The item screens' inventory lists: a row of four item cells, each with the sprites and labels of its prefab
+		// (the cells' manager fields are set by the code, so they are not filled as Inspector fields).
+		static void ItemLists(GameObject cam)
+		{
+			foreach (string path in new[] { "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList", "ItemEnchantUI/Item_AnchorCenter/RootItemList/PN_EnchantDragItemList" })
+			{
+				GameObject panel = Child(cam, path);
+				GameObject row = Child(panel, "ItemPrefab");
+				for (int i = 1; i <= 4; i++)
+				{
+					GameObject cell = Plain(row, "Item" + i);
+					foreach (string n in new[] { "SP_EqItem", "SP_EqItemGrade", "SP_GradeBG" }) Plain(cell, n).AddComponent<UISprite>();
+					foreach (string n in new[] { "LB_EqItemName", "LB_Enchant" }) Plain(cell, n).AddComponent<UILabel>();
+					cell.AddComponent<UIItemData>();
+				}
+				panel.AddComponent<UIDraggablePanelEx>().ItemPrefab = row;
+			}
+			Child(cam, "ItemSmeltUI/Item_AnchorCenter/RootItemSmelt/PN_SmeltBody/BT_Smelt").AddComponent<UIButton>().onClick.Add(new EventDelegate(null, "OnClickItemSmelt"));
+		}
+
+		static GameObject Plain(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name) { hostMade = false };
+			go.transform.parent = parent.transform;
+			return go;
 		}
 
 		static GameObject MakeUICamera()

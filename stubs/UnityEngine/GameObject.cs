@@ -38,6 +38,7 @@ namespace UnityEngine
 		{
 			if (m_ActiveSelf == value) return;
 			bool was = activeInHierarchy;
+			if (was && !value) Host.TurningOff(this);
 			m_ActiveSelf = value;
 			if (was != activeInHierarchy) Host.ActivationChanged(this, !was);
 		}

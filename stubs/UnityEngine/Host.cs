@@ -17,7 +17,7 @@ namespace UnityEngine
 	public static class Host
 	{
 		internal static GameObject s_Constructing;
-		internal static bool s_Building, s_MakingPrefab;
+		internal static bool s_Building, s_MakingPrefab, s_SceneStarting;
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
@@ -65,6 +65,7 @@ namespace UnityEngine
 			finally { s_Building = false; }
 			foreach (GameObject go in SceneObjects())
 				if (go.transform.m_Parent == null && go.activeInHierarchy) Activate(go);
+			s_SceneStarting = true;
 		}
 
 		public static IEnumerable<GameObject> SceneObjects()
@@ -298,6 +299,13 @@ namespace UnityEngine
 			foreach (Transform t in go.transform.m_Children.ToArray())
 				if (t.gameObject.m_ActiveSelf) Activate(t.gameObject);
 		}
+		// Scene content turned off in the scene's first frame has had its Start first (the game's script order).
+		internal static void TurningOff(GameObject go)
+		{
+			if (!s_SceneStarting || !go.hostMade) return;
+			foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>())
+				if (!b.m_Started && b.m_Awoken && b.isActiveAndEnabled && b.gameObject.hostMade) { b.m_Started = true; CallMagic(b, "Start"); }
+		}
 		static void Deactivate(GameObject go)
 		{
 			foreach (Component c in go.m_Components.ToArray())
@@ -480,6 +488,7 @@ namespace UnityEngine
 			MonoBehaviour[] list = s_Behaviours.ToArray();
 			foreach (MonoBehaviour b in list)
 				if (!b.m_Destroyed && !b.m_Started && b.m_Awoken && b.isActiveAndEnabled) { b.m_Started = true; CallMagic(b, "Start"); }
+			s_SceneStarting = false;
 			if (Time.timeScale > 0f) Each(list, "FixedUpdate", true);
 			Each(list, "Update", true);
 			RunCoroutines(false);

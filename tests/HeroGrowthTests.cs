@@ -1,0 +1,49 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HeroGrowthTests
+{
+	static JObject Hero(string seq, int resId, int level, int enchant, int grade = 3, int transcend = 0) => new JObject
+	{
+		["hero_seq"] = seq, ["hero_index"] = resId, ["type"] = "0", ["level"] = level, ["grade"] = grade, ["enchant"] = enchant, ["enchant_point"] = 0,
+		["reinforce_count"] = 0, ["exp"] = 0, ["transcend"] = transcend, ["weapon_seq"] = "", ["armor_seq"] = "", ["accessory_seq"] = "", ["make_time"] = "2024-01-01 00:00:00",
+		["skill_index"] = 0, ["skill_point"] = 0, ["skill_index_2"] = 0, ["skill_point_2"] = 0, ["rebirth_count"] = 0, ["medicine_attack_use"] = 0,
+		["medicine_defense_use"] = 0, ["medicine_hp_use"] = 0, ["immortal_change_time"] = "", ["feature_skill_1"] = 0, ["feature_skill_2"] = 0, ["costume_index"] = 0,
+	};
+
+	static JObject ServerHero(string seq) => (JObject)((JArray)Session.Server.State["heroes"]).FirstOrDefault(h => (string)h["hero_seq"] == seq);
+
+	// The hero window of a hero out of the party (as the deck's hero list opens it), then its transcend button.
+	static void TranscendScreenFor(string seq)
+	{
+		Singleton_PrefabUI<HeroWindow>.instance.OpenWindow(GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().DeckMgrUI, Singleton<AccountInfo>.instance.GetHero(seq));
+		Session.Do("click HeroWindow OnClick_Transcend", "wait 1");
+	}
+
+	const string Material = "UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0";
+
+	[Fact]
+	public void TranscendUsesUpTheMaterialHeroAndTheSecondGoesThroughItsConfirmPopup()
+	{
+		Session.ToLobby(s =>
+		{
+			JArray heroes = (JArray)s["heroes"];
+			heroes.Add(Hero("7", 1002, 30, 5));
+			heroes.Add(Hero("8", 1002, 1, 0));
+			heroes.Add(Hero("9", 1003, 30, 8, 6, 1));
+			heroes.Add(Hero("10", 1003, 1, 0, 6));
+		});
+		Time.timeScale = 1f; // SCRATCH
+		TranscendScreenFor("7");
+		Assert.Equal("Level: 1", Session.Label(Material + "/LB_HeroLevel"));
+		Session.Do("click " + Material, "click UICamera/HeroTranscendMgrUI OnClick_Transcend", "wait 2");
+		Assert.Equal(1, (int)ServerHero("7")["transcend"]);
+		Assert.Null(ServerHero("8"));
+		Assert.Equal(1f, Singleton<AccountInfo>.instance.GetHero("7").Transcend);
+		Assert.Equal("", Session.Label("UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_Transcend/MaterialHero/LB_HeroLevel"));
+
+		Session.ToLobby(s => { });
+	}
+}

@@ -1,0 +1,91 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ItemTests
+{
+	const string Cells = "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList/ItemListGrid/ItemPrefab(Clone)/";
+	const string EnchantUI = "ItemEnchantUI/Item_AnchorCenter/";
+
+	// A fresh account in the lobby (the seed's unequipped items 103 and 104), with the item screen open.
+	static void ToItemScreen(int grade = 2, int enchant = 0)
+	{
+		Session.Boot();
+		Session.ToLobby();
+		EquipmentInfo sword = Singleton<AccountInfo>.instance.GetEquipment("104");
+		sword.Grade = (int)(Item("104")["grade"] = grade);
+		sword.Enchant = (int)(Item("104")["enchant"] = enchant);
+		Session.Do("click MainLobbyController OnClickItemMng", "wait 1");
+	}
+
+	static JObject Item(string seq) => (JObject)Session.Server.State["items"].FirstOrDefault(i => (string)i["item_seq"] == seq);
+
+	static string Uid(string cell) => GameObject.Find(cell).GetComponent<UIItemData>().userItem.GetUID();
+
+	[Fact]
+	public void EquipsSellsAndExpandsTheInventory()
+	{
+		ToItemScreen();
+		Assert.Equal("Item storage count: 2, 100", Session.Label("ItemMngUI/Item_AnchorCenter/RootItemList/EquipmentGroup/LB_Itemcount"));
+		string ring = Uid(Cells + "Item3");
+		Session.Do("click " + Cells + "Item3", "click PopupUI_ItemMenu OnClickEquip",
+			"click ItemMngUI/Item_AnchorCenter/RootHeroList/PN_HeroList/ItemPrefab(Clone)/EquipmentGroup/SP_ItemSlot03", "wait 1");
+		Assert.Equal("1", (string)Item(ring)["hero_seq"]);
+
+		string sword = Uid(Cells + "Item2");
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSell", "click PopupUI_ItemSell OnClickSellConfirm", "wait 1");
+		Assert.Null(Item(sword));
+		Assert.Equal(100200, (int)Session.Server.State["account"]["gold"]);
+		Assert.Equal("Item storage count: 0, 100", Session.Label("ItemMngUI/Item_AnchorCenter/RootItemList/EquipmentGroup/LB_Itemcount"));
+
+		Session.Do("click ItemMngUI/Item_AnchorCenter/RootItemList/EquipmentGroup/SpEquipmentCountPlus OnClickEquipmentInvenPlus", "wait 1",
+			"click PopupMessageBox_InvenExpand OnClickBuy", "wait 1");
+		Assert.Equal(5, (int)Session.Server.State["account"]["item_ext_inventory_count"]);
+		Assert.Equal(490, (int)Session.Server.State["account"]["crystal"]);
+	}
+
+	[Fact]
+	public void EnchantsAnItemWithAnotherAsMaterial()
+	{
+		ToItemScreen();
+		string target = Uid(Cells + "Item2");
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentEnchant", "wait 1");
+		string material = Uid(EnchantUI + "RootItemList/PN_EnchantDragItemList/ItemPrefab(Clone)/Item1");
+		Session.Do("click " + EnchantUI + "RootItemList/PN_EnchantDragItemList/ItemPrefab(Clone)/Item1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Assert.Equal(1, (int)Item(target)["enchant"]);
+		Assert.Null(Item(material));
+		Assert.Equal("Enchant success", Session.Label(EnchantUI + "LB_Result"));
+		Assert.Equal("+1", Session.Label(EnchantUI + "ItemTarget/LB_Enchant"));
+	}
+
+	[Fact]
+	public void EvolvesAndTranscendsAFullyEnchantedItem()
+	{
+		ToItemScreen(5, 7);
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentEvolution", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Assert.Null(Item("104"));
+		Assert.Equal(6, (int)Session.Server.State["items"].Last["grade"]);
+		Assert.Equal(490, (int)Session.Server.State["account"]["crystal"]);
+		Assert.Equal("Item mng evolution", Session.Label(EnchantUI + "LB_Result"));
+
+		ToItemScreen(6, 7);
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentTransced", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Assert.Equal(1, (int)Item("104")["transcend_value"]);
+		Assert.Equal(90, (int)Session.Server.State["account"]["rune"]);
+		Assert.Equal("Item mng transcend", Session.Label(EnchantUI + "LB_Result"));
+	}
+
+	[Fact]
+	public void SmeltsAnItemForAHammer()
+	{
+		ToItemScreen();
+		string target = Uid(Cells + "Item2");
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt", "click PopupMessageBox OnClick_Confirm", "wait 5");
+		Assert.Equal("11", (string)Item(target)["stat1"]);
+		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal(11f, Singleton<AccountInfo>.instance.GetEquipment(target).OptionList[0].Option_Value);
+		// The smith's hammering animation, whose events end the smelting and show its result, is not played by the host.
+		UIButton.DisableAll = false;
+	}
+}

@@ -1,0 +1,82 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class ShopTests
+{
+	const string Box = "UICamera/ShopUI/ShopAnchor_Center/PN_ShopList/BoxShopGrid/";
+	const string Treasure = "UICamera/TreasureStoreUI/Anchor_Center/";
+
+	static JObject Account => (JObject)Session.Server.State["account"];
+
+	// A fresh sign-in, so that no screen another test left open hides the lobby's buttons.
+	static void FreshLobby() => Session.ToLobby(state => { });
+
+	[Fact]
+	public void ShopSellsAHeroBoxForGold()
+	{
+		FreshLobby();
+		int heroes = ((JArray)Session.Server.State["heroes"]).Count;
+		Session.Do("click LobbyUI OnClickShopUI", "wait 3");
+		Assert.Equal("5,000", Session.Label(Box + "000_001/BT_Buy/LB_Cost"));
+
+		Session.Do("click " + Box + "000_001/BT_Buy OnClickBuy", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 3");
+		Assert.Equal(95000, (int)Account["gold"]);
+		Assert.Equal(heroes + 1, ((JArray)Session.Server.State["heroes"]).Count);
+		Assert.Equal("95000", AccountInfo.instance.Account.Gold);
+		Assert.Equal(string.Format(Localization.Get("TakeHero"), "Swordsman"), Session.Label("UICamera/PopupMessageBox_Take/Anchor_Center/Panel/Foreground/Label_Desc"));
+	}
+
+	[Fact]
+	public void CrystalPurchaseIsRefusedWhileTheStoreSaysUnpaid()
+	{
+		FreshLobby();
+		Session.Do("click LobbyUI OnClickShopUI", "wait 3", "click UICamera/ShopUI OnClick_Recharge", "wait 1");
+		string row = "UICamera/PopupUI_Recharge/ShopAnchor_Center/Parent/PN_Recharge/RechargeTable/ShopItemRecharge(Clone)0";
+		Assert.Equal("ShopJewel", Session.Label(row + "/LB_ShopItemName"));
+
+		Session.Do("click " + row + "/BT_Buy OnClickBuy", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 3");
+		Assert.Equal(500, (int)Account["crystal"]);
+		Assert.Equal("500", AccountInfo.instance.Account.Gem);
+	}
+
+	[Fact]
+	public void PaidCrystalPurchaseIsCreditedAtSignIn()
+	{
+		InAppBillingHandler_IAB.SetPaid("jewel_100");
+		FreshLobby();
+		Assert.Equal(610, (int)Account["crystal"]);
+		Assert.Equal("610", AccountInfo.instance.Account.Gem);
+	}
+
+	[Fact]
+	public void TreasureShopSellsEachSlotOnce()
+	{
+		FreshLobby();
+		int badges = ((JArray)Session.Server.State["badges"]).Count;
+		Session.Do("click LobbyUI OnClickTreasureStore", "wait 3");
+		Assert.Equal("Champion Badge", Session.Label(Treasure + "Slot02/LB_Name"));
+
+		Session.Do("click " + Treasure + "Slot02 OnClickBuy", "wait 3");
+		Assert.Equal(490, (int)Account["crystal"]);
+		Assert.Equal(badges + 1, ((JArray)Session.Server.State["badges"]).Count);
+		Assert.Equal("Champion Badge", Session.Label("UICamera/PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemName"));
+		Assert.Equal("SP_SoldOut", Session.Do("dump " + Treasure + "Slot02/SP_SoldOut"));
+
+		Session.Do("click " + Treasure + "Slot02 OnClickBuy", "wait 3");
+		Assert.Equal(490, (int)Account["crystal"]);
+		Assert.Equal(badges + 1, ((JArray)Session.Server.State["badges"]).Count);
+	}
+}
+public class ShopScratch
+{
+	[Fact]
+	public void Scratch()
+	{
+		Session.ToLobby(s => { s["account"]["melee_stone"] = 30; s["account"]["heal_stone"] = 30; });
+		string a = Session.Do("click LobbyUI OnClickModeWeekyDungeonUI", "wait 3") + "\n";
+		a += Session.Do("click UICamera/ModeWeeklyDungeonUI OnClick_Summon") + Session.Do("wait 3") + "\n";
+		a += Session.Do("click UICamera/SummonPageUI OnClick_HeroGrade4") + Session.Do("click UICamera/SummonPageUI OnClick_MeleePlus") + Session.Do("click UICamera/SummonPageUI OnClick_MeleePlus")+ "\n";
+		a += Session.Do("dump UICamera") + "\n";
+		System.IO.File.WriteAllText("/tmp/shop/dump3.txt", a);
+	}
+}
