@@ -21,22 +21,32 @@ public class DroiyanAttackDeckMng : MainUIParent
 		return Singleton<AccountInfo>.instance.GetHero(UID);
 	}
 
+	// The account's heroes (not the enchant-only ones), each cell marked dead or in the Droiyan deck.
 	public void SortHeroes()
 	{
 		if (!gameObject.activeSelf)
 			return;
 		List<HeroInfo> heroes = new List<HeroInfo>();
-		for (int i = 0; i < HeroTable.transform.childCount; ++i)
+		foreach (HeroInfo h in Singleton<AccountInfo>.instance.heroes.Values)
+			if (!h.IsOnlyEnchant)
+				heroes.Add(h);
+		while (HeroTable.transform.childCount > heroes.Count)
+			DestroyImmediate(HeroTable.transform.GetChild(HeroTable.transform.childCount - 1).gameObject);
+		while (HeroTable.transform.childCount < heroes.Count)
+		{
+			GameObject cell = Instantiate(Resources.Load("Prefabs/UI/HeroItemButton")) as GameObject;
+			cell.transform.parent = HeroTable.transform;
+			cell.transform.localScale = Vector3.one;
+		}
+		for (int i = 0; i < heroes.Count; ++i)
 		{
 			HeroItem item = HeroTable.transform.GetChild(i).GetComponent<HeroItem>();
-			HeroInfo hInfo = item.GetHeroInfo();
-			if (hInfo == null)
-				continue;
-			heroes.Add(hInfo);
+			item.SetHeroInfo(heroes[i]);
 			item.target = gameObject;
-			item.ActiveDied(DroiyanAttackGameRuleInfo.IsDiedHero(hInfo.UID));
-			if (DroiyanAttackGameRuleInfo.IsExitHeroInDeck(hInfo.UID))
-				StickerPool.Push(item.gameObject, (byte)1);
+			item.FunctionName = "OnClick_HeroItem";
+			item.ActiveDied(DroiyanAttackGameRuleInfo.IsDiedHero(heroes[i].UID));
+			if (DroiyanAttackGameRuleInfo.IsExitHeroInDeck(heroes[i].UID))
+				StickerPool.Push(item.gameObject, (byte)eSticker.ExistInArenaParty);
 			else
 				StickerPool.Pop(item.gameObject);
 		}

@@ -47,7 +47,9 @@ public class GameClient : Singleton<GameClient>
 		try
 		{
 			Client = new TcpClient();
-			Client.Connect(ServerIP, ServerPort);
+			// 주소는 "ip" 또는 "ip:port" (포트가 없으면 설정의 chat_port).
+			string[] address = ServerIP.Split(':');
+			Client.Connect(address[0], address.Length > 1 ? int.Parse(address[1]) : ServerPort);
 			NetworkStream stream = Client.GetStream();
 			Writer = new StreamWriter(stream, new UTF8Encoding(false));
 			Writer.AutoFlush = true;

@@ -60,7 +60,9 @@ public class GameController : MonoBehaviour
 	public static int TotAttackCount;
 	public static int TotHealCount;
 
-	public GameObject UnitPrefab;
+	[System.NonSerialized] GameObject m_UnitPrefab;
+	// The units' base object (a prefab set in the Inspector): made on first use, as modes whose Init skips this one's use it too.
+	public GameObject UnitPrefab { get { return m_UnitPrefab ?? (m_UnitPrefab = new GameObject("UnitPrefab")); } }
 	public List<Unit> ListUnits = new List<Unit>();
 	public List<Unit> MyUnits = new List<Unit>();
 	public List<Unit> Enemies = new List<Unit>();
@@ -105,10 +107,10 @@ public class GameController : MonoBehaviour
 	protected bool bRequestedEnd;
 	protected int GainedGold;
 
-	public UIBattleMsg_Base UIBattleMessage;
+	[System.NonSerialized] public UIBattleMsg_Base UIBattleMessage;
 	public IUIBattleResult UIBattleResult;
-	public ScreenChanger screenChanger;
-	public CameraMover cameraMover;
+	[System.NonSerialized] public ScreenChanger screenChanger;
+	[System.NonSerialized] public CameraMover cameraMover;
 	public EffectInterface EffInterface = new EffectInterface();
 
 	void Awake()
@@ -145,10 +147,6 @@ public class GameController : MonoBehaviour
 		{
 			GlobalCoolDownEndTime[i] = Time.time;
 			GlobalCoolTime[i] = 0f;
-		}
-		if (UnitPrefab == null)
-		{
-			UnitPrefab = new GameObject("UnitPrefab");
 		}
 		InitSpawnPoints();
 		InitUnits();

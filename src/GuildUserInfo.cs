@@ -1,10 +1,11 @@
 public class GuildUserInfo
 {
+	// 서버의 membergrade: 0 길드장, 1 부길드장, 2 길드원 (낮을수록 높은 계급)
 	public enum EGrade
 	{
-		Normal,
+		Master,
 		Elder,
-		Master
+		Normal
 	}
 
 	public FriendInfo fInfo = new FriendInfo();

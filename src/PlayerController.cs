@@ -32,7 +32,7 @@ public class PlayerController : MonoBehaviour
     private Texture2D CursorHeal = null;           // 마우스 타입별 커서 이미지 힐
     private Texture2D CursorDefault = null;        // 마우스 타입별 커서 이미지 기본
 
-    public Unit Owner;
+    [System.NonSerialized] public Unit Owner;
 
     protected GameController GC;
     protected bool bTouchDrag;
@@ -122,7 +122,7 @@ public class PlayerController : MonoBehaviour
     protected UISprite  SpBossHP      = null;
     UILabel     LbBossName   = null;
     protected UILabel   LbBossHP      = null;
-    public Unit BossUnit     = null;
+    [System.NonSerialized] public Unit BossUnit     = null;
 
     //-------------------------------------------------------
     // 아카이브용 UI

@@ -40,11 +40,18 @@ public class PopupUI_MakeGuild : Singleton_PrefabUI<PopupUI_MakeGuild>
 			MarkIcon = InGuild.MarkIcon;
 	}
 
+	// 길드 관리: 바뀐 공지를 보낸다. 길드 만들기: 이름, 마크, 공지로 길드를 만든다.
 	public void SaveGuildInfo()
 	{
 		if (UIType == EUIType.GuildManage)
 		{
-			Singleton<AccountInfo>.instance.Guild.Notice = InNotice.value;
+			if (InNotice.value == Singleton<AccountInfo>.instance.Guild.Notice)
+				return;
+			WebProtocol_GuildMessageSend message = (WebProtocol_GuildMessageSend)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_GuildMessageSend));
+			if (message == null)
+				return;
+			message.Message = InNotice.value;
+			message.Request(AckGuildNotice, null);
 			return;
 		}
 		WebProtocol_GuildCreate protocol = (WebProtocol_GuildCreate)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_GuildCreate));
@@ -53,14 +60,38 @@ public class PopupUI_MakeGuild : Singleton_PrefabUI<PopupUI_MakeGuild>
 		protocol.guildName = InName.value;
 		protocol.guildMark = MarkIcon;
 		protocol.guildNotice = InNotice.value;
-		protocol.Request(null, null);
+		protocol.Request(AckGuildCreate, null);
+	}
+
+	void AckGuildNotice(int iErrorCode)
+	{
+		if (iErrorCode == 0)
+			Singleton<AccountInfo>.instance.Guild.Notice = ((WebProtocol_GuildMessageSend)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_GuildMessageSend))).Message;
+	}
+
+	void AckGuildCreate(int iErrorCode)
+	{
+		if (iErrorCode != 0)
+			return;
+		CloseWindow(true);
+		GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().guild.OnClickMyGuildInfo();
 	}
 
 	public void OnClickConfirm()
 	{
-		if (UIType == EUIType.MakeGuild && string.IsNullOrEmpty(InName.value))
+		if (UIType == EUIType.GuildManage)
+		{
+			CloseWindow(true);
 			return;
-		CloseWindow(true);
+		}
+		if (string.IsNullOrEmpty(InName.value))
+			return;
+		if (int.Parse(Singleton<AccountInfo>.instance.Account.Gold) < 50000)
+		{
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("NotEnoughGold"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			return;
+		}
+		SaveGuildInfo();
 	}
 
 	public void OnClose()

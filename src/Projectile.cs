@@ -6,13 +6,13 @@ public class Projectile : MonoBehaviour
 {
 	public int ProjID;
 	public ResProj Res_Proj;
-	public Unit Owner;
-	public Unit Target;
-	public Skill OwnerSkill;
-	public GameController GC;
-	public Transform tr;
-	public Effect EffProjectile;
-	public Effect EffLight;
+	[System.NonSerialized] public Unit Owner;
+	[System.NonSerialized] public Unit Target;
+	[System.NonSerialized] public Skill OwnerSkill;
+	[System.NonSerialized] public GameController GC;
+	[System.NonSerialized] public Transform tr;
+	[System.NonSerialized] public Effect EffProjectile;
+	[System.NonSerialized] public Effect EffLight;
 	public Vector3 StartPos;
 	public Vector3 TargetPoint;
 	public Vector3 TargetNormalVect;

@@ -72,8 +72,8 @@ public class Skill : MonoBehaviour
 
 	public ResSkill Res_Skill;
 	public string AnimName;
-	public Unit Owner;
-	public GameController GC;
+	[System.NonSerialized] public Unit Owner;
+	[System.NonSerialized] public GameController GC;
 	public List<TargetElement> Targets = new List<TargetElement>();
 	public float StartTime = -9999f;
 	public Reason Reason_CannotUse = Reason.None;

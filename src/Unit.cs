@@ -19,16 +19,16 @@ public class Unit : MonoBehaviour
 	public static CryptoFloat checkMaxLevel33 = new CryptoFloat("Unit_checkMaxLevel33");
 	public static CryptoFloat checkCriticalMulti = new CryptoFloat("Unit_checkCriticalMulti");
 
-	public GameController GC;
-	public AIController AICtrl;
+	[System.NonSerialized] public GameController GC;
+	[System.NonSerialized] public AIController AICtrl;
 	public ResCreature Res_Creature;
 	public HeroInfo heroInfo;
 	public FriendBattleInfo friendInfo;
 	public Equipments equipmentList = new Equipments();
-	public Unit Owner;
-	public GameObject Model;
-	public CharacterController CharacterCtrl;
-	public Transform tr;
+	[System.NonSerialized] public Unit Owner;
+	[System.NonSerialized] public GameObject Model;
+	[System.NonSerialized] public CharacterController CharacterCtrl;
+	[System.NonSerialized] public Transform tr;
 
 	public int UnitIndex;
 	public int TeamIndex;
@@ -101,11 +101,11 @@ public class Unit : MonoBehaviour
 	public List<Skill> ActiveSkills = new List<Skill>();
 	public List<Skill> AutoSkills = new List<Skill>();
 	public List<Skill> Buffer = new List<Skill>();
-	public Skill CurrentSkill;
+	[System.NonSerialized] public Skill CurrentSkill;
 	public AnimationState CurrentAnimState;
 
-	public Unit TargetUnit;
-	public GameObject Target;
+	[System.NonSerialized] public Unit TargetUnit;
+	[System.NonSerialized] public GameObject Target;
 	protected bool bLockTarget;
 	protected Vector3 Destination;
 

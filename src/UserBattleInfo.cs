@@ -1,4 +1,4 @@
-public struct UserBattleInfo
+public struct UserBattleInfo : System.IComparable<UserBattleInfo>
 {
 	public enum EState
 	{
@@ -20,4 +20,10 @@ public struct UserBattleInfo
 	public byte allyTeamScore;
 	public byte enemyTeamScore;
 	public EState State;
+
+	//// 상대 목록은 점수가 높은 순서
+	public int CompareTo(UserBattleInfo other)
+	{
+		return other.Point.CompareTo(Point);
+	}
 }

@@ -25,17 +25,14 @@ public class HeroGrowthTests
 	const string Material = "UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0";
 
 	[Fact]
-	public void TranscendUsesUpTheMaterialHeroAndTheSecondGoesThroughItsConfirmPopup()
+	public void TranscendUsesUpTheChosenMaterialHero()
 	{
 		Session.ToLobby(s =>
 		{
 			JArray heroes = (JArray)s["heroes"];
 			heroes.Add(Hero("7", 1002, 30, 5));
 			heroes.Add(Hero("8", 1002, 1, 0));
-			heroes.Add(Hero("9", 1003, 30, 8, 6, 1));
-			heroes.Add(Hero("10", 1003, 1, 0, 6));
 		});
-		Time.timeScale = 1f; // SCRATCH
 		TranscendScreenFor("7");
 		Assert.Equal("Level: 1", Session.Label(Material + "/LB_HeroLevel"));
 		Session.Do("click " + Material, "click UICamera/HeroTranscendMgrUI OnClick_Transcend", "wait 2");
@@ -43,7 +40,27 @@ public class HeroGrowthTests
 		Assert.Null(ServerHero("8"));
 		Assert.Equal(1f, Singleton<AccountInfo>.instance.GetHero("7").Transcend);
 		Assert.Equal("", Session.Label("UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_Transcend/MaterialHero/LB_HeroLevel"));
+	}
 
-		Session.ToLobby(s => { });
+	// A hero transcended once (grade 6, level 30, +8) is transcended again through the confirm popup.
+	[Fact]
+	public void SecondTranscendGoesThroughItsConfirmPopup()
+	{
+		Session.ToLobby(s => { ((JArray)s["heroes"]).Add(Hero("9", 1003, 30, 8, 6, 1)); ((JArray)s["heroes"]).Add(Hero("10", 1003, 1, 0, 6)); });
+		TranscendScreenFor("9");
+		Session.Do("click " + Material, "click UICamera/HeroTranscendMgrUI OnClick_Transcend", "wait 1", "click PopupUI_Hero2ndTranscend OnClick_Transcend2ndReq", "wait 4");
+		Assert.Equal(2, (int)ServerHero("9")["transcend"]);
+		Assert.Null(ServerHero("10"));
+		Assert.True(Singleton<AccountInfo>.instance.GetHero("9").Is2ndTranscend);
+	}
+
+	[Fact]
+	public void HeroBookReloadsWhichHeroesWereObtained()
+	{
+		Session.ToLobby(s => ((JArray)s["book"]).First(b => (int)b["hero_index"] == 1003).Remove());
+		Session.Do("click MainLobbyController OnClickHeroBookUI", "wait 2");
+		Assert.Equal("Hero book count: 4, 5", Session.Label("UICamera/HeroBookUI/Anchor_Center/LB_GetHeroCount"));
+		Session.Do("click UICamera/HeroBookUI/Anchor_Center/PN_HeroBookBG/BT_Costume OnClick_Costume", "wait 1");
+		Assert.Equal(Localization.Get("CostumeBookDesc"), Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
 	}
 }

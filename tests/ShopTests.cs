@@ -67,16 +67,3 @@ public class ShopTests
 		Assert.Equal(badges + 1, ((JArray)Session.Server.State["badges"]).Count);
 	}
 }
-public class ShopScratch
-{
-	[Fact]
-	public void Scratch()
-	{
-		Session.ToLobby(s => { s["account"]["melee_stone"] = 30; s["account"]["heal_stone"] = 30; });
-		string a = Session.Do("click LobbyUI OnClickModeWeekyDungeonUI", "wait 3") + "\n";
-		a += Session.Do("click UICamera/ModeWeeklyDungeonUI OnClick_Summon") + Session.Do("wait 3") + "\n";
-		a += Session.Do("click UICamera/SummonPageUI OnClick_HeroGrade4") + Session.Do("click UICamera/SummonPageUI OnClick_MeleePlus") + Session.Do("click UICamera/SummonPageUI OnClick_MeleePlus")+ "\n";
-		a += Session.Do("dump UICamera") + "\n";
-		System.IO.File.WriteAllText("/tmp/shop/dump3.txt", a);
-	}
-}

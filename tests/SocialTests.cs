@@ -1,22 +1,117 @@
-using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class SocialTests
 {
+	const string Friends = "UICamera/FriendMngUI/FriendUI_AnchorCenter/";
+	const string FriendRow = Friends + "PN_FriendMngBody/PN_FriendList/ItemPrefab(Clone)";
+	const string Find = Friends + "PN_FindGameFriend/";
+	const string Mentees = Friends + "PN_RecomendFriend/";
+
+	static string[] Ids(string key) => Session.Server.State[key].Select(t => (string)t).ToArray();
+
 	[Fact]
-	public void Scratch()
+	public void FriendsGetAHeartAreRemovedFoundRequestedAndAccepted()
 	{
-		Session.ToLobby();
-		UnityEngine.Time.timeScale = 1; // SCRATCH
-		var o = new System.Text.StringBuilder();
-		const string find = "UICamera/FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend";
-		foreach (var l in new[] {"click LobbyUI OnClickFriendMng", "wait 2", "click UICamera/FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngMain/FriendTabs/Tab1", "wait 2", "dump " + find,
-			"click " + find + "/PN_WaitAcceptFrList/WaitAcceptFrGrid/ItemPrefab(Clone) OnClickAcceptFriend", "wait 1",
-			"click " + find + "/PN_RecomendFrList/RecomendFrGrid/ItemPrefab(Clone) OnClickFriendRec", "click PopupMessageBox OnClick_Confirm", "wait 1", "dump " + find,
-			"type " + find + "/FindFriend/InputFindFriend Strang", "click " + find + " OnClickFindFriend", "wait 1", "dump " + find,
-			})
-			o.AppendLine(l + " -> " + Session.Do(l));
-		o.AppendLine(Session.Server.State["friends"].ToString() + Session.Server.State["sent_requests"] + Session.Server.State["friend_requests"]);
-		File.WriteAllText("/tmp/social.txt", o.ToString());
+		Session.ToLobby(s => { });
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2");
+		Assert.Equal("Friend display: 8, Buddy", Session.Label(FriendRow + "/LBFriendName"));
+
+		Session.Do("click " + FriendRow + "/Buttons/BT_GiveFriendHeart OnClickSendHeart", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.Equal(51, (int)Session.Server.State["account"]["heart"]);
+		Assert.Equal("23:59", Session.Label(FriendRow + "/Buttons/LbGiveFriendHeart"));
+
+		Session.Do("click " + FriendRow + "/BT_DeleteFriend OnClickRemoveFriend", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.Equal(new[] { "20001" }, Ids("friends"));
+		Assert.Equal("LBFriendName \"Friend display: 12, Rival\"", Session.Do("dump " + FriendRow + "/LBFriendName"));
+
+		// The find tab: the recommended players and the one who asked to be a friend.
+		Session.Do("click " + Friends + "PN_FriendMngMain/FriendTabs/Tab1", "wait 1");
+		Assert.Equal("1 / 50", Session.Label(Find + "LB_WaitAcceptFriendCount"));
+		Session.Do("click " + Find + "PN_WaitAcceptFrList/WaitAcceptFrGrid/ItemPrefab(Clone) OnClickAcceptFriend", "wait 1");
+		Assert.Equal(new[] { "20001", "20004" }, Ids("friends"));
+		Assert.Equal("0 / 50", Session.Label(Find + "LB_WaitAcceptFriendCount"));
+
+		Session.Do("type " + Find + "FindFriend/InputFindFriend Bud", "click " + Find.TrimEnd('/') + " OnClickFindFriend", "wait 1");
+		string found = Find + "PN_RecomendFrList/RecomendFrGrid/ItemPrefab(Clone)";
+		Assert.Equal("Friend display: 8, Buddy", Session.Label(found + "/LBFriendName"));
+		Session.Do("click " + found + " OnClickFriendRec", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.Equal(new[] { "20002" }, Ids("sent_requests"));
+
+		// A friend already: the search says so.
+		Session.Do("type " + Find + "FindFriend/InputFindFriend Rival", "click " + Find.TrimEnd('/') + " OnClickFindFriend", "wait 1");
+		Assert.Equal(Localization.Get("FriendErrorMyFriend"), Session.Label(Find + "PN_RecomendFriend/LBFriendNotFound"));
+	}
+
+	[Fact]
+	public void AFriendsDeckAndHeroesAreVisited()
+	{
+		Session.ToLobby(s => { });
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + FriendRow + " OnClickVisitFriend", "click PopupMessageBox OnClick_Confirm", "wait 2");
+		Assert.Equal("Buddy", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Top/PnAccountInfo/Label_Name"));
+		Assert.Equal("LV8", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Center/UnitInfo0/Label_Level"));
+
+		Session.Do("click UICamera/FriendVisitUI OnClickFriendHeroList", "wait 2");
+		Assert.Equal("3", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList/Label_HeroCount"));
+		Assert.Equal("Level: 8", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroView/Panel_Center/Label_Level"));
+	}
+
+	[Fact]
+	public void AMentorIsRegisteredAndMenteesAreAcceptedAndRemoved()
+	{
+		Session.Boot();
+		Session.Server.State["applicants"] = new JArray("20004");
+		Session.Do("click Language01", "click PopupUI_LanguageSet CloseWindow", "wait 3",
+			"type PopupMessageBox_NickName/Anchor_Center/Panel/Input Hero", "click PopupMessageBox_NickName OnClick_Confirm", "wait 3",
+			"type PopupMessageBox_MentorRegister/Anchor_Center/Panel/Input Nobody", "click PopupMessageBox_MentorRegister OnClick_Register", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.Equal(Localization.Get("ErrorNoFoundMentor"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Session.Do("click PopupMessageBox OnClick_Confirm",
+			"type PopupMessageBox_MentorRegister/Anchor_Center/Panel/Input Rival", "click PopupMessageBox_MentorRegister OnClick_Register", "click PopupMessageBox OnClick_Confirm", "wait 3",
+			"click Button_Cancel", "wait 5");
+		Assert.Equal(new[] { "Rival" }, Ids("mentor"));
+
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + Friends + "PN_FriendMngMain/FriendTabs/Tab4", "wait 1",
+			"click " + Mentees + "PN_ApplicantList/ItemPrefab(Clone) OnClickAcceptFriend", "wait 1");
+		Assert.Equal(new[] { "20003", "20004" }, Ids("mentees"));
+		Assert.Empty(Ids("applicants"));
+
+		Session.Do("click " + Mentees + "PN_FriendList/ItemPrefab(Clone) OnClickRemoveFriend", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.Equal(new[] { "20004" }, Ids("mentees"));
+		Assert.Equal("LBFriendName \"Friend display: 15, Stranger\"", Session.Do("dump " + Mentees + "PN_FriendList/ItemPrefab(Clone)/LBFriendName"));
+	}
+
+	[Fact]
+	public void ChatGoesThroughTheRelayAndCompletesTheChatStoryQuest()
+	{
+		Session.ToLobby(s => ((JArray)s["story_quests"]).Add(new JObject { ["quest_index"] = 2, ["quest_action"] = 32, ["qualification"] = 0, ["level"] = 1, ["complate"] = 0, ["reward"] = 0 }));
+		Session.Do("click LobbyUI OnClickChat", "wait 6");
+		Assert.Equal("Chat move channel: 1", Session.Label("PopupUI_Chat/ChatPanel/BT_MoveChannel/Label"));
+
+		// What the chat input's submit does.
+		Singleton_PrefabUI<PopupUI_Chat>.instance.ChatList.Add("hello all");
+		Session.Do("wait 2");
+		Assert.EndsWith("Herohello all", Session.Label("PopupUI_Chat/ChatPanel/ChatBodyPanel/DragObj/ChatList"));
+		Assert.Equal(1, (int)Session.Server.State["story_quests"].Last()["complate"]);
+	}
+
+	[Fact]
+	public void MailGiftsAreTakenOneByOneAndHeartsAllAtOnce()
+	{
+		Session.ToLobby(s => { });
+		Session.Do("click LobbyUI OnClickMessageBox", "wait 2");
+		const string List = "PopupUI_MessageBox/Anchor_Center/PnRoot/";
+		Assert.Equal("GM", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_Sender"));
+
+		Session.Do("click " + List + "PN_DragMessage/MessageGrid/MessageItem(Clone) OnClickTake", "wait 1");
+		Assert.Equal("x1000", Session.Label("PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemCount"));
+		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+		Assert.Equal("101000", Singleton<AccountInfo>.instance.Account.Gold);
+
+		Session.Do("click " + List + "ButtonTab02 OnClickHeartBox", "click " + List + "BT_MessageTakeAll OnClickTakeAll", "wait 1");
+		Assert.Equal(51, (int)Session.Server.State["account"]["heart"]);
+		Assert.Equal("51", Singleton<AccountInfo>.instance.Account.Heart);
+		Assert.DoesNotContain(Session.Server.State["mail"], m => (int)m["item_index"] == 3);
+		Assert.Contains(Session.Server.State["mail"], m => (int)m["item_index"] == 2);
 	}
 }

@@ -15,7 +15,7 @@ namespace GameServer
 				["server_list"] = new JArray(new JObject
 				{
 					["server_index"] = 1, ["db_index"] = 1, ["server_name"] = "Local",
-					["server_url"] = "http://127.0.0.1:" + Port + "/", ["chatserver_url"] = "127.0.0.1", ["iscreate"] = (int)Acc["created"],
+					["server_url"] = "http://127.0.0.1:" + Port + "/", ["chatserver_url"] = "127.0.0.1:" + ChatPort, ["iscreate"] = (int)Acc["created"],
 				}),
 				["push_name"] = "", ["push_hub"] = "", ["push_tag"] = "",
 			}, 84);
@@ -28,7 +28,7 @@ namespace GameServer
 			On(DailyCheck, 236);
 			On(TutorialUpdate, 43);
 			// A guild's master cannot leave (727).
-			On(r => { if (InGuild && Members().Any(m => (string)m["user_seq"] == Uid && (int)m["membergrade"] == 2)) return new JObject { ["result"] = 727 }; Acc["account_state"] = 1; return null; }, 96);
+			On(r => { if (InGuild && Members().Any(m => (string)m["user_seq"] == Uid && (int)m["membergrade"] == 0)) return new JObject { ["result"] = 727 }; Acc["account_state"] = 1; return null; }, 96);
 			On(r => { Acc["account_state"] = 0; return null; }, 97);
 			// Block (flag 1: a day, 2: a week, 3: for good): the next sign-in finds the account in prison.
 			On(r => { Acc["black_list"] = r.I("flag") == 3 ? 1 : 0; Acc["prison_end_time"] = DateTime.Now.AddDays(r.I("flag") == 1 ? 1 : 7).ToString("yyyy-MM-dd HH:mm:ss"); return null; }, 101);
@@ -38,7 +38,7 @@ namespace GameServer
 			On(r => new JObject { ["growthplan"] = 0, ["live"] = new JObject { ["add_cry_stal_event"] = 0, ["charge_event"] = 0, ["user_point"] = 0, ["recv"] = 0 }, ["charge_info"] = new JArray() }, 220);
 			// 165 is both EventCashPlan (recv_index) and ImmortalWarrior_SkillTransfer (sends base_hero_seq).
 			On(r => r.S("base_hero_seq") != "" ? SkillTransfer(r) : new JObject { ["recv_index"] = 0 }, 165);
-			On(r => { Add("megaphone", -1); return null; }, 85);
+			On(r => Get("megaphone") <= 0 ? new JObject { ["result"] = 1 } : Done(() => Add("megaphone", -1)), 85);
 			On(r => null, 108, 119, 249, 198, 129, 130, 135, 2001, 250, 87, 193, 157);
 			On(r =>
 			{
@@ -49,7 +49,9 @@ namespace GameServer
 			}, 235);
 			On(r => new JObject { ["quest_list"] = Arr("quests") }, 248);
 			On(r => new JObject { ["storyquest"] = Arr("story_quests") }, 195);
-			On(r => new JObject { ["user_story_quest"] = Arr("story_quests") }, 194);
+			// A chat story quest done: type 0 normal, 1 guild, 2 whisper chat (quest_action 32, 36, 39).
+			On(r => new JObject { ["user_story_quest"] = new JArray(Arr("story_quests").Where(q => (int)q["quest_action"] == new[] { 32, 36, 39 }[Math.Clamp(r.I("type"), 0, 2)] && (int)q["complate"] == 0)
+				.Select(q => { q["complate"] = 1; q["qualification"] = (int)q["qualification"] + 1; return q; }).ToList()) }, 194);
 			On(r => { Acc["levelup_reward"] = r.I("complete"); return new JObject { ["insert_items"] = new JArray(Grant(1, 1000)) }; }, 166);
 			On(InventoryExpand, 189);
 			On(r => new JObject { ["message_list"] = Arr("mail") }, 70);
@@ -82,7 +84,7 @@ namespace GameServer
 		// Fixed play settings (ValueState, also inside StartLoadInfo's user_info).
 		static JObject ValueState(JObject o)
 		{
-			o["client_ver"] = 1; o["boss_defence_gold"] = 100; o["battle_hero_melee_rate"] = 50; o["battle_hero_range_rate"] = 50;
+			o["client_ver"] = "1.2"; o["boss_defence_gold"] = 100; o["battle_hero_melee_rate"] = 50; o["battle_hero_range_rate"] = 50;
 			o["melee_changed_seconds"] = 10; o["range_changed_seconds"] = 10; o["arena_melee_rate"] = 50; o["arena_range_rate"] = 50;
 			o["arena_melee_changed_seconds"] = 10; o["arena_range_changed_seconds"] = 10; o["reinforce_daily"] = 0;
 			o["mindmg_multiply"] = "0.5"; o["lv_10_maxdmg"] = "100000"; o["lv_20_maxdmg"] = "1000000"; o["lv_33_maxdmg"] = "10000000";

@@ -16,9 +16,9 @@ namespace GameServer
 			On(JoinGuild, 246);
 			On(r => Done(() => Members().Where(m => (string)m["user_seq"] == r.S("target_user_seq")).ToList().ForEach(m => m.Remove())), 247);
 			On(CreateGuild, 28);
-			On(r => SetGrade(r.S("select_user_seq"), 2), 30);
+			On(r => SetGrade(r.S("select_user_seq"), 0), 30);
 			On(r => SetGrade(r.S("select_user_seq"), 1), 31);
-			On(r => SetGrade(r.S("select_user_seq"), 0), 32);
+			On(r => SetGrade(r.S("select_user_seq"), 2), 32);
 			On(r => Done(() => { Members().Where(m => (string)m["user_seq"] == Uid).ToList().ForEach(m => m.Remove()); Acc["guild_seq"] = ""; }), 33);
 			On(r => new JObject { ["search_guild"] = new JArray(Arr("other_guilds").Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase)).Select(g => GuildRow((JObject)g))) }, 36);
 			On(r => new JObject { ["search_guild_list"] = new JArray(Arr("other_guilds").Select(g => GuildRow((JObject)g))) }, 155);
@@ -62,7 +62,9 @@ namespace GameServer
 			{
 				var o = (JObject)m.DeepClone();
 				o["memberaccountid"] = m["user_seq"];
-				o["membername"] = m["nickname"];
+				if ((string)m["user_seq"] == Uid)
+					o["nickname"] = Acc["nickname"];
+				o["membername"] = o["nickname"];
 				o["memberlevel"] = m["level"];
 				return o;
 			});
@@ -74,9 +76,9 @@ namespace GameServer
 			var m = Find(Members(), "user_seq", seq);
 			if (m == null)
 				return new JObject { ["result"] = 1051 };
-			if (grade == 2)
-				foreach (var x in Members().Where(x => (int)x["membergrade"] == 2))
-					x["membergrade"] = 1;
+			if (grade == 0)
+				foreach (var x in Members().Where(x => (int)x["membergrade"] == 0))
+					x["membergrade"] = 2;
 			m["membergrade"] = grade;
 			return null;
 		}
@@ -112,7 +114,7 @@ namespace GameServer
 			if (Obj("guild")["guild_seq"] != null)
 				Arr("other_guilds").Add(Obj("guild"));
 			State["guild"] = g;
-			Members().Add(Me(0));
+			Members().Add(Me(2));
 			Acc["guild_seq"] = g["guild_seq"];
 			return new JObject { ["joined"] = 1 };
 		}
@@ -128,9 +130,11 @@ namespace GameServer
 		{
 			if (InGuild)
 				return new JObject { ["result"] = 1042 };
-			if (Get("gold") < 10000)
+			if (Arr("other_guilds").Append(Obj("guild")).Any(g => (string)g["guildname"] == r.S("guild_name")))
 				return new JObject { ["result"] = 887 };
-			Add("gold", -10000);
+			if (Get("gold") < 50000)
+				return new JObject { ["result"] = 1043 };
+			Add("gold", -50000);
 			if (Obj("guild")["guild_seq"] != null)
 				Arr("other_guilds").Add(Obj("guild"));
 			var g = new JObject
@@ -141,9 +145,9 @@ namespace GameServer
 				["board_message"] = "", ["members"] = new JArray(),
 			};
 			State["guild"] = g;
-			Members().Add(Me(2));
+			Members().Add(Me(0));
 			Acc["guild_seq"] = g["guild_seq"];
-			return new JObject { ["guild_make"] = GuildInfo(g) };
+			return new JObject { ["guild_make"] = new JArray(GuildInfo(g)) };
 		}
 
 		// The guild present: a fixed 1000 gold (present_info type 0 = ItemRes.EItemType.Gold).

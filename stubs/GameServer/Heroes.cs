@@ -117,7 +117,9 @@ namespace GameServer
 				return new JObject { ["result"] = 1 };
 			var ack = new JObject();
 			RemoveHero(r.S("hero_seq"), ack);
-			ack["gold"] = Add("gold", 100 * (int)h["grade"] * (int)h["level"]);
+			// The client's price rule: a base price by grade, 10% more an enchant step, 10 a level.
+			int[] price = { 100, 200, 400, 800, 1600, 3200, 6400, 10000, 15000, 20000, 30000, 40000 };
+			ack["gold"] = Add("gold", (int)(price[Math.Clamp((int)h["grade"], 1, 12) - 1] * (1 + (int)h["enchant"] * 0.1f) + (int)h["level"] * 10));
 			return ack;
 		}
 

@@ -178,7 +178,7 @@ namespace GameServer
 		// type: 0 info, 1 enter, 2 start, 3 end (the guild's raid on its land).
 		JObject Dominion(Req r)
 		{
-			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
+			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 2, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
 				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = 1, ["rank_per"] = 1, ["score"] = "0", ["join_count"] = "0" },
 				["boss_hp"] = 100000, ["boss_max_hp"] = 100000, ["join_count"] = "0", ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = new JArray(),
 				["member_list_score"] = new JArray(), ["territory"] = new JArray(), ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
@@ -198,7 +198,7 @@ namespace GameServer
 			return o;
 		}
 
-		// type: 0 info, 1 start, 2 end, 3 summon, 4 choose, 5 exchange (plainest: info and rewards in stones).
+		// type: 0 info, 1 start, 2 end, 3 revival; 4-7 the summon room (Shop.cs).
 		JObject WeeklyDungeon(Req r)
 		{
 			var info = new JObject { ["defence_stone"] = Get("defence_stone"), ["ranged_stone"] = Get("ranged_stone"), ["melee_stone"] = Get("melee_stone"), ["heal_stone"] = Get("heal_stone"),
@@ -215,10 +215,10 @@ namespace GameServer
 				Add("gold", 100);
 				o = End(o, true);
 			}
+			if (r.I("type") >= 4)
+				return SummonStone(r, o);
 			foreach (var k in new[] { "defence_stone", "melee_stone", "ranged_stone", "heal_stone", "exchange_ticket", "choose_ticket" })
 				o[k] = Get(k);
-			o["hero_index"] = 1001;
-			o["hero_grade"] = 3;
 			return o;
 		}
 

@@ -29,14 +29,15 @@ namespace GameServer
 		readonly Dictionary<string, Func<Req, JObject>> handlers = new Dictionary<string, Func<Req, JObject>>();
 		readonly HttpListener listener = new HttpListener();
 		readonly Chat chat;
-		public readonly int Port;
+		public readonly int Port, ChatPort;
 		public readonly JObject State;
 
 		public Server(int port, int chatPort = 0, string seedPath = null)
 		{
 			Port = port;
 			State = JObject.Parse(File.ReadAllText(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json")));
-			chat = new Chat(chatPort > 0 ? chatPort : port + 1);
+			ChatPort = chatPort > 0 ? chatPort : port + 1;
+			chat = new Chat(ChatPort);
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			RegisterAccount();
 			RegisterHeroes();

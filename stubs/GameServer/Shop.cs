@@ -93,6 +93,67 @@ namespace GameServer
 			return new JObject { ["crystal"] = Get("crystal") };
 		}
 
+		// Weekly dungeon types 4 summon (stones by class: defence, melee, ranged, heal; 10/30/60 for grade 4/5/6), 5 summon again
+		// (50/100/200 crystals), 6 keep the summoned hero, 7 exchange stones (a ticket per stone given, a choose ticket per stone taken).
+		static readonly string[] Stones = { "defence", "melee", "ranged", "heal" };
+		readonly Random rng = new Random();
+
+		JObject SummonStone(Req r, JObject o)
+		{
+			var summon = Obj("summon");
+			int type = r.I("type");
+			if (type == 4)
+			{
+				int grade = r.I("recallgrade");
+				int[] n = Stones.Select(k => r.I(k + "_count")).ToArray();
+				if (grade < 4 || grade > 6 || n.Sum() != new[] { 10, 30, 60 }[grade - 4] || n.Where((c, i) => c < 0 || c > Get(Stones[i] + "_stone")).Any())
+					return new JObject { ["result"] = 1132 };
+				for (int i = 0; i < 4; i++)
+					Add(Stones[i] + "_stone", -n[i]);
+				int pick = rng.Next(n.Sum());
+				int cls = 0;
+				while (pick >= n[cls])
+					pick -= n[cls++];
+				summon["hero_index"] = 1001 + cls;
+				summon["grade"] = grade;
+			}
+			else if (summon["hero_index"] == null && type != 7)
+				return new JObject { ["result"] = 1134 };
+			else if (type == 5)
+			{
+				int gem = new[] { 50, 100, 200 }[(int)summon["grade"] - 4];
+				if (Get("crystal") < gem)
+					return new JObject { ["result"] = 1150 };
+				Add("crystal", -gem);
+				summon["hero_index"] = 1001 + rng.Next(4);
+			}
+			else if (type == 6)
+			{
+				o["hero_info"] = NewHero((int)summon["hero_index"], (int)summon["grade"]);
+				State["summon"] = new JObject();
+			}
+			else if (type == 7)
+			{
+				int[] del = Stones.Select(k => r.I("del_" + k + "_count")).ToArray(), add = Stones.Select(k => r.I("add_" + k + "_count")).ToArray();
+				if (del.Sum() > Get("exchange_ticket"))
+					return new JObject { ["result"] = 1158 };
+				if (del.Where((c, i) => c > Get(Stones[i] + "_stone")).Any())
+					return new JObject { ["result"] = 1159 };
+				if (add.Sum() > del.Sum() + Get("choose_ticket"))
+					return new JObject { ["result"] = 1160 };
+				for (int i = 0; i < 4; i++)
+					Add(Stones[i] + "_stone", add[i] - del[i]);
+				Add("exchange_ticket", -del.Sum());
+				Add("choose_ticket", del.Sum() - add.Sum());
+			}
+			foreach (var k in new[] { "defence_stone", "melee_stone", "ranged_stone", "heal_stone", "exchange_ticket", "choose_ticket" })
+				o[k] = Get(k);
+			o["crystal"] = Get("crystal");
+			o["hero_index"] = summon["hero_index"];
+			o["hero_grade"] = summon["grade"];
+			return o;
+		}
+
 		// type 1 the list, 2 a refresh (5 crystals, all slots on sale again), 3 buy a slot with crystals (1334 bought, 1333 too few).
 		JObject TreasureShop(Req r)
 		{

@@ -23,17 +23,32 @@ namespace GameServer
 			On(FriendVisitItem, 92);
 			On(r => new JObject { ["friends_info"] = new JArray(Friends().Select(FriendRow)) }, 116, 117);
 			On(r => null, 64);
-			On(r => Ids("mentor").Count > 0 ? new JObject { ["result"] = 1 } : Done(() => Ids("mentor").Add(r.S("mentor_nickname"))), 147);
+			On(MentorRegister, 147);
 			On(r => Done(() => { Move("applicants", "mentees", r.S("mentee_seq")); }), 148);
 			On(r => Done(() => { Move("applicants", null, r.S("mentee_seq")); }), 149);
 			On(r => Done(() => { Move("mentees", null, r.S("mentee_seq")); }), 153);
-			On(r => r.I("mentee_type") == 0
+			// mentee_type asked: 1 mentees, 0 applicants; answered: 0 mentees, 1 applicants (MenteeInfo.MenteeType).
+			On(r => r.I("mentee_type") == 1
 				? new JObject { ["mentee_type"] = "0", ["mentee_list"] = new JArray(Ids("mentees").Select(t => new JObject { ["user_seq"] = t })) }
 				: new JObject { ["mentee_type"] = "1", ["applicant_list"] = new JArray(Ids("applicants").Select(t => new JObject { ["user_seq"] = t })) }, 150);
-			On(r => new JObject { ["mentee_type"] = r.S("mentee_type"), ["mentee_info"] = new JArray(r.Seq("mentee").Select(User).Where(u => u != null).Select(u =>
+			On(r => new JObject { ["mentee_type"] = r.I("mentee_type") == 1 ? "0" : "1", ["mentee_info"] = new JArray(r.Seq("mentee").Select(User).Where(u => u != null).Select(u =>
 				new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"].ToString(), ["last_login_date"] = u["last_login_date"],
 					["hero_index"] = u["hero_index"].ToString(), ["recv_cool_time"] = u["heart_recv_time"] })) }, 151);
 			On(Board, 234);
+		}
+
+		// 1444 oneself, 718 no such player, 720 a mentor already.
+		JObject MentorRegister(Req r)
+		{
+			string name = r.S("mentor_nickname");
+			if (name == (string)Acc["nickname"])
+				return new JObject { ["result"] = 1444 };
+			if (!Users().Any(u => (string)u["nickname"] == name))
+				return new JObject { ["result"] = 718 };
+			if (Ids("mentor").Count > 0)
+				return new JObject { ["result"] = 720 };
+			Ids("mentor").Add(name);
+			return null;
 		}
 
 		JObject Done(Action a)

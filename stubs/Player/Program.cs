@@ -288,6 +288,13 @@ namespace Player
 			msg.AddComponent<Camera>();
 			Child(msg, "SP_BattleMapNameBG").AddComponent<UISprite>();
 			Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
+			// Each area's trigger, where the base lays the areas out when a map has none (x = area * 80).
+			for (int area = 1; area <= Mathf.Max(1, Singleton<SpawnManager>.instance.GetMaxArea()); area++)
+			{
+				AreaTrigger at = Tagged("AreaTrigger" + area, "AreaTrigger").AddComponent<AreaTrigger>();
+				at.AreaIndex = area;
+				at.transform.position = new Vector3(area * 80f, 0f, 0f);
+			}
 			GameObject go = new GameObject("GameController");
 			foreach (System.Type t in Controllers(SceneController.Mode)) go.AddComponent(t);
 		}

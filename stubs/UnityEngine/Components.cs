@@ -141,7 +141,7 @@ namespace UnityEngine
 	{
 		internal Material m_Material;
 		public bool enabled { get; set; } = true;
-		public Material material { get => m_Material ??= new Material((Shader)null); set => m_Material = value; }
+		public Material material { get => m_Material ??= new Material(Shader.Find("Diffuse")); set => m_Material = value; }
 		public Material[] sharedMaterials => new[] { material };
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
