@@ -24,7 +24,7 @@ public class AIController : MonoBehaviour
 		BattleExit
 	}
 
-	public State state = State.None;
+	public State state = State.Wait;		// a spawned unit stands idle until its mode moves it
 	public State nextState = State.None;
 	public bool bActiveState = true;
 	public float fOldRadius = 0.5f;

@@ -1,21 +1,14 @@
 using System.Globalization;
 
-// 큰 double(피해량, 체력 등)을 문자열로 바꿔 인스턴스마다 무작위 키로 글자마다 XOR 해 둔다.
-public class CryptoBigDoubleWithString
+// 큰 double(피해량, 체력 등)을 CryptoFloatWithString 과 같이 문자열로 숨겨 둔다.
+public class CryptoBigDoubleWithString : CryptoFloatWithString
 {
-	private static System.Random s_Random = new System.Random();
-
-	private string m_strName;
-	private char m_Key;
-	private char[] m_Encrypted;
-
-	public CryptoBigDoubleWithString(string InName)
+	public CryptoBigDoubleWithString(string InName) : base(InName)
 	{
-		m_strName = InName;
 		value = 0.0;
 	}
 
-	public double value
+	public new double value
 	{
 		get
 		{
@@ -28,23 +21,7 @@ public class CryptoBigDoubleWithString
 		}
 		set
 		{
-			m_Key = (char)s_Random.Next(1, 0xFFFF);
-			string str = value.ToString("R", CultureInfo.InvariantCulture);
-			m_Encrypted = new char[str.Length];
-			for (int i = 0; i < str.Length; ++i)
-			{
-				m_Encrypted[i] = (char)(str[i] ^ m_Key);
-			}
+			Encode(value.ToString("R", CultureInfo.InvariantCulture));
 		}
-	}
-
-	private string Decode()
-	{
-		char[] chars = new char[m_Encrypted.Length];
-		for (int i = 0; i < chars.Length; ++i)
-		{
-			chars[i] = (char)(m_Encrypted[i] ^ m_Key);
-		}
-		return new string(chars);
 	}
 }

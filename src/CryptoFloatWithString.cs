@@ -5,7 +5,7 @@ public class CryptoFloatWithString
 {
 	private static System.Random s_Random = new System.Random();
 
-	private string m_strName;
+	protected string m_strName;
 	private char m_Key;
 	private char[] m_Encrypted;
 
@@ -28,17 +28,21 @@ public class CryptoFloatWithString
 		}
 		set
 		{
-			m_Key = (char)s_Random.Next(1, 0xFFFF);
-			string str = value.ToString("R", CultureInfo.InvariantCulture);
-			m_Encrypted = new char[str.Length];
-			for (int i = 0; i < str.Length; ++i)
-			{
-				m_Encrypted[i] = (char)(str[i] ^ m_Key);
-			}
+			Encode(value.ToString("R", CultureInfo.InvariantCulture));
 		}
 	}
 
-	private string Decode()
+	protected void Encode(string str)
+	{
+		m_Key = (char)s_Random.Next(1, 0xFFFF);
+		m_Encrypted = new char[str.Length];
+		for (int i = 0; i < str.Length; ++i)
+		{
+			m_Encrypted[i] = (char)(str[i] ^ m_Key);
+		}
+	}
+
+	protected string Decode()
 	{
 		char[] chars = new char[m_Encrypted.Length];
 		for (int i = 0; i < chars.Length; ++i)

@@ -683,6 +683,11 @@ public class GameController : MonoBehaviour
 		for (int i = 0; i < Enemies.Count; ++i)
 		{
 			Unit ut = Enemies[i];
+			//// 도착한 지역의 첫 웨이브 등장
+			if (ut.AreaIndex == CurrentArea && !ut.bIsDied && !ut.bIsSpawned && ut.Wave == 0 && ut.ShouldSpawnTime <= 0f)
+			{
+				ut.Spawn(true);
+			}
 			if (ut.AreaIndex == CurrentArea && !ut.bIsDied && ut.bIsSpawned)
 			{
 				AddUnitCurrentArea(ut);
@@ -769,16 +774,37 @@ public class GameController : MonoBehaviour
 		yield break;
 	}
 
-	//// 지역 클리어면 다음 지역으로, 맵 클리어면 종료 요청
+	//// 지역 클리어면 남은 웨이브나 다음 지역으로, 맵 클리어면 종료 요청
 	protected virtual IEnumerator BattleEnd()
 	{
 		if (LastBattleMsg != EBattleMsgState.WinMap)
 		{
 			yield return new WaitForSeconds(1f);
-			battleState = BattleState.BattleMoving;
+			battleState = SpawnNextWave() ? BattleState.BattleBegin : BattleState.BattleMoving;
 			yield break;
 		}
 		yield return StartCoroutine(WaitMessageAndRequestEnd());
+	}
+
+	//// 현재 지역의 다음 웨이브 등장 (없으면 false)
+	protected bool SpawnNextWave()
+	{
+		bool bSpawned = false;
+		while (!bSpawned && CurrentWave < MaxWave)
+		{
+			++CurrentWave;
+			for (int i = 0; i < Enemies.Count; ++i)
+			{
+				Unit ut = Enemies[i];
+				if (ut.AreaIndex == CurrentArea && ut.Wave == CurrentWave && !ut.bIsDied && !ut.bIsSpawned)
+				{
+					ut.Spawn(true);
+					AddUnitCurrentArea(ut);
+					bSpawned = true;
+				}
+			}
+		}
+		return bSpawned;
 	}
 
 	protected virtual IEnumerator BattleExit()

@@ -368,7 +368,8 @@ public class HeroBookUI : MainUIParent
         sb.Length = 0;
 
         List<Transform> childList = ImmortalBookTableFixed.GetChildList();
-        OnClick_HeroItem(childList[0].gameObject);
+        if (childList.Count > 0)
+            OnClick_HeroItem(childList[0].gameObject);
     }
 
     public void OnClick_Hero()
@@ -400,7 +401,8 @@ public class HeroBookUI : MainUIParent
         sb.Length = 0;
 
         List<Transform> childList = HeroSetList[0].HeroSetTable.GetChildList();
-        OnClick_HeroItem(childList[0].gameObject);
+        if (childList.Count > 0)
+            OnClick_HeroItem(childList[0].gameObject);
     }
 
 

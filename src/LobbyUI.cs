@@ -9,6 +9,22 @@ public class LobbyUI : MainUIParent
 			gameObject.SetActive(true);
 		UpdateLobbyUI();
 		UpdateUIEventDungeon();
+		RequestEventDungeonState();
+	}
+
+	// 이벤트 던전이 열렸는지 1분마다 서버에 묻는다.
+	void RequestEventDungeonState()
+	{
+		WebProtocol_EventDungeon ptc = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_EventDungeon)) as WebProtocol_EventDungeon;
+		if (ptc == null || ptc.bIsRequesting || (Singleton<AccountInfo>.instance.serverTime - Singleton<AccountInfo>.instance.RefreshEventDungeonCheckTime).TotalSeconds < 60)
+			return;
+		ptc.reqType = WebProtocol_EventDungeon.ReqType.LobbyInfo;
+		ptc.Request(AckEventDungeonState, AckEventDungeonState);
+	}
+
+	void AckEventDungeonState(int iErrorCode)
+	{
+		UpdateUIEventDungeon();
 	}
 
 	public void UpdateLobbyUI()

@@ -32,7 +32,7 @@ public class PlayerController : MonoBehaviour
     private Texture2D CursorHeal = null;           // 마우스 타입별 커서 이미지 힐
     private Texture2D CursorDefault = null;        // 마우스 타입별 커서 이미지 기본
 
-    [System.NonSerialized] public Unit Owner;
+    public Unit Owner;
 
     protected GameController GC;
     protected bool bTouchDrag;

@@ -29,6 +29,7 @@ public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox
 	public void MessageBox(HeroInfo[] InHeroes, ResultDelegate result, eImmortalSelectType InType)
 	{
 		OpenWindow(result);
+		UIButton.DisableAll = false;	// the choice is this popup's (the screen that opened it locked the rest while it asked the server)
 		Heroes = InHeroes;
 		selectedHeroInfo = InHeroes.Length > 0 ? InHeroes[0] : null;
 		LbTitle.text = Localization.Get(InType == eImmortalSelectType.ImmortalTranscend ? "UITopInfoHeroTranscendImmortal" : "ImmortalChange");

@@ -117,8 +117,9 @@ public class ResouceManager : Singleton<ResouceManager>
 	public int GetChapterCount() { return Table<ResChapter>("ResChapter").Count; }
 	public ResInfinite GetResInfinite(int stage) { return Table<ResInfinite>("ResInfinite").Find(r => r.Index == stage); }
 	public ResMessage GetResMessage(int category, int type) { return Table<ResMessage>("ResMessage").Find(r => r.Category == category && r.Type == type); }
-	public ResCostumeInfo GetCostumeInfo(int charID) { return Table<ResCostumeInfo>("ResCostumeInfo").Find(r => r.CharID == charID); }
-	public bool HasCostumeItem(int charID) { return GetCostumeInfo(charID) != null; }
+	public ResCostumeInfo GetCostumeInfo(int costumeID) { return Table<ResCostumeInfo>("ResCostumeInfo").Find(r => r.CostumeID == costumeID); }
+	public List<ResCostumeInfo> GetCostumeInfoList(int charID = 0) { return Table<ResCostumeInfo>("ResCostumeInfo").FindAll(r => charID == 0 || r.CharID == charID); }
+	public bool HasCostumeItem(int charID) { return GetCostumeInfoList(charID).Count > 0; }
 	public bool IsCostumeItem(int resID) { ResCreature res = GetRes(resID); return res != null && res.CharType == ResCreature.eCharacterType.Costume; }
 	public ResShop GetResShopCostume(int productID) { return GetResShop(productID); }
 	public int GetShopCategoryCostumeItem() { return (int)At(Rule("ShopCategoryCostume"), 0); }

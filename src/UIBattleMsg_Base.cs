@@ -8,7 +8,8 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 		Unit,
 		Arena,
 		DroiyanAttack,
-		Mode
+		Mode,
+		Antique
 	}
 
 	const float MsgDuration = 2f;
@@ -22,6 +23,7 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 	UIBattleMsg_UnitResult UnitResult;
 	UIBattleMsg_UnitResult_Arena ArenaResult;
 	UIBattleMsg_UnitResult_DroiyanAttack DroiyanResult;
+	UIBattleMsg_UnitResult_Antique AntiqueResult;
 
 	float MsgEndTime;
 	bool bWin = true;
@@ -187,6 +189,17 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 		return this;
 	}
 
+	//// 유물 탐사 : 고른 영웅 하나의 결과
+	public IUIBattleResult InitAntiqueMode(HeroInfo hero)
+	{
+		ResultType = EResultType.Antique;
+		AntiqueResult = LoadUnitResult<UIBattleMsg_UnitResult_Antique>("Prefabs/UI/PnBattleResulUnit_Antique");
+		AntiqueResult.InitUI();
+		AntiqueResult.gameObject.SetActive(false);
+		AntiqueResult.SetHero(hero);
+		return this;
+	}
+
 	public IUIBattleResult InitDominionMode()
 	{
 		return LoadModeResult<UIBattleMsg_DominionMode>("Prefabs/UI/PnBattleResultDominion");
@@ -220,6 +233,7 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 		switch (ResultType)
 		{
 		case EResultType.Mode:
+			((Component)ModeResult).gameObject.SetActive(true);
 			ModeResult.BattleEnd(bWin, GoldGain);
 			return;
 		case EResultType.Arena:
@@ -239,6 +253,11 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 				DroiyanResult.SetHero(i, GC.MyUnits[i].heroInfo);
 				DroiyanResult.UpdateResult(i, KillCounts[i]);
 			}
+			break;
+		case EResultType.Antique:
+			AntiqueResult.gameObject.SetActive(true);
+			AntiqueResult.SetHero(AntiqueResult.MyUnitElement.heroInfo);
+			AntiqueResult.UpdateResult(bWin, true);
 			break;
 		default:
 			UnitResult.gameObject.SetActive(true);

@@ -75,8 +75,25 @@ public class UIDraggablePanelEx : UIScrollView
 		UIListItem item = Items[index];
 		item.nIndex = index;
 		item.Target.SetActive(index < ItemCount);
-		if (index < ItemCount && NotifyChangeIndex != null)
+		// A cell is filled once it is shown (a list filled while its window is closed is filled on opening).
+		if (index < ItemCount && NotifyChangeIndex != null && item.Target.activeInHierarchy)
 			NotifyChangeIndex(item, index);
+	}
+
+	private bool bShownUnfilled;
+
+	void OnEnable()
+	{
+		bShownUnfilled = true;
+	}
+
+	void LateUpdate()
+	{
+		if (bShownUnfilled)
+		{
+			bShownUnfilled = false;
+			RefreshAll();
+		}
 	}
 
 	public void RemoveItem(int index)

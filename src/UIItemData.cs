@@ -228,9 +228,9 @@ public class UIItemData : MonoBehaviour
                 TempOptionData      = InEquipInfo.GetValueText( OptionIndex );
                 stats.Add( new Status( Utility.Game.GetOptionName( InEquipInfo.OptionList[OptionIndex].Option_TypeForDisplay ), TempOptionData, InEquipInfo.GetOptionGauge(OptionIndex) ) );
             }
-
-            RefreshItemData();
         }
+
+        RefreshItemData();
     }
 
     // for sorting

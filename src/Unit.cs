@@ -295,6 +295,17 @@ public class Unit : MonoBehaviour
 		StartSkills();
 		PlayAnimation("Idle", 1f, 0.3f, true);
 		Singleton<UnitInfoHUDManager>.instance.Active(this);
+		//// 보스가 나오면 플레이어 화면에 체력 바
+		ResCreature.eCharacterType eChar = Res_Creature.CharType;
+		if (GC != null && TeamIndex != 0 && (eChar == ResCreature.eCharacterType.Boss || eChar == ResCreature.eCharacterType.StageBoss
+			|| eChar == ResCreature.eCharacterType.TDBoss || eChar == ResCreature.eCharacterType.TDBoss_Tower))
+		{
+			PlayerController pc = GC.GetComponent<PlayerController>();
+			if (pc != null)
+			{
+				pc.AddBoss(this);
+			}
+		}
 	}
 
 	public virtual int GetTeamIndex()

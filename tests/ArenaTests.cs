@@ -1,23 +1,98 @@
-using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class ArenaTests
 {
-	[Fact]
-	public void Scratch()
+	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/";
+	const string Champ = "UICamera/ModeChampLeagueUI/Anchor_Center/PN_RankSet/";
+	const string FriendRow = "UICamera/FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngBody/PN_FriendList/ItemPrefab(Clone)";
+
+	// Seven heroes in the arena party (deck 4): the five of the seed and two more of their kinds.
+	static void SeedArena(JObject s)
 	{
-		Session.ToLobby();
-		var w = new StringWriter();
-		foreach (string c in File.ReadAllLines("/tmp/modes1-cmds.txt"))
+		JArray heroes = (JArray)s["heroes"];
+		string[] party = { "1", "2", "3", "4", "5", "7", "8" };
+		for (int i = 5; i < 7; i++)
 		{
-			if (c.StartsWith("#")) continue;
-			w.WriteLine("> " + c);
-			if (c == "state") { var gc = UnityEngine.Object.FindObjectOfType<GameController>(); w.WriteLine(gc == null ? "no gc" : gc.GetType().Name + " " + gc.battleState + " area " + gc.CurrentArea + "/" + gc.MaxArea + " my " + string.Join(",", gc.MyUnits.Select(u => u.name + ":" + u.bIsDied)) + " en " + string.Join(",", gc.Enemies.Select(u => u.name + ":" + u.bIsDied + ":" + u.bIsSpawned)) + " cur " + gc.CurrentAreaUnits.Count); continue; }
-			w.WriteLine(Session.Do(c));
+			JObject h = (JObject)heroes[i - 4].DeepClone();
+			h["hero_seq"] = party[i];
+			heroes.Add(h);
 		}
-		w.WriteLine("ts " + UnityEngine.Time.timeScale + " level " + UnityEngine.Application.loadedLevelName + " stack " + string.Join(",", ScreenChanger.StackFunc.Select(x => x.state)));
-		w.WriteLine(Session.Server.State["records"]?.ToString());
-		File.WriteAllText("/tmp/modes1-scratch.txt", w.ToString());
+		for (int i = 0; i < 7; i++)
+			((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = party[i], ["party"] = 4, ["slot"] = i });
+	}
+
+	// The battle is fought to its end (the result's OK button shows, at most two minutes), then OK goes back to the lobby.
+	static string FightToTheEnd()
+	{
+		for (int i = 0; i < 24 && GameObject.Find(Result + "BtnOK") == null; i++)
+			Session.Do("wait 5");
+		string title = Session.Label(Result + (SceneController.Mode == SceneController.EBattleMode.HeroVS ? "PnBattleResulUnit(Clone)" : "PnBattleResulUnit_Arena(Clone)") + "/LeftTitle/Label_PartyTitle");
+		Session.Do("click " + Result + "BtnOK", "wait 5");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		return title;
+	}
+
+	[Fact]
+	public void HeroBattleIsFoughtAndCountsTicketWinsAndPoints()
+	{
+		Session.ToLobby(s => { });
+		Session.Do("click MainLobbyController OnClickStartVS", "wait 2", "click MainLobbyController OnClickModeHeroUI", "wait 2",
+			"click UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton",
+			"click PopupMessageBox OnClick_Confirm", "wait 3");
+		Assert.Equal("Battle_HeroVS", Application.loadedLevelName);
+		Assert.NotNull(FightToTheEnd());
+
+		JToken hb = Session.Server.State["records"]["hero_battle"];
+		Assert.Equal(1, (int)hb["count"]);
+		Assert.Equal(9, (int)hb["stamina"]);
+		Assert.Equal(1000 + 10 * (int)hb["win"], (int)hb["point"]);
+		// Back on the hero mode screen: one ticket fewer.
+		Assert.Equal("09/10", Session.Label("UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/LBHeroModeInfoSet/LbCount"));
+	}
+
+	[Fact]
+	public void ArenaFightAgainstAChosenOpponentUsesATicketAndIsRecorded()
+	{
+		Session.ToLobby(SeedArena);
+		Session.Do("click MainLobbyController OnClickStartVS", "wait 2", "click MainLobbyController OnClickArenaUI", "wait 2");
+		Assert.Equal(string.Format(Localization.Get("RemainedCount"), 5, 10), Session.Label(Champ + "MyInfoGruop/LB_BattleCount"));
+		// A look at the opponent's heroes first (ArenaGetUserInfo).
+		Session.Do("click " + Champ + "PN_FighterList/FighterGrid/ItemPrefab(Clone)#0 OnClickVisit", "wait 1");
+		Assert.Equal("3", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList/Label_HeroCount"));
+		Session.Do("click PopupUI_FriendHeroView OnCloseButton");
+		Session.Do("click " + Champ + "PN_FighterList/FighterGrid/ItemPrefab(Clone)#0 OnClickBattle", "wait 1", "click ArenaPartyFormation EnterArenaMap", "wait 3");
+		Assert.Equal("Battle_Arena", Application.loadedLevelName);
+		Assert.Equal("LV12 Rival", Session.Label("UICamera/Anchor_Top/Panel/EnemyInfo/LbName"));
+		FightToTheEnd();
+
+		JToken arena = Session.Server.State["records"]["arena"];
+		Assert.Equal(4, (int)arena["count"]);
+		int result = (int)arena["results"]["20001"]["match_result"];
+		Assert.Equal(result == 2 ? 1010 : 1000, (int)arena["point"]);
+		// The lobby opens the champions league again, with the ticket gone.
+		Assert.Equal(string.Format(Localization.Get("RemainedCount"), 4, 10), Session.Label(Champ + "MyInfoGruop/LB_BattleCount"));
+	}
+
+	[Fact]
+	public void FriendBattleNeedsAFullArenaPartyAndEarnsAGameKey()
+	{
+		Session.ToLobby(s => { });
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + FriendRow + " OnClickFriendBattleReady", "wait 1",
+			"click PopupMessageBox_FriendBattle OnClickStart", "wait 2");
+		Assert.Equal(Localization.Get("FriendVSHasNotParty"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+
+		Session.ToLobby(SeedArena);
+		long keys = (long)Session.Server.State["account"]["game_key"];
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + FriendRow + " OnClickFriendBattleReady", "wait 1",
+			"click PopupMessageBox_FriendBattle OnClickStart", "wait 3");
+		Assert.Equal(SceneController.EBattleMode.Friend7vs7, SceneController.Mode);
+		Assert.Equal("LV8 Buddy", Session.Label("UICamera/Anchor_Top/Panel/EnemyInfo/LbName"));
+		FightToTheEnd();
+		Assert.Equal(1, (int)Session.Server.State["account"]["friend_battle_get_key_count"]);
+		Assert.Equal(keys + 1, (long)Session.Server.State["account"]["game_key"]);
 	}
 }

@@ -1,27 +1,56 @@
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class BattleTests
 {
+	const string ResultTitle = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle";
+
+	// The story map is fought by the AI alone; the result is reported and shown; OK goes back to the lobby.
 	[Fact]
-	public void Scratch()
+	public void StoryBattleFromTheLobbyIsFoughtReportedAndLeadsBackToTheLobby()
 	{
 		Session.Boot();
-		JObject acc = (JObject)Session.Server.State["account"];
-		acc["tutorial_step"] = "0";
-		acc["level"] = 1;
-		foreach (var h in Session.Server.State["heroes"].Where(h => (string)h["hero_seq"] != "2" && (string)h["hero_seq"] != "4").ToList()) h.Remove();
-		foreach (var d in Session.Server.State["deck"].Where(h => (string)h["hero_seq"] != "2" && (string)h["hero_seq"] != "4").ToList()) d.Remove();
-		var w = new StringWriter();
-		foreach (string c in File.ReadAllLines("/tmp/battle-cmds.txt"))
-		{
-			w.WriteLine("> " + c);
-			w.WriteLine(Session.Do(c));
-		}
-		w.WriteLine("ts " + UnityEngine.Time.timeScale + " level " + UnityEngine.Application.loadedLevelName + " stack " + string.Join(",", ScreenChanger.StackFunc.Select(x => x.state)));
-		w.WriteLine(Session.Server.State["account"].ToString());
-		File.WriteAllText("/tmp/battle-scratch.txt", w.ToString());
+		Session.ToLobby();
+		long gold = (long)Session.Server.State["account"]["gold"];
+		int items = ((JArray)Session.Server.State["items"]).Count;
+		Session.Do("click MainLobbyController OnClickStartBattle", "wait 2",
+			"click UICamera/NormalModeUI/Anchor_Center/PnActList/UINormalMapInfo01/Map01 OnClickButtonInMap", "wait 1");
+		Assert.Equal("Forest 1", Session.Label("PopupUI_SelectPartyAndFriend/Anchor_Center/Panel_Root/Panel_Right/Label_MapName"));
+
+		Session.Do("click PopupUI_SelectPartyAndFriend OnClick_Enter", "wait 90");
+		Assert.Equal("Battle_Story", Application.loadedLevelName);
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(ResultTitle));
+		Assert.Equal(gold + 80, (long)Session.Server.State["account"]["gold"]);
+		Assert.Equal(items + 1, ((JArray)Session.Server.State["items"]).Count);
+
+		Session.Do("click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Assert.Equal("Forest 1", Session.Label("PopupUI_SelectPartyAndFriend/Anchor_Center/Panel_Root/Panel_Right/Label_MapName"));
+	}
+
+	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on.
+	[Fact]
+	public void NewAccountFightsTheTutorialBattleAndReachesTheLobby()
+	{
+		Session.Boot();
+		JObject state = Session.Server.State;
+		state["account"]["tutorial_step"] = "0";
+		state["account"]["level"] = 1;
+		foreach (JToken h in state["heroes"].Where(h => (string)h["hero_seq"] != "2" && (string)h["hero_seq"] != "4").ToList())
+			h.Remove();
+		foreach (JToken d in state["deck"].Where(d => (string)d["hero_seq"] != "2" && (string)d["hero_seq"] != "4").ToList())
+			d.Remove();
+		Session.Do("click Language01", "click PopupUI_LanguageSet CloseWindow", "wait 3",
+			"type PopupMessageBox_NickName/Anchor_Center/Panel/Input Hero", "click PopupMessageBox_NickName OnClick_Confirm", "wait 3",
+			"click PopupMessageBox_MentorRegister OnClick_Close", "wait 3", "click Button_Cancel", "wait 40");
+		Assert.Equal("Battle_Tutorial", Application.loadedLevelName);
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(ResultTitle));
+		Assert.Equal(PopupUI_Tutorial.eTutorialStep.JoinParty.ToString("d"), (string)state["account"]["tutorial_step"]);
+
+		Session.Do("click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Session.Boot();		// the next test's lobby is not this tutorial account's
 	}
 }

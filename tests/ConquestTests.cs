@@ -1,22 +1,76 @@
-using System.IO;
-using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class ConquestTests
 {
+	const string Droiyan = "UICamera/ModeDroiyanAttackUI/", DroiyanDeck = "UICamera/ModeDroiyanAttackDeckUI/Anchor_Center/ModeHeroRootPanel/";
+
+	// Droiyan attack: a difficulty, the first step's enemy, five heroes in the deck; the battle is fought to the end,
+	// reported (the next step opens on the server) and shown; OK goes back to the lobby.
 	[Fact]
-	public void Scratch()
+	public void DroiyanAttackStepIsFoughtReportedAndOpensTheNextStep()
 	{
-		Session.ToLobby(s => s["account"]["level"] = 60);
-		var w = new StringWriter();
-		foreach (string c in File.ReadAllLines("/tmp/modes4-cmds.txt"))
-		{
-			if (c.StartsWith("#")) continue;
-			w.WriteLine("> " + c);
-			w.WriteLine(Session.Do(c));
-		}
-		w.WriteLine("ts " + UnityEngine.Time.timeScale + " level " + UnityEngine.Application.loadedLevelName + " stack " + string.Join(",", ScreenChanger.StackFunc.Select(x => x.state)));
-		w.WriteLine(Session.Server.State["records"]?.ToString());
-		File.WriteAllText("/tmp/modes4-scratch.txt", w.ToString());
+		Session.ToLobby();
+		Session.Do("click MainLobbyController OnClickDroiyanAttack", "wait 2", "click " + Droiyan + " OnClickDifficulty", "wait 1",
+			"click PopupUI_DifficultySelect OnClickConfirm", "wait 2",
+			"click " + Droiyan + "Anchor_Center/PN_BattleMapList/PN_ClipFrame/PN_ScrollView/Grid/EnterMapButtonGroup/BT_Step1 OnClickEnterMapInfo", "wait 1");
+		Assert.Equal("Bot3", Session.Label(Droiyan + "Anchor_Center/PN_EnemyView/Foreground/LB_EnemyName"));
+		Session.Do("click " + Droiyan + " OnClickEnterDeckUI", "wait 2");
+		for (int i = 0; i < 5; i++)
+			Session.Do("click " + DroiyanDeck + "RootDeckMng/Panel_HeroTable/HeroTable/HeroItemButton(Clone)#" + i,
+				"click " + DroiyanDeck + "PN_ModeHeroPartyFormation/Formation/Panel/ArenaParty0" + i);
+		Session.Do("click UICamera/ModeDroiyanAttackDeckUI OnClickEnterGame", "wait 60");
+		Assert.Equal("Battle_DroiyanAttack", Application.loadedLevelName);
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label("UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit_DroiyanAttack(Clone)/LeftTitle/Label_PartyTitle"));
+		Assert.Equal(2, (int)Session.Server.State["records"]["droiyan"]["cur_step"]);
+
+		Session.Do("click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK", "wait 5");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+	}
+
+	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/";
+
+	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin), then raids a land from the dominion screen with the party;
+	// the boss fight runs until the party falls, the result shows the boss's lost HP, and leaving it reports the damage and points.
+	[Fact]
+	public void DominionRaidIsFoughtAndItsDamageReported()
+	{
+		Session.ToLobby();
+		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI OnClickJoinDominionMode", "wait 1",
+			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land1 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
+			"click PopupMessageBox OnClick_Confirm", "wait 2");
+		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(1, false), "Stand-ins"),
+			Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal(1, (int)Session.Server.State["guild"]["no_territory"]);
+
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect OnClose", "wait 1",
+			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap01 OnClickJoinLand", "wait 3",
+			"click UICamera/ModeHeroUI OnClickGuildTowerStart", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
+		Assert.Equal("Battle_Dominion", Application.loadedLevelName);
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle"));
+
+		Session.Do("click " + Result + "PnBattleResultDominion(Clone)/Parent/BT_Exit OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		var raid = Session.Server.State["records"]["dominion"];
+		Assert.True((long)raid["score"] > 0);
+		Assert.True((long)raid["boss_hp"] < 100000);
+		Assert.Equal(1, (int)raid["join_count"]);
+	}
+
+	// Space crevice time attack: the party clears the heaven camp's stages one after another (each reported), the last one shows the result.
+	[Fact]
+	public void TimeAttackClearsEveryStageAndShowsTheResult()
+	{
+		Session.ToLobby();
+		Session.Do("click MainLobbyController OnClickSCMode", "wait 2", "click UICamera/ModeSpaceCreviceUI OnClickHeavenTimeAttack", "wait 1",
+			"click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 300", "wait 300", "wait 300");
+		Assert.Equal("Battle_TimeAttack", Application.loadedLevelName);
+		Assert.Equal(string.Format(Localization.Get("SCModeResultEnd"), ResouceManager.instance.GetTimeAttackMaxLayer()),
+			Session.Label(Result + "PnBattleResultSCMode(Clone)/Parent/PN_ItemListBG/LB_Result"));
+		Assert.Equal(ResouceManager.instance.GetTimeAttackMaxLayer() + 1, (int)Session.Server.State["records"]["time_attack"]["best_stage"]);
+		Assert.Equal(1, (int)Session.Server.State["account"]["daily_timeattack_cnt"]);
+
+		Session.Do("click " + Result + "PnBattleResultSCMode(Clone)/Parent OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
 	}
 }

@@ -1,37 +1,123 @@
-using System.IO;
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class GuildTests
 {
-	[Fact]
-	public void Scratch()
+	const string Info = "PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/";
+	const string Members = Info + "PN_GuildUserList/GuildUserListGrid/";
+	const string Grade = "PopupUI_GuildInfo/Anchor_Center/Popup_VisitUser/GuildButtonSet/";
+	const string Ok = "click PopupMessageBox/Anchor_Center/Panel/Button_Confirm";
+	const string Message = "PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc";
+
+	// Signed in on a day without the dominion war (leaving and kicking are refused on its day), the guild screen open.
+	static void ToGuild(Action<Newtonsoft.Json.Linq.JObject> seed = null)
 	{
+		Session.ToLobby(s => { s["dominion_week"] = ((int)(DateTime.Now.DayOfWeek + 1) % 7).ToString(); seed?.Invoke(s); });
+		Session.Do("click MainLobbyController OnClickGuildUI", "wait 2");
+	}
+
+	// The path of the list row (NAME#N) whose label reads text.
+	static string Row(string grid, string label, string text)
+	{
+		Transform row = GameObject.Find(grid.TrimEnd('/')).transform.Cast<Transform>().First(t => t.gameObject.activeSelf && t.FindChild(label).GetComponent<UILabel>().text == text);
+		return grid + row.name + "#" + row.parent.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name == row.name).ToList().IndexOf(row);
+	}
+
+	// The labels of a list's shown rows.
+	static string[] Shown(string grid, string label) =>
+		GameObject.Find(grid.TrimEnd('/')).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.FindChild(label).GetComponent<UILabel>().text).ToArray();
+
+	static string Grades() => string.Join(",", Session.Server.State["guild"]["members"].Select(m => (string)m["nickname"] + ":" + m["membergrade"]));
+
+	[Fact]
+	public void MasterGivesHeartsPromotesAndKicksAMemberSetsTheNoticeAndOpensThePresent()
+	{
+		ToGuild();
+		Assert.Equal("Stand-ins", Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildName"));
+		Session.Do("click " + Info + "GuildInfo/GuildSendHeart/BT_SendHeart2 OnClickSendHeart2", "wait 1");
+		Assert.Equal("110", Session.Label(Info + "GuildInfo/GuildHeart/LB_GuildHeartCount"));
+		Assert.Equal(40, (int)Session.Server.State["account"]["heart"]);
+
+		Session.Do("click " + Row(Members, "LB_UserName", "Rival"), "click " + Grade + "BtChangeGrade02", "wait 0.5", Ok, "wait 1");
+		Assert.StartsWith(Localization.Get("GuildSetGradeMessage").Split('{')[0], Session.Label(Message));
+		Session.Do(Ok, "click " + Row(Members, "LB_UserName", "Rival"), "click " + Grade + "BtChangeGrade03 OnClickBanGuild", "wait 0.5", Ok, "wait 1", Ok);
+		Assert.Equal("Guest:0", Grades());
+		Assert.Equal(new[] { "Hero" }, Shown(Members, "LB_UserName"));
+
+		GameObject.Find("GuildUI/GuildAnchor_Center/GuildTabSet").GetComponent<UIButton_Tab>().ForceClickTab(4);
+		Session.Do("type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
+		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
+
+		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
+		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+		Assert.Equal(100, (int)Session.Server.State["guild"]["guildheart"]);
+		Assert.Equal("101000", Singleton<AccountInfo>.instance.Account.Gold);
+		Session.Do("click PopupMessageBox_TakeItem OnClose", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
+		Assert.Equal(Localization.Get("ErrorGuildPresentCool"), Session.Label(Message));
+		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+	}
+
+	[Fact]
+	public void MemberLeavesFindsCreatesAndJoinsGuilds()
+	{
+		// Only a member seen this week can take the master's place.
+		ToGuild(s => s["guild"]["members"][1]["lastjoin"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+		Session.Do("click " + Info + "BT_GuildOut OnClickGuildOut", "wait 0.5");
+		Assert.Equal(Localization.Get("ErrorGuildMasterOut"), Session.Label(Message));
+		Session.Do(Ok, "click " + Row(Members, "LB_UserName", "Rival"), "click " + Grade + "BtChangeGrade01 OnChangeGrade_Master", "wait 0.5", Ok, "wait 1", Ok);
+		Assert.Equal("Guest:2,Rival:0", Grades());
+		Session.Do("click " + Info + "BT_GuildOut OnClickGuildOut", "wait 0.5", Ok, "wait 2");
+		Assert.Equal("", (string)Session.Server.State["account"]["guild_seq"]);
+
+		const string Found = "GuildUI/GuildAnchor_Center/PN_GuildFind/PN_GuildFindList/GuildFindGrid/";
+		Session.Do("click GuildUI OnClickOpenFindGuild", "type GuildUI/GuildAnchor_Center/PN_GuildFind/Input_FindGuildName gate", "click GuildUI OnClickFindGuild", "wait 1");
+		Assert.Equal(new[] { "Open Gate" }, Shown(Found, "LB_GuildName"));
+
+		Session.Do("click GuildUI OnClickOpenMakeGuild", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildName Open Gate", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
+		Assert.Equal(Localization.Get("ErrorGuildSameName"), Session.Label(Message));
+		Session.Do(Ok, "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildName Heroes", "click PopupUI_MakeGuild OnClickConfirm", "wait 2");
+		Assert.Equal("Heroes", Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildName"));
+		Assert.Equal(50000, (int)Session.Server.State["account"]["gold"]);
+		Assert.Equal("Hero:0", Grades());
+
+		Session.Do("click " + Info + "BT_GuildOut OnClickGuildOut", "wait 0.5", Ok, "wait 2");
+		const string Rec = "GuildUI/GuildAnchor_Center/PN_RecGuildList/PN_RecGuildList/RecGuildGrid/";
+		Session.Do("click " + Row(Rec, "LB_GuildName", "Open Gate") + "/BT_VisitGuild OnClickVisitButton", "wait 1");
+		Assert.Equal("Open Gate", Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildName"));
+		Session.Do("click " + Info + "GuildInfo/BT_SendJoinGuild OnClickSendJoin", "wait 1", Ok, "wait 2");
+		Assert.Equal("502", (string)Session.Server.State["account"]["guild_seq"]);
+		Assert.Equal(string.Format(Localization.Get("GuildInfoCount"), 2, 20), Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildUserCount"));
+	}
+
+	[Fact]
+	public void StoryQuestRewardGoesToTheMailboxAndTheLevelRewardIsTaken()
+	{
+		const string Quests = "UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)";
+		Session.ToLobby(s => { s["story_quests"][0]["qualification"] = 1; s["story_quests"][0]["complate"] = 1; });
+		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
+		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
+		Assert.Equal("StoryQuest1_1(1/1)", Session.Label(Quests + "/LB_QuestDes"));
+		Session.Do("click " + Quests + "/BT_MessageTake OnClickTake", "wait 1");
+		Assert.Equal(Localization.Get("QuestNotice01"), Session.Label(Message));
+		Assert.Equal(1, (int)Session.Server.State["story_quests"][0]["reward"]);
+		Assert.Equal(mail + 1, ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count);
+		Assert.NotNull(GameObject.Find(Quests + "/SP_Complete"));
+
+		Session.Do(Ok, "click MainLobbyController ForceReturnLobby", "wait 1", "click MainLobbyController OnClickRewardInfo", "wait 1",
+			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");
+		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+	}
+
+	[Fact]
+	public void HallOfFameListsTheChampionsLeagueRanking()
+	{
+		const string Set = "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/";
 		Session.ToLobby();
-		var sb = new System.Text.StringBuilder();
-		Time.timeScale = 1;
-		const string G = "PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo";
-		const string V = "PopupUI_GuildInfo/Anchor_Center/Popup_VisitUser/GuildButtonSet/";
-		const string OK = "click PopupMessageBox/Anchor_Center/Panel/Button_Confirm";
-		void D(params string[] c) { foreach (var x in c) sb.AppendLine("> " + x + " : " + Session.Do(x)); }
-		void Rival() { Object.FindObjectsOfType<UIGuildUserInfo>().First(u => u.gUserInfo.fInfo.NickName == "Rival").SendMessage("OnClick"); Session.Do("wait 0.1"); }
-		D("click MainLobbyController OnClickGuildUI", "wait 2", "click " + G + "/GuildInfo/GuildSendHeart/BT_SendHeart2 OnClickSendHeart2", "wait 1", "dump " + G + "/GuildInfo/GuildHeart");
-		sb.AppendLine("heart " + Session.Server.State["account"]["heart"] + " guild " + Session.Server.State["guild"]["guildheart"]);
-		Rival();
-		D("dump PopupUI_GuildInfo/Anchor_Center/Popup_VisitUser", "click " + V + "BtChangeGrade02", "wait 0.5", "dump PopupMessageBox", OK, "wait 1", "dump PopupMessageBox", OK);
-		sb.AppendLine(Session.Server.State["guild"]["members"].ToString(Newtonsoft.Json.Formatting.None));
-		Rival();
-		D("click " + V + "BtChangeGrade03 OnClickBanGuild", "wait 0.5", "dump PopupMessageBox/Anchor_Center/Panel/Foreground", OK, "wait 1", "dump PopupMessageBox/Anchor_Center/Panel/Foreground", OK);
-		sb.AppendLine(string.Join(",", Session.Server.State["guild"]["members"].Select(m => (string)m["nickname"] + ":" + m["membergrade"])));
-		D("dump " + G + "/PN_GuildUserList");
-		var tabs = GameObject.Find("GuildUI/GuildAnchor_Center/GuildTabSet").GetComponent<UIButton_Tab>();
-		tabs.ForceClickTab(4);
-		D("wait 0.5", "dump PopupUI_MakeGuild", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1", "dump PopupUI_MakeGuild");
-		sb.AppendLine("notice " + Session.Server.State["guild"]["guildmessage"]);
-		tabs.ForceClickTab(0);
-		D("wait 1", "dump " + G + "/GuildInfo/GuildNotice", "click " + G + "/BT_GuildOut", "wait 0.5", "dump PopupMessageBox/Anchor_Center/Panel/Foreground", OK, "wait 2", "dump GuildUI");
-		sb.AppendLine("guild_seq " + Session.Server.State["account"]["guild_seq"]);
-		File.WriteAllText("/tmp/guild/d1.txt", sb.ToString());
+		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2", "click " + Set + "PopupList_SelectLeagueRank OnChangeLeagueRankSelection", "wait 1");
+		Assert.Equal(new[] { "Stranger", "Rival", "Hero", "Buddy", "Pupil" }, Shown(Set + "PN_UserRankList", "LB_NickName"));
+		Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Shown(Set + "PN_UserRankList", "LB_Rank"));
+		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
 	}
 }

@@ -58,9 +58,10 @@ public class HeroGrowthTests
 	public void HeroBookReloadsWhichHeroesWereObtained()
 	{
 		Session.ToLobby(s => ((JArray)s["book"]).First(b => (int)b["hero_index"] == 1003).Remove());
-		Session.Do("click MainLobbyController OnClickHeroBookUI", "wait 2");
+		// The book opens on the immortal tab (the contents version opens the soul masters); the hero tab counts the heroes.
+		Session.Do("click MainLobbyController OnClickHeroBookUI", "wait 2", "click UICamera/HeroBookUI OnClick_Hero");
 		Assert.Equal("Hero book count: 4, 5", Session.Label("UICamera/HeroBookUI/Anchor_Center/LB_GetHeroCount"));
-		Session.Do("click UICamera/HeroBookUI/Anchor_Center/PN_HeroBookBG/BT_Costume OnClick_Costume", "wait 1");
-		Assert.Equal(Localization.Get("CostumeBookDesc"), Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
+		Session.Do("click UICamera/HeroBookUI OnClick_ImmortalWarrior", "click UICamera/HeroBookUI/Anchor_Center/PN_HeroBookBG/BT_Costume OnClick_Costume", "wait 1");
+		Assert.Equal(Localization.Get("CostumeBookDesc"), Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Desc"));
 	}
 }

@@ -8,7 +8,8 @@ public class ItemTests
 	const string Cells = "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList/ItemListGrid/ItemPrefab(Clone)/";
 	const string EnchantUI = "ItemEnchantUI/Item_AnchorCenter/";
 
-	// A fresh account in the lobby (the seed's unequipped items 103 and 104), with the item screen open.
+	// A fresh account in the lobby (the seed's unequipped items 103 and 104), with the item screen open on its equipment box
+	// (the screen reopens on the box last shown while the game runs).
 	static void ToItemScreen(int grade = 2, int enchant = 0)
 	{
 		Session.Boot();
@@ -16,7 +17,7 @@ public class ItemTests
 		EquipmentInfo sword = Singleton<AccountInfo>.instance.GetEquipment("104");
 		sword.Grade = (int)(Item("104")["grade"] = grade);
 		sword.Enchant = (int)(Item("104")["enchant"] = enchant);
-		Session.Do("click MainLobbyController OnClickItemMng", "wait 1");
+		Session.Do("click MainLobbyController OnClickItemMng", "wait 1", "click ItemMngUI OnClickEquipmentBox");
 	}
 
 	static JObject Item(string seq) => (JObject)Session.Server.State["items"].FirstOrDefault(i => (string)i["item_seq"] == seq);
@@ -81,11 +82,23 @@ public class ItemTests
 	{
 		ToItemScreen();
 		string target = Uid(Cells + "Item2");
-		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt", "click PopupMessageBox OnClick_Confirm", "wait 5");
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt", "click PopupMessageBox OnClick_Confirm", "wait 1");
 		Assert.Equal("11", (string)Item(target)["stat1"]);
 		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
 		Assert.Equal(11f, Singleton<AccountInfo>.instance.GetEquipment(target).OptionList[0].Option_Value);
-		// The smith's hammering animation, whose events end the smelting and show its result, is not played by the host.
-		UIButton.DisableAll = false;
+
+		// The smith's hammering clip sends its events (asset data, not code): a hit per gauge step, then the clip's end.
+		GameObject smith = Hero3DViewer.instance.GetModel();
+		for (int i = 0; i < 10; i++)
+			smith.SendMessage("NotifySmeltProgress");
+		smith.SendMessage("NotifySmeltEnd");
+		Session.Do("wait 2");
+		Assert.False(UIButton.DisableAll);
+		Assert.Equal("11", Session.Label("PopupUI_ItemSmeltResult/Anchor_Center/PN_SmeltResult/ItemPopupStatus/OptionGroupBG01/LB_StatusValue"));
+
+		Session.Do("click PopupUI_ItemSmeltResult OnClickResultSmeltRevert", "wait 1");
+		Assert.Equal("10", (string)Item(target)["stat1"]);
+		Assert.Equal(10f, Singleton<AccountInfo>.instance.GetEquipment(target).OptionList[0].Option_Value);
+		Assert.Null(GameObject.Find("PopupUI_ItemSmeltResult"));
 	}
 }

@@ -14,14 +14,20 @@ public static class Session
 	public static void Boot()
 	{
 		Server?.Stop();
+		int port = FreePort();
+		Server = new GameServer.Server(port, FreePort()).Start();
+		WebProtocol.url = "http://127.0.0.1:" + port + "/";
+		WebProtocol.url2 = string.Empty;
+		Player.Program.Boot();
+	}
+
+	static int FreePort()
+	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		Server = new GameServer.Server(port).Start();
-		WebProtocol.url = "http://127.0.0.1:" + port + "/";
-		WebProtocol.url2 = string.Empty;
-		Player.Program.Boot();
+		return port;
 	}
 
 	// Typed commands, as on the player's standard input; the last one's answer.

@@ -66,4 +66,24 @@ public class ShopTests
 		Assert.Equal(490, (int)Account["crystal"]);
 		Assert.Equal(badges + 1, ((JArray)Session.Server.State["badges"]).Count);
 	}
+
+	// The daily check reports a running monthly card, whose popup shows its end; a card bought at sign-in adds 30 days to it.
+	[Fact]
+	public void MonthlyCardIsShownAtTheDailyCheckAndExtendedWhenBought()
+	{
+		System.DateTime end = System.DateTime.Now.AddDays(5);
+		InAppBillingHandler_IAB.SetPaid("monthly_card");
+		Session.ToLobby(s => s["account"]["monthly_card_end"] = end.ToString("yyyy-MM-dd HH:mm:ss"));
+		Assert.Equal(string.Format(Localization.Get("MonthlyCardDesc"), end.Month, end.Day), Session.Label("PopupMessageBox_MonthlyCard/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal(end.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), (string)Account["monthly_card_end"]);
+	}
+
+	// Once the first recharge is made, a shop selling a package opens on its notice.
+	[Fact]
+	public void ShopSellingAPackageOpensItsNotice()
+	{
+		Session.ToLobby(s => s["account"]["first_buy_cash"] = 1);
+		Session.Do("click LobbyUI OnClickShopUI", "wait 3");
+		Assert.Equal(Localization.Get("NoticeShopNormal"), Session.Label("PopupUI_NoticeShop/Anchor_Center/Panel/LB_Desc"));
+	}
 }

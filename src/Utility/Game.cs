@@ -220,24 +220,24 @@ namespace Utility
 			return false;
 		}
 
-		// 레벨 안의 경험치(exp)와 그 레벨의 필요 경험치(limit).
+		// 누적 경험치(fExp, 영웅의 Exp)를 레벨 안의 경험치로 바꾸고, 그 레벨의 필요 경험치(limit). GetExp(level) 은 그 레벨이 되는 누적 경험치.
 		public static void GetEXP(int iLevel, bool bImmortal, ref float fExp, ref float fLimitExp)
 		{
-			fLimitExp = ResouceManager.instance.GetExp(iLevel, bImmortal);
-			fExp = Mathf.Clamp(fExp, 0.0f, fLimitExp);
+			float fLow = ResouceManager.instance.GetExp(iLevel, bImmortal);
+			fLimitExp = ResouceManager.instance.GetExp(iLevel + 1, bImmortal) - fLow;
+			fExp = Mathf.Clamp(fExp - fLow, 0.0f, fLimitExp);
 		}
 
-		// fExp 만큼 올렸을 때의 레벨(afterLv), 그 레벨 안의 경험치(fExp), 그 레벨의 필요 경험치(nextExp).
+		// 누적 경험치 fExp 가 되었을 때의 레벨(afterLv), 그 레벨 안의 경험치(fExp), 그 레벨의 필요 경험치(nextExp).
 		public static void GetNextEXP(int iLevel, bool bImmortal, ref float fExp, out float fNextExp, out int iAfterLevel)
 		{
 			iAfterLevel = iLevel;
-			fNextExp = ResouceManager.instance.GetExp(iAfterLevel, bImmortal);
-			while (fNextExp > 0.0f && fExp >= fNextExp && iAfterLevel < HERO_RELIC_LEVEL_MAX)
-			{
-				fExp -= fNextExp;
+			fExp = Mathf.Max(fExp, ResouceManager.instance.GetExp(iLevel, bImmortal));
+			while (iAfterLevel < HERO_RELIC_LEVEL_MAX && fExp >= ResouceManager.instance.GetExp(iAfterLevel + 1, bImmortal))
 				++iAfterLevel;
-				fNextExp = ResouceManager.instance.GetExp(iAfterLevel, bImmortal);
-			}
+			float fLow = ResouceManager.instance.GetExp(iAfterLevel, bImmortal);
+			fNextExp = ResouceManager.instance.GetExp(iAfterLevel + 1, bImmortal) - fLow;
+			fExp -= fLow;
 		}
 
 		public static int GetHeroMaxEnchant(int iTranscend)
@@ -402,9 +402,17 @@ namespace Utility
 			{
 				if (Math.IsInRandom(Attacker.GetCriticalRate(), 1000))
 				{
+					IsCritical = true;
 					fDamage *= Attacker.GetCriticalDamageRate();
 				}
 			}
+			// 피해를 입히고 (공격자의 버프가 앞뒤로 관여), 입힌 피해를 돌려준다
+			System.Collections.Generic.List<Skill> skills = new System.Collections.Generic.List<Skill>(Attacker.Buffer);
+			for (int i = 0; i < skills.Count; ++i)
+				skills[i].PreAttack(Attacker, Victim, ref fDamage, ref IsCritical, sk);
+			Victim.TakeDamage(Attacker, ref fDamage, ref IsCritical, sk, fDefSumLevel, false);
+			for (int i = 0; i < skills.Count; ++i)
+				skills[i].PostAttack(Attacker, Victim, ref fDamage, ref IsCritical, sk);
 			return fDamage;
 		}
 

@@ -34,12 +34,22 @@ namespace GameServer
 			On(r => { Acc["black_list"] = r.I("flag") == 3 ? 1 : 0; Acc["prison_end_time"] = DateTime.Now.AddDays(r.I("flag") == 1 ? 1 : 7).ToString("yyyy-MM-dd HH:mm:ss"); return null; }, 101);
 			On(r => new JObject { ["crystal"] = Get("crystal") }, 199, 2003, 5006, 128);
 			On(r => new JObject { ["message_new_value"] = Arr("mail").Count, ["updated_megaphone_count"] = Get("megaphone"), ["b_guildwar_request"] = 0 }, 114);
-			On(r => new JObject { ["load_userbuff"] = Arr("buffs") }, 75);
+			// The megaphones left sit in slot 3 as a count buff (ResGlobalBuff 5).
+			On(r => new JObject { ["load_userbuff"] = Get("megaphone") <= 0 ? Arr("buffs") : new JArray(Arr("buffs").Append(new JObject { ["slot"] = 3, ["buff_index"] = 5, ["consumetype"] = 1, ["count"] = Get("megaphone"), ["expire"] = "" })) }, 75);
 			On(r => new JObject { ["growthplan"] = 0, ["live"] = new JObject { ["add_cry_stal_event"] = 0, ["charge_event"] = 0, ["user_point"] = 0, ["recv"] = 0 }, ["charge_info"] = new JArray() }, 220);
 			// 165 is both EventCashPlan (recv_index) and ImmortalWarrior_SkillTransfer (sends base_hero_seq).
 			On(r => r.S("base_hero_seq") != "" ? SkillTransfer(r) : new JObject { ["recv_index"] = 0 }, 165);
 			On(r => Get("megaphone") <= 0 ? new JObject { ["result"] = 1 } : Done(() => Add("megaphone", -1)), 85);
-			On(r => null, 108, 119, 249, 198, 129, 130, 135, 2001, 250, 87, 193, 157);
+			On(r => null, 108, 119, 249, 198, 129, 130, 135, 2001, 250, 87);
+			// A story quest's reward, once it is complete: to the mailbox (ResMessage 1/1: gold).
+			On(r =>
+			{
+				var q = Arr("story_quests").OfType<JObject>().FirstOrDefault(x => (int)x["quest_index"] == r.I("quest_index"));
+				if (q == null || (int)q["complate"] != 1) return new JObject { ["result"] = 1344 };
+				if ((int)q["reward"] == 1) return new JObject { ["result"] = 1345 };
+				q["reward"] = 1;
+				return Mail(1, "Quest", 1, 1000);
+			}, 193);
 			On(r =>
 			{
 				if (r.S("coupon_seq") == "") return new JObject { ["result"] = 1613 };
@@ -97,15 +107,16 @@ namespace GameServer
 		JObject StartLoadInfo(Req r)
 		{
 			var u = ValueState((JObject)Acc.DeepClone());
-			string week = ((int)DateTime.Now.DayOfWeek).ToString();
+			string week = (string)State["dominion_week"] ?? ((int)DateTime.Now.DayOfWeek).ToString();
 			foreach (var k in new[] { "domination_apply", "domination_battle" })
 			{
 				u[k + "_start_time"] = "00:00:00"; u[k + "_end_time"] = "23:59:59"; u[k + "_week"] = week;
 			}
-			foreach (var k in new[] { "request", "matching", "battle", "keep" })
+			// The guild war's week: today is its battle day (request and matching are over, the keeping starts at midnight).
+			foreach (var (k, from, to) in new[] { ("request", "00:00:00", "00:00:00"), ("matching", "00:00:00", "00:00:00"), ("battle", "00:00:00", "23:59:59"), ("keep", "23:59:59", "23:59:59") })
 			{
-				u["guild_war_" + k + "_time_start"] = "00:00:00"; u["guild_war_" + k + "_time_end"] = "00:00:01";
-				u["guild_war_" + k + "_week_start"] = 0; u["guild_war_" + k + "_week_end"] = 0;
+				u["guild_war_" + k + "_time_start"] = from; u["guild_war_" + k + "_time_end"] = to;
+				u["guild_war_" + k + "_week_start"] = u["guild_war_" + k + "_week_end"] = (int)DateTime.Now.DayOfWeek;
 			}
 			u["key_time"] = 0;
 			u["free_shop_cooltime"] = new JArray();
@@ -122,7 +133,7 @@ namespace GameServer
 					["enter_guild"] = inGuild ? new JArray(g["members"].Select(m => new JObject { ["user_seq"] = m["user_seq"], ["memberaccountid"] = m["user_seq"] })) : new JArray(),
 				},
 				["picktorialbook"] = new JObject { ["load_pictorialbook"] = Arr("book") },
-				["notice_event"] = new JObject { ["url_event_list"] = new JArray(), ["notice_list"] = new JArray() },
+				["notice_event"] = new JObject { ["url_event_list"] = new JArray(), ["notice_list"] = Arr("notices") },
 			};
 		}
 
@@ -136,7 +147,7 @@ namespace GameServer
 				day = (int)Add("daily_check_total", 1);
 				Mail(7, "Attendance", 1, 1000);
 			}
-			return new JObject { ["day_count"] = day, ["total_day_count"] = Get("daily_check_total"), ["monthly_card_end"] = "" };
+			return new JObject { ["day_count"] = day, ["total_day_count"] = Get("daily_check_total"), ["monthly_card_end"] = (string)Acc["monthly_card_end"] ?? "" };
 		}
 
 		JObject TutorialUpdate(Req r)

@@ -25,7 +25,7 @@ namespace GameServer
 			On(r => { Obj("guild")["guildmessage"] = r.S("message"); return new JObject { ["gold"] = Get("gold") }; }, 105);
 			On(PresentOpen, 83);
 			On(r => new JObject { ["ready_count"] = 0, ["fortress_info"] = new JArray(), ["ally_fortress"] = new JArray(), ["ally_point"] = 0, ["enemy_fortress"] = new JArray(),
-				["contribution_list"] = new JArray(), ["history"] = new JObject { ["show_page"] = 1, ["total_count"] = 0, ["history_list"] = new JArray() } }, 177, 178, 179, 183, 184);
+				["contribution_list"] = new JArray(), ["history"] = new JObject { ["show_page"] = 1, ["total_count"] = 0, ["history_list"] = new JArray() } }, 177, 178, 183, 184);
 		}
 
 		bool InGuild => (string)Acc["guild_seq"] != "";
@@ -150,15 +150,21 @@ namespace GameServer
 			return new JObject { ["guild_make"] = new JArray(GuildInfo(g)) };
 		}
 
-		// The guild present: a fixed 1000 gold (present_info type 0 = ItemRes.EItemType.Gold).
+		// The guild present: 10 guild hearts for a fixed 1000 gold (present_info type 9 = ItemRes.EItemType.Gold), once a day.
 		JObject PresentOpen(Req r)
 		{
 			if (!InGuild)
 				return new JObject { ["result"] = 1114 };
+			if ((int)Obj("guild")["guildheart"] < 10)
+				return new JObject { ["result"] = 889 };
+			if (DateTime.TryParse((string)Acc["guild_present_valid_time"], out var valid) && valid > DateTime.Now)
+				return new JObject { ["result"] = 1116 };
+			Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] - 10;
+			Acc["guild_present_valid_time"] = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
 			return new JObject
 			{
-				["guild_present_valid_time"] = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss"), ["guild_heart"] = Obj("guild")["guildheart"],
-				["present_info"] = new JObject { ["type"] = 0, ["gold"] = Add("gold", 1000) },
+				["guild_present_valid_time"] = Acc["guild_present_valid_time"], ["guild_heart"] = Obj("guild")["guildheart"],
+				["present_info"] = new JObject { ["type"] = 9, ["gold"] = Add("gold", 1000) },
 			};
 		}
 	}

@@ -70,7 +70,9 @@ namespace GameServer
 				return new JObject { ["result"] = 1 };
 			var ack = new JObject { ["is_success"] = "true" };
 			RemoveHero(r.S("material_seq"), ack, "delete_", false);
-			Add("gold", -100);
+			// The client's price rule: a price by grade (grade 7's from the 2nd transcend) times the enchant step (at least 1).
+			int[] price = { 200, 400, 800, 1600, 3200, 6400, 10000, 15000, 20000, 30000, 40000, 50000 };
+			Add("gold", -price[((int)h["transcend"] >= 2 ? 7 : Math.Clamp((int)h["grade"], 1, 12)) - 1] * Math.Max(1, (int)h["enchant"]));
 			h["enchant"] = (int)h["enchant"] + 1;
 			h["reinforce_count"] = (int)h["reinforce_count"] + 1;
 			ack["user_gold"] = Get("gold");
@@ -190,16 +192,14 @@ namespace GameServer
 			};
 		}
 
-		// The material hero is used up and its level's exp goes to the target.
+		// Exp exchange (경험치 교환): the two heroes trade their levels and exp.
 		JObject HeroChangeExp(Req r)
 		{
 			var h = Hero(r.S("hero_seq"));
 			var m = Hero(r.S("material_seq"));
 			if (h == null || m == null)
 				return new JObject { ["result"] = 1 };
-			AddHeroExp(h, (long)m["level"] * 50 + (long)m["exp"]);
-			m["level"] = 1;
-			m["exp"] = 0;
+			(h["level"], m["level"], h["exp"], m["exp"]) = (m["level"], h["level"], m["exp"], h["exp"]);
 			return new JObject { ["target_level"] = h["level"], ["target_exp"] = h["exp"], ["hero_level"] = m["level"], ["hero_exp"] = m["exp"] };
 		}
 
@@ -217,25 +217,25 @@ namespace GameServer
 			return new JObject { ["hero_level"] = h["level"], ["hero_exp"] = h["exp"], ["potion_b"] = Get("potion_b"), ["potion_m"] = Get("potion_m"), ["potion_s"] = Get("potion_s") };
 		}
 
-		// Immortal warrior: the material is used up; the base gets the first relic skill and feature skills 1 and 2.
+		// Immortal warrior: both heroes are used up; the immortal warriors to choose from (creatures 12xx) are those of the two heroes.
 		JObject ImmortalWarrior(Req r)
 		{
 			var h = Hero(r.S("base_hero_seq"));
-			if (h == null)
+			var m = Hero(r.S("material_hero_seq"));
+			if (h == null || m == null)
 				return new JObject { ["result"] = 1 };
 			RemoveHero(r.S("material_hero_seq"), new JObject());
-			h["feature_skill_1"] = 1;
-			h["feature_skill_2"] = 2;
+			RemoveHero(r.S("base_hero_seq"), new JObject());
 			return new JObject
 			{
-				["base_hero_seq"] = h["hero_seq"], ["material_hero_seq"] = r.S("material_hero_seq"), ["relic_skill_index"] = "1",
-				["feature_skill_1"] = "1", ["feature_skill_2"] = "2", ["immortal_warrior_list"] = new JArray(),
+				["base_hero_seq"] = h["hero_seq"], ["material_hero_seq"] = m["hero_seq"], ["relic_skill_index"] = "1",
+				["feature_skill_1"] = "1", ["feature_skill_2"] = "2", ["immortal_warrior_list"] = new JArray((int)h["hero_index"] + 200, (int)m["hero_index"] + 200),
 			};
 		}
 
 		JObject ImmortalReward(Req r)
 		{
-			var h = NewHero(int.TryParse(r.S("choice_index"), out int c) && c > 1000 ? c : 1005, 6);
+			var h = NewHero(int.TryParse(r.S("choice_index"), out int c) && c > 1000 ? c : 1205, 11);
 			h["feature_skill_1"] = 1;
 			h["feature_skill_2"] = 2;
 			var ack = new JObject();
@@ -299,7 +299,9 @@ namespace GameServer
 				h["costume_index"] = (int?)Find(Arr("costumes"), "etc_item_seq", r.S("costume_seq"))?["etc_item_index"] ?? 0;
 			if (r.I("type") == 3 && h != null)
 				h["costume_index"] = 0;
-			return new JObject { ["costume_list"] = Arr("costumes"), ["hero_seq"] = r.S("hero_seq"), ["hero_index"] = (int?)h?["hero_index"] ?? 0 };
+			// A hero in a costume takes the costume's creature; taken off, its own again.
+			int index = r.I("type") == 2 && h != null && (int)h["costume_index"] != 0 ? (int)h["costume_index"] : (int?)h?["hero_index"] ?? 0;
+			return new JObject { ["costume_list"] = Arr("costumes"), ["hero_seq"] = r.S("hero_seq"), ["hero_index"] = index };
 		}
 
 		// Relic skill enchant: always succeeds, one point more.

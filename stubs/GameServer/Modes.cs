@@ -15,27 +15,34 @@ namespace GameServer
 			On(StoryEnd, 3);
 			On(r => Record("arena"), 132, 196);
 			On(r => MatchStart(r), 50, 63, 133);
-			On(r => End(new JObject { ["arena_point"] = RecordAdd("hero_battle", "point", r.I("b_is_win") == 1 ? 10 : 0) }, r.I("b_is_win") == 1), 48);
+			On(HeroBattleEnd, 48);
 			On(ArenaEnd, 134);
+			On(FriendBattleEnd, 64);
 			On(r => HeroBattleEnter(r.S("packet_type")), 49, 57, 72);
 			On(r => Start(new JObject { ["defence_count"] = RecordAdd("boss_defence", "count", 1), ["map_index"] = 1003, ["boss_hp"] = Rec("boss_defence")["boss_hp"], ["after_crystal"] = Get("crystal") }), 58, 162);
 			On(r => End(new JObject { ["gold"] = Add("gold", r.I("gold")), ["defence_point"] = RecordAdd("boss_defence", "point", r.I("point")), ["recv_item"] = new JArray(), ["is_clear"] = "1", ["hp"] = Rec("boss_defence")["boss_hp"] }, true), 59);
 			On(r => Start(new JObject { ["defence_count"] = 1, ["guild_heart"] = Obj("guild")["guildheart"], ["map_index"] = 1004, ["member_heros"] = new JArray(),
 				["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000 }), 73);
 			On(Dominion, 161);
+			On(r => { Obj("guild")["no_territory"] = r.I("no_territory"); return new JObject(); }, 157);	// the guild's land for the dominion war
 			On(r => new JObject { ["user_stage"] = Get("infinite_tower"), ["kakao_stage"] = new JArray(), ["friend_stage"] = new JArray(), ["guild_stage"] = new JArray() }, 79);
-			On(r => Start(new JObject { ["game_key"] = Get("game_key") }), 80);
-			On(r => End(new JObject { ["infinite_tower_stage"] = r.I("end_type") > 0 ? Acc["infinite_tower"] = Math.Max(Get("infinite_tower"), r.I("map_index") + 1) : Acc["infinite_tower"] }, r.I("end_type") > 0), 81);
+			On(r => Get("game_key") < 1 ? new JObject { ["result"] = 1 } : Start(new JObject { ["game_key"] = Add("game_key", -1) }), 80);
+			// end_type: the areas cleared; all 3 clear the floor and open the next.
+			On(r => End(new JObject { ["infinite_tower_stage"] = r.I("end_type") >= 3 ? Acc["infinite_tower"] = Math.Max(Get("infinite_tower"), r.I("map_index") + 1) : Acc["infinite_tower"] }, r.I("end_type") >= 3), 81);
 			On(r => new JObject { ["item_index_pay_charge_fee"] = 2, ["skill_pay_type"] = 0, ["pay_count"] = 10, ["count"] = Get("relic_ticket"), ["key_time"] = 0 }, 121);
-			On(r => new JObject { ["friend_hero_list"] = new JArray(), ["target_buff_info"] = new JArray() }, 122);
+			On(r => new JObject { ["friend_hero_list"] = new JArray(new[] { r.S("friend_seq1"), r.S("friend_seq2") }.Select(User).Where(u => u != null).Select(u => u["heroes"][0])), ["target_buff_info"] = new JArray() }, 122);
 			On(r => Get("relic_ticket") <= 0 ? new JObject { ["result"] = 1 } : new JObject { ["count"] = Add("relic_ticket", -1), ["time"] = Now }, 123);
 			On(AntiqueEnd, 124);
 			On(WeeklyDungeon, 152);
+			// type 1: the event (open this week), 2: its dungeon's clears (StoryEnd counts them) and the most allowed.
+			On(r => new JObject { ["event_id"] = "1", ["state"] = 1, ["start_date"] = DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
+				["end_date"] = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), ["value"] = Rec("event_dungeon")["clear"] ?? 0, ["max_count"] = 3 }, 180);
 			On(TimeAttack, 188);
 			On(TowerAttack, 190);
 			On(Droiyan, 203, 204, 205, 206, 207);
 			On(GuildVS, 181, 182, 186, 187);
-			On(r => Opponent(new JObject { ["get_user_formation"] = 0 }, "get_user_"), 185);
+			On(GuildVSLobby, 179);
+			On(r => Opponent(new JObject { ["get_user_formation"] = 0 }, "get_user_", r.S("get_user_seq")), 185);
 			On(Ranking, 54);
 		}
 
@@ -51,8 +58,15 @@ namespace GameServer
 		JObject Record(string mode)
 		{
 			var o = (JObject)Rec(mode).DeepClone();
-			o["match_user_list"] = new JArray(Users().Take(3).Select(u => new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"],
-				["point"] = 1000, ["rank"] = 10, ["per"] = 10, ["grade"] = u["champions_grade"] ?? 0, ["match_result"] = 0, ["url_show"] = 0 }));
+			// Each listed user, with the result of the last fight against them (ArenaEnd).
+			o["match_user_list"] = new JArray(Users().Take(3).Select(u =>
+			{
+				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = 1000, ["rank"] = 10, ["per"] = 10,
+					["grade"] = u["champions_grade"] ?? 0, ["match_result"] = 1, ["url_show"] = 0 };
+				m.Merge(o["results"]?[(string)u["user_seq"]]);
+				return m;
+			}));
+			o.Remove("results");
 			return o;
 		}
 
@@ -104,6 +118,8 @@ namespace GameServer
 				if (map >= Get("last_stage") && map < 3)
 					Acc["last_stage"] = map + 1;
 				items.Add(Grant(201 + map % 3));
+				if (map / 100 == 31)	// the event dungeon's maps
+					RecordAdd("event_dungeon", "clear", 1);
 				var e = Arr("map_exp").FirstOrDefault(m => (int)m["map_index"] == map);
 				if (e == null)
 					Arr("map_exp").Add(new JObject { ["map_index"] = map, ["exp"] = 1 });
@@ -116,9 +132,9 @@ namespace GameServer
 		}
 
 		// The matched opponent: the first other player, with its heroes.
-		JObject Opponent(JObject o, string prefix)
+		JObject Opponent(JObject o, string prefix, string seq = "")
 		{
-			var u = Users().FirstOrDefault() ?? new JObject { ["user_seq"] = "0", ["heroes"] = new JArray() };
+			var u = User(seq) ?? Users().FirstOrDefault() ?? new JObject { ["user_seq"] = "0", ["heroes"] = new JArray() };
 			var heroes = ((JArray)u["heroes"] ?? new JArray()).OfType<JObject>().Select((h, i) => { var c = (JObject)h.DeepClone(); c["slot"] = i; return c; }).ToList();
 			if (prefix == "get_user_")
 			{
@@ -139,13 +155,44 @@ namespace GameServer
 			o["match_user_items_info"] = new JArray();
 			o["match_user_badges_info"] = new JArray();
 			o["target_buff_info"] = new JArray();
+			o["friend_enter_battle"] = o["match_user_heros_info"];
 			return o;
 		}
 
+		// 50 hero battle, 133 arena (an arena ticket; the chosen opponent), 63 a friend battle (the friend's heroes; no ticket).
 		JObject MatchStart(Req r)
 		{
-			var o = Start(new JObject { ["count"] = Rec("arena")["count"], ["key_time"] = 0, ["point"] = Rec("arena")["point"], ["my_formation"] = 0, ["formation"] = 0 });
-			return Opponent(o, "match_user_");
+			string type = r.S("packet_type");
+			if (type == "133" && RecordAdd("arena", "count", 0) <= 0)
+				return new JObject { ["result"] = 1128 };
+			if (type == "63" && r.S("battle_type") == "1" && Arr("deck").Count(d => (int)d["party"] == 4) < 7)
+				return new JObject { ["result"] = 1130 };
+			var o = Start(new JObject { ["count"] = type == "133" ? RecordAdd("arena", "count", -1) : Rec("arena")["count"], ["key_time"] = 0,
+				["point"] = Rec(type == "50" ? "hero_battle" : "arena")["point"], ["my_formation"] = Rec("arena")["formation"] ?? 0, ["formation"] = 0 });
+			return Opponent(o, "match_user_", type == "63" ? r.S("friend_seq") : r.S("match_user_seq"));
+		}
+
+		// A hero battle's end: a ticket used, the count and wins, 10 points for a win.
+		JObject HeroBattleEnd(Req r)
+		{
+			bool won = r.I("b_is_win") == 1;
+			Rec("hero_battle")["stamina"] ??= 10;
+			RecordAdd("hero_battle", "stamina", -1);
+			RecordAdd("hero_battle", "count", 1);
+			RecordAdd("hero_battle", "win", won ? 1 : 0);
+			return End(new JObject { ["arena_point"] = RecordAdd("hero_battle", "point", won ? 10 : 0) }, won);
+		}
+
+		// A friend battle's end: a game key for each of the first 50 a day.
+		JObject FriendBattleEnd(Req r)
+		{
+			var o = new JObject { ["time"] = Now };
+			if (Get("friend_battle_get_key_count") < 50)
+			{
+				Add("friend_battle_get_key_count", 1);
+				o["user_key"] = Add("game_key", 1);
+			}
+			return o;
 		}
 
 		JObject ArenaEnd(Req r)
@@ -156,6 +203,8 @@ namespace GameServer
 				["successive_count"] = won ? RecordAdd("arena", "successive_count", 1) : (long)(Rec("arena")["successive_count"] = 0L), ["gold"] = Add("gold", r.I("get_gold")) }, won);
 			if (won)
 				RecordAdd("arena", "win", 1);
+			var results = (JObject)(Rec("arena")["results"] ??= new JObject());
+			results[r.S("match_user_seq")] = new JObject { ["match_result"] = won ? 2 : 3, ["ally_point"] = r.I("ally_point"), ["enemy_point"] = r.I("enemy_point") };
 			return o;
 		}
 
@@ -166,7 +215,7 @@ namespace GameServer
 			return new JObject
 			{
 				["arena_spare_point"] = 0, ["arena_point"] = hb["point"], ["arena_rank"] = 10, ["arena_per"] = 10, ["arena_win"] = hb["win"], ["arena_count"] = hb["count"],
-				["arena_last_rank"] = 0, ["arena_last_point"] = 0, ["arena_last_per"] = 0, ["stamina"] = 5, ["stamina_time"] = 0,
+				["arena_last_rank"] = 0, ["arena_last_point"] = 0, ["arena_last_per"] = 0, ["stamina"] = hb["stamina"] ?? 10, ["stamina_time"] = 0,
 				["defence_point"] = bd["point"], ["defence_rank"] = 10, ["defence_per"] = 10, ["defence_win"] = 0, ["defence_count"] = bd["count"],
 				["defence_last_rank"] = 0, ["defence_last_point"] = 0, ["defence_last_per"] = 0, ["boss_index"] = "2005", ["boss_hp"] = bd["boss_hp"], ["boss_max_hp"] = bd["boss_max_hp"],
 				["start_date"] = DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"), ["end_date"] = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"),
@@ -175,18 +224,26 @@ namespace GameServer
 			};
 		}
 
-		// type: 0 info, 1 enter, 2 start, 3 end (the guild's raid on its land).
+		// type: 1 lobby, 2 land enter, 3 start, 4 end, 5 land state, 6 training (the guild's raid on its land: the damage comes off the land's boss,
+		// the points add to the guild's score).
 		JObject Dominion(Req r)
 		{
-			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 2, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
-				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = 1, ["rank_per"] = 1, ["score"] = "0", ["join_count"] = "0" },
-				["boss_hp"] = 100000, ["boss_max_hp"] = 100000, ["join_count"] = "0", ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = new JArray(),
+			var rec = Rec("dominion");
+			if (r.I("type") == 4)
+			{
+				rec["boss_hp"] = Math.Max(0, ((long?)rec["boss_hp"] ?? 100000) - (long)double.Parse(r.S("damage") == "" ? "0" : r.S("damage"), System.Globalization.CultureInfo.InvariantCulture));
+				RecordAdd("dominion", "score", r.I("point"));
+				RecordAdd("dominion", "join_count", 1);
+			}
+			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
+				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = 1, ["rank_per"] = 1, ["score"] = (rec["score"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
+				["boss_hp"] = rec["boss_hp"] ?? 100000, ["boss_max_hp"] = 100000, ["join_count"] = (rec["join_count"] ?? 0).ToString(), ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = new JArray(),
 				["member_list_score"] = new JArray(), ["territory"] = new JArray(), ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
-				["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = "0" };
+				["guild_tower_boss_hp"] = rec["boss_hp"] ?? 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = (rec["score"] ?? 0).ToString() };
 			if (r.S("gold") != "")
 				Add("gold", r.I("gold"));
 			o["gold"] = Get("gold");
-			return r.I("type") >= 3 ? End(o, true) : Start(o);
+			return r.I("type") == 4 ? End(o, true) : Start(o);
 		}
 
 		JObject AntiqueEnd(Req r)
@@ -194,24 +251,42 @@ namespace GameServer
 			bool won = r.I("is_clear") == 1;
 			if (won)
 				Acc["relic_explore_progress_stage"] = Get("relic_explore_progress_stage") + 1;
-			var o = End(new JObject { ["user_magic_pouder"] = Add("relic_explore_magic_meal_count", won ? 10 : 0), ["reward_info"] = new JObject(), ["master_new"] = new JArray() }, won);
+			// The hero chosen for the exploration gains the exp, not the deck.
+			var o = End(new JObject { ["user_magic_pouder"] = Add("relic_explore_magic_meal_count", won ? 10 : 0), ["reward_info"] = new JObject(), ["master_new"] = new JArray() }, false, won ? 80 : 20);
+			var h = Hero(r.S("hero_seq"));
+			if (won && h != null)
+			{
+				AddHeroExp(h, 20);
+				o["user_update_heros"] = new JArray(h);
+			}
 			return o;
 		}
 
 		// type: 0 info, 1 start, 2 end, 3 revival; 4-7 the summon room (Shop.cs).
 		JObject WeeklyDungeon(Req r)
 		{
+			// The start keeps the boss (boss_type 0, 5, 10, 15: its map 3001-3004) and the difficulty; the end gives that boss's stone and keeps the clear's time.
+			var rec = Rec("weekly_dungeon");
+			if (r.I("type") == 1)
+			{
+				rec["boss"] = r.I("boss_type") / 5;
+				rec["difficulty"] = r.I("difficulty");
+			}
 			var info = new JObject { ["defence_stone"] = Get("defence_stone"), ["ranged_stone"] = Get("ranged_stone"), ["melee_stone"] = Get("melee_stone"), ["heal_stone"] = Get("heal_stone"),
-				["last_difficulty"] = 0, ["exchange_ticket"] = Get("exchange_ticket"), ["choose_ticket"] = Get("choose_ticket"), ["last_time"] = "" };
-			var o = new JObject { ["user_info"] = info, ["time"] = Now, ["map_index"] = (3001 + (int)DateTime.Now.DayOfWeek % 4).ToString(), ["crystal"] = Get("crystal") };
+				["last_difficulty"] = rec["last_difficulty"] ?? 0, ["exchange_ticket"] = Get("exchange_ticket"), ["choose_ticket"] = Get("choose_ticket"), ["last_time"] = rec["last_time"] ?? "2000-01-01 00:00:00" };
+			var o = new JObject { ["user_info"] = info, ["time"] = Now, ["map_index"] = (3001 + ((int?)rec["boss"] ?? 0)).ToString(), ["crystal"] = Get("crystal") };
 			if (r.I("type") == 2)
 			{
 				o["gold"] = "100";
-				foreach (var (k, acc) in new[] { ("defence", "defence_stone"), ("melee", "melee_stone"), ("ranged", "ranged_stone"), ("heal", "heal_stone"), ("exchange_ticket", "exchange_ticket") })
+				string[] stones = { "defence", "melee", "ranged", "heal", "exchange_ticket" };
+				for (int i = 0; i < stones.Length; i++)
 				{
-					o["add" + k] = "1";
-					o["now" + k] = Add(acc, 1).ToString();
+					int n = i == 4 || i == ((int?)rec["boss"] ?? 0) ? 1 : 0;
+					o["add" + stones[i]] = n.ToString();
+					o["now" + stones[i]] = Add(i == 4 ? stones[i] : stones[i] + "_stone", n).ToString();
 				}
+				rec["last_time"] = Now;
+				rec["last_difficulty"] = rec["difficulty"];
 				Add("gold", 100);
 				o = End(o, true);
 			}
@@ -222,22 +297,28 @@ namespace GameServer
 			return o;
 		}
 
-		// type: 0 info, 1 start, 2 stage end (the next stage), 3 give up.
+		// type: 0 start (a daily entry), 1 stage end (the clear is recorded, the next stage follows), 2 lobby info.
 		JObject TimeAttack(Req r)
 		{
+			int stage = r.I("stage_count");
 			var o = new JObject { ["daily_timeattack_count"] = Get("daily_timeattack_cnt"), ["daily_max_count"] = Get("daily_max_count"), ["min_key_count"] = Get("min_key_count"),
-				["sec_time"] = "300", ["stage_count"] = 1, ["map_index"] = 3301, ["game_key"] = Get("game_key"), ["next_stage_count"] = r.I("stage_count") + 1, ["next_map_index"] = 3301 };
-			if (r.I("type") == 1)
+				["sec_time"] = "300", ["stage_count"] = stage, ["map_index"] = 3301, ["game_key"] = Get("game_key"), ["next_stage_count"] = stage + 1, ["next_map_index"] = 3301 };
+			if (r.I("type") == 0)
 				o["daily_timeattack_count"] = Add("daily_timeattack_cnt", 1);
-			return r.I("type") == 2 ? End(o, true) : Start(o);
+			if (r.I("type") != 1)
+				return Start(o);
+			var rec = Rec("time_attack");
+			rec["best_stage"] = Math.Max((int?)rec["best_stage"] ?? 0, stage + 1);
+			return End(o, true);
 		}
 
-		// type: 0 info, 1 start, 2 end.
+		// type: 1 lobby info, 2 start, 3 end (a clear opens the next layer of the camp's tower).
 		JObject TowerAttack(Req r)
 		{
 			var rec = Rec("tower_attack");
-			var o = Start(new JObject { ["last_camp_level"] = rec["camp_level"] ?? 1, ["max_clear_count"] = 10, ["item_index_pay_charge_fee"] = 2, ["gold"] = Get("gold"),
-				["start_stage"] = rec["camp_level"] ?? 1, ["start_map_index"] = 3401, ["reward_item_info"] = new JArray(), ["reward_buff_info"] = new JArray(),
+			string camp = "camp_level_" + r.I("camp_type");
+			var o = Start(new JObject { ["last_camp_level"] = rec[camp] ?? 0, ["max_clear_count"] = 10, ["item_index_pay_charge_fee"] = 2, ["gold"] = Get("gold"),
+				["start_stage"] = 1, ["start_map_index"] = r.I("map_index") > 0 ? r.I("map_index") : 3401, ["reward_item_info"] = new JArray(), ["reward_buff_info"] = new JArray(),
 				["org_new_recode_time"] = rec["play_time"] ?? "0", ["play_time"] = r.S("play_time"), ["is_new_recode"] = 0 });
 			for (int a = 1; a <= 3; a++)
 			{
@@ -245,12 +326,16 @@ namespace GameServer
 				o["area" + a + "_exp"] = AreaExp[a - 1].ToString();
 				o["buff_area" + a + "_gold"] = o["limited_area" + a + "_gold"] = 0;
 			}
-			if (r.I("type") == 2 && r.I("is_clear") == 1)
+			if (r.I("type") == 2)
+				rec["playing_level"] = r.I("camp_level");
+			if (r.I("type") == 3 && r.I("is_clear") == 1)
 			{
-				rec["camp_level"] = Math.Max((int?)rec["camp_level"] ?? 1, r.I("camp_level") + 1);
-				o["last_camp_level"] = rec["camp_level"];
+				rec[camp] = Math.Max((int?)rec[camp] ?? 0, (int?)rec["playing_level"] ?? 1);
+				o["last_camp_level"] = rec[camp];
 			}
-			return r.I("type") == 2 ? End(o, r.I("is_clear") == 1) : o;
+			if (r.I("type") == 3)
+				o["start_map_index"] = 0;		// a run is one layer: no next map
+			return r.I("type") == 3 ? End(o, r.I("is_clear") == 1) : o;
 		}
 
 		// 203 lobby, 204 difficulty, 205 refresh, 206 start / take reward, 207 end.
@@ -259,14 +344,38 @@ namespace GameServer
 			var rec = Rec("droiyan");
 			if (r.S("packet_type") == "204")
 				rec["difficult"] = r.I("difficult");
-			if (r.S("packet_type") == "207")
-				rec["cur_step"] = Math.Min(40, ((int?)rec["cur_step"] ?? 1) + 1);
-			var o = new JObject { ["playinfo"] = new JObject { ["difficult"] = rec["difficult"] ?? 0, ["cur_step"] = rec["cur_step"] ?? 1, ["init_count"] = 0 },
-				["server_time"] = Now, ["formation"] = 0, ["skill_wait_time"] = 5, ["deadlist"] = new JObject { ["ally"] = new JArray(), ["enemy"] = new JArray() } };
+			var dead = (JObject)(rec["deadlist"] ??= new JObject { ["ally"] = new JArray(), ["enemy"] = new JArray() });
 			var enemy = Opponent(new JObject(), "match_user_");
+			// A battle's end: its dead stay dead; with every enemy dead the next step opens (and the enemy comes back whole).
+			if (r.S("packet_type") == "207")
+			{
+				foreach (var side in new[] { "ally", "enemy" })
+					foreach (var uid in r.Seq(side, 1, r.I(side + "_deadcount")).Where(u => !dead[side].Any(d => (string)d["hero_seq"] == u)))
+						((JArray)dead[side]).Add(new JObject { ["hero_seq"] = uid });
+				if (dead["enemy"].Count() >= enemy["match_user_heros_info"].Count())
+				{
+					rec["cur_step"] = Math.Min(40, ((int?)rec["cur_step"] ?? 1) + 1);
+					dead["enemy"] = new JArray();
+				}
+			}
+			var o = new JObject { ["playinfo"] = new JObject { ["difficult"] = rec["difficult"] ?? 0, ["cur_step"] = rec["cur_step"] ?? 1, ["init_count"] = 0 },
+				["server_time"] = Now, ["formation"] = 0, ["skill_wait_time"] = 5, ["deadlist"] = dead.DeepClone() };
 			o["enemyinfo"] = new JObject { ["grade"] = 3, ["hero_infos"] = enemy["match_user_heros_info"], ["item_infos"] = new JArray(), ["badge_infos"] = new JArray() };
 			if (r.S("packet_type") == "206" && r.S("play_step") != "" && r.Seq("hero").Count == 0)
 				o["reward"] = new JObject { ["gold"] = 100, ["rune"] = 0, ["box_item"] = new JArray() };
+			return o;
+		}
+
+		// The guild war's lobby: the two guilds' four fortresses (their hp) and points; the enemy is the first other guild.
+		JObject GuildVSLobby(Req r)
+		{
+			var rec = Rec("guild_vs");
+			var enemy = (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
+			var o = new JObject { ["ally_fortress"] = rec["ally_fortress"] ?? new JArray(10000, 10000, 10000, 10000), ["enemy_fortress"] = rec["enemy_fortress"] ?? new JArray(10000, 10000, 10000, 10000),
+				["ally_point"] = rec["ally_point"] ?? 0, ["enemy_point"] = rec["enemy_point"] ?? 0, ["enemy_name"] = enemy["guildname"], ["enemy_guildmark"] = enemy["guildmark"],
+				["my_fortress"] = 4, ["daily_max_play_count"] = 3, ["total_max_play_count"] = 10, ["ally_participation_rate"] = 0, ["enemy_participation_rate"] = 0 };
+			for (int i = 1; i <= 4; i++)
+				o["fortress_" + i + "_max_hp"] = 10000;
 			return o;
 		}
 

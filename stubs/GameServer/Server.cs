@@ -266,7 +266,7 @@ namespace GameServer
 			string key = resId switch { 1 => "gold", 2 => "crystal", 3 => "heart", 4 => "game_key", 5 => "hammer", 6 => "relic_explore_magic_meal_count",
 				7 => "relic_ticket", 8 => "honor_point", 9 => "rune", 401 => "medicine_attack", 402 => "medicine_defense", 403 => "medicine_hp",
 				411 => "potion_s", 412 => "potion_m", 413 => "potion_b", 421 => "defence_stone", 422 => "melee_stone", 423 => "ranged_stone",
-				424 => "heal_stone", 425 => "choose_ticket", 426 => "exchange_ticket", _ => null };
+				424 => "heal_stone", 30643 => "choose_ticket", 30642 => "exchange_ticket", _ => null };
 			if (key != null)
 				o["remain_amount"] = Add(key, amount).ToString();
 			else if (resId >= 101 && resId <= 106)
@@ -307,12 +307,10 @@ namespace GameServer
 		// Hero exp: 50 × level per level, up to level 30.
 		void AddHeroExp(JObject h, long exp)
 		{
-			long e = (long)h["exp"] + exp, lv = (long)h["level"];
-			while (lv < 30 && e >= lv * 50)
-			{
-				e -= lv * 50;
+			// Exp is the total: a level L is reached at 100 (L-1)^2 (immortal warriors, grade 11+: 300 (L-1)^2), up to level 30 (40 above grade 3).
+			long step = (int)h["grade"] >= 11 ? 300 : 100, lv = (long)h["level"], e = Math.Max((long)h["exp"], step * (lv - 1) * (lv - 1)) + exp;
+			while (lv < ((int)h["grade"] <= 3 ? 30 : 40) && e >= step * lv * lv)
 				lv++;
-			}
 			h["exp"] = e;
 			h["level"] = lv;
 		}

@@ -65,9 +65,10 @@ namespace GameServer
 				ack["insert_info"] = new JObject { ["change_guild_name"] = r.S("guildname") };
 				break;
 			case 24:
-				var c = new JObject { ["etc_item_seq"] = NewSeq(), ["etc_item_index"] = res };
+				// Costume items 6xx are the costume creatures 11xx (ItemRes RefID).
+				var c = new JObject { ["etc_item_seq"] = NewSeq(), ["etc_item_index"] = res + 500 };
 				Arr("costumes").Add(c);
-				ack["insert_info"] = new JObject { ["item_seq"] = c["etc_item_seq"], ["item_index"] = res };
+				ack["insert_info"] = new JObject { ["item_seq"] = c["etc_item_seq"], ["item_index"] = c["etc_item_index"] };
 				break;
 			default:
 				ack["insert_info"] = new JObject();
@@ -82,21 +83,36 @@ namespace GameServer
 			return ack;
 		}
 
-		// A store receipt for a crystal product (product_id): its crystals and bonus are credited once the store says paid.
+		// A store receipt for a crystal product (product_id): its crystals and bonus are credited once the store says paid;
+		// a monthly card (buy_type 19) adds 30 days to the card's end, which the daily check reports.
 		JObject PurchaseCrystal(Req r)
 		{
 			var p = Find(Arr("shop"), "product_id", r.S("productid"));
 			if (p == null || r.S("receipt") == "")
 				return new JObject { ["result"] = 896 };
 			Add("crystal", (int)p["amount"] + (int)p["add_crystal"]);
+			if ((int)p["buy_type"] == 19)
+			{
+				DateTime.TryParse((string)Acc["monthly_card_end"], out DateTime end);
+				Acc["monthly_card_end"] = (end > DateTime.Now ? end : DateTime.Now).AddDays(30).ToString("yyyy-MM-dd HH:mm:ss");
+			}
 			Acc["first_buy_cash"] = 1;
 			return new JObject { ["crystal"] = Get("crystal") };
 		}
 
 		// Weekly dungeon types 4 summon (stones by class: defence, melee, ranged, heal; 10/30/60 for grade 4/5/6), 5 summon again
-		// (50/100/200 crystals), 6 keep the summoned hero, 7 exchange stones (a ticket per stone given, a choose ticket per stone taken).
+		// with the same mix (50/100/200 crystals), 6 keep the summoned hero, 7 exchange stones (a ticket per stone given, a choose ticket per stone taken).
 		static readonly string[] Stones = { "defence", "melee", "ranged", "heal" };
 		readonly Random rng = new Random();
+
+		// A hero of a class drawn with the stones' shares (1001 defence, 1002 melee, 1003 ranged, 1004 heal).
+		int PickByMix(int[] n)
+		{
+			int pick = rng.Next(n.Sum()), cls = 0;
+			while (pick >= n[cls])
+				pick -= n[cls++];
+			return 1001 + cls;
+		}
 
 		JObject SummonStone(Req r, JObject o)
 		{
@@ -110,11 +126,8 @@ namespace GameServer
 					return new JObject { ["result"] = 1132 };
 				for (int i = 0; i < 4; i++)
 					Add(Stones[i] + "_stone", -n[i]);
-				int pick = rng.Next(n.Sum());
-				int cls = 0;
-				while (pick >= n[cls])
-					pick -= n[cls++];
-				summon["hero_index"] = 1001 + cls;
+				summon["mix"] = new JArray(n);
+				summon["hero_index"] = PickByMix(n);
 				summon["grade"] = grade;
 			}
 			else if (summon["hero_index"] == null && type != 7)
@@ -125,7 +138,7 @@ namespace GameServer
 				if (Get("crystal") < gem)
 					return new JObject { ["result"] = 1150 };
 				Add("crystal", -gem);
-				summon["hero_index"] = 1001 + rng.Next(4);
+				summon["hero_index"] = PickByMix(summon["mix"].Select(c => (int)c).ToArray());
 			}
 			else if (type == 6)
 			{

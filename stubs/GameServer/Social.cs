@@ -22,7 +22,6 @@ namespace GameServer
 			On(r => new JObject { ["inven_info"] = User(r.S("friend_seq"))?["heroes"] ?? new JArray() }, 91);
 			On(FriendVisitItem, 92);
 			On(r => new JObject { ["friends_info"] = new JArray(Friends().Select(FriendRow)) }, 116, 117);
-			On(r => null, 64);
 			On(MentorRegister, 147);
 			On(r => Done(() => { Move("applicants", "mentees", r.S("mentee_seq")); }), 148);
 			On(r => Done(() => { Move("applicants", null, r.S("mentee_seq")); }), 149);

@@ -232,6 +232,7 @@ namespace Player
 				GameObject lobbyCam = MakeUICamera();
 				DroiyanMap(lobbyCam);
 				ItemLists(lobbyCam);
+				SearchInputs(lobbyCam);
 				// The friend screen's five tabs (game friends, find, Kakao, invite, mentees): UIButton_Tab takes its children as them;
 				// the find tab's script, which the screen never asks for, and its search field.
 				for (int i = 0; i < 5; i++) Plain(Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngMain/FriendTabs"), "Tab" + i).AddComponent<UIButton>();
@@ -239,6 +240,9 @@ namespace Player
 				Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend/FindFriend/InputFindFriend/Label").transform.parent.gameObject.AddComponent<UIInput>();
 				// The hero list's first cell is the shop sign (DeckManager takes child 0 as it, the rest are heroes).
 				Child(lobbyCam, "DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroShopSign/LbFreePick").transform.parent.gameObject.hostMade = false;
+				// The exp exchange screen's buttons call by name (the code sets only their target).
+				Child(lobbyCam, "HeroChangeExpUI/Anchor_Center/PnChangeExpMng/PnLeft/BtChangeExp").AddComponent<UIButton>().onClick.Add(new EventDelegate(null, "OnClick_ChangeExp"));
+				Child(lobbyCam, "HeroChangeExpUI/Anchor_Center/PnChangeExpMng/PnResult/BtClose").AddComponent<UIButton>().onClick.Add(new EventDelegate(null, "OnCloseResultPopup"));
 				Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
 				for (int i = 0; i < 4; i++) new GameObject("Display_Slot" + i);
 				new GameObject("UIStickerManager");
@@ -252,6 +256,14 @@ namespace Player
 		static void Prefabs()
 		{
 			((GameObject)Resources.Load("Prefabs/UI/UIGuildUserItem")).GetComponent<UIGuildUserInfo>();
+			// The hero view's buff group holds the heaven and hell buffs (found with GetComponentsInChildren).
+			Transform buffs = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_FriendHeroView")).transform.FindChild("Anchor_Center/PnHeroView/PnBuffGroup");
+			foreach (string n in new[] { "HeavenBuff", "HellBuff" }) buffs.FindChild(n).gameObject.AddComponent<UIGlobalBuff>();
+			// The immortal transcend screen's hero cells tell it which hero was tapped.
+			((GameObject)Resources.Load("Prefabs/UI/HeroCharacteristic")).GetComponent<HeroCharacteristic>().FunctionName = "OnClick_HeroItem";
+			// The smelt result's item is a plain item cell, as in the item lists.
+			GameObject smeltResult = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_ItemSmeltResult")).transform.FindChild("Anchor_Center/PN_SmeltResult").gameObject;
+			if (smeltResult.transform.childCount == 0) ItemCell(smeltResult, "EqItem");
 		}
 
 		// Every map's SceneName (enciphered in the map table) loads the battle scene.
@@ -297,6 +309,8 @@ namespace Player
 			}
 			GameObject go = new GameObject("GameController");
 			foreach (System.Type t in Controllers(SceneController.Mode)) go.AddComponent(t);
+			// The guild raid (the dominion war on a land) is the dominion controller set in the Inspector for the guild tower.
+			if (SceneController.Mode == Mode.GuildTowerDefence) go.GetComponent<GameController_DominionMode>().bIsGuildTower = true;
 		}
 
 		static System.Type[] Controllers(Mode mode)
@@ -309,8 +323,8 @@ namespace Player
 			case Mode.GuildVS: return new[] { typeof(GameController_GuildVS), typeof(PlayerController_Arena7) };
 			case Mode.DroiyanAttack: return new[] { typeof(GameController_DroiyanAttack), typeof(PlayerController_DroiyanAttack) };
 			case Mode.TowerDefence: return new[] { typeof(GameController_TowerDefence), typeof(PlayerController_TowerDefence) };
-			case Mode.GuildTowerDefence: return new[] { typeof(GameController_TowerDefence), typeof(PlayerController_GuildTowerDefence) };
-			case Mode.Antique: return new[] { typeof(GameController), typeof(PlayerController_Antique) };
+			case Mode.GuildTowerDefence: return new[] { typeof(GameController_DominionMode), typeof(PlayerController_GuildTowerDefence) };
+			case Mode.Antique: return new[] { typeof(GameController_Antique), typeof(PlayerController_Antique) };
 			case Mode.InfiniteTower: return new[] { typeof(GameController_InfiniteTower), typeof(PlayerController) };
 			case Mode.WeeklyDungeon: return new[] { typeof(GameController_WeeklyDungeon), typeof(PlayerController) };
 			case Mode.EventDungeon: return new[] { typeof(GameController_EventDungeon), typeof(PlayerController) };
@@ -340,22 +354,43 @@ namespace Player
 
 		// The item screens' inventory lists: a row of four item cells, each with the sprites and labels of its prefab
 		// (the cells' manager fields are set by the code, so they are not filled as Inspector fields).
+		// Search fields whose typed text the code reads from the input's label.
+		static void SearchInputs(GameObject cam)
+		{
+			foreach (string path in new[] { "GuildUI/GuildAnchor_Center/PN_GuildFind/Input_FindGuildName", "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/SearchGroup/Input_FindGuildName" })
+				Child(cam, path).AddComponent<UIInput>().label = Child(cam, path + "/LB_InputFindGuildName").GetComponent<UILabel>();
+		}
+
 		static void ItemLists(GameObject cam)
 		{
-			foreach (string path in new[] { "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList", "ItemEnchantUI/Item_AnchorCenter/RootItemList/PN_EnchantDragItemList" })
+			foreach (string path in new[] { "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList", "ItemEnchantUI/Item_AnchorCenter/RootItemList/PN_EnchantDragItemList",
+				"BadgeCombineUI/AnchorCenter/PN_Center/RootItemList/PN_EnchantDragItemList", "ImmortalEnchantUI/AnchorCenter/PN_Center/RootItemList/PN_EnchantDragItemList" })
 			{
 				GameObject panel = Child(cam, path);
 				GameObject row = Child(panel, "ItemPrefab");
-				for (int i = 1; i <= 4; i++)
-				{
-					GameObject cell = Plain(row, "Item" + i);
-					foreach (string n in new[] { "SP_EqItem", "SP_EqItemGrade", "SP_GradeBG" }) Plain(cell, n).AddComponent<UISprite>();
-					foreach (string n in new[] { "LB_EqItemName", "LB_Enchant" }) Plain(cell, n).AddComponent<UILabel>();
-					cell.AddComponent<UIItemData>();
-				}
+				for (int i = 1; i <= 4; i++) ItemCell(row, "Item" + i);
 				panel.AddComponent<UIDraggablePanelEx>().ItemPrefab = row;
 			}
+			// The badge combine and immortal enchant screens' six material slots (and the combine's result slot), with their selection marks
+			// (and the enchant's effect).
+			GameObject slots = Child(cam, "BadgeCombineUI/AnchorCenter/PN_Center/RootItemCombine/PN_CombineBody/MaterialListGroup");
+			for (int i = 1; i <= 7; i++) Plain(ItemCell(slots, i < 7 ? "MaterialTarget0" + i : "MaterialResult").gameObject, "SP_EqItemSelect");
+			slots = Child(cam, "ImmortalEnchantUI/AnchorCenter/PN_Center/RootItemEnchant/PN_EnchantBody/MaterialListGroup");
+			for (int i = 1; i <= 6; i++)
+			{
+				GameObject cell = ItemCell(slots, "MaterialTarget0" + i).gameObject;
+				Plain(cell, "SP_EqItemSelect");
+				Plain(cell, "7033_Gon_UI_FX003");
+			}
 			Child(cam, "ItemSmeltUI/Item_AnchorCenter/RootItemSmelt/PN_SmeltBody/BT_Smelt").AddComponent<UIButton>().onClick.Add(new EventDelegate(null, "OnClickItemSmelt"));
+		}
+
+		static UIItemData ItemCell(GameObject parent, string name)
+		{
+			GameObject cell = Plain(parent, name);
+			foreach (string n in new[] { "SP_EqItem", "SP_EqItemGrade", "SP_GradeBG" }) Plain(cell, n).AddComponent<UISprite>();
+			foreach (string n in new[] { "LB_EqItemName", "LB_Enchant" }) Plain(cell, n).AddComponent<UILabel>();
+			return cell.AddComponent<UIItemData>();
 		}
 
 		static GameObject Plain(GameObject parent, string name)

@@ -40,7 +40,13 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
-		public AnimationClip clip { get; set; }
+		AnimationClip m_Clip;
+		// A prefab's default clip is set on import; a host-made model's is its idle clip.
+		public AnimationClip clip
+		{
+			get => m_Clip ?? (gameObject != null && gameObject.hostMade ? this["Idle"].clip : null);
+			set => m_Clip = value;
+		}
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
 		public AnimationState this[string name]
@@ -51,7 +57,7 @@ namespace UnityEngine
 				if (s == null)
 				{
 					AnimationClip c = new AnimationClip { name = name };
-					if (clip == null) clip = c;
+					if (m_Clip == null) m_Clip = c;
 					s = new AnimationState { name = name, clip = c };
 					m_States.Add(s);
 				}

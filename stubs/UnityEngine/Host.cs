@@ -303,8 +303,10 @@ namespace UnityEngine
 		internal static void TurningOff(GameObject go)
 		{
 			if (!s_SceneStarting || !go.hostMade) return;
-			foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>())
-				if (!b.m_Started && b.m_Awoken && b.isActiveAndEnabled && b.gameObject.hostMade) { b.m_Started = true; CallMagic(b, "Start"); }
+			s_SceneStarting = false;
+			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+				if (!b.m_Started && b.m_Awoken && b.isActiveAndEnabled) { b.m_Started = true; CallMagic(b, "Start"); }
+			s_SceneStarting = true;
 		}
 		static void Deactivate(GameObject go)
 		{
