@@ -33,7 +33,8 @@ namespace GameServer
 			// Block (flag 1: a day, 2: a week, 3: for good): the next sign-in finds the account in prison.
 			On(r => { Acc["black_list"] = r.I("flag") == 3 ? 1 : 0; Acc["prison_end_time"] = DateTime.Now.AddDays(r.I("flag") == 1 ? 1 : 7).ToString("yyyy-MM-dd HH:mm:ss"); return null; }, 101);
 			On(r => new JObject { ["crystal"] = Get("crystal") }, 199, 2003, 5006, 128);
-			On(r => new JObject { ["message_new_value"] = Arr("mail").Count, ["updated_megaphone_count"] = Get("megaphone"), ["b_guildwar_request"] = 0 }, 114);
+			// updated_megaphone_count: a VIP's daily megaphones, none at VIP level 0.
+			On(r => new JObject { ["message_new_value"] = Arr("mail").Count, ["updated_megaphone_count"] = 0, ["b_guildwar_request"] = 0 }, 114);
 			// The megaphones left sit in slot 3 as a count buff (ResGlobalBuff 5).
 			On(r => new JObject { ["load_userbuff"] = Get("megaphone") <= 0 ? Arr("buffs") : new JArray(Arr("buffs").Append(new JObject { ["slot"] = 3, ["buff_index"] = 5, ["consumetype"] = 1, ["count"] = Get("megaphone"), ["expire"] = "" })) }, 75);
 			On(r => new JObject { ["growthplan"] = 0, ["live"] = new JObject { ["add_cry_stal_event"] = 0, ["charge_event"] = 0, ["user_point"] = 0, ["recv"] = 0 }, ["charge_info"] = new JArray() }, 220);

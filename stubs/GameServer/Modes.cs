@@ -20,7 +20,9 @@ namespace GameServer
 			On(FriendBattleEnd, 64);
 			On(r => HeroBattleEnter(r.S("packet_type")), 49, 57, 72);
 			On(r => Start(new JObject { ["defence_count"] = RecordAdd("boss_defence", "count", 1), ["map_index"] = 1003, ["boss_hp"] = Rec("boss_defence")["boss_hp"], ["after_crystal"] = Get("crystal") }), 58, 162);
-			On(r => End(new JObject { ["gold"] = Add("gold", r.I("gold")), ["defence_point"] = RecordAdd("boss_defence", "point", r.I("point")), ["recv_item"] = new JArray(), ["is_clear"] = "1", ["hp"] = Rec("boss_defence")["boss_hp"] }, true), 59);
+			// The tower defence's end: its points, gold and the damage dealt to the shared boss (cleared when its hp is gone).
+			On(r => End(new JObject { ["gold"] = Add("gold", r.I("gold")), ["defence_point"] = RecordAdd("boss_defence", "point", r.I("point")), ["recv_item"] = new JArray(),
+				["hp"] = RecordAdd("boss_defence", "boss_hp", -Math.Min(r.I("damage"), (long)Rec("boss_defence")["boss_hp"])), ["is_clear"] = (long)Rec("boss_defence")["boss_hp"] <= 0 ? "1" : "0" }, true), 59);
 			On(r => Start(new JObject { ["defence_count"] = 1, ["guild_heart"] = Obj("guild")["guildheart"], ["map_index"] = 1004, ["member_heros"] = new JArray(),
 				["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000 }), 73);
 			On(Dominion, 161);
