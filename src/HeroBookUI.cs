@@ -368,8 +368,7 @@ public class HeroBookUI : MainUIParent
         sb.Length = 0;
 
         List<Transform> childList = ImmortalBookTableFixed.GetChildList();
-        if (childList.Count > 0)
-            OnClick_HeroItem(childList[0].gameObject);
+        OnClick_HeroItem(childList[0].gameObject);
     }
 
     public void OnClick_Hero()
@@ -401,8 +400,7 @@ public class HeroBookUI : MainUIParent
         sb.Length = 0;
 
         List<Transform> childList = HeroSetList[0].HeroSetTable.GetChildList();
-        if (childList.Count > 0)
-            OnClick_HeroItem(childList[0].gameObject);
+        OnClick_HeroItem(childList[0].gameObject);
     }
 
 

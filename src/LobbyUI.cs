@@ -27,6 +27,12 @@ public class LobbyUI : MainUIParent
 		UpdateUIEventDungeon();
 	}
 
+	// 상단 바는 열려 있는 동안 계정의 골드, 키, 하트를 따라간다.
+	void LateUpdate()
+	{
+		UpdateLobbyUI();
+	}
+
 	public void UpdateLobbyUI()
 	{
 		Account account = Singleton<AccountInfo>.instance.Account;

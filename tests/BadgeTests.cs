@@ -68,8 +68,8 @@ public class BadgeTests
 		Assert.Equal("Costume book count: 0, 1", Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
 		Session.Do("click PopupUI_CostumeBook OnClose");
 
-		Singleton_PrefabUI<HeroWindow>.instance.OpenWindow(GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().DeckMgrUI, Singleton<AccountInfo>.instance.GetHero("9"));
-		Session.Do("wait 1", "click HeroWindow OnClick_Costume", "wait 2");
+		Session.TapHero("9");
+		Session.Do("click HeroWindow OnClick_Costume", "wait 2");
 		Assert.Equal("Default skin", Session.Label(Costumes + "0/LB_Name"));
 		Assert.Equal("50", Session.Label(Costumes + "1/BT_Purchase/Label"));
 		Session.Do("click " + Costumes + "1", "wait 1");
@@ -103,8 +103,8 @@ public class BadgeTests
 				heroes.Add(hero);
 			}
 		});
-		Singleton_PrefabUI<HeroWindow>.instance.OpenWindow(GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().DeckMgrUI, Singleton<AccountInfo>.instance.GetHero("7"));
-		Session.Do("wait 1", "click HeroWindow OnClick_TranscendImmortal", "wait 2",
+		Session.TapHero("7");
+		Session.Do("click HeroWindow OnClick_TranscendImmortal", "wait 2",
 			"click HeroTranscendImmortalUI/Anchor_Center/Panel_TranscendMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroCharacteristic(Clone)0",
 			"click HeroTranscendImmortalUI OnClick_Transcend", "wait 1");
 		Assert.Equal("Mage", Session.Label("PopupMessageBox_WithHero/Anchor_Center/Panel/HeroGrid/Hero02/LB_HeroName"));
@@ -129,8 +129,8 @@ public class BadgeTests
 			hero["hero_seq"] = "7"; hero["hero_index"] = 1203; hero["grade"] = 11; hero["level"] = 30;
 			((JArray)s["heroes"]).Add(hero);
 		});
-		Singleton_PrefabUI<HeroWindow>.instance.OpenWindow(GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().DeckMgrUI, Singleton<AccountInfo>.instance.GetHero("7"));
-		Session.Do("wait 1", "click HeroWindow OnClick_ImmortalEnchant", "wait 2");
+		Session.TapHero("7");
+		Session.Do("click HeroWindow OnClick_ImmortalEnchant", "wait 2");
 		Assert.Equal("Badge storage count: 3, 100", Session.Label("ImmortalEnchantUI/AnchorCenter/PN_Center/BadgeGroup/LB_Badgecount"));
 		string badge = GameObject.Find("ImmortalEnchantUI/AnchorCenter/PN_Center/RootItemList/PN_EnchantDragItemList/ItemListGrid/ItemPrefab(Clone)/Item1").GetComponent<UIItemData>().userItem.GetUID();
 		Session.Do("click ImmortalEnchantUI/AnchorCenter/PN_Center/RootItemList/PN_EnchantDragItemList/ItemListGrid/ItemPrefab(Clone)/Item1",

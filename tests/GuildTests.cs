@@ -114,10 +114,14 @@ public class GuildTests
 	public void HallOfFameListsTheChampionsLeagueRanking()
 	{
 		const string Set = "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/";
-		Session.ToLobby();
+		// A fresh account (the seed's level: earlier tests may have raised it); the screen is closed before the checks, for its
+		// closing takes back the visit callbacks it gave the list items (the guild list's visit button calls them while set).
+		Session.ToLobby(s => { });
 		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2", "click " + Set + "PopupList_SelectLeagueRank OnChangeLeagueRankSelection", "wait 1");
-		Assert.Equal(new[] { "Stranger", "Rival", "Hero", "Buddy", "Pupil" }, Shown(Set + "PN_UserRankList", "LB_NickName"));
-		Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Shown(Set + "PN_UserRankList", "LB_Rank"));
+		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), ranks = Shown(Set + "PN_UserRankList", "LB_Rank");
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
+		Assert.Equal(new[] { "Stranger", "Rival", "Hero", "Buddy", "Pupil" }, names);
+		Assert.Equal(new[] { "1", "2", "3", "4", "5" }, ranks);
+		Assert.Null(UIGuildInfoItem.NotifyVisit);
 	}
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 public class HeroGrowthTests
@@ -15,10 +14,10 @@ public class HeroGrowthTests
 
 	static JObject ServerHero(string seq) => (JObject)((JArray)Session.Server.State["heroes"]).FirstOrDefault(h => (string)h["hero_seq"] == seq);
 
-	// The hero window of a hero out of the party (as the deck's hero list opens it), then its transcend button.
+	// The hero window of a hero out of the party (a tap in the party screen's hero list), then its transcend button.
 	static void TranscendScreenFor(string seq)
 	{
-		Singleton_PrefabUI<HeroWindow>.instance.OpenWindow(GameObject.Find("MainLobbyController").GetComponent<MainLobbyController>().DeckMgrUI, Singleton<AccountInfo>.instance.GetHero(seq));
+		Session.TapHero(seq);
 		Session.Do("click HeroWindow OnClick_Transcend", "wait 1");
 	}
 
@@ -58,9 +57,11 @@ public class HeroGrowthTests
 	public void HeroBookReloadsWhichHeroesWereObtained()
 	{
 		Session.ToLobby(s => ((JArray)s["book"]).First(b => (int)b["hero_index"] == 1003).Remove());
-		// The book opens on the immortal tab (the contents version opens the soul masters); the hero tab counts the heroes.
+		// The book opens on the immortal tab (the contents version opens the soul masters); the hero tab counts the heroes
+		// and shows its first grade-1 hero.
 		Session.Do("click MainLobbyController OnClickHeroBookUI", "wait 2", "click UICamera/HeroBookUI OnClick_Hero");
-		Assert.Equal("Hero book count: 4, 5", Session.Label("UICamera/HeroBookUI/Anchor_Center/LB_GetHeroCount"));
+		Assert.Equal("Hero book count: 4, 6", Session.Label("UICamera/HeroBookUI/Anchor_Center/LB_GetHeroCount"));
+		Assert.Equal("Militia", Session.Label("UICamera/HeroBookUI/Anchor_Center/HeroBookWindow/Panel/Panel_Center/LB_HeroName"));
 		Session.Do("click UICamera/HeroBookUI OnClick_ImmortalWarrior", "click UICamera/HeroBookUI/Anchor_Center/PN_HeroBookBG/BT_Costume OnClick_Costume", "wait 1");
 		Assert.Equal(Localization.Get("CostumeBookDesc"), Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Desc"));
 	}

@@ -1,4 +1,5 @@
 // The game run as its users run it: the server stand-in on a free port, the player in-process on its fixed time step.
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -52,6 +53,18 @@ public static class Session
 				"click PopupMessageBox_MentorRegister OnClick_Close", "wait 3", "click Button_Cancel", "wait 5");
 		}
 		Assert.Equal("MainLobby", Application.loadedLevelName);
+	}
+
+	// The party screen from the lobby, and a tap on that hero in its hero list: the hero window opens.
+	public static void TapHero(string seq)
+	{
+		Do("click MainLobbyController ButtonClick_Hero", "wait 2");
+		const string table = "DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable";
+		var items = GameObject.Find(table).transform.Cast<Transform>().Where(t => t.gameObject.name == "HeroItemButton(Clone)" && t.gameObject.activeInHierarchy).ToList();
+		int i = items.FindIndex(t => t.GetComponent<HeroItem>().GetHeroInfo()?.UID == seq);
+		Assert.NotEqual(-1, i);
+		Assert.Equal("ok", Do("click " + table + "/HeroItemButton(Clone)#" + i));
+		Do("wait 1");
 	}
 
 	public static string Label(string path)

@@ -381,13 +381,46 @@ namespace GameServer
 			return o;
 		}
 
+		// 181 ready: the fortress's guardians (our members but me, the enemy guild's members); 182 start; 186 a round's end;
+		// 187 the end: the fight is counted, a win takes the fortress hp and gives the guild the points and me honor.
 		JObject GuildVS(Req r)
 		{
-			var o = Start(new JObject { ["rank"] = 0, ["win_count"] = 0, ["contribution"] = 0, ["fight_count"] = 0, ["arrycooltime"] = new JArray(), ["enemycooltime"] = new JArray(),
+			var rec = Rec("guild_vs");
+			var o = Start(new JObject { ["rank"] = 0, ["win_count"] = rec["win_count"] ?? 0, ["contribution"] = rec["ally_point"] ?? 0, ["fight_count"] = rec["fight_count"] ?? 0,
 				["after_honor_point"] = Get("honor_point"), ["add_honor_point"] = 0, ["contribution_point"] = 0, ["destroyed_fortress_attack_point"] = 0,
 				["before_enemyfortress_hp"] = 0, ["after_enemyfortress_hp"] = 0, ["fortress_destroy_point"] = 0 });
+			var enemy = (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
+			o["arrycooltime"] = new JArray(Members().Select(m => Guardian(m, "use_cooltime")));
+			o["enemycooltime"] = new JArray(((JArray)enemy["members"] ?? new JArray()).Select(m => Guardian(m, "use_enemy_cooltime")));
+			if (r.S("packet_type") == "182")
+				rec["fortress"] = r.I("enemy_fortress");
+			if (r.S("packet_type") == "186")
+				rec["round"] = r.I("round");
+			if (r.S("packet_type") == "187")
+			{
+				bool won = r.I("ally_score") > r.I("enemy_score");
+				RecordAdd("guild_vs", "fight_count", 1);
+				var hp = (JArray)(rec["enemy_fortress"] ??= new JArray(10000, 10000, 10000, 10000));
+				int f = Math.Clamp(((int?)rec["fortress"] ?? 1) - 1, 0, 3), before = (int)hp[f], point = won ? 100 : 10;
+				if (won)
+				{
+					RecordAdd("guild_vs", "win_count", 1);
+					hp[f] = Math.Max(0, before - 2500);
+				}
+				RecordAdd("guild_vs", "ally_point", point);
+				o["win_count"] = rec["win_count"] ?? 0;
+				o["fight_count"] = rec["fight_count"];
+				o["contribution_point"] = point;
+				o["add_honor_point"] = point / 10;
+				o["after_honor_point"] = Add("honor_point", point / 10);
+				o["before_enemyfortress_hp"] = before;
+				o["after_enemyfortress_hp"] = hp[f];
+			}
 			return o;
 		}
+
+		static JObject Guardian(JToken m, string used) => new JObject { ["user_seq"] = m["user_seq"], [used] = 0,
+			["info"] = new JObject { ["nickname"] = m["nickname"], ["level"] = m["level"], ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0, ["last_cl_per"] = 0 } };
 
 		// rank_type picks the list; the account and the other players, by level.
 		JObject Ranking(Req r)

@@ -47,7 +47,7 @@ namespace GameServer
 				ack["insert_info"] = new JObject { ["hammer"] = Get("hammer") };
 				break;
 			case 3:
-				var buff = new JObject { ["slot"] = 0, ["buff_index"] = 1, ["consumetype"] = 0, ["count"] = 1, ["expire"] = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") };
+				var buff = new JObject { ["slot"] = 0, ["buff_index"] = 1, ["consumetype"] = 2, ["count"] = 1, ["expire"] = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") };
 				Arr("buffs").Clear();
 				Arr("buffs").Add(buff);
 				ack["insert_info"] = buff;

@@ -9,6 +9,8 @@ public class UITweener : MonoBehaviour
 	public float duration = 1f;
 	public float delay;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
+	public GameObject eventReceiver;	// NGUI's older wiring: the message callWhenFinished is sent to it at the end
+	public string callWhenFinished;
 	float mFactor, mDirection = 1f, mDelayLeft;
 	bool mStarted;
 
@@ -32,6 +34,7 @@ public class UITweener : MonoBehaviour
 			Sample(mFactor);
 			enabled = false;
 			EventDelegate.Execute(onFinished);
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 		else Sample(mFactor);
 	}

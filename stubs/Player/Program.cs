@@ -261,9 +261,19 @@ namespace Player
 			foreach (string n in new[] { "HeavenBuff", "HellBuff" }) buffs.FindChild(n).gameObject.AddComponent<UIGlobalBuff>();
 			// The immortal transcend screen's hero cells tell it which hero was tapped.
 			((GameObject)Resources.Load("Prefabs/UI/HeroCharacteristic")).GetComponent<HeroCharacteristic>().FunctionName = "OnClick_HeroItem";
+			// So do the hero lists' cells (the screens that list heroes set only their target).
+			((GameObject)Resources.Load("Prefabs/UI/HeroItemButton")).GetComponent<HeroItem>().FunctionName = "OnClick_HeroItem";
 			// The smelt result's item is a plain item cell, as in the item lists.
 			GameObject smeltResult = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_ItemSmeltResult")).transform.FindChild("Anchor_Center/PN_SmeltResult").gameObject;
 			if (smeltResult.transform.childCount == 0) ItemCell(smeltResult, "EqItem");
+			// The guild war's enemy cards tell their popup when they have turned over.
+			GameObject choose = (GameObject)Resources.Load("Prefabs/UI/PopupUI_GuildVSChoose");
+			for (int i = 1; i <= Utility.Game.GUILD_VS_MAX_GUARDIAN_COUNT; i++)
+			{
+				TweenRotation turn = choose.transform.FindChild("Anchor_Center/BattlePanel/TheirTeamMemberGroup/TheirTeamMember" + i).GetComponent<TweenRotation>();
+				turn.eventReceiver = choose;
+				turn.callWhenFinished = "OnFinishOpenCard";
+			}
 		}
 
 		// Every map's SceneName (enciphered in the map table) loads the battle scene.
