@@ -929,6 +929,7 @@ public class HeroTranscendImmortalManager : MainUIParent
 			}
 		}
 
+		UIButton.DisableAll = false;
 		Utility.Game.ReturnToLobby();
 	}
 	

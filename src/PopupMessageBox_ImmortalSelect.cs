@@ -11,6 +11,7 @@ public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox
 	public HeroInfo selectedHeroInfo;
 
 	private HeroInfo[] Heroes;
+	private eImmortalSelectType SelectType;
 	private UILabel LbTitle;
 	private Transform HeroGrid;
 
@@ -31,6 +32,7 @@ public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox
 		OpenWindow(result);
 		UIButton.DisableAll = false;	// the choice is this popup's (the screen that opened it locked the rest while it asked the server)
 		Heroes = InHeroes;
+		SelectType = InType;
 		selectedHeroInfo = InHeroes.Length > 0 ? InHeroes[0] : null;
 		LbTitle.text = Localization.Get(InType == eImmortalSelectType.ImmortalTranscend ? "UITopInfoHeroTranscendImmortal" : "ImmortalChange");
 		for (int i = 0; i < InHeroes.Length; ++i)
@@ -48,7 +50,26 @@ public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox
 
 	public void OnClickConfirm()
 	{
+		//// 변신 : 영웅 창의 불멸의 용사가 고른 영웅으로 바뀐다
+		if (SelectType == eImmortalSelectType.ImmortalChange && selectedHeroInfo != null)
+		{
+			WebProtocol_ImmortalWarrior_Change JProtocol = (WebProtocol_ImmortalWarrior_Change)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ImmortalWarrior_Change));
+			JProtocol.iHeroUID = Singleton_PrefabUI<HeroWindow>.instance.HeroInfo.UID;
+			JProtocol.iChangeHeroResID = selectedHeroInfo.ResID;
+			JProtocol.Request(Ack_ImmortalChange, Ack_ImmortalChange);
+			return;
+		}
 		CloseWindow(true);
+	}
+
+	void Ack_ImmortalChange(int iErrorCode)
+	{
+		CloseWindow(iErrorCode == 0);
+		if (iErrorCode != 0)
+			return;
+		HeroWindow window = Singleton_PrefabUI<HeroWindow>.instance;
+		window.SetHeroInfo(window.HeroInfo);
+		window.StartCoroutine("UpdateImmortalChangeLabel");
 	}
 
 	public void OnClose()

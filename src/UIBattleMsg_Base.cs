@@ -222,7 +222,7 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 
 	public IUIBattleResult InitSCModeTowerAttack()
 	{
-		return LoadModeResult<UIBattleMsg_SCModeTimeAttack>("Prefabs/UI/PnBattleResultSCMode");
+		return LoadModeResult<UIBattleMsg_SCModeTowerAttack>("Prefabs/UI/PnBattleResultSCMode");
 	}
 
 	//// 결과 화면 표시 (종료 요청의 응답 후)

@@ -45,8 +45,8 @@ public class UIDraggablePanelEx : UIScrollView
 		{
 			ItemPrefab.SetActive(false);
 			GameObject obj = Object.Instantiate(ItemPrefab) as GameObject;
-			obj.transform.parent = grid;
-			obj.transform.localScale = Vector3.one;
+			// The new cell is shown at the root (as a new object is in Unity), so it and what its creator puts on it wake
+			// before it joins a grid that may be hidden, and it can be filled there.
 			obj.SetActive(true);
 			UIListItem item = new UIListItem();
 			item.Target = obj;
@@ -55,6 +55,8 @@ public class UIDraggablePanelEx : UIScrollView
 			Items.Add(item);
 			if (NotifyCreateItem != null)
 				NotifyCreateItem(item);
+			obj.transform.parent = grid;
+			obj.transform.localScale = Vector3.one;
 		}
 		RefreshAll();
 		UIGrid uiGrid = grid.GetComponent<UIGrid>();
@@ -75,25 +77,8 @@ public class UIDraggablePanelEx : UIScrollView
 		UIListItem item = Items[index];
 		item.nIndex = index;
 		item.Target.SetActive(index < ItemCount);
-		// A cell is filled once it is shown (a list filled while its window is closed is filled on opening).
-		if (index < ItemCount && NotifyChangeIndex != null && item.Target.activeInHierarchy)
+		if (index < ItemCount && NotifyChangeIndex != null)
 			NotifyChangeIndex(item, index);
-	}
-
-	private bool bShownUnfilled;
-
-	void OnEnable()
-	{
-		bShownUnfilled = true;
-	}
-
-	void LateUpdate()
-	{
-		if (bShownUnfilled)
-		{
-			bShownUnfilled = false;
-			RefreshAll();
-		}
 	}
 
 	public void RemoveItem(int index)

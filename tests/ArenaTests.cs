@@ -48,9 +48,11 @@ public class ArenaTests
 		JToken hb = Session.Server.State["records"]["hero_battle"];
 		Assert.Equal(1, (int)hb["count"]);
 		Assert.Equal(9, (int)hb["stamina"]);
-		Assert.Equal(1000 + 10 * (int)hb["win"], (int)hb["point"]);
-		// Back on the hero mode screen: one ticket fewer.
+		// Back on the hero mode screen: one ticket fewer; a win also earned the defence team 3 spare points, collected there (HeroBattleGetPoint).
 		Assert.Equal("09/10", Session.Label("UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/LBHeroModeInfoSet/LbCount"));
+		int won = (int)hb["win"];
+		Assert.Equal(1000 + 13 * won, (int)hb["point"]);
+		Assert.Equal(0, (int)hb["spare_point"]);
 	}
 
 	[Fact]

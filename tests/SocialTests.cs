@@ -88,9 +88,8 @@ public class SocialTests
 		Session.Do("click LobbyUI OnClickChat", "wait 6");
 		Assert.Equal("Chat move channel: 1", Session.Label("PopupUI_Chat/ChatPanel/BT_MoveChannel/Label"));
 
-		// What the chat input's submit does.
-		Singleton_PrefabUI<PopupUI_Chat>.instance.ChatList.Add("hello all");
-		Session.Do("wait 2");
+		// Typed into the chat field and submitted (the keyboard's return).
+		Session.Do("type PopupUI_Chat/ChatPanel/NormalInput/Input hello all", "click PopupUI_Chat/ChatPanel/NormalInput/Input Submit", "wait 2");
 		Assert.EndsWith("Herohello all", Session.Label("PopupUI_Chat/ChatPanel/ChatBodyPanel/DragObj/ChatList"));
 		Assert.Equal(1, (int)Session.Server.State["story_quests"].Last()["complate"]);
 	}

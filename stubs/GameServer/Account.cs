@@ -43,7 +43,7 @@ namespace GameServer
 			On(r => Get("megaphone") <= 0 ? new JObject { ["result"] = 1 } : Done(() => Add("megaphone", -1)), 85);
 			// The review gift, once an account (788: taken already): crystals to the mailbox.
 			On(r => (int?)Acc["review_gift"] == 1 ? new JObject { ["result"] = 788 } : Done(() => { Acc["review_gift"] = 1; Mail(12, "Review", 2, 10); }), 108);
-			On(r => null, 119, 249, 198, 129, 130, 135, 2001, 250, 87);
+			On(r => null, 119, 249, 198, 129, 135, 2001, 250, 87);
 			// A story quest's reward, once it is complete: to the mailbox (ResMessage 1/1: gold).
 			On(r =>
 			{

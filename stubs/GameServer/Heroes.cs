@@ -1,5 +1,6 @@
 // Stands in for the game's server: the hero inventory, the deck, and what is done to heroes (enchant, transcend, combine, sell...).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -37,7 +38,8 @@ namespace GameServer
 			On(ImmortalWarrior, 163);
 			On(ImmortalReward, 164);
 			On(ImmortalReinforce, 174);
-			On(r => new JObject { ["hero_list"] = new JArray(new[] { 1001, 1002, 1003, 1004, 1005 }.Where(i => i != r.I("hero_index")).Select(i => new JObject { ["hero_index"] = i })) }, 200);
+			// The immortal warriors (ResCreature 12xx) an immortal warrior can change into: the others.
+			On(r => new JObject { ["hero_list"] = new JArray(new[] { 1203, 1205 }.Where(i => i != r.I("hero_index")).Select(i => new JObject { ["hero_index"] = i })) }, 200);
 			On(ImmortalChange, 201);
 			On(HeroCostume, 176);
 			On(SkillEnchant, 126);
@@ -247,11 +249,17 @@ namespace GameServer
 			return ack;
 		}
 
+		// The creatures' first skills (ResCreature): what a material hero hands on to an immortal warrior.
+		static readonly Dictionary<int, int> FirstSkill = new Dictionary<int, int> { [1001] = 10002, [1002] = 10001, [1003] = 10003, [1004] = 10004, [1005] = 10005, [1006] = 10001 };
+
+		// Skill transfer: the material hero is used up, its first skill takes the immortal warrior's slot (0 or 1).
 		JObject SkillTransfer(Req r)
 		{
 			var h = Hero(r.S("base_hero_seq"));
-			if (h == null)
+			var m = Hero(r.S("material_hero_seq"));
+			if (h == null || m == null || !FirstSkill.TryGetValue((int)m["hero_index"], out int skill))
 				return new JObject { ["result"] = 1 };
+			h["feature_skill_" + (r.I("base_hero_skill_slot") + 1)] = skill;
 			RemoveHero(r.S("material_hero_seq"), new JObject());
 			return new JObject { ["base_seq"] = h["hero_seq"], ["material_seq"] = r.S("material_hero_seq"), ["base_feature_skill_1_after"] = h["feature_skill_1"].ToString(), ["base_feature_skill_2_after"] = h["feature_skill_2"].ToString() };
 		}
@@ -283,7 +291,7 @@ namespace GameServer
 			if (h == null)
 				return new JObject { ["result"] = 1 };
 			h["hero_index"] = r.I("chang_hero_index");
-			h["immortal_change_time"] = DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+			h["immortal_change_time"] = Now;		// the change's time: the cool time runs from it
 			return new JObject
 			{
 				["hero_seq"] = h["hero_seq"], ["after_hero_index"] = h["hero_index"], ["after_skill_index"] = h["skill_index"], ["after_skill_index_2"] = h["skill_index_2"],

@@ -19,6 +19,8 @@ namespace GameServer
 			On(ArenaEnd, 134);
 			On(FriendBattleEnd, 64);
 			On(r => HeroBattleEnter(r.S("packet_type")), 49, 57, 72);
+			// The spare points (the defence team's wins) are collected into the hero battle's points.
+			On(r => Done(() => { RecordAdd("hero_battle", "point", RecordAdd("hero_battle", "spare_point", 0)); Rec("hero_battle")["spare_point"] = 0; }), 130);
 			On(r => Start(new JObject { ["defence_count"] = RecordAdd("boss_defence", "count", 1), ["map_index"] = 1003, ["boss_hp"] = Rec("boss_defence")["boss_hp"], ["after_crystal"] = Get("crystal") }), 58, 162);
 			// The tower defence's end: its points, gold and the damage dealt to the shared boss (cleared when its hp is gone).
 			On(r => End(new JObject { ["gold"] = Add("gold", r.I("gold")), ["defence_point"] = RecordAdd("boss_defence", "point", r.I("point")), ["recv_item"] = new JArray(),
@@ -182,6 +184,8 @@ namespace GameServer
 			RecordAdd("hero_battle", "stamina", -1);
 			RecordAdd("hero_battle", "count", 1);
 			RecordAdd("hero_battle", "win", won ? 1 : 0);
+			// Each win is also a win of the player's defence team against others (3 spare points, which the mode's screen collects with 130).
+			RecordAdd("hero_battle", "spare_point", won ? 3 : 0);
 			return End(new JObject { ["arena_point"] = RecordAdd("hero_battle", "point", won ? 10 : 0) }, won);
 		}
 
@@ -216,7 +220,7 @@ namespace GameServer
 			var bd = Rec("boss_defence");
 			return new JObject
 			{
-				["arena_spare_point"] = 0, ["arena_point"] = hb["point"], ["arena_rank"] = 10, ["arena_per"] = 10, ["arena_win"] = hb["win"], ["arena_count"] = hb["count"],
+				["arena_spare_point"] = hb["spare_point"] ?? 0, ["arena_point"] = hb["point"], ["arena_rank"] = 10, ["arena_per"] = 10, ["arena_win"] = hb["win"], ["arena_count"] = hb["count"],
 				["arena_last_rank"] = 0, ["arena_last_point"] = 0, ["arena_last_per"] = 0, ["stamina"] = hb["stamina"] ?? 10, ["stamina_time"] = 0,
 				["defence_point"] = bd["point"], ["defence_rank"] = 10, ["defence_per"] = 10, ["defence_win"] = 0, ["defence_count"] = bd["count"],
 				["defence_last_rank"] = 0, ["defence_last_point"] = 0, ["defence_last_per"] = 0, ["boss_index"] = "2005", ["boss_hp"] = bd["boss_hp"], ["boss_max_hp"] = bd["boss_max_hp"],

@@ -65,6 +65,29 @@ public class UIInput : MonoBehaviour
 	}
 }
 
+// NGUI's chat field script (the chat prefab's field carries it): on submit it hands the typed line to its text list and empties the field.
+public class ChatInput : MonoBehaviour
+{
+	public UITextList textList;
+	UIInput mInput;
+
+	// The field's submit calls OnSubmit (set in the Inspector).
+	void Start()
+	{
+		mInput = GetComponent<UIInput>();
+		mInput.onSubmit.Add(new EventDelegate(this, "OnSubmit"));
+	}
+
+	public void OnSubmit()
+	{
+		string text = mInput.value.Trim();
+		if (textList == null || text.Length == 0) return;
+		textList.Add(text);
+		mInput.value = "";
+		mInput.isSelected = false;
+	}
+}
+
 public class UISlider : MonoBehaviour
 {
 	float mValue = 1f;

@@ -266,6 +266,9 @@ namespace Player
 			// The smelt result's item is a plain item cell, as in the item lists.
 			GameObject smeltResult = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_ItemSmeltResult")).transform.FindChild("Anchor_Center/PN_SmeltResult").gameObject;
 			if (smeltResult.transform.childCount == 0) ItemCell(smeltResult, "EqItem");
+			// The chat's field sends what is typed on submit, through its chat list (NGUI's chat field script).
+			Transform chat = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_Chat")).transform.FindChild("ChatPanel");
+			chat.FindChild("NormalInput/Input").gameObject.AddComponent<ChatInput>().textList = chat.FindChild("ChatBodyPanel/DragObj/ChatList").GetComponent<UITextListChat>();
 			// The guild war's enemy cards tell their popup when they have turned over.
 			GameObject choose = (GameObject)Resources.Load("Prefabs/UI/PopupUI_GuildVSChoose");
 			for (int i = 1; i <= Utility.Game.GUILD_VS_MAX_GUARDIAN_COUNT; i++)

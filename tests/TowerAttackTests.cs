@@ -1,0 +1,26 @@
+using UnityEngine;
+using Xunit;
+
+public class TowerAttackTests
+{
+	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResultSCMode(Clone)/Parent";
+
+	// Space crevice tower attack: the heaven camp's first open layer is chosen, the party fights the layer's three areas,
+	// the clear is reported (the camp's layer opens on the server) and the result shows the layer and the time; OK goes back to the lobby.
+	[Fact]
+	public void TowerLayerIsClearedReportedAndShown()
+	{
+		Session.ToLobby();
+		Session.Do("click MainLobbyController OnClickSCMode", "wait 2", "click UICamera/ModeSpaceCreviceUI OnClickHeavenTower", "wait 1");
+		Assert.Equal(string.Format(Localization.Get("LayerCount"), 1), Session.Label("PopupUI_SCModeTower/Anchor_Center/PnCenter/PN_LayerItem/TowerLayer03/LB_Layer"));
+		Session.Do("click PopupUI_SCModeTower OnClickEnter", "wait 1", "click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 200");
+		Assert.Equal("Battle_TowerAttack", Application.loadedLevelName);
+		Assert.Equal(string.Format(Localization.Get("SCModeResultEnd"), 1), Session.Label(Result + "/PN_ItemListBG/LB_Result"));
+		Assert.Matches(@"^\d+ : \d\d$", Session.Label(Result + "/PN_ItemListBG/LB_Time"));
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label("UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit_SCMode(Clone)/LeftTitle/Label_PartyTitle"));
+		Assert.Equal(1, (int)Session.Server.State["records"]["tower_attack"]["camp_level_1"]);
+
+		Session.Do("click " + Result + " OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+	}
+}
