@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class LobbyUI : MainUIParent
 {
+	private UILabel LbNickName, LbLevel, LbGold, LbKey, LbHeart;
+
 	public void OpenUI()
 	{
 		if (!gameObject.activeSelf)
@@ -35,12 +37,20 @@ public class LobbyUI : MainUIParent
 
 	public void UpdateLobbyUI()
 	{
+		if (LbGold == null)
+		{
+			LbNickName = transform.FindChild("Anchor_TopLeft/LB_NickName").GetComponent<UILabel>();
+			LbLevel = transform.FindChild("Anchor_TopLeft/LB_Level").GetComponent<UILabel>();
+			LbGold = transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Gold").GetComponent<UILabel>();
+			LbKey = transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Key").GetComponent<UILabel>();
+			LbHeart = transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Heart").GetComponent<UILabel>();
+		}
 		Account account = Singleton<AccountInfo>.instance.Account;
-		transform.FindChild("Anchor_TopLeft/LB_NickName").GetComponent<UILabel>().text = account.NickName;
-		transform.FindChild("Anchor_TopLeft/LB_Level").GetComponent<UILabel>().text = string.Format("Lv.{0}", account.Level);
-		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Gold").GetComponent<UILabel>().text = account.Gold;
-		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Key").GetComponent<UILabel>().text = account.Key;
-		transform.FindChild("Anchor_Top/Parent/Panel_Top/LB_Heart").GetComponent<UILabel>().text = string.Format("{0}/{1}", account.Heart, account.Heart_Max);
+		LbNickName.text = account.NickName;
+		LbLevel.text = string.Format("Lv.{0}", account.Level);
+		LbGold.text = account.Gold;
+		LbKey.text = account.Key;
+		LbHeart.text = string.Format("{0}/{1}", account.Heart, account.Heart_Max);
 	}
 
 	public void UpdateUIEventDungeon()
