@@ -1090,6 +1090,13 @@ public class ItemMngUI : MainUIParent
 
 	public void OnSelectItem(UIItemData UiItem)
     {
+		// 첫 칸(목록 맨 앞의 빈 항목)은 상점 간판 자리
+		if (UiItem.userItem == null)
+		{
+			MoveShopUI();
+			return;
+		}
+
 		bActiveSlot = false;
 
 		for (int i = 0; i < HeroList.Count; i++)

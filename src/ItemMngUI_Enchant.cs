@@ -65,7 +65,7 @@ public class ItemMngUI_Enchant : MainUIParent
 		base.OnCloseUI();
 	}
 
-	// 강화 재료 / 분해 대상: 장착하지 않은 장비 (대상 장비 제외)
+	// 강화 재료 / 분해 대상: 장착하지 않은 장비 (강화는 대상 장비 제외)
 	void RefreshUI()
 	{
 		Materials.Clear();
@@ -74,7 +74,7 @@ public class ItemMngUI_Enchant : MainUIParent
 		{
 			foreach (KeyValuePair<string, EquipmentInfo> pair in Singleton<AccountInfo>.instance.equipments)
 			{
-				if (TargetItem != null && pair.Key == TargetItem.userItem.GetUID())
+				if (eMngUIState == EMngUIState.Enchant && TargetItem != null && pair.Key == TargetItem.userItem.GetUID())
 					continue;
 				if (Singleton<AccountInfo>.instance.GetHeroInfoByEquipment(pair.Key) == null)
 					ListItems.Add(pair.Value);
@@ -147,7 +147,7 @@ public class ItemMngUI_Enchant : MainUIParent
 		RefreshTarget();
 	}
 
-	// 실행 버튼: 상태에 따라 강화 / 진화 / 초월 요청
+	// 실행 버튼: 상태에 따라 강화 / 분해 / 진화 / 초월 요청
 	public void OnClick_Confirm()
 	{
 		if (bRequesting || TargetItem == null)
@@ -167,6 +167,13 @@ public class ItemMngUI_Enchant : MainUIParent
 			for (int i = 0; i < Materials.Count; i++)
 				enchant.MaterialItems.Enqueue(Materials[i].GetUID());
 			bRequesting = enchant.Request(AckEnchant, AckEnchant);
+			break;
+		case EMngUIState.Divide:
+			WebProtocol_ItemDivide divide = (WebProtocol_ItemDivide)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ItemDivide));
+			divide.DivideItems.Clear();
+			for (int i = 0; i < Materials.Count; i++)
+				divide.DivideItems.Add(Materials[i].GetUID());
+			bRequesting = divide.Request(AckDivide, AckDivide);
 			break;
 		case EMngUIState.Evolution:
 			WebProtocol_ItemEvolution evolution = (WebProtocol_ItemEvolution)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ItemEvolution));
@@ -191,6 +198,28 @@ public class ItemMngUI_Enchant : MainUIParent
 		WebProtocol_ItemEnchant protocol = (WebProtocol_ItemEnchant)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ItemEnchant));
 		Singleton<SoundManager>.instance.Active(null, protocol.isSuccess ? "Sound_Ui_lobby_enchant_success" : "Sound_Ui_lobby_enchant_fail");
 		ShowResult(Singleton<AccountInfo>.instance.GetEquipment(protocol.itemUID), protocol.isSuccess ? "EnchantSuccess" : "EnchantFail");
+	}
+
+	void AckDivide(int iErrorCode)
+	{
+		bRequesting = false;
+		if (iErrorCode != 0)
+			return;
+
+		RefreshUI();
+		WebProtocol_ItemDivide protocol = (WebProtocol_ItemDivide)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ItemDivide));
+		if (protocol.acquireHammer > 0)
+			Singleton_PrefabUI<PopupUI_ItemDivideResult>.instance.OpenWindow(ItemRes.EItemType.Hammer, protocol.acquireHammer, ShowDivideRunes);
+		else
+			ShowDivideRunes(true);
+	}
+
+	// 초월 장비에서 얻은 룬은 망치 다음에 보여준다
+	void ShowDivideRunes(bool bResult)
+	{
+		WebProtocol_ItemDivide protocol = (WebProtocol_ItemDivide)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ItemDivide));
+		if (protocol.acquireRunes > 0)
+			Singleton_PrefabUI<PopupUI_ItemDivideResult>.instance.OpenWindow(ItemRes.EItemType.Runes, protocol.acquireRunes);
 	}
 
 	void AckEvolution(int iErrorCode)

@@ -29,7 +29,10 @@ public class BadgeTests
 			for (int i = 0; i < 6; i++)
 				badges.Add(Badge((300 + i).ToString(), 2, false));
 		});
-		Session.Do("click MainLobbyController OnClickItemMng", "wait 1", "click ItemMngUI OnClickBadgeBox", "wait 1",
+		// The box's first cell is the shop sign's place: a tap opens the shop.
+		Session.Do("click MainLobbyController OnClickItemMng", "wait 1", "click ItemMngUI OnClickBadgeBox", "wait 1", "click " + Cells + "Item1", "wait 1");
+		Assert.Equal("ShopHeroBox", Session.Label("ShopUI/ShopAnchor_Center/PN_ShopList/BoxShopGrid/000_000/LB_ShopItemName"));
+		Session.Do("click MainLobbyController OnClickItemMng", "wait 1",
 			"click " + Cells + "Item3", "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
 		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
 		Session.Do("click PopupUI_BadgeSmelt OnClickAnimEffectSkip", "click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");

@@ -46,6 +46,24 @@ public class ItemTests
 		Assert.Equal(490, (int)Session.Server.State["account"]["crystal"]);
 	}
 
+	// The ring on the hero is refused; from the sword's menu both unequipped items (grade 2) are divided, for 2 hammers each.
+	[Fact]
+	public void DividesTwoItemsForHammers()
+	{
+		ToItemScreen();
+		Session.Do("click ItemMngUI/Item_AnchorCenter/RootHeroList/PN_HeroList/ItemPrefab(Clone)/EquipmentGroup/SP_ItemSlot01", "click PopupUI_ItemMenu OnClickEquipmentDivide");
+		Assert.Equal("Item not divide", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		const string List = EnchantUI + "RootItemList/PN_EnchantDragItemList/ItemPrefab(Clone)/";
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_ItemMenu OnClose", "click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentDivide", "wait 1",
+			"click " + List + "Item1", "click " + List + "Item2", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Assert.Null(Item("103"));
+		Assert.Null(Item("104"));
+		Assert.Null(Singleton<AccountInfo>.instance.GetEquipment("104"));
+		Assert.Equal(14, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal("14", Singleton<AccountInfo>.instance.Account.Hammer);
+		Assert.Equal("+4", Session.Label("PopupUI_ItemDivideResult/Anchor_Center/PN_DivideResult/LB_ResultHammerCount"));
+	}
+
 	[Fact]
 	public void EnchantsAnItemWithAnotherAsMaterial()
 	{

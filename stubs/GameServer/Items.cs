@@ -1,4 +1,4 @@
-// Stands in for the game's server: equipment and badges (load, equip, sell, enchant, smelt, evolve, combine).
+// Stands in for the game's server: equipment and badges (load, equip, sell, enchant, smelt, evolve, divide, combine).
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -25,6 +25,7 @@ namespace GameServer
 			On(BadgeSmelt, 170);
 			On(SmeltRevert, 138);
 			On(ItemTranscend, 202);
+			On(ItemDivide, 251);
 			On(BadgeCombine, 232);
 		}
 
@@ -166,6 +167,23 @@ namespace GameServer
 			i["stat3"] = "5";
 			i["stat_type3"] = 1;
 			return new JObject { ["item_info"] = i, ["payment"] = new JObject { ["remain_amount"] = Add("rune", -10) } };
+		}
+
+		// Dividing unequipped items: a transcended one gives back its runes (10 a transcend step, as ItemTranscend takes them),
+		// another as many hammers as the client's ResItemSmeltInfo gives its grade (a grade's smelt cost: the grade).
+		JObject ItemDivide(Req r)
+		{
+			var used = r.Seq("item_seq").Select(Item).Where(i => i != null && (int)i["is_equip"] == 0).ToList();
+			if (used.Count == 0)
+				return new JObject { ["result"] = 1 };
+			used.ForEach(i => i.Remove());
+			int runes = used.Sum(i => 10 * (int)i["transcend_value"]);
+			int hammers = used.Where(i => (int)i["transcend_value"] == 0).Sum(i => (int)i["grade"]);
+			return new JObject
+			{
+				["remove_item_seq"] = new JArray(used.Select(i => i["item_seq"])), ["acquire_hammer"] = hammers, ["acquire_rune"] = runes,
+				["hammer"] = Add("hammer", hammers), ["rune"] = Add("rune", runes),
+			};
 		}
 
 		// Combining badges gives one badge a grade above the first material's.
