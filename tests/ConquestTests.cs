@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,22 +31,25 @@ public class ConquestTests
 
 	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/";
 
-	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin), then raids a land from the dominion screen with the party;
-	// the boss fight runs until the party falls, the result shows the boss's lost HP, and leaving it reports the damage and points.
+	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin), then raids that land from the dominion screen with the party
+	// (the screen shows the second party on its tab, the first is taken); the boss fight runs until the party falls, the result shows the
+	// boss's lost HP, and leaving it reports the damage and points.
 	[Fact]
 	public void DominionRaidIsFoughtAndItsDamageReported()
 	{
-		Session.ToLobby();
+		const string Parties = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/";
+		Session.ToLobby(s => ((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = "5", ["party"] = 1, ["slot"] = 0 }));
 		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI OnClickJoinDominionMode", "wait 1",
-			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land1 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
+			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land2 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
 			"click PopupMessageBox OnClick_Confirm", "wait 2");
-		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(1, false), "Stand-ins"),
+		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(2, false), "Stand-ins"),
 			Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
-		Assert.Equal(1, (int)Session.Server.State["guild"]["no_territory"]);
+		Assert.Equal(2, (int)Session.Server.State["guild"]["no_territory"]);
 
 		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect OnClose", "wait 1",
-			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap01 OnClickJoinLand", "wait 3",
-			"click UICamera/ModeHeroUI OnClickGuildTowerStart", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
+			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap02 OnClickJoinLand", "wait 3", "click " + Parties + "PartyTabs/PartyTab02");
+		Assert.Equal("Mage", Session.Label(Parties + "Formation/Panel/Formation_1/LB_HeroName"));
+		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click UICamera/ModeHeroUI OnClickGuildTowerStart", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
 		Assert.Equal("Battle_Dominion", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle"));
 

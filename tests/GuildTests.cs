@@ -46,8 +46,7 @@ public class GuildTests
 		Assert.Equal("Guest:0", Grades());
 		Assert.Equal(new[] { "Hero" }, Shown(Members, "LB_UserName"));
 
-		GameObject.Find("GuildUI/GuildAnchor_Center/GuildTabSet").GetComponent<UIButton_Tab>().ForceClickTab(4);
-		Session.Do("type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
+		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4 OnClickTabButton", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
 		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
 
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
@@ -108,6 +107,11 @@ public class GuildTests
 		Session.Do(Ok, "click MainLobbyController ForceReturnLobby", "wait 1", "click MainLobbyController OnClickRewardInfo", "wait 1",
 			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+
+		// The achievements open on the daily tab; the first tab lists the seed's achievement.
+		const string Achieve = "PopupUI_Achieve/Anchor_Center/PnRoot/";
+		Session.Do("click MainLobbyController OnClickAchieveBox", "wait 1", "click " + Achieve + "AchieveTabs/Tab0 OnClickTabButton");
+		Assert.Equal("1/1", Session.Label(Achieve + "PN_AchieveList/AchieveGrid/AchieveItem_0/AchieveGuage/LB_Count"));
 	}
 
 	[Fact]

@@ -105,12 +105,8 @@ public class ItemTests
 		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
 		Assert.Equal(11f, Singleton<AccountInfo>.instance.GetEquipment(target).OptionList[0].Option_Value);
 
-		// The smith's hammering clip sends its events (asset data, not code): a hit per gauge step, then the clip's end.
-		GameObject smith = Hero3DViewer.instance.GetModel();
-		for (int i = 0; i < 10; i++)
-			smith.SendMessage("NotifySmeltProgress");
-		smith.SendMessage("NotifySmeltEnd");
-		Session.Do("wait 2");
+		// The smith hammers the gauges up (its clip's events), then the result shows.
+		Session.Do("wait 7");
 		Assert.False(UIButton.DisableAll);
 		Assert.Equal("11", Session.Label("PopupUI_ItemSmeltResult/Anchor_Center/PN_SmeltResult/ItemPopupStatus/OptionGroupBG01/LB_StatusValue"));
 

@@ -35,9 +35,8 @@ public class NoticeTests
 	public void BoughtBuffShowsOnTheLobbysBuffIcon()
 	{
 		Session.ToLobby(s => { });
-		Session.Do("click LobbyUI OnClickShopUI", "wait 3");
-		GameObject.Find("UICamera/ShopUI/ShopAnchor_Center/PN_ShopListBG/ButtonTabShop").GetComponent<UIButton_Tab>().ForceClickTab(1);
-		Session.Do("wait 1", "click UICamera/ShopUI/ShopAnchor_Center/PN_ShopList/ShopGrid/ShopItem(Clone)#3/BT_Buy OnClickBuy", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 3");
+		Session.Do("click LobbyUI OnClickShopUI", "wait 3", "click UICamera/ShopUI/ShopAnchor_Center/PN_ShopListBG/ButtonTabShop/Tab1", "wait 1",
+			"click UICamera/ShopUI/ShopAnchor_Center/PN_ShopList/ShopGrid/ShopItem(Clone)#3/BT_Buy OnClickBuy", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 3");
 		Assert.Equal(490, (int)Account["crystal"]);
 		Assert.Equal(string.Format(Localization.Get("GlobalBuffTake"), "BattleSpeedUp"), Session.Label(Message));
 

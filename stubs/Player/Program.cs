@@ -233,9 +233,16 @@ namespace Player
 				DroiyanMap(lobbyCam);
 				ItemLists(lobbyCam);
 				SearchInputs(lobbyCam);
-				// The friend screen's five tabs (game friends, find, Kakao, invite, mentees): UIButton_Tab takes its children as them;
-				// the find tab's script, which the screen never asks for, and its search field.
-				for (int i = 0; i < 5; i++) Plain(Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngMain/FriendTabs"), "Tab" + i).AddComponent<UIButton>();
+				// The friend screen's five tabs (game friends, find, Kakao, invite, mentees), the guild screen's six (EGuildUITab), the shop's
+				// six (ETabShop Box to Gift) and the hero mode screen's four parties; the find tab's script, which the screen never asks for,
+				// and its search field.
+				Tabs(Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FriendMngMain/FriendTabs"), "Tab", 5);
+				Tabs(Child(lobbyCam, "GuildUI/GuildAnchor_Center/GuildTabSet"), "Tab", 6);
+				Tabs(Child(lobbyCam, "ShopUI/ShopAnchor_Center/PN_ShopListBG/ButtonTabShop"), "Tab", 6);
+				Tabs(Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/PartyTabs"), "PartyTab0", 4, 1);
+				// The dominion screen's lands, numbered from 1 as their names.
+				for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
+					Child(lobbyCam, "ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap" + i.ToString("D2")).AddComponent<UIButtonTabIndex>().TabIndex = i;
 				Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend").AddComponent<FriendMng_FindUI>();
 				Child(lobbyCam, "FriendMngUI/FriendUI_AnchorCenter/PN_FindGameFriend/FindFriend/InputFindFriend/Label").transform.parent.gameObject.AddComponent<UIInput>();
 				// The hero list's first cell is the shop sign (DeckManager takes child 0 as it, the rest are heroes).
@@ -266,6 +273,16 @@ namespace Player
 			// The smelt result's item is a plain item cell, as in the item lists.
 			GameObject smeltResult = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_ItemSmeltResult")).transform.FindChild("Anchor_Center/PN_SmeltResult").gameObject;
 			if (smeltResult.transform.childCount == 0) ItemCell(smeltResult, "EqItem");
+			// The achievements' four tabs (EQuestType Normal to QEvent) and the land choice's lands, numbered from 1 as their names.
+			GameObject achieve = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_Achieve")).transform.FindChild("Anchor_Center/PnRoot/AchieveTabs").gameObject;
+			if (achieve.transform.childCount == 0) Tabs(achieve, "Tab", 4);
+			Transform lands = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_LandSelect")).transform.FindChild("PnLandMain/LandSelectGroup");
+			for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
+				lands.FindChild("BT_Land" + i).GetComponent<UIButtonTabIndex>().TabIndex = i;
+			// The smith's hammering clip: a hit every half second, one per gauge step of 20% (five for each of an item's two stats), then its end.
+			AnimationClip hammer = ((GameObject)Resources.Load(Utility.Game.SMITH_MODEL_ID.ToString())).GetComponent<Animation>()["Attack"].clip;
+			hammer.length = 5.5f;
+			hammer.events = Enumerable.Range(1, 11).Select(i => new AnimationEvent { time = i * 0.5f, functionName = i < 11 ? "NotifySmeltProgress" : "NotifySmeltEnd" }).ToArray();
 			// The chat's field sends what is typed on submit, through its chat list (NGUI's chat field script).
 			Transform chat = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_Chat")).transform.FindChild("ChatPanel");
 			chat.FindChild("NormalInput/Input").gameObject.AddComponent<ChatInput>().textList = chat.FindChild("ChatBodyPanel/DragObj/ChatList").GetComponent<UITextListChat>();
@@ -396,6 +413,17 @@ namespace Player
 				Plain(cell, "7033_Gon_UI_FX003");
 			}
 			Child(cam, "ItemSmeltUI/Item_AnchorCenter/RootItemSmelt/PN_SmeltBody/BT_Smelt").AddComponent<UIButton>().onClick.Add(new EventDelegate(null, "OnClickItemSmelt"));
+		}
+
+		// A tab group's tabs: UIButton_Tab takes its children, in order, as its tabs, and a tab's place as its number.
+		static void Tabs(GameObject group, string name, int count, int first = 0)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				GameObject tab = Plain(group, name + (i + first));
+				tab.AddComponent<UIButton>();
+				tab.AddComponent<UIButtonTabIndex>().TabIndex = i;
+			}
 		}
 
 		static UIItemData ItemCell(GameObject parent, string name)

@@ -1,4 +1,5 @@
-// Stands in for Unity's built-in components (animation, camera, renderers, particles, colliders, raycasts): they keep state and draw or play nothing.
+// Stands in for Unity's built-in components (animation, camera, renderers, particles, colliders, raycasts): they keep state and draw or play nothing
+// (an animation sends its clips' events on game time).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,11 +15,18 @@ namespace UnityEngine
 	{
 		public float length { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	public class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
 	}
 
 	public class AnimationState
 	{
-		internal float m_StartedAt = -1f;
+		internal float m_StartedAt = -1f, m_Sampled;
 		internal bool m_Playing;
 		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 		public string name { get; set; }
@@ -75,7 +83,27 @@ namespace UnityEngine
 			s.m_Playing = true;
 			s.enabled = true;
 			s.m_StartedAt = Time.time;
+			s.m_Sampled = -1f;
+			if (s.clip.events.Length > 0 && !Host.s_Animations.Contains(this)) Host.s_Animations.Add(this);
 			return true;
+		}
+		// Sent to the object as game time passes a clip's events (each loop again), as the player samples its animations after Update.
+		internal void Sample()
+		{
+			foreach (AnimationState s in m_States.ToArray())
+			{
+				if (!s.m_Playing) continue;
+				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+				bool loop = mode == WrapMode.Loop || mode == WrapMode.PingPong;
+				float was = s.m_Sampled, now = (Time.time - s.m_StartedAt) * Math.Abs(s.speed == 0 ? 1f : s.speed);
+				s.m_Sampled = now = loop ? now : Math.Min(now, s.length);
+				for (float from = loop ? (float)Math.Floor(Math.Max(was, 0f) / s.length) * s.length : 0f; from <= now; from += s.length)
+				{
+					foreach (AnimationEvent e in s.clip.events)
+						if (from + e.time > was && from + e.time <= now && s.m_Playing) gameObject.SendMessage(e.functionName);
+					if (!loop) break;
+				}
+			}
 		}
 		public void CrossFade(string name) => Play(name);
 		public void CrossFade(string name, float fadeLength) => Play(name);

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+		internal static readonly List<Animation> s_Animations = new List<Animation>();
 		static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		static SceneEntry s_PendingScene;
@@ -494,6 +495,9 @@ namespace UnityEngine
 			if (Time.timeScale > 0f) Each(list, "FixedUpdate", true);
 			Each(list, "Update", true);
 			RunCoroutines(false);
+			s_Animations.RemoveAll(a => a.m_Destroyed);
+			foreach (Animation a in s_Animations.ToArray())
+				if (a.isActiveAndEnabled) a.Sample();
 			Each(list, "LateUpdate", true);
 			RunCoroutines(true);
 			foreach (var d in s_PendingDestroy.ToArray())
