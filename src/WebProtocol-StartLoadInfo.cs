@@ -160,7 +160,7 @@ public class WebProtocol_StartLoadInfo : WebProtocol
 		Singleton<AccountInfo>.instance.Account.Relic_MagicMeal_Num = data["relic_explore_magic_meal_count"].AsInt;
 		
 		Singleton<AccountInfo>.instance.Account.SharedHeroUID = data["hero_share_seq"].Value;
-		Singleton<AccountInfo>.instance.Account.TutorialStep = data["tutorial_step"].Value;
+		Singleton<AccountInfo>.instance.Account.tutorialStep = (PopupUI_Tutorial.eTutorialStep)data["tutorial_step"].AsInt;
 		Singleton<AccountInfo>.instance.Account.TutorialStep2 = data["tutorial_re_step"].AsInt;
 		
 		Singleton<AccountInfo>.instance.Account.AccountSanction = data["account_deter"].Value;

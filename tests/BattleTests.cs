@@ -30,7 +30,8 @@ public class BattleTests
 		Assert.Equal("Forest 1", Session.Label("PopupUI_SelectPartyAndFriend/Anchor_Center/Panel_Root/Panel_Right/Label_MapName"));
 	}
 
-	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on.
+	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on,
+	// and a restart (the same prefs and server) goes by it to the lobby: the title reads the step that the server kept.
 	[Fact]
 	public void NewAccountFightsTheTutorialBattleAndReachesTheLobby()
 	{
@@ -50,6 +51,9 @@ public class BattleTests
 		Assert.Equal(PopupUI_Tutorial.eTutorialStep.JoinParty.ToString("d"), (string)state["account"]["tutorial_step"]);
 
 		Session.Do("click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Player.Program.Boot(Host.PrefsPath);
+		Session.Do("wait 10");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
 		Session.Boot();		// the next test's lobby is not this tutorial account's
 	}
