@@ -42,6 +42,10 @@ public static class HackChecker
 		// 기기의 시간이 서버보다 배율 이상 빨리 흘렀으면 스피드 핵.
 		if (fServer > 0.0f && fClient > fServer * fMulti + 1.0f)
 		{
+			// 걸린 횟수(하루 단위, 차단 후 초기화)만큼 다음 접속 때 막을 기간이 길어진다: 하루, 일주일, 영구.
+			int iCount = EncryptedPlayerPrefs.GetInt("SHCount") + 1;
+			EncryptedPlayerPrefs.SetInt("SHCount", iCount);
+			EncryptedPlayerPrefs.SetInt("HTime", Math.Min(iCount, (int)WebProtocol_AddBlockUser.EBlockTime.Infinite));
 			SendHackInfo(EHackType.Speed, fClient, fServer, string.Empty);
 		}
 	}

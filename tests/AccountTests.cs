@@ -27,12 +27,21 @@ public class AccountTests
 		Assert.Equal("Hero", Session.Label("LobbyUI/Anchor_TopLeft/LB_NickName"));
 	}
 
-	// A hack mark left in the prefs blocks the account at sign-in; the next sign-in lands in prison.
+	// A speed hack found at a story battle's end (the device's clock ran 4.5 s while the server's, held, moved 1 s)
+	// blocks the account at the next sign-in; the sign-in after lands in prison.
 	[Fact]
-	public void MarkedPlayerIsBlockedAndJailedAtTheNextSignIn()
+	public void SpeedHackedPlayerIsBlockedAndJailedAtTheNextSignIn()
 	{
-		Session.ToLobby();
-		EncryptedPlayerPrefs.SetString("HTime", "2");
+		Session.ToLobby(s => { });
+		System.DateTime now = System.DateTime.Now;
+		Session.Server.State["time"] = now.ToString("yyyy-MM-dd HH:mm:ss");
+		Session.Do("click MainLobbyController OnClickStartBattle", "wait 2", "click UICamera/NormalModeUI/Anchor_Center/PnActList/UINormalMapInfo01/Map01 OnClickButtonInMap",
+			"wait 1", "click PopupUI_SelectPartyAndFriend OnClick_Enter", "wait 1");
+		System.Threading.Thread.Sleep(4500);
+		Session.Server.State["time"] = now.AddSeconds(1).ToString("yyyy-MM-dd HH:mm:ss");
+		Session.Do("wait 90", "click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
+		Session.Server.State.Remove("time");
+		Assert.Equal("1", EncryptedPlayerPrefs.GetString("HTime"));
 		Application.LoadLevel(0);
 		Session.Do("wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);

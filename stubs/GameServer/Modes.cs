@@ -74,7 +74,7 @@ namespace GameServer
 			return o;
 		}
 
-		static JObject Start(JObject o)
+		JObject Start(JObject o)
 		{
 			o["time"] = Now;
 			return o;

@@ -141,7 +141,8 @@ namespace GameServer
 		JObject Acc => (JObject)State["account"];
 		JArray Arr(string key) => (JArray)(State[key] ?? (State[key] = new JArray()));
 		JObject Obj(string key) => (JObject)(State[key] ?? (State[key] = new JObject()));
-		static string Now => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+		// The server's clock: the machine's, or the time that the state holds (a clock that stands).
+		string Now => (string)State["time"] ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		string Uid => (string)Acc["user_seq"];
 
 		string NewSeq()
