@@ -281,6 +281,7 @@ public class AccountInfo : Singleton<AccountInfo>
 	{
 		if (deck < 0 || deck >= DECK_COUNT)
 			return;
+		RemoveHeroInDeck(deck, heroUID);	// 같은 덱의 예전 자리는 비운다
 		GetDeckInfo(deck).SetSlot(slot, heroUID);
 		m_Synergy = null;
 	}

@@ -31,6 +31,9 @@ public class HeroTests
 		Session.Do("click " + Slot + "4 OnClick_Formation4", "wait 1", "click " + Win + "Bottom/Button_LeftParty OnClick_LeftParty", "wait 2");
 		Assert.Equal(new[] { "2", "1", "3" }, Party(0));
 		Assert.Equal("", Session.Label(Slot + "4/LB_HeroName"));
+		// A hero moved onto an empty slot shows only there.
+		Session.Do("click " + Slot + "3 OnClick_Formation3", "wait 1", "click " + Win + "Bottom/Button_ChangeFormation", "wait 1", "click " + Slot + "4 OnClick_Formation4", "wait 2");
+		Assert.Equal(new[] { "", "Archer" }, new[] { Session.Label(Slot + "3/LB_HeroName"), Session.Label(Slot + "4/LB_HeroName") });
 
 		Session.Do("click DeckMgrUI OnClick_SharedHero", "click " + Item + "3 OnClick_HeroItem", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 2");
 		Assert.Equal("5", (string)Session.Server.State["account"]["hero_share_seq"]);
@@ -50,11 +53,14 @@ public class HeroTests
 	{
 		HeroScreen();
 		Session.Do("click " + Deck + "Panel_PartyFormation/BtArenaHeroMng OnClickArenaDeckMng", "wait 2");
-		const string Root = "ArenaSquadMngUI/ModeHero_Anchor_Center/ModeHeroRootPanel/";
+		const string Root = "ArenaSquadMngUI/ModeHero_Anchor_Center/ModeHeroRootPanel/", Party4 = Root + "PN_ModeHeroPartyFormation/Formation/Panel/ArenaParty0";
 		Session.Do("click " + Root + "RootDeckMng/Panel_HeroTable/HeroTable/HeroItemButton(Clone)#1 OnClick_HeroItem", "wait 1", "click PopupUI_HeroViewWithItem OnButton01",
-			"click " + Root + "PN_ModeHeroPartyFormation/Formation/Panel/ArenaParty02", "wait 2");
+			"click " + Party4 + "2", "wait 2");
 		Assert.Equal(new[] { "1" }, Party(4));
-		Assert.Equal("LV10", Session.Label(Root + "PN_ModeHeroPartyFormation/Formation/Panel/ArenaParty02/SpIcon/LbLevel"));
+		Assert.Equal("LV10", Session.Label(Party4 + "2/SpIcon/LbLevel"));
+		Session.Do("click " + Party4 + "2", "wait 1", "click PopupUI_HeroViewWithItem OnButton01", "click " + Party4 + "6", "wait 2");
+		Assert.Null(Session.Label(Party4 + "2/SpIcon/LbLevel"));
+		Assert.Equal("LV10", Session.Label(Party4 + "6/SpIcon/LbLevel"));
 	}
 
 	[Fact]
