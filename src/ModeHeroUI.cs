@@ -67,7 +67,7 @@ public class ModeHeroUI : MainUIParent
 		HeroBattle = 0,
 		TowerDefence,
 		GuildTowerDefence,
-		PlayBallController,
+		PlayBallController = HeroBattle,
 	}
 
 	public EModeUIType UIType;

@@ -205,9 +205,10 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 		return LoadModeResult<UIBattleMsg_DominionMode>("Prefabs/UI/PnBattleResultDominion");
 	}
 
+	//// 타워 디펜스 (월드 보스) : 파티의 결과 (길드 레이드의 결과는 길드 보스 체력을 읽는다)
 	public IUIBattleResult InitTowerDefMode()
 	{
-		return LoadModeResult<UIBattleMsg_DominionMode>("Prefabs/UI/PnBattleResultDominion");
+		return InitStoryMode(GC);
 	}
 
 	public IUIBattleResult InitGuildVSBattleMode()

@@ -35,24 +35,35 @@ public class ArenaTests
 		return title;
 	}
 
+	// Hero mode: the screen shows the server's tickets; one battle uses the last, a second start is refused; a restart shows the kept points and wins.
 	[Fact]
 	public void HeroBattleIsFoughtAndCountsTicketWinsAndPoints()
 	{
-		Session.ToLobby(s => { });
-		Session.Do("click MainLobbyController OnClickStartVS", "wait 2", "click MainLobbyController OnClickModeHeroUI", "wait 2",
-			"click UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton",
-			"click PopupMessageBox OnClick_Confirm", "wait 3");
+		const string Info = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/";
+		string[] open = { "click MainLobbyController OnClickStartVS", "wait 2", "click MainLobbyController OnClickModeHeroUI", "wait 2" };
+		Session.ToLobby(s => { s["records"]["hero_battle"]["stamina"] = 1; s["records"]["hero_battle"]["win"] = 4; });
+		Session.Do(open);
+		Assert.Equal("01/10", Session.Label(Info + "LBHeroModeInfoSet/LbCount"));
+		Session.Do("click " + Info + "BT_ModeStartButton", "click PopupMessageBox OnClick_Confirm", "wait 3");
 		Assert.Equal("Battle_HeroVS", Application.loadedLevelName);
 		Assert.NotNull(FightToTheEnd());
 
 		JToken hb = Session.Server.State["records"]["hero_battle"];
 		Assert.Equal(1, (int)hb["count"]);
-		Assert.Equal(9, (int)hb["stamina"]);
-		// Back on the hero mode screen: one ticket fewer; a win also earned the defence team 3 spare points, collected there (HeroBattleGetPoint).
-		Assert.Equal("09/10", Session.Label("UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/LBHeroModeInfoSet/LbCount"));
-		int won = (int)hb["win"];
+		Assert.Equal(0, (int)hb["stamina"]);
+		// Back on the hero mode screen: no ticket left; a win also earned the defence team 3 spare points, collected there (HeroBattleGetPoint) with a box to close.
+		Assert.Equal("00/10", Session.Label(Info + "LBHeroModeInfoSet/LbCount"));
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click " + Info + "BT_ModeStartButton");
+		Assert.Equal(Localization.Get("ArenaLowCount"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		int won = (int)hb["win"] - 4;
 		Assert.Equal(1000 + 13 * won, (int)hb["point"]);
-		Assert.Equal(0, (int)hb["spare_point"]);
+
+		Session.Do("click PopupMessageBox OnClick_Confirm");
+		Application.LoadLevel(0);
+		Session.Do("wait 8");
+		Session.Do(open);
+		Assert.Equal(string.Format(Localization.Get("HeroModeItemPoint"), 1000 + 13 * won), Session.Label(Info + "LBHeroModeInfoSet/LbBattleScore"));
+		Assert.Equal(string.Format(Localization.Get("HeroModeCount"), 4 + won), Session.Label(Info + "LBHeroModeInfoSet/LbWin"));
 	}
 
 	[Fact]

@@ -23,7 +23,7 @@ public class GuildWarTests
 		Assert.True((long)boss["point"] > 0);
 		Assert.True((long)boss["boss_hp"] < (long)boss["boss_max_hp"]);
 
-		Session.Do("click " + Result + "PnBattleResultDominion(Clone)/Parent/BT_Exit OnClickOK", "wait 8");
+		Session.Do("click " + Result + "BtnOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
 	}
 

@@ -150,6 +150,19 @@ namespace UnityEngine
 			}
 		}
 
+		// Whether the component's own Awake, OnEnable or Start sets the field (an IL stfld of it): the code wires that one itself.
+		static bool SetOnStart(Type t, FieldInfo f)
+		{
+			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (string name in new[] { "Awake", "OnEnable", "Start" })
+				{
+					byte[] il = t.Module == f.Module ? t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null)?.GetMethodBody()?.GetILAsByteArray() : null;
+					for (int i = 0; il != null && i + 4 < il.Length; i++)
+						if (il[i] == 0x7D && BitConverter.ToInt32(il, i + 1) == f.MetadataToken) return true;
+				}
+			return false;
+		}
+
 		internal static void FillFields(Component c)
 		{
 			GameObject go = c.gameObject;
@@ -160,7 +173,7 @@ namespace UnityEngine
 				if (!Serialized(f) || f.IsDefined(typeof(HideInInspector), true)) continue;
 				if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 				if (ft != typeof(GameObject) && ft != typeof(Transform) && !CanAutoAdd(ft)) continue;
-				if (f.GetValue(c) is Object cur && cur) continue;
+				if (f.GetValue(c) is Object cur && cur || SetOnStart(c.GetType(), f)) continue;
 				Transform child = go.transform.Lookup(f.Name, false);
 				if (child == null)
 				{
