@@ -20,8 +20,8 @@ public class GuildInfo
 	public double GuildBossMaxHP;
 	public byte LandNumber;
 	public byte LastLandNumber;
-	public byte SelectedCurLandNumber;
-	public byte SelectedLastLandNumber;
+	public byte SelectedCurLandNumber { get { return LandNumber; } }		// 고른 점령지 (no_territory)
+	public byte SelectedLastLandNumber { get { return LastLandNumber; } }
 	public DateTime SelectedLandJoinDate = DateTime.MinValue;
 	public int trophy1;
 	public int trophy2;

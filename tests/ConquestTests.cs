@@ -49,7 +49,7 @@ public class ConquestTests
 		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect OnClose", "wait 1",
 			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap02 OnClickJoinLand", "wait 3", "click " + Parties + "PartyTabs/PartyTab02");
 		Assert.Equal("Mage", Session.Label(Parties + "Formation/Panel/Formation_1/LB_HeroName"));
-		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click UICamera/ModeHeroUI OnClickGuildTowerStart", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
+		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click " + Parties + "SharedHero_Desc/BT_ModeStartButton", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
 		Assert.Equal("Battle_Dominion", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle"));
 

@@ -13,7 +13,7 @@ public class GuildWarTests
 	public void TowerDefenceIsFoughtToItsEndAndReported()
 	{
 		Session.ToLobby(s => { });
-		Session.Do("click LobbyUI OnClickModeTowerUI", "wait 2", "click UICamera/ModeHeroUI OnClickTowerDefStart", "wait 1",
+		Session.Do("click LobbyUI OnClickModeTowerUI", "wait 2", "click UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton", "wait 1",
 			"click PopupMessageBox_MonsterInfo OnClickStart", "wait 1", "click PopupUI_TowerDefSelectParty OnClick_Confirm", "wait 3");
 		Assert.Equal("Battle_TowerDefence", Application.loadedLevelName);
 		for (int i = 0; i < 30 && Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle") == null; i++)
