@@ -35,8 +35,7 @@ public class BadgeTests
 		Session.Do("click MainLobbyController OnClickItemMng", "wait 1",
 			"click " + Cells + "Item3", "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
 		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
-		Session.Do("click PopupUI_BadgeSmelt OnClickAnimEffectSkip", "click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
-		Utility.Game.SetAnimEffetSkip(false);
+		Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
 		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
 		Assert.True(Singleton<AccountInfo>.instance.GetBadge("310").IsSmelt());
 		Assert.False(UIButton.DisableAll);

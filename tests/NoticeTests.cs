@@ -53,6 +53,7 @@ public class NoticeTests
 		Assert.Equal("3", Session.Label(Buffs + "Buff03/LbCount"));
 		Session.Do("click LobbyUI OnClickChat", "wait 6", "click PopupUI_Chat OnClick_Close", "wait 1",
 			"click " + Buffs + "Buff03 OnClick", "type PopupUI_InputBox/Anchor_Center/PN_InputBox/InputBox Hear me all", "click PopupUI_InputBox OnClickConfirm", "wait 2");
+		Session.WaitFor(() => Session.Label("PopupUI_ChatTopMegaphone/AnchorTopRight/PN_ChatTopMegaphone/LB_ChatTop")?.EndsWith("HeroHear me all") == true);
 		Assert.Equal(2, (int)Account["megaphone"]);
 		Assert.Equal("2", Session.Label(Buffs + "Buff03/LbCount"));
 		Assert.EndsWith("HeroHear me all", Session.Label("PopupUI_ChatTopMegaphone/AnchorTopRight/PN_ChatTopMegaphone/LB_ChatTop"));

@@ -67,6 +67,16 @@ public static class Session
 		Do("wait 1");
 	}
 
+	// The chat relay answers on the machine's time, not the game's: game time runs on, a little at a time, until it has.
+	public static void WaitFor(System.Func<bool> done)
+	{
+		for (int i = 0; i < 100 && !done(); i++)
+		{
+			System.Threading.Thread.Sleep(20);
+			Do("wait 0.1");
+		}
+	}
+
 	public static string Label(string path)
 	{
 		GameObject go = GameObject.Find(path);

@@ -89,7 +89,9 @@ public class SocialTests
 		Assert.Equal("Chat move channel: 1", Session.Label("PopupUI_Chat/ChatPanel/BT_MoveChannel/Label"));
 
 		// Typed into the chat field and submitted (the keyboard's return).
-		Session.Do("type PopupUI_Chat/ChatPanel/NormalInput/Input hello all", "click PopupUI_Chat/ChatPanel/NormalInput/Input Submit", "wait 2");
+		Session.Do("type PopupUI_Chat/ChatPanel/NormalInput/Input hello all", "click PopupUI_Chat/ChatPanel/NormalInput/Input Submit");
+		Session.WaitFor(() => Session.Label("PopupUI_Chat/ChatPanel/ChatBodyPanel/DragObj/ChatList")?.EndsWith("Herohello all") == true);
+		Session.Do("wait 2");
 		Assert.EndsWith("Herohello all", Session.Label("PopupUI_Chat/ChatPanel/ChatBodyPanel/DragObj/ChatList"));
 		Assert.Equal(1, (int)Session.Server.State["story_quests"].Last()["complate"]);
 	}

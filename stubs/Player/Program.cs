@@ -279,10 +279,11 @@ namespace Player
 			Transform lands = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_LandSelect")).transform.FindChild("PnLandMain/LandSelectGroup");
 			for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
 				lands.FindChild("BT_Land" + i).GetComponent<UIButtonTabIndex>().TabIndex = i;
-			// The smith's hammering clip: a hit every half second, one per gauge step of 20% (five for each of an item's two stats), then its end.
-			AnimationClip hammer = ((GameObject)Resources.Load(Utility.Game.SMITH_MODEL_ID.ToString())).GetComponent<Animation>()["Attack"].clip;
-			hammer.length = 5.5f;
-			hammer.events = Enumerable.Range(1, 11).Select(i => new AnimationEvent { time = i * 0.5f, functionName = i < 11 ? "NotifySmeltProgress" : "NotifySmeltEnd" }).ToArray();
+			// The smith's hammering clip loops: each swing a hit, then the swing's end.
+			AnimationState hammer = ((GameObject)Resources.Load(Utility.Game.SMITH_MODEL_ID.ToString())).GetComponent<Animation>()["Attack"];
+			hammer.wrapMode = WrapMode.Loop;
+			hammer.clip.length = 0.5f;
+			hammer.clip.events = new[] { new AnimationEvent { time = 0.3f, functionName = "NotifySmeltProgress" }, new AnimationEvent { time = 0.5f, functionName = "NotifySmeltEnd" } };
 			// The chat's field sends what is typed on submit, through its chat list (NGUI's chat field script).
 			Transform chat = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_Chat")).transform.FindChild("ChatPanel");
 			chat.FindChild("NormalInput/Input").gameObject.AddComponent<ChatInput>().textList = chat.FindChild("ChatBodyPanel/DragObj/ChatList").GetComponent<UITextListChat>();

@@ -80,10 +80,10 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			foreach (AnimationState o in m_States) if (o != s) { o.m_Playing = false; o.enabled = false; }
+			// A clip that is already playing goes on where it is: Unity does not rewind it.
+			if (!s.Running(wrapMode)) { s.m_StartedAt = Time.time; s.m_Sampled = -1f; }
 			s.m_Playing = true;
 			s.enabled = true;
-			s.m_StartedAt = Time.time;
-			s.m_Sampled = -1f;
 			if (s.clip.events.Length > 0 && !Host.s_Animations.Contains(this)) Host.s_Animations.Add(this);
 			return true;
 		}
