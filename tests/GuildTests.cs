@@ -48,6 +48,9 @@ public class GuildTests
 
 		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4 OnClickTabButton", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
 		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
+		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1 OnClickTabButton", "wait 1",
+			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3 OnClickTabButton", "wait 1");
+		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, Shown("GuildUI/GuildAnchor_Center/PN_GuildRank/PN_GuildRankList/GuildRankGrid", "LB_GuildName"));
 
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);

@@ -426,9 +426,19 @@ namespace GameServer
 		static JObject Guardian(JToken m, string used) => new JObject { ["user_seq"] = m["user_seq"], [used] = 0,
 			["info"] = new JObject { ["nickname"] = m["nickname"], ["level"] = m["level"], ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0, ["last_cl_per"] = 0 } };
 
-		// rank_type picks the list; the account and the other players, by level.
+		// rank_type picks the list: the guild ranks (2, 3, 6) every guild by its points; the others the account and the other players, by level.
 		JObject Ranking(Req r)
 		{
+			if (new[] { 2, 3, 6 }.Contains(r.I("rank_type")))
+			{
+				var guilds = Arr("other_guilds").Append(Obj("guild")).Where(g => (string)g["guild_seq"] != null).Select(g => GuildRow((JObject)g)).OrderByDescending(g => (long)g["point"]).ToList();
+				for (int i = 0; i < guilds.Count; i++)
+				{
+					guilds[i]["rank"] = guilds[i]["chams_rank"] = i + 1;
+					guilds[i]["chams_point"] = guilds[i]["point"];
+				}
+				return new JObject { ["rank_list"] = new JArray(guilds) };
+			}
 			var me = new JObject { ["user_seq"] = Uid, ["nickname"] = Acc["nickname"], ["level"] = Acc["level"], ["hero_index"] = 1001, ["point"] = Rec("arena")["point"], ["grade"] = 0 };
 			var all = Users().Select(u => new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
 				["point"] = (int)u["level"] * 100, ["grade"] = u["champions_grade"] ?? 0 }).Append(me).OrderByDescending(o => (int)o["level"]).ToList();
