@@ -32,7 +32,7 @@ public class ConquestTests
 	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/";
 
 	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin), then raids that land from the dominion screen with the party
-	// (the screen shows the second party on its tab, the first is taken); the boss fight runs until the party falls, the result shows the
+	// (the screen shows the second party on its tab, the first is taken) and a guild member; the boss fight runs until the party falls, the result shows the
 	// boss's lost HP, and leaving it reports the damage and points.
 	[Fact]
 	public void DominionRaidIsFoughtAndItsDamageReported()
@@ -49,7 +49,14 @@ public class ConquestTests
 		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect OnClose", "wait 1",
 			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap02 OnClickJoinLand", "wait 3", "click " + Parties + "PartyTabs/PartyTab02");
 		Assert.Equal("Mage", Session.Label(Parties + "Formation/Panel/Formation_1/LB_HeroName"));
-		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click " + Parties + "SharedHero_Desc/BT_ModeStartButton", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
+		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click " + Parties + "SharedHero_Desc/BT_ModeStartButton", "wait 1",
+			"click PopupUI_GuildTowerSelectParty/Anchor_Center/Panel_Root/Panel_Right/Panel_FriendList/Grid/ItemPrefab(Clone)", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 10",
+			"click UICamera/Anchor_BottomRight/PnGuildCallFriend(Clone)/GuildCallFriend01", "wait 3");
+		// The chosen member's hero (Rival's first) is called into the fight and goes for the boss.
+		Unit friend = GameObject.Find("MyFriend_0").GetComponent<Unit>();
+		Assert.Equal("200010", friend.heroInfo.UID);
+		Assert.True(friend.bIsSpawned && friend.TargetUnit != null);
+		Session.Do("wait 190");
 		Assert.Equal("Battle_Dominion", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle"));
 

@@ -118,17 +118,23 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void HallOfFameListsTheChampionsLeagueRanking()
+	public void HallOfFameListsTheChampionsLeagueRankingAndFindsAName()
 	{
 		const string Set = "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/";
-		// A fresh account (the seed's level: earlier tests may have raised it); the screen is closed before the checks, for its
+		// A fresh account (the seed's arena points: earlier tests may have changed them); the screen is closed before the checks, for its
 		// closing takes back the visit callbacks it gave the list items (the guild list's visit button calls them while set).
 		Session.ToLobby(s => { });
 		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2", "click " + Set + "PopupList_SelectLeagueRank OnChangeLeagueRankSelection", "wait 1");
-		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), ranks = Shown(Set + "PN_UserRankList", "LB_Rank");
+		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), points = Shown(Set + "PN_UserRankList", "LB_Point");
+		// A name searched (the screen takes a search half a second of the machine's time after its last list): that player's row, at its rank.
+		System.Threading.Thread.Sleep(600);
+		Session.Do("type " + Set + "SearchGroup/Input_FindGuildName stran", "click HallOfFrameUI OnClickSearch", "wait 1");
+		string[] found = Shown(Set + "PN_UserRankList", "LB_NickName"), foundRank = Shown(Set + "PN_UserRankList", "LB_Rank");
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
-		Assert.Equal(new[] { "Stranger", "Rival", "Hero", "Buddy", "Pupil" }, names);
-		Assert.Equal(new[] { "1", "2", "3", "4", "5" }, ranks);
+		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, names);
+		Assert.Equal(new[] { "1200", "1100", "1000", "900", "700" }, points);
+		Assert.Equal(new[] { "Stranger" }, found);
+		Assert.Equal(new[] { "2" }, foundRank);
 		Assert.Null(UIGuildInfoItem.NotifyVisit);
 	}
 }

@@ -136,7 +136,7 @@ namespace GameServer
 					["enter_guild"] = inGuild ? new JArray(g["members"].Select(m => new JObject { ["user_seq"] = m["user_seq"], ["memberaccountid"] = m["user_seq"] })) : new JArray(),
 				},
 				["picktorialbook"] = new JObject { ["load_pictorialbook"] = Arr("book") },
-				["notice_event"] = new JObject { ["url_event_list"] = new JArray(), ["notice_list"] = Arr("notices") },
+				["notice_event"] = new JObject { ["url_event_list"] = Arr("promotions"), ["notice_list"] = Arr("notices") },
 			};
 		}
 

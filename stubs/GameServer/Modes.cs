@@ -25,7 +25,7 @@ namespace GameServer
 			// The tower defence's end: its points, gold and the damage dealt to the shared boss (cleared when its hp is gone).
 			On(r => End(new JObject { ["gold"] = Add("gold", r.I("gold")), ["defence_point"] = RecordAdd("boss_defence", "point", r.I("point")), ["recv_item"] = new JArray(),
 				["hp"] = RecordAdd("boss_defence", "boss_hp", -Math.Min(r.I("damage"), (long)Rec("boss_defence")["boss_hp"])), ["is_clear"] = (long)Rec("boss_defence")["boss_hp"] <= 0 ? "1" : "0" }, true), 59);
-			On(r => Start(new JObject { ["defence_count"] = 1, ["guild_heart"] = Obj("guild")["guildheart"], ["map_index"] = 1004, ["member_heros"] = new JArray(),
+			On(r => Start(new JObject { ["defence_count"] = 1, ["guild_heart"] = Obj("guild")["guildheart"], ["map_index"] = 1004, ["member_heros"] = MemberHeroes(r),
 				["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000 }), 73);
 			On(Dominion, 161);
 			On(r => { Obj("guild")["no_territory"] = r.I("no_territory"); return new JObject(); }, 157);	// the guild's land for the dominion war
@@ -243,7 +243,7 @@ namespace GameServer
 			}
 			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
 				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = 1, ["rank_per"] = 1, ["score"] = (rec["score"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
-				["boss_hp"] = rec["boss_hp"] ?? 100000, ["boss_max_hp"] = 100000, ["join_count"] = (rec["join_count"] ?? 0).ToString(), ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = new JArray(),
+				["boss_hp"] = rec["boss_hp"] ?? 100000, ["boss_max_hp"] = 100000, ["join_count"] = (rec["join_count"] ?? 0).ToString(), ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = MemberHeroes(r),
 				["member_list_score"] = new JArray(), ["territory"] = new JArray(), ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
 				["guild_tower_boss_hp"] = rec["boss_hp"] ?? 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = (rec["score"] ?? 0).ToString() };
 			if (r.S("gold") != "")
@@ -251,6 +251,9 @@ namespace GameServer
 			o["gold"] = Get("gold");
 			return r.I("type") == 4 ? End(o, true) : Start(o);
 		}
+
+		// The guild members chosen for the raid (member1-3, "0" for none), in their order: each one's first hero fights beside the party.
+		JArray MemberHeroes(Req r) => new JArray(r.Seq("member", 1, 3).Where(s => s != "0").Select(User).Where(u => u != null).Select(u => u["heroes"][0]));
 
 		JObject AntiqueEnd(Req r)
 		{
@@ -426,9 +429,12 @@ namespace GameServer
 		static JObject Guardian(JToken m, string used) => new JObject { ["user_seq"] = m["user_seq"], [used] = 0,
 			["info"] = new JObject { ["nickname"] = m["nickname"], ["level"] = m["level"], ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0, ["last_cl_per"] = 0 } };
 
-		// rank_type picks the list: the guild ranks (2, 3, 6) every guild by its points; the others the account and the other players, by level.
+		// rank_type picks the list: the guild ranks (2, 3, 6) every guild by its points; the others the account and the other players (b_is_friend: the friends)
+		// by their record of that mode (0 hero battle, 1, 13, 14 tower defence, 4, 9, 10 dominion, 12 a space crevice camp's level, else the arena).
+		// search_string keeps the rows of the names that hold it, with their ranks.
 		JObject Ranking(Req r)
 		{
+			string find = r.S("search_string");
 			if (new[] { 2, 3, 6 }.Contains(r.I("rank_type")))
 			{
 				var guilds = Arr("other_guilds").Append(Obj("guild")).Where(g => (string)g["guild_seq"] != null).Select(g => GuildRow((JObject)g)).OrderByDescending(g => (long)g["point"]).ToList();
@@ -437,19 +443,18 @@ namespace GameServer
 					guilds[i]["rank"] = guilds[i]["chams_rank"] = i + 1;
 					guilds[i]["chams_point"] = guilds[i]["point"];
 				}
-				return new JObject { ["rank_list"] = new JArray(guilds) };
+				return new JObject { ["rank_list"] = new JArray(guilds.Where(g => ((string)g["guildname"]).Contains(find, StringComparison.OrdinalIgnoreCase))) };
 			}
-			var me = new JObject { ["user_seq"] = Uid, ["nickname"] = Acc["nickname"], ["level"] = Acc["level"], ["hero_index"] = 1001, ["point"] = Rec("arena")["point"], ["grade"] = 0 };
-			var all = Users().Select(u => new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
-				["point"] = (int)u["level"] * 100, ["grade"] = u["champions_grade"] ?? 0 }).Append(me).OrderByDescending(o => (int)o["level"]).ToList();
+			string mode = r.I("rank_type") switch { 0 => "hero_battle", 1 or 13 or 14 => "boss_defence", 4 or 9 or 10 => "dominion", 12 => "tower_attack", _ => "arena" };
+			string key = mode == "dominion" ? "score" : mode == "tower_attack" ? "camp_level_" + r.I("camp_type") : "point";
+			JObject Row(JToken u, JToken rec) => new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
+				["point"] = rec?[key] ?? 0, ["camp_level"] = rec?[key] ?? 0, ["play_time"] = rec?["play_time"] ?? "0", ["grade"] = u["champions_grade"] ?? 0, ["buff_index"] = 0 };
+			var me = Row(Acc, Rec(mode));
+			me["hero_index"] = Hero((string)Acc["hero_share_seq"])?["hero_index"];
+			var all = Users().Where(u => r.I("b_is_friend") == 0 || IsFriend(u)).Select(u => Row(u, u["records"]?[mode])).Append(me).OrderByDescending(o => (long)o["point"]).ToList();
 			for (int i = 0; i < all.Count; i++)
-			{
 				all[i]["rank"] = all[i]["ranking"] = i + 1;
-				all[i]["camp_level"] = 1;
-				all[i]["buff_index"] = 0;
-				all[i]["play_time"] = "0";
-			}
-			return new JObject { ["rank_list"] = new JArray(all), ["my_rank"] = me };
+			return new JObject { ["rank_list"] = new JArray(all.Where(o => ((string)o["nickname"]).Contains(find, StringComparison.OrdinalIgnoreCase))), ["my_rank"] = me };
 		}
 	}
 }
