@@ -282,6 +282,9 @@ namespace Player
 			Transform lands = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_LandSelect")).transform.FindChild("PnLandMain/LandSelectGroup");
 			for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
 				lands.FindChild("BT_Land" + i).GetComponent<UIButtonTabIndex>().TabIndex = i;
+			// The guild raid's and the space crevice's call buttons, numbered by place from 0.
+			Transform callFriends = ((GameObject)Resources.Load("Prefabs/UI/PnGuildCallFriend")).transform;
+			for (int i = 0; i < 3; i++) callFriends.FindChild("GuildCallFriend" + (i + 1).ToString("D2")).GetComponent<UIButtonTabIndex>().TabIndex = i;
 			// The smith's hammering clip loops: each swing a hit, then the swing's end.
 			AnimationState hammer = ((GameObject)Resources.Load(Utility.Game.SMITH_MODEL_ID.ToString())).GetComponent<Animation>()["Attack"];
 			hammer.wrapMode = WrapMode.Loop;
