@@ -9,7 +9,7 @@ public class UIMessageItem : MonoBehaviour
 		Index = InIndex;
 		transform.FindChild("LB_Body").GetComponent<UILabel>().text = Info.MsgBody;
 		transform.FindChild("LB_Sender").GetComponent<UILabel>().text = Info.SenderInfo;
-		transform.FindChild("LB_CoolTime").GetComponent<UILabel>().text = Info.CoolTime.ToString();
+		transform.FindChild("LB_CoolTime").GetComponent<UILabel>().text = string.Format("{0:D2}:{1:D2}", (int)Info.CoolTime.TotalHours, Info.CoolTime.Minutes);
 	}
 
 	public void OnClickTake()

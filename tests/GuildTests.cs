@@ -97,15 +97,16 @@ public class GuildTests
 	public void StoryQuestRewardGoesToTheMailboxAndTheLevelRewardIsTaken()
 	{
 		const string Quests = "UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)";
-		Session.ToLobby(s => { s["story_quests"][0]["qualification"] = 1; s["story_quests"][0]["complate"] = 1; });
+		// The quest at its third step, done: the steps before it are taken, the third is to take.
+		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; });
 		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
 		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
-		Assert.Equal("StoryQuest1_1(1/1)", Session.Label(Quests + "/LB_QuestDes"));
-		Session.Do("click " + Quests + "/BT_MessageTake OnClickTake", "wait 1");
+		Assert.Contains("LB_QuestDes \"StoryQuest1_3(3/3)\"", Session.Do("dump " + Quests + "#2"));
+		Session.Do("click " + Quests + "#2/BT_MessageTake OnClickTake", "wait 1");
 		Assert.Equal(Localization.Get("QuestNotice01"), Session.Label(Message));
 		Assert.Equal(1, (int)Session.Server.State["story_quests"][0]["reward"]);
 		Assert.Equal(mail + 1, ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count);
-		Assert.NotNull(GameObject.Find(Quests + "/SP_Complete"));
+		Assert.Contains("SP_Complete", Session.Do("dump " + Quests + "#2"));
 
 		Session.Do(Ok, "click MainLobbyController ForceReturnLobby", "wait 1", "click MainLobbyController OnClickRewardInfo", "wait 1",
 			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");

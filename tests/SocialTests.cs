@@ -103,6 +103,8 @@ public class SocialTests
 		Session.Do("click LobbyUI OnClickMessageBox", "wait 2");
 		const string List = "PopupUI_MessageBox/Anchor_Center/PnRoot/";
 		Assert.Equal("GM", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_Sender"));
+		// Kept 7 days from the server's start: the time left, hours and minutes.
+		Assert.Equal("167:59", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_CoolTime"));
 
 		Session.Do("click " + List + "PN_DragMessage/MessageGrid/MessageItem(Clone) OnClickTake", "wait 1");
 		Assert.Equal("x1000", Session.Label("PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemCount"));

@@ -67,6 +67,8 @@ namespace GameServer
 				.Select(q => { q["complate"] = 1; q["qualification"] = (int)q["qualification"] + 1; return q; }).ToList()) }, 194);
 			On(r => { Acc["levelup_reward"] = r.I("complete"); return new JObject { ["insert_items"] = new JArray(Grant(1, 1000)) }; }, 166);
 			On(InventoryExpand, 189);
+			foreach (JObject m in Arr("mail"))
+				m["recv_time"] ??= Kept;
 			On(r => new JObject { ["message_list"] = Arr("mail") }, 70);
 			On(MessageTake, 71);
 			On(MessageTakeAll, 76);
@@ -179,11 +181,14 @@ namespace GameServer
 			return new JObject { ["updated_inventory_type"] = r.I("inventory_type"), ["updated_inventory_count"] = Add(key, 5), ["updated_crystal"] = Get("crystal") };
 		}
 
+		// A mail is kept 7 days: recv_time is the end of its keeping, which the mailbox counts down (the seed's mails arrive as the server starts).
+		string Kept => DateTime.Parse(Now).AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+
 		// Puts a present in the mailbox (ResMessage category/type; item_index of ItemRes with amount in message_body).
 		JObject Mail(int category, string sender, int itemIndex, int amount)
 		{
 			Arr("mail").Add(new JObject { ["id"] = NewSeq(), ["category"] = category, ["sender"] = sender, ["message_type"] = 1,
-				["message_body"] = amount.ToString(), ["item_index"] = itemIndex, ["amount"] = amount, ["recv_time"] = Now });
+				["message_body"] = amount.ToString(), ["item_index"] = itemIndex, ["amount"] = amount, ["recv_time"] = Kept });
 			return null;
 		}
 
