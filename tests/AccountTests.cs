@@ -73,6 +73,6 @@ public class AccountTests
 		Session.Do("click " + Box + "Button_Confirm", "click PopupUI_Configuration OnClickCoupon", "type PopupMessageBox_Coupon/Anchor_Center/Panel/Foreground/InputBox ABCD1234EFGH", "click PopupMessageBox_Coupon OnConfirm", "wait 2");
 		Assert.Equal(Localization.Get("ErrorCouponUsed"), Session.Label(Box + "Foreground/Label_Desc"));
 		Session.Do("click " + Box + "Button_Confirm", "click PopupMessageBox_Coupon OnCancel", "click PopupUI_Configuration OnClose");
-		Assert.Contains("LB_Body \"Msg_2_1\"", Session.Do("click LobbyUI OnClickMessageBox", "wait 2", "dump PopupUI_MessageBox/Anchor_Center/PnRoot/PN_DragMessage"));
+		Assert.Contains("LB_Body \"Your coupon's reward\"", Session.Do("click LobbyUI OnClickMessageBox", "wait 2", "dump PopupUI_MessageBox/Anchor_Center/PnRoot/PN_DragMessage"));
 	}
 }
