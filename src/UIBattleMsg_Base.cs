@@ -150,7 +150,14 @@ public class UIBattleMsg_Base : MonoBehaviour, IUIBattleResult
 		DeckInfo deck = Singleton<AccountInfo>.instance.GetDeckInfo(Singleton<AccountInfo>.instance.currentDeckIndex);
 		for (int i = 0; deck != null && i < deck.Length && i < 4; ++i)
 		{
-			UnitResult.SetHero(i, Singleton<AccountInfo>.instance.GetHero(deck.GetSlot(i)));
+			//// 결과의 경험치 변화는 전투 시작 때의 값부터 (스토리 모드는 시작 요청이 이미 적어 두었다)
+			HeroInfo hInfo = Singleton<AccountInfo>.instance.GetHero(deck.GetSlot(i));
+			if (hInfo != null)
+			{
+				hInfo.PrevExp = hInfo.Exp;
+				hInfo.PrevLevel = hInfo.Level;
+			}
+			UnitResult.SetHero(i, hInfo);
 		}
 		UnitResult.gameObject.SetActive(false);
 		return this;

@@ -24,6 +24,8 @@ public class DungeonTests
 			"click PopupUI_SelectPartyAndBoss OnClick_Enter", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 90");
 		Assert.Equal("Battle_WeeklyDungeon", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(ResultTitle));
+		// The heroes' exp before and after (the mode gives them none).
+		Assert.Equal("8100 -> 8100", Session.Label("UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit(Clone)/BattleResultParty/Formation/Formation_1/LB_Exp"));
 		Assert.Equal(gold + 100, (long)Account["gold"]);
 		string[] stones = { "defence_stone", "melee_stone", "ranged_stone", "heal_stone" };
 		for (int i = 0; i < stones.Length; i++)

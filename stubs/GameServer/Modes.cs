@@ -80,8 +80,8 @@ namespace GameServer
 			return o;
 		}
 
-		// A battle's end: the account's exp, and exp for the heroes of the first party when won.
-		JObject End(JObject o, bool won, int exp = 20)
+		// A battle's end: the account's exp, and exp for the heroes of the first party when won, in the modes whose end the client reads them from (heroes).
+		JObject End(JObject o, bool won, int exp = 20, bool heroes = false)
 		{
 			o["time"] = Now;
 			AddExp(won ? exp : exp / 4);
@@ -90,7 +90,7 @@ namespace GameServer
 			o["user_heart_max"] = Get("heart_max");
 			o["user_gold"] = Get("gold");
 			o["user_crystal"] = Get("crystal");
-			if (won)
+			if (won && heroes)
 				o["user_update_heros"] = new JArray(PartyHeroes().Select(h => { AddHeroExp(h, exp); return h; }));
 			return o;
 		}
@@ -130,7 +130,7 @@ namespace GameServer
 				else
 					e["exp"] = (int)e["exp"] + 1;
 			}
-			var o = End(new JObject { ["insert_items"] = items }, areas > 0, AreaExp.Take(areas).Sum());
+			var o = End(new JObject { ["insert_items"] = items }, areas > 0, AreaExp.Take(areas).Sum(), true);
 			o["user_last_stage"] = Get("last_stage");
 			return o;
 		}
@@ -318,7 +318,7 @@ namespace GameServer
 				return Start(o);
 			var rec = Rec("time_attack");
 			rec["best_stage"] = Math.Max((int?)rec["best_stage"] ?? 0, stage + 1);
-			return End(o, true);
+			return End(o, true, heroes: true);
 		}
 
 		// type: 1 lobby info, 2 start, 3 end (a clear opens the next layer of the camp's tower).
@@ -344,7 +344,7 @@ namespace GameServer
 			}
 			if (r.I("type") == 3)
 				o["start_map_index"] = 0;		// a run is one layer: no next map
-			return r.I("type") == 3 ? End(o, r.I("is_clear") == 1) : o;
+			return r.I("type") == 3 ? End(o, r.I("is_clear") == 1, heroes: true) : o;
 		}
 
 		// 203 lobby, 204 difficulty, 205 refresh, 206 start / take reward, 207 end.
