@@ -86,17 +86,20 @@ public class HeroTests
 		Assert.Equal("6/100", Session.Label(Deck + "Panel_HeroList/Label_HeroCount"));
 	}
 
+	// The golem's rate (ResHeroEnchantRule: 10000 is 100%) and the knight's enchant points, shown and drawn: a sure step.
 	[Fact]
 	public void HeroEnchantUsesUpTheMaterialHero()
 	{
-		HeroScreen();
+		HeroScreen(s => s["heroes"][0]["enchant_point"] = 9500);
+		const string Ui = "HeroEnchantMgrUI/Anchor_Center/Panel_EnchantMgrUI/";
 		Session.Do("click " + Item + "0 OnClick_HeroItem", "wait 1", "click HeroWindow OnClick_Enchant", "wait 2",
-			"click HeroEnchantMgrUI/Anchor_Center/Panel_EnchantMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0 OnClick_HeroItem", "wait 1",
-			"click HeroEnchantMgrUI OnClick_Enchant", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 3");
+			"click " + Ui + "Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0 OnClick_HeroItem", "wait 1");
+		Assert.Equal("[54FF64]5.00 %\n[FFFFFF]+\n" + Localization.Get("EnchantBonus") + "\n[54FF64]95.00 %", Session.Label(Ui + "Panel_Enchant/Enchant/Panel/EnchantMaterial01/Foreground/Label"));
+		Session.Do("click HeroEnchantMgrUI OnClick_Enchant", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 3");
 		Assert.Equal(1, (int)ServerHero("1")["enchant"]);
 		Assert.Null(ServerHero("6"));
 		Assert.Equal(100000 - 800, Gold);
-		Assert.Equal("Enchant: 1", Session.Label("HeroEnchantMgrUI/Anchor_Center/Panel_EnchantMgrUI/Panel_Enchant/Enchant/Panel/EnchantHero/LB_HeroEnchant"));
+		Assert.Equal("Enchant: 1", Session.Label(Ui + "Panel_Enchant/Enchant/Panel/EnchantHero/LB_HeroEnchant"));
 	}
 
 	[Fact]

@@ -64,18 +64,25 @@ namespace GameServer
 				d.Remove();
 		}
 
-		// The plainest outcome: every enchant succeeds, one step a material.
+		// A material at a time, as the client reckons it: the chance of one step (10000 is sure) is the material's rate in the game's table
+		// (ResHeroEnchantRule, by the hero's grade and the material's grade and type; none: 0), the rebirths (5 at most) and the hero's
+		// enchant points; a success spends the points, a failure adds the material's.
 		JObject HeroEnchant(Req r)
 		{
 			var h = Hero(r.S("hero_seq"));
 			if (h == null)
 				return new JObject { ["result"] = 1 };
-			var ack = new JObject { ["is_success"] = "true" };
+			var m = Hero(r.S("material_seq"));
+			var rule = JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "ResHeroEnchantRule.json")))
+				.FirstOrDefault(e => (int)e["TargetGrade"] == (int)h["grade"] && (int)e["MaterialGrade"] == (int)m["grade"] && (int)e["MaterialType"] == (int)m["type"]);
+			bool success = rng.Next(10000) < ((int?)rule?["Rate"] ?? 0) + Math.Min(5, (int)h["rebirth_count"]) + (int)h["enchant_point"];
+			h["enchant_point"] = success ? 0 : (int)h["enchant_point"] + ((int?)rule?["Point"] ?? 0);
+			var ack = new JObject { ["is_success"] = success ? "true" : "false" };
 			RemoveHero(r.S("material_seq"), ack, "delete_", false);
 			// The client's price rule: a price by grade (grade 7's from the 2nd transcend) times the enchant step (at least 1).
 			int[] price = { 200, 400, 800, 1600, 3200, 6400, 10000, 15000, 20000, 30000, 40000, 50000 };
 			Add("gold", -price[((int)h["transcend"] >= 2 ? 7 : Math.Clamp((int)h["grade"], 1, 12)) - 1] * Math.Max(1, (int)h["enchant"]));
-			h["enchant"] = (int)h["enchant"] + 1;
+			h["enchant"] = (int)h["enchant"] + (success ? 1 : 0);
 			h["reinforce_count"] = (int)h["reinforce_count"] + 1;
 			ack["user_gold"] = Get("gold");
 			ack["hero_enchant"] = h["enchant"];
