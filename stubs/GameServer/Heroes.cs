@@ -66,7 +66,7 @@ namespace GameServer
 
 		// A material at a time, as the client reckons it: the chance of one step (10000 is sure) is the material's rate in the game's table
 		// (ResHeroEnchantRule, by the hero's grade and the material's grade and type; none: 0), the rebirths (5 at most) and the hero's
-		// enchant points; a success spends the points, a failure adds the material's.
+		// enchant points; a success spends the points, a failure adds the material's (reinforce_count, the gauge the client adds to the rates, is kept).
 		JObject HeroEnchant(Req r)
 		{
 			var h = Hero(r.S("hero_seq"));
@@ -83,7 +83,6 @@ namespace GameServer
 			int[] price = { 200, 400, 800, 1600, 3200, 6400, 10000, 15000, 20000, 30000, 40000, 50000 };
 			Add("gold", -price[((int)h["transcend"] >= 2 ? 7 : Math.Clamp((int)h["grade"], 1, 12)) - 1] * Math.Max(1, (int)h["enchant"]));
 			h["enchant"] = (int)h["enchant"] + (success ? 1 : 0);
-			h["reinforce_count"] = (int)h["reinforce_count"] + 1;
 			ack["user_gold"] = Get("gold");
 			ack["hero_enchant"] = h["enchant"];
 			ack["hero_enchant_point"] = h["enchant_point"];
