@@ -37,7 +37,7 @@ public class BadgeTests
 		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
 		Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
 		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
-		Assert.True(Singleton<AccountInfo>.instance.GetBadge("310").IsSmelt());
+		Assert.Equal("ItemStatus_MaxHP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
 		Assert.False(UIButton.DisableAll);
 
 		Session.Do("click PopupUI_ItemMenu OnClose", "click " + Cells + "Item4", "click PopupUI_ItemMenu OnClickBadgeCombine", "wait 1");
@@ -90,15 +90,15 @@ public class BadgeTests
 		Assert.Equal("Costume book count: 1, 1", Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
 	}
 
-	// A twice-transcended grade-6 Archer (level 35, +5) and a grade-6 Mage of the same (ranged) class become one immortal warrior:
-	// the confirm popup shows both, the choice popup offers the immortal Archer and Mage, the first is taken, back to the lobby.
+	// A twice-transcended grade-6 Swordsman (level 35, +5) and a grade-6 Goblin of the same (melee) class become one immortal warrior: the confirm
+	// popup shows both, the choice popup offers the table's immortal Archer and Mage, the first is taken with both first skills, back to the lobby.
 	[Fact]
 	public void TwoHeroesBecomeTheChosenImmortalWarrior()
 	{
 		Session.ToLobby(s =>
 		{
 			JArray heroes = (JArray)s["heroes"];
-			foreach (var (seq, res, transcend) in new[] { ("7", 1003, 2), ("8", 1005, 0) })
+			foreach (var (seq, res, transcend) in new[] { ("7", 1002, 2), ("8", 2001, 0) })
 			{
 				JObject hero = (JObject)heroes[1].DeepClone();
 				hero["hero_seq"] = seq; hero["hero_index"] = res; hero["grade"] = 6; hero["level"] = 35; hero["enchant"] = 5; hero["transcend"] = transcend;
@@ -109,13 +109,14 @@ public class BadgeTests
 		Session.Do("click HeroWindow OnClick_TranscendImmortal", "wait 2",
 			"click HeroTranscendImmortalUI/Anchor_Center/Panel_TranscendMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroCharacteristic(Clone)0",
 			"click HeroTranscendImmortalUI OnClick_Transcend", "wait 1");
-		Assert.Equal("Mage", Session.Label("PopupMessageBox_WithHero/Anchor_Center/Panel/HeroGrid/Hero02/LB_HeroName"));
+		Assert.Equal("Goblin", Session.Label("PopupMessageBox_WithHero/Anchor_Center/Panel/HeroGrid/Hero02/LB_HeroName"));
 		Session.Do("click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
 		Assert.Equal("Immortal Mage", Session.Label("PopupMessageBox_ImmortalSelect/Anchor_Center/Panel/HeroGrid/Hero02/LB_HeroName"));
 		Assert.Null(Singleton<AccountInfo>.instance.GetHero("8"));
 		Session.Do("click PopupMessageBox_ImmortalSelect OnClickConfirm", "wait 4");
 		JObject immortal = (JObject)Session.Server.State["heroes"].Last;
 		Assert.Equal(1203, (int)immortal["hero_index"]);
+		Assert.Equal((10001, 10007), ((int)immortal["feature_skill_1"], (int)immortal["feature_skill_2"]));
 		Assert.DoesNotContain(Session.Server.State["heroes"], h => (string)h["hero_seq"] == "7" || (string)h["hero_seq"] == "8");
 		Assert.True(Singleton<AccountInfo>.instance.GetHero((string)immortal["hero_seq"]).IsImmortalWarrior);
 		Assert.Equal("MainLobby", Application.loadedLevelName);

@@ -89,7 +89,7 @@ public class GuildTests
 		Session.Do("click " + Row(Rec, "LB_GuildName", "Open Gate") + "/BT_VisitGuild OnClickVisitButton", "wait 1");
 		Assert.Equal("Open Gate", Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildName"));
 		Session.Do("click " + Info + "GuildInfo/BT_SendJoinGuild OnClickSendJoin", "wait 1", Ok, "wait 2");
-		Assert.Equal("502", (string)Session.Server.State["account"]["guild_seq"]);
+		Assert.Equal("500002", (string)Session.Server.State["account"]["guild_seq"]);
 		Assert.Equal(string.Format(Localization.Get("GuildInfoCount"), 2, 20), Session.Label(Info + "GuildInfo/GuildInfoBase/LB_GuildUserCount"));
 	}
 

@@ -44,17 +44,19 @@ public class SocialTests
 		Assert.Equal(Localization.Get("FriendErrorMyFriend"), Session.Label(Find + "PN_RecomendFriend/LBFriendNotFound"));
 	}
 
+	// Rival (the second friend) is visited: the deck, the guild, the heroes.
 	[Fact]
 	public void AFriendsDeckAndHeroesAreVisited()
 	{
 		Session.ToLobby(s => { });
-		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + FriendRow + " OnClickVisitFriend", "click PopupMessageBox OnClick_Confirm", "wait 2");
-		Assert.Equal("Buddy", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Top/PnAccountInfo/Label_Name"));
-		Assert.Equal("LV8", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Center/UnitInfo0/Label_Level"));
+		Session.Do("click LobbyUI OnClickFriendMng", "wait 2", "click " + FriendRow + "#1 OnClickVisitFriend", "click PopupMessageBox OnClick_Confirm", "wait 2");
+		Assert.Equal("Rival", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Top/PnAccountInfo/Label_Name"));
+		Assert.Equal("LV12", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Center/UnitInfo0/Label_Level"));
+		Assert.Equal("Profile guild: Stand-ins", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Top/PnAccountInfo/Label_Guild"));
 
 		Session.Do("click UICamera/FriendVisitUI OnClickFriendHeroList", "wait 2");
 		Assert.Equal("3", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList/Label_HeroCount"));
-		Assert.Equal("Level: 8", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroView/Panel_Center/Label_Level"));
+		Assert.Equal("Level: 12", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroView/Panel_Center/Label_Level"));
 	}
 
 	[Fact]

@@ -1,7 +1,10 @@
 // Stands in for the game's server: the hero inventory, the deck, and what is done to heroes (enchant, transcend, combine, sell...).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -38,8 +41,8 @@ namespace GameServer
 			On(ImmortalWarrior, 163);
 			On(ImmortalReward, 164);
 			On(ImmortalReinforce, 174);
-			// The immortal warriors (ResCreature 12xx) an immortal warrior can change into: the others.
-			On(r => new JObject { ["hero_list"] = new JArray(new[] { 1203, 1205 }.Where(i => i != r.I("hero_index")).Select(i => new JObject { ["hero_index"] = i })) }, 200);
+			// The immortal warriors (ResCreature) an immortal warrior can change into: the others.
+			On(r => new JObject { ["hero_list"] = new JArray(Immortals().Where(i => i != r.I("hero_index")).Select(i => new JObject { ["hero_index"] = i })) }, 200);
 			On(ImmortalChange, 201);
 			On(HeroCostume, 176);
 			On(SkillEnchant, 126);
@@ -73,8 +76,7 @@ namespace GameServer
 			if (h == null)
 				return new JObject { ["result"] = 1 };
 			var m = Hero(r.S("material_seq"));
-			var rule = JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "ResHeroEnchantRule.json")))
-				.FirstOrDefault(e => (int)e["TargetGrade"] == (int)h["grade"] && (int)e["MaterialGrade"] == (int)m["grade"] && (int)e["MaterialType"] == (int)m["type"]);
+			var rule = Table("ResHeroEnchantRule").FirstOrDefault(e => (int)e["TargetGrade"] == (int)h["grade"] && (int)e["MaterialGrade"] == (int)m["grade"] && (int)e["MaterialType"] == (int)m["type"]);
 			bool success = rng.Next(10000) < ((int?)rule?["Rate"] ?? 0) + Math.Min(5, (int)h["rebirth_count"]) + (int)h["enchant_point"];
 			h["enchant_point"] = success ? 0 : (int)h["enchant_point"] + ((int?)rule?["Point"] ?? 0);
 			var ack = new JObject { ["is_success"] = success ? "true" : "false" };
@@ -225,7 +227,41 @@ namespace GameServer
 			return new JObject { ["hero_level"] = h["level"], ["hero_exp"] = h["exp"], ["potion_b"] = Get("potion_b"), ["potion_m"] = Get("potion_m"), ["potion_s"] = Get("potion_s") };
 		}
 
-		// Immortal warrior: both heroes are used up; the immortal warriors to choose from (creatures 12xx) are those of the two heroes.
+		// The game's tables (src/Resources/Tables) as the client reads them: values AES-128 (CBC) under the client's keys, base64.
+		static JArray Table(string name) => JArray.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Tables", name + ".json")));
+
+		static string Decrypt(string text, string key = "kingsroad#aes128")
+		{
+			if (string.IsNullOrEmpty(text))
+				return "";
+			byte[] cipher = Convert.FromBase64String(text);
+			using (var aes = Aes.Create())
+				return Encoding.UTF8.GetString(aes.CreateDecryptor(Key16(key), Key16("kr!iv@0123456789")).TransformFinalBlock(cipher, 0, cipher.Length));
+		}
+
+		static byte[] Key16(string key)
+		{
+			var bytes = new byte[16];
+			var src = Encoding.UTF8.GetBytes(key);
+			Array.Copy(src, bytes, Math.Min(src.Length, 16));
+			return bytes;
+		}
+
+		// A ResCreature value under its row's key; the immortal warriors are the creatures of grade 11 and more.
+		static string Creature(JToken c, JToken value) => Decrypt((string)value, "234#$%6" + c["encryptedIndex"] + "%#$kljig");
+		static IEnumerable<int> Immortals() => Table("ResCreature").Where(c => int.Parse(Creature(c, c["encyptedGrade"])) >= 11).Select(c => int.Parse(Decrypt((string)c["encryptedIndex"])));
+
+		// A creature's first skill (ResCreature): what a hero hands on to an immortal warrior; 0 when it has none.
+		static int FirstSkill(JToken h) => Table("ResCreature").Where(c => Decrypt((string)c["encryptedIndex"]) == (string)h["hero_index"])
+			.Select(c => int.TryParse(Creature(c, c["encryptedSkills"][0]), out int s) ? s : 0).FirstOrDefault();
+
+		// The column (1-5) of the hero's relic skill in the first of its ResSkillTree rows that holds it (an empty column holds 0), as the client finds it; 0 when none.
+		static int RelicColumn(JToken h) => Table("ResSkillTree").Where(t => Decrypt((string)t["encryptedHeroIndex"]) == (string)h["hero_index"])
+			.Select(t => Enumerable.Range(1, 5).FirstOrDefault(i => (int.TryParse(Decrypt((string)t["encryptedSkillIndex0" + i]), out int s) ? s : 0) == (int)h["skill_index"]))
+			.FirstOrDefault(i => i > 0);
+
+		// Immortal warrior: both heroes are used up; the immortal warriors to choose from are the table's; the first skills of the two heroes
+		// become the immortal's two feature skills, and the base hero's relic skills stay with it (kept until the choice).
 		JObject ImmortalWarrior(Req r)
 		{
 			var h = Hero(r.S("base_hero_seq"));
@@ -234,36 +270,42 @@ namespace GameServer
 				return new JObject { ["result"] = 1 };
 			RemoveHero(r.S("material_hero_seq"), new JObject());
 			RemoveHero(r.S("base_hero_seq"), new JObject());
+			h["feature_skill_1"] = FirstSkill(h);
+			h["feature_skill_2"] = FirstSkill(m);
+			h["immortal_warrior_list"] = new JArray(Immortals());
+			State["immortal"] = h;
 			return new JObject
 			{
-				["base_hero_seq"] = h["hero_seq"], ["material_hero_seq"] = m["hero_seq"], ["relic_skill_index"] = "1",
-				["feature_skill_1"] = "1", ["feature_skill_2"] = "2", ["immortal_warrior_list"] = new JArray((int)h["hero_index"] + 200, (int)m["hero_index"] + 200),
+				["base_hero_seq"] = h["hero_seq"], ["material_hero_seq"] = m["hero_seq"], ["relic_skill_index"] = RelicColumn(h),
+				["feature_skill_1"] = h["feature_skill_1"], ["feature_skill_2"] = h["feature_skill_2"], ["immortal_warrior_list"] = h["immortal_warrior_list"],
 			};
 		}
 
 		JObject ImmortalReward(Req r)
 		{
-			var h = NewHero(int.TryParse(r.S("choice_index"), out int c) && c > 1000 ? c : 1205, 11);
-			h["feature_skill_1"] = 1;
-			h["feature_skill_2"] = 2;
+			var b = (JObject)State["immortal"];
+			if (b == null || !b["immortal_warrior_list"].Any(i => (string)i == r.S("choice_index")))
+				return new JObject { ["result"] = 1 };
+			State.Remove("immortal");
+			var h = NewHero(r.I("choice_index"), 11);
+			foreach (var k in new[] { "skill_index", "skill_point", "skill_index_2", "skill_point_2", "feature_skill_1", "feature_skill_2" })
+				h[k] = b[k];
 			var ack = new JObject();
 			foreach (var (k, v) in new[] { ("hero_seq", h["hero_seq"]), ("hero_index", h["hero_index"]), ("hero_type", h["type"]), ("hero_level", h["level"]),
-				("hero_grade", h["grade"]), ("hero_enchant", h["enchant"]), ("hero_make_time", h["make_time"]), ("skill_index", 0), ("skill_point", 0),
-				("skill_index2", 0), ("skill_point2", 0), ("medicine_attack_use", 0), ("medicine_defense_use", 0), ("medicine_hp_use", 0),
-				("feature_skill_1", 1), ("feature_skill_2", 2) })
+				("hero_grade", h["grade"]), ("hero_enchant", h["enchant"]), ("hero_make_time", h["make_time"]), ("skill_index", h["skill_index"]), ("skill_point", h["skill_point"]),
+				("skill_index2", h["skill_index_2"]), ("skill_point2", h["skill_point_2"]), ("medicine_attack_use", 0), ("medicine_defense_use", 0), ("medicine_hp_use", 0),
+				("feature_skill_1", h["feature_skill_1"]), ("feature_skill_2", h["feature_skill_2"]) })
 				ack["reward_" + k] = v.ToString();
 			return ack;
 		}
-
-		// The creatures' first skills (ResCreature): what a material hero hands on to an immortal warrior.
-		static readonly Dictionary<int, int> FirstSkill = new Dictionary<int, int> { [1001] = 10002, [1002] = 10001, [1003] = 10003, [1004] = 10004, [1005] = 10005, [1006] = 10001 };
 
 		// Skill transfer: the material hero is used up, its first skill takes the immortal warrior's slot (0 or 1).
 		JObject SkillTransfer(Req r)
 		{
 			var h = Hero(r.S("base_hero_seq"));
 			var m = Hero(r.S("material_hero_seq"));
-			if (h == null || m == null || !FirstSkill.TryGetValue((int)m["hero_index"], out int skill))
+			int skill = m == null ? 0 : FirstSkill(m);
+			if (h == null || skill == 0)
 				return new JObject { ["result"] = 1 };
 			h["feature_skill_" + (r.I("base_hero_skill_slot") + 1)] = skill;
 			RemoveHero(r.S("material_hero_seq"), new JObject());

@@ -152,7 +152,7 @@ namespace GameServer
 			if (b == null || Get("hammer") <= 0)
 				return new JObject { ["result"] = 1 };
 			b["stat1"] = (float.Parse((string)b["stat1"] ?? "0") + 1).ToString();
-			b["stat_type1"] = b["stat_type1"] ?? 1;
+			b["stat_type1"] = (int?)b["stat_type1"] ?? 1;
 			var info = (JObject)b.DeepClone();
 			info["updated_hammer_count"] = Add("hammer", -1);
 			return new JObject { ["badge_info"] = info };
