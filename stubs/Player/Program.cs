@@ -273,6 +273,8 @@ namespace Player
 			((GameObject)Resources.Load("Prefabs/UI/HeroCharacteristic")).GetComponent<HeroCharacteristic>().FunctionName = "OnClick_HeroItem";
 			// So do the hero lists' cells (the screens that list heroes set only their target).
 			((GameObject)Resources.Load("Prefabs/UI/HeroItemButton")).GetComponent<HeroItem>().FunctionName = "OnClick_HeroItem";
+			// A mail cell holds its script when made: the mailbox sends it InitUI.
+			((GameObject)Resources.Load("Prefabs/UI/MessageItem")).GetComponent<UIMessageItem>();
 			// The smelt result's item is a plain item cell, as in the item lists.
 			GameObject smeltResult = ((GameObject)Resources.Load("Prefabs/UI/PopupUI_ItemSmeltResult")).transform.FindChild("Anchor_Center/PN_SmeltResult").gameObject;
 			if (smeltResult.transform.childCount == 0) ItemCell(smeltResult, "EqItem");
