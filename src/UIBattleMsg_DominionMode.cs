@@ -101,6 +101,11 @@ public class UIBattleMsg_DominionMode : MonoBehaviour, IUIBattleResult {
         {
             string heroGUID = deck.GetSlot(i);
             HeroInfo info = Singleton<AccountInfo>.instance.GetHero(heroGUID);
+            if (info != null)
+            {
+                info.PrevExp = info.Exp;
+                info.PrevLevel = info.Level;
+            }
             UnitResult.SetHero(i, info);
         }
 

@@ -59,6 +59,7 @@ public class ConquestTests
 		Session.Do("wait 190");
 		Assert.Equal("Battle_Dominion", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(Result + "PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle"));
+		Assert.Equal("8100 -> 8100", Session.Label(Result + "PnBattleResulUnit(Clone)/BattleResultParty/Formation/Formation_1/LB_Exp"));
 
 		Session.Do("click " + Result + "PnBattleResultDominion(Clone)/Parent/BT_Exit OnClickOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
