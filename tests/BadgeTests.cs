@@ -37,7 +37,7 @@ public class BadgeTests
 		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
 		Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
 		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
-		Assert.Equal("ItemStatus_MaxHP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
+		Assert.Equal("Max HP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
 		Assert.False(UIButton.DisableAll);
 
 		Session.Do("click PopupUI_ItemMenu OnClose", "click " + Cells + "Item4", "click PopupUI_ItemMenu OnClickBadgeCombine", "wait 1");
