@@ -1,7 +1,10 @@
 // The game run as its users run it: the server stand-in on a free port, the player in-process on its fixed time step.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,16 +14,39 @@ public static class Session
 {
 	public static GameServer.Server Server;
 
-	// A fresh server and the title screen (scene 0).
+	// A fresh server and the title screen (scene 0), as a new start of the program: no object or static of the game left by the test before.
 	public static void Boot()
 	{
 		Server?.Stop();
+		foreach (GameObject go in Host.Roots())
+			UnityEngine.Object.DestroyImmediate(go);
+		FirstStatics();
 		int port = FreePort();
 		Server = new GameServer.Server(port, FreePort()).Start();
 		WebProtocol.url = "http://127.0.0.1:" + port + "/";
 		WebProtocol.url2 = string.Empty;
 		Player.Program.Boot();
 	}
+
+	// The statics of the game and of NGUI as the process first had them (a battle mode, a lock, a list of the session before would
+	// change what the next one does: the lobby skips the story quests after a Droiyan attack).
+	static readonly List<KeyValuePair<FieldInfo, object>> s_Statics = new List<KeyValuePair<FieldInfo, object>>();
+
+	static void FirstStatics()
+	{
+		if (s_Statics.Count > 0)
+		{
+			foreach (var s in s_Statics)
+				s.Key.SetValue(null, Copy(s.Value));
+			return;
+		}
+		foreach (Type t in typeof(SceneController).Assembly.GetTypes().Concat(typeof(UIButton).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly)
+					s_Statics.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+	}
+
+	static object Copy(object v) => v?.GetType().Namespace == "System.Collections.Generic" ? Activator.CreateInstance(v.GetType(), v) : v is Array a ? a.Clone() : v;
 
 	static int FreePort()
 	{

@@ -42,8 +42,7 @@ public class ShopTests
 	[Fact]
 	public void PaidCrystalPurchaseIsCreditedAtSignIn()
 	{
-		InAppBillingHandler_IAB.SetPaid("jewel_100");
-		FreshLobby();
+		Session.ToLobby(state => InAppBillingHandler_IAB.SetPaid("jewel_100"));
 		Assert.Equal(610, (int)Account["crystal"]);
 		Assert.Equal("610", AccountInfo.instance.Account.Gem);
 	}
@@ -72,8 +71,11 @@ public class ShopTests
 	public void MonthlyCardIsShownAtTheDailyCheckAndExtendedWhenBought()
 	{
 		System.DateTime end = System.DateTime.Now.AddDays(5);
-		InAppBillingHandler_IAB.SetPaid("monthly_card");
-		Session.ToLobby(s => s["account"]["monthly_card_end"] = end.ToString("yyyy-MM-dd HH:mm:ss"));
+		Session.ToLobby(s =>
+		{
+			InAppBillingHandler_IAB.SetPaid("monthly_card");
+			s["account"]["monthly_card_end"] = end.ToString("yyyy-MM-dd HH:mm:ss");
+		});
 		Assert.Equal(string.Format(Localization.Get("MonthlyCardDesc"), end.Month, end.Day), Session.Label("PopupMessageBox_MonthlyCard/Anchor_Center/Panel/Foreground/Label_Desc"));
 		Assert.Equal(end.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), (string)Account["monthly_card_end"]);
 	}
