@@ -11,8 +11,26 @@ public class UIButton_Tab : MonoBehaviour
 
 	private MethodInfo Method;
 
+	void Awake()
+	{
+		GatherButtons();
+	}
+
 	public void Init(int InIndex, bool bNotify = false)
 	{
+		GatherButtons();
+		FindReceiver();
+		if (bNotify)
+			ForceClickTab(InIndex);
+		else
+			ResetTab(InIndex);
+	}
+
+	// The tabs are its children, in order, each numbered by its place and wired once to OnClickTabButton, whether or not its screen calls Init.
+	private void GatherButtons()
+	{
+		if (Buttons.Length > 0)
+			return;
 		Buttons = new GameObject[transform.childCount];
 		for (int i = 0; i < Buttons.Length; ++i)
 		{
@@ -21,11 +39,6 @@ public class UIButton_Tab : MonoBehaviour
 			tab.TabIndex = i;
 			Buttons[i].GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "OnClickTabButton"));
 		}
-		FindReceiver();
-		if (bNotify)
-			ForceClickTab(InIndex);
-		else
-			ResetTab(InIndex);
 	}
 
 	private void FindReceiver()

@@ -44,6 +44,10 @@ public class ArenaTests
 		Session.ToLobby(s => { s["records"]["hero_battle"]["stamina"] = 1; s["records"]["hero_battle"]["win"] = 4; });
 		Session.Do(open);
 		Assert.Equal("01/10", Session.Label(Info + "LBHeroModeInfoSet/LbCount"));
+		// The second list tab shows the ranking (RankingSearch).
+		const string List = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/";
+		Session.Do("click " + List + "HeroModeInfoTabs/Tab1", "wait 1");
+		Assert.Equal(string.Format(Localization.Get("SharedHeroDisplay"), 10, "Hero"), Session.Label(List + "PN_DragRankList/GridRankList/HeroModeInfoRank(Clone)/LB_HeroLvName"));
 		Session.Do("click " + Info + "BT_ModeStartButton", "click PopupMessageBox OnClick_Confirm", "wait 3");
 		Assert.Equal("Battle_HeroVS", Application.loadedLevelName);
 		Assert.NotNull(FightToTheEnd());
@@ -85,8 +89,16 @@ public class ArenaTests
 		Assert.Equal(4, (int)arena["count"]);
 		int result = (int)arena["results"]["20001"]["match_result"];
 		Assert.Equal(result == 2 ? 1010 : 1000, (int)arena["point"]);
-		// The lobby opens the champions league again, with the ticket gone.
+		// The lobby opens the champions league again, with the ticket gone; its tabs show the rewards, the total and the friends' ranking.
 		Assert.Equal(string.Format(Localization.Get("RemainedCount"), 4, 10), Session.Label(Champ + "MyInfoGruop/LB_BattleCount"));
+		string[] Tab(int i, string list, string label)
+		{
+			Session.Do("click UICamera/ModeChampLeagueUI/Anchor_Center/RankTabSet/BT_Tab0" + i, "wait 1");
+			return GameObject.Find(Champ + list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.FindChild(label).GetComponent<UILabel>().text).ToArray();
+		}
+		Assert.Equal(15, Tab(1, "PN_RewardList", "LB_Reward").Length);
+		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, Tab(2, "PN_FighterList/FighterGrid", "LB_UserName").Select(n => n.Split(']')[1]));
+		Assert.Equal(new[] { "Rival", "Hero", "Buddy" }, Tab(3, "PN_FighterList/FighterGrid", "LB_UserName").Select(n => n.Split(']')[1]));
 	}
 
 	[Fact]

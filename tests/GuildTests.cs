@@ -46,11 +46,12 @@ public class GuildTests
 		Assert.Equal("Guest:0", Grades());
 		Assert.Equal(new[] { "Hero" }, Shown(Members, "LB_UserName"));
 
-		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4 OnClickTabButton", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
+		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
 		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
-		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1 OnClickTabButton", "wait 1",
-			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3 OnClickTabButton", "wait 1");
+		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1", "wait 1",
+			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3", "wait 1");
 		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, Shown("GuildUI/GuildAnchor_Center/PN_GuildRank/PN_GuildRankList/GuildRankGrid", "LB_GuildName"));
+		Assert.Contains("Selected", Session.Do("dump GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3"));
 
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
@@ -98,7 +99,7 @@ public class GuildTests
 	{
 		const string Quests = "UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)";
 		// The quest at its third step, done: the steps before it are taken, the third is to take.
-		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; });
+		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; s["quests"][1]["qualification"] = 1; });
 		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
 		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
 		Assert.Contains("LB_QuestDes \"StoryQuest1_3(3/3)\"", Session.Do("dump " + Quests + "#2"));
@@ -112,9 +113,12 @@ public class GuildTests
 			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
 
-		// The achievements open on the daily tab; the first tab lists the seed's achievement.
+		// The achievements open on the daily tab; each tab lists its kind (EQuestType Normal, Day, Week, QEvent): the seed's achievement, its daily login.
 		const string Achieve = "PopupUI_Achieve/Anchor_Center/PnRoot/";
-		Session.Do("click MainLobbyController OnClickAchieveBox", "wait 1", "click " + Achieve + "AchieveTabs/Tab0 OnClickTabButton");
+		Session.Do("click MainLobbyController OnClickAchieveBox", "wait 1");
+		string[] lists = Enumerable.Range(0, 4).Select(i => { Session.Do("click " + Achieve + "AchieveTabs/Tab" + i); return string.Join(",", Shown(Achieve + "PN_AchieveList/AchieveGrid", "LB_Title")); }).ToArray();
+		Assert.Equal(new[] { Localization.Get("QuestNormal"), Localization.Get("QuestDay"), "", "" }, lists);
+		Session.Do("click " + Achieve + "AchieveTabs/Tab0");
 		Assert.Equal("1/1", Session.Label(Achieve + "PN_AchieveList/AchieveGrid/AchieveItem_0/AchieveGuage/LB_Count"));
 	}
 

@@ -240,9 +240,13 @@ namespace Player
 				Tabs(Child(lobbyCam, "GuildUI/GuildAnchor_Center/GuildTabSet"), "Tab", 6);
 				Tabs(Child(lobbyCam, "ShopUI/ShopAnchor_Center/PN_ShopListBG/ButtonTabShop"), "Tab", 6);
 				Tabs(Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/PartyTabs"), "PartyTab0", 4, 1);
-				// The hero mode screen's four lists (EModeHeroInfoTab) and the guild ranking's eight lands (the last, the hero arena), by their place.
-				Tabs(Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/HeroModeInfoTabs"), "Tab", 4);
+				// The hero mode screen's four lists (EModeHeroInfoTab), each with its title, and the guild ranking's eight lands (the last, the hero arena), by their place.
+				GameObject infoTabs = Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/HeroModeInfoTabs");
+				Tabs(infoTabs, "Tab", 4);
+				foreach (Transform tab in infoTabs.transform) Plain(tab.gameObject, "Label").AddComponent<UILabel>();
 				for (int i = 1; i <= 8; i++) Child(lobbyCam, "GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect" + i).AddComponent<UIButtonTabIndex>().TabIndex = i - 1;
+				// The champions league's four tabs (ETabMenu FighterView to FriendRank).
+				Tabs(Child(lobbyCam, "ModeChampLeagueUI/Anchor_Center/RankTabSet"), "BT_Tab0", 4);
 				// The dominion screen's lands, numbered from 1 as their names.
 				for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
 					Child(lobbyCam, "ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap" + i.ToString("D2")).AddComponent<UIButtonTabIndex>().TabIndex = i;
