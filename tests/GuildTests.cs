@@ -129,8 +129,17 @@ public class GuildTests
 		// A fresh account (the seed's arena points: earlier tests may have changed them); the screen is closed before the checks, for its
 		// closing takes back the visit callbacks it gave the list items (the guild list's visit button calls them while set).
 		Session.ToLobby(s => { });
-		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2", "click " + Set + "PopupList_SelectLeagueRank OnChangeLeagueRankSelection", "wait 1");
+		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2");
 		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), points = Shown(Set + "PN_UserRankList", "LB_Point");
+		// The guild tab lists the guilds; another league rank (the dominion war's, by land) and another land are chosen from their pop-up lists.
+		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab1", "wait 1");
+		string[] guilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		string land3 = string.Format(Localization.Get("DominionModeOrder"), 3);
+		Session.Do("type " + Set + "PopupList_SelectLeagueRank DominionModePreRank", "wait 1", "type " + Set + "PopupList_LandSelect " + land3, "wait 1");
+		string title = Session.Label(Set + "SP_ListTitle/GuildRankTitleGroup/LB_TowerPoint"), land = Session.Label(Set + "PopupList_LandSelect/Label");
+		int asked = ((WebProtocol_RankingSearch)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch))).LandIndex;
+		string[] landGuilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab0", "wait 1");
 		// A name searched (the screen takes a search half a second of the machine's time after its last list): that player's row, at its rank.
 		System.Threading.Thread.Sleep(600);
 		Session.Do("type " + Set + "SearchGroup/Input_FindGuildName stran", "click HallOfFrameUI OnClickSearch", "wait 1");
@@ -138,6 +147,9 @@ public class GuildTests
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
 		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, names);
 		Assert.Equal(new[] { "1200", "1100", "1000", "900", "700" }, points);
+		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, guilds);
+		Assert.Equal((Localization.Get("PreDominionModeScore"), land3, 3), (title, land, asked));
+		Assert.Equal(guilds, landGuilds);
 		Assert.Equal(new[] { "Stranger" }, found);
 		Assert.Equal(new[] { "2" }, foundRank);
 		Assert.Null(UIGuildInfoItem.NotifyVisit);

@@ -96,6 +96,7 @@ public class UISlider : MonoBehaviour
 	public float sliderValue { get { return mValue; } set { this.value = value; } }
 }
 
+// A pop-up list: setting value (a choice, or the code's own) fires onChange, even when the item is the one shown, as NGUI's does.
 public class UIPopupList : MonoBehaviour
 {
 	public List<string> items = new List<string>();
@@ -107,9 +108,8 @@ public class UIPopupList : MonoBehaviour
 		get { return mSelected; }
 		set
 		{
-			if (mSelected == value) return;
 			mSelected = value;
-			EventDelegate.Execute(onChange);
+			if (mSelected != null) EventDelegate.Execute(onChange);
 		}
 	}
 

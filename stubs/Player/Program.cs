@@ -161,6 +161,14 @@ namespace Player
 			}
 			GameObject go = Resolve(path);
 			if (go == null) return "error: no active object " + path;
+			// On a pop-up list: the item chosen.
+			UIPopupList list = go.GetComponents<UIPopupList>().FirstOrDefault();
+			if (list != null)
+			{
+				if (!list.items.Contains(text)) return "error: no item '" + text + "' on " + path + " (" + string.Join(", ", list.items) + ")";
+				list.value = text;
+				return "ok";
+			}
 			UIInput input = go.GetComponents<UIInput>().FirstOrDefault() ?? go.GetComponentsInChildren<UIInput>().FirstOrDefault();
 			if (input == null) return "error: no input field on " + path;
 			input.value = text;
@@ -245,7 +253,12 @@ namespace Player
 				Tabs(infoTabs, "Tab", 4);
 				foreach (Transform tab in infoTabs.transform) Plain(tab.gameObject, "Label").AddComponent<UILabel>();
 				for (int i = 1; i <= 8; i++) Child(lobbyCam, "GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect" + i).AddComponent<UIButtonTabIndex>().TabIndex = i - 1;
-				// The champions league's four tabs (ETabMenu FighterView to FriendRank).
+				// The hall of fame's two rank tabs (ERankTab Personal, Guild) and its pop-up lists, which tell it their choice; the champions league's
+				// four tabs (ETabMenu FighterView to FriendRank).
+				HallOfFrameUI hall = Child(lobbyCam, "HallOfFrameUI").AddComponent<HallOfFrameUI>();
+				Tabs(Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/RankTabSet"), "Tab", 2);
+				Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/PopupList_SelectLeagueRank").AddComponent<UIPopupList>().onChange.Add(new EventDelegate(hall, "OnChangeLeagueRankSelection"));
+				Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/PopupList_LandSelect").AddComponent<UIPopupList>().onChange.Add(new EventDelegate(hall, "OnChangeLandSelection"));
 				Tabs(Child(lobbyCam, "ModeChampLeagueUI/Anchor_Center/RankTabSet"), "BT_Tab0", 4);
 				// The dominion screen's lands, numbered from 1 as their names.
 				for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
