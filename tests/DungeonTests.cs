@@ -36,6 +36,8 @@ public class DungeonTests
 		Assert.Equal("MainLobby", Application.loadedLevelName);
 		Assert.Equal("X1", Session.Label("ModeWeeklyDungeonUI/PnDungeonMain/SummonStone/SummonStoneItem0" + (boss + 1) + "/LB_Ambount"));
 		Assert.False(EnterWeekly.isEnabled);
+		Assert.Equal("refused: BT_Enter is disabled", Session.Do("click ModeWeeklyDungeonUI/PnDungeonMain/SummonStone/BT_Enter"));
+		Assert.Null(GameObject.Find("PopupUI_SelectPartyAndBoss"));
 	}
 
 	static UIButton EnterWeekly => GameObject.Find("ModeWeeklyDungeonUI/PnDungeonMain/SummonStone/BT_Enter").GetComponent<UIButton>();

@@ -92,6 +92,8 @@ namespace Player
 			int sp = args.LastIndexOf(' ');
 			if (go == null && sp > 0 && (go = Resolve(args.Substring(0, sp))) != null) handler = args.Substring(sp + 1);
 			if (go == null) return "error: no active object " + args;
+			// Unity sends a disabled button no click.
+			if (go.GetComponents<UIButton>().Any(b => !b.isEnabled)) return "refused: " + go.name + " is disabled";
 			if (handler == null && go.GetComponents<MonoBehaviour>().Any(Wired))
 			{
 				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
