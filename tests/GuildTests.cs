@@ -46,11 +46,12 @@ public class GuildTests
 		Assert.Equal("Guest:0", Grades());
 		Assert.Equal(new[] { "Hero" }, Shown(Members, "LB_UserName"));
 
-		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4 OnClickTabButton", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
+		Session.Do("click GuildUI/GuildAnchor_Center/GuildTabSet/Tab4", "type PopupUI_MakeGuild/Anchor_Center/Panel/IN_GuildNotice Hello guild", "click PopupUI_MakeGuild OnClickConfirm", "wait 1");
 		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
-		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1 OnClickTabButton", "wait 1",
-			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3 OnClickTabButton", "wait 1");
+		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1", "wait 1",
+			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3", "wait 1");
 		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, Shown("GuildUI/GuildAnchor_Center/PN_GuildRank/PN_GuildRankList/GuildRankGrid", "LB_GuildName"));
+		Assert.Contains("Selected", Session.Do("dump GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3"));
 
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
@@ -98,7 +99,7 @@ public class GuildTests
 	{
 		const string Quests = "UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)";
 		// The quest at its third step, done: the steps before it are taken, the third is to take.
-		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; });
+		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; s["quests"][1]["qualification"] = 1; });
 		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
 		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
 		Assert.Contains("LB_QuestDes \"StoryQuest1_3(3/3)\"", Session.Do("dump " + Quests + "#2"));
@@ -112,9 +113,12 @@ public class GuildTests
 			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
 
-		// The achievements open on the daily tab; the first tab lists the seed's achievement.
+		// The achievements open on the daily tab; each tab lists its kind (EQuestType Normal, Day, Week, QEvent): the seed's achievement, its daily login.
 		const string Achieve = "PopupUI_Achieve/Anchor_Center/PnRoot/";
-		Session.Do("click MainLobbyController OnClickAchieveBox", "wait 1", "click " + Achieve + "AchieveTabs/Tab0 OnClickTabButton");
+		Session.Do("click MainLobbyController OnClickAchieveBox", "wait 1");
+		string[] lists = Enumerable.Range(0, 4).Select(i => { Session.Do("click " + Achieve + "AchieveTabs/Tab" + i); return string.Join(",", Shown(Achieve + "PN_AchieveList/AchieveGrid", "LB_Title")); }).ToArray();
+		Assert.Equal(new[] { Localization.Get("QuestNormal"), Localization.Get("QuestDay"), "", "" }, lists);
+		Session.Do("click " + Achieve + "AchieveTabs/Tab0");
 		Assert.Equal("1/1", Session.Label(Achieve + "PN_AchieveList/AchieveGrid/AchieveItem_0/AchieveGuage/LB_Count"));
 	}
 
@@ -125,8 +129,17 @@ public class GuildTests
 		// A fresh account (the seed's arena points: earlier tests may have changed them); the screen is closed before the checks, for its
 		// closing takes back the visit callbacks it gave the list items (the guild list's visit button calls them while set).
 		Session.ToLobby(s => { });
-		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2", "click " + Set + "PopupList_SelectLeagueRank OnChangeLeagueRankSelection", "wait 1");
+		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2");
 		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), points = Shown(Set + "PN_UserRankList", "LB_Point");
+		// The guild tab lists the guilds; another league rank (the dominion war's, by land) and another land are chosen from their pop-up lists.
+		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab1", "wait 1");
+		string[] guilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		string land3 = string.Format(Localization.Get("DominionModeOrder"), 3);
+		Session.Do("type " + Set + "PopupList_SelectLeagueRank DominionModePreRank", "wait 1", "type " + Set + "PopupList_LandSelect " + land3, "wait 1");
+		string title = Session.Label(Set + "SP_ListTitle/GuildRankTitleGroup/LB_TowerPoint"), land = Session.Label(Set + "PopupList_LandSelect/Label");
+		int asked = ((WebProtocol_RankingSearch)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch))).LandIndex;
+		string[] landGuilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab0", "wait 1");
 		// A name searched (the screen takes a search half a second of the machine's time after its last list): that player's row, at its rank.
 		System.Threading.Thread.Sleep(600);
 		Session.Do("type " + Set + "SearchGroup/Input_FindGuildName stran", "click HallOfFrameUI OnClickSearch", "wait 1");
@@ -134,6 +147,9 @@ public class GuildTests
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
 		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, names);
 		Assert.Equal(new[] { "1200", "1100", "1000", "900", "700" }, points);
+		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, guilds);
+		Assert.Equal((Localization.Get("PreDominionModeScore"), land3, 3), (title, land, asked));
+		Assert.Equal(guilds, landGuilds);
 		Assert.Equal(new[] { "Stranger" }, found);
 		Assert.Equal(new[] { "2" }, foundRank);
 		Assert.Null(UIGuildInfoItem.NotifyVisit);

@@ -92,6 +92,8 @@ namespace Player
 			int sp = args.LastIndexOf(' ');
 			if (go == null && sp > 0 && (go = Resolve(args.Substring(0, sp))) != null) handler = args.Substring(sp + 1);
 			if (go == null) return "error: no active object " + args;
+			// Unity sends a disabled button no click.
+			if (go.GetComponents<UIButton>().Any(b => !b.isEnabled)) return "refused: " + go.name + " is disabled";
 			if (handler == null && go.GetComponents<MonoBehaviour>().Any(Wired))
 			{
 				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
@@ -161,6 +163,14 @@ namespace Player
 			}
 			GameObject go = Resolve(path);
 			if (go == null) return "error: no active object " + path;
+			// On a pop-up list: the item chosen.
+			UIPopupList list = go.GetComponents<UIPopupList>().FirstOrDefault();
+			if (list != null)
+			{
+				if (!list.items.Contains(text)) return "error: no item '" + text + "' on " + path + " (" + string.Join(", ", list.items) + ")";
+				list.value = text;
+				return "ok";
+			}
 			UIInput input = go.GetComponents<UIInput>().FirstOrDefault() ?? go.GetComponentsInChildren<UIInput>().FirstOrDefault();
 			if (input == null) return "error: no input field on " + path;
 			input.value = text;
@@ -240,9 +250,18 @@ namespace Player
 				Tabs(Child(lobbyCam, "GuildUI/GuildAnchor_Center/GuildTabSet"), "Tab", 6);
 				Tabs(Child(lobbyCam, "ShopUI/ShopAnchor_Center/PN_ShopListBG/ButtonTabShop"), "Tab", 6);
 				Tabs(Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/PartyTabs"), "PartyTab0", 4, 1);
-				// The hero mode screen's four lists (EModeHeroInfoTab) and the guild ranking's eight lands (the last, the hero arena), by their place.
-				Tabs(Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/HeroModeInfoTabs"), "Tab", 4);
+				// The hero mode screen's four lists (EModeHeroInfoTab), each with its title, and the guild ranking's eight lands (the last, the hero arena), by their place.
+				GameObject infoTabs = Child(lobbyCam, "ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/HeroModeInfoTabs");
+				Tabs(infoTabs, "Tab", 4);
+				foreach (Transform tab in infoTabs.transform) Plain(tab.gameObject, "Label").AddComponent<UILabel>();
 				for (int i = 1; i <= 8; i++) Child(lobbyCam, "GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect" + i).AddComponent<UIButtonTabIndex>().TabIndex = i - 1;
+				// The hall of fame's two rank tabs (ERankTab Personal, Guild) and its pop-up lists, which tell it their choice; the champions league's
+				// four tabs (ETabMenu FighterView to FriendRank).
+				HallOfFrameUI hall = Child(lobbyCam, "HallOfFrameUI").AddComponent<HallOfFrameUI>();
+				Tabs(Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/RankTabSet"), "Tab", 2);
+				Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/PopupList_SelectLeagueRank").AddComponent<UIPopupList>().onChange.Add(new EventDelegate(hall, "OnChangeLeagueRankSelection"));
+				Child(lobbyCam, "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/PopupList_LandSelect").AddComponent<UIPopupList>().onChange.Add(new EventDelegate(hall, "OnChangeLandSelection"));
+				Tabs(Child(lobbyCam, "ModeChampLeagueUI/Anchor_Center/RankTabSet"), "BT_Tab0", 4);
 				// The dominion screen's lands, numbered from 1 as their names.
 				for (int i = 1; i <= Utility.Game.DOMINION_MODE_LAND_MAX; i++)
 					Child(lobbyCam, "ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap" + i.ToString("D2")).AddComponent<UIButtonTabIndex>().TabIndex = i;
