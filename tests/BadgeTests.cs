@@ -16,8 +16,9 @@ public class BadgeTests
 
 	static JObject ServerBadge(string seq) => (JObject)Session.Server.State["badges"].FirstOrDefault(b => (string)b["badge_index"] == seq);
 
-	// The badge box lists smelted badges first, then by grade: 201 (smelted), 310 (grade 3), the six of grade 2.
-	// 310 is smelted with a hammer; then the six grade-2 badges are combined into one of grade 3.
+	// The badge box lists smelted badges first, then by grade: 201 (smelted), 310 and 311 (grade 3), the six of grade 2.
+	// 310 and 311 are smelted one after the other, a hammer each (the second time the smith is already loaded); then the six grade-2
+	// badges are combined into one of grade 3.
 	[Fact]
 	public void SmeltsABadgeAndCombinesSixIntoAHigherGrade()
 	{
@@ -26,21 +27,26 @@ public class BadgeTests
 			JArray badges = (JArray)s["badges"];
 			badges.Where(b => (int)b["is_equip"] == 0).ToList().ForEach(b => b.Remove());
 			badges.Add(Badge("310", 3, false));
+			badges.Add(Badge("311", 3, false));
 			for (int i = 0; i < 6; i++)
 				badges.Add(Badge((300 + i).ToString(), 2, false));
 		});
 		// The box's first cell is the shop sign's place: a tap opens the shop.
 		Session.Do("click MainLobbyController OnClickItemMng", "wait 1", "click ItemMngUI OnClickBadgeBox", "wait 1", "click " + Cells + "Item1", "wait 1");
 		Assert.Equal("ShopHeroBox", Session.Label("ShopUI/ShopAnchor_Center/PN_ShopList/BoxShopGrid/000_000/LB_ShopItemName"));
-		Session.Do("click MainLobbyController OnClickItemMng", "wait 1",
-			"click " + Cells + "Item3", "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
-		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
-		Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
-		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
-		Assert.Equal("Max HP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
-		Assert.False(UIButton.DisableAll);
+		Session.Do("click MainLobbyController OnClickItemMng", "wait 1");
+		for (int i = 0; i < 2; i++)
+		{
+			Session.Do("click " + Cells + "Item" + (3 + i), "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
+			Assert.Equal("Smelt material count: " + (10 - i), Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
+			Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
+			Assert.Equal(9 - i, (int)Session.Server.State["account"]["hammer"]);
+			Assert.Equal("Max HP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
+			Assert.False(UIButton.DisableAll);
+			Session.Do("click PopupUI_ItemMenu OnClose");
+		}
 
-		Session.Do("click PopupUI_ItemMenu OnClose", "click " + Cells + "Item4", "click PopupUI_ItemMenu OnClickBadgeCombine", "wait 1");
+		Session.Do("click " + Cells.Replace("(Clone)/", "(Clone)#1/") + "Item1", "click PopupUI_ItemMenu OnClickBadgeCombine", "wait 1");
 		Assert.Equal("Badge storage count: 6, 100", Session.Label(Combine + "PN_ItemMngBG/BadgeGroup/LB_Badgecount"));
 		for (int i = 0; i < 6; i++)
 			Session.Do("click " + Combine + "RootItemList/PN_EnchantDragItemList/ItemListGrid/ItemPrefab(Clone)/Item1");

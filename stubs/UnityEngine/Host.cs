@@ -150,6 +150,10 @@ namespace UnityEngine
 			}
 		}
 
+		// One of the game's own scripts (a screen, a unit), built on MonoBehaviour alone, not on an engine or UI part: a prefab's Inspector
+		// cannot point at the scene's one, and the game hands it over itself (UIItemData.init, SetOwner).
+		static bool GameScript(Type t) => t.Assembly.GetName().Name == "Assembly-CSharp" && (t.BaseType == typeof(MonoBehaviour) || GameScript(t.BaseType));
+
 		// Whether the component's own Awake, OnEnable or Start sets the field (an IL stfld of it): the code wires that one itself.
 		static bool SetOnStart(Type t, FieldInfo f)
 		{
@@ -172,7 +176,7 @@ namespace UnityEngine
 				Type ft = f.FieldType;
 				if (!Serialized(f) || f.IsDefined(typeof(HideInInspector), true)) continue;
 				if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
-				if (ft != typeof(GameObject) && ft != typeof(Transform) && !CanAutoAdd(ft)) continue;
+				if (ft != typeof(GameObject) && ft != typeof(Transform) && (!CanAutoAdd(ft) || GameScript(ft))) continue;
 				if (f.GetValue(c) is Object cur && cur || SetOnStart(c.GetType(), f)) continue;
 				Transform child = go.transform.Lookup(f.Name, false);
 				if (child == null)
