@@ -57,7 +57,7 @@ public class PopupMessageBox_QuestComplete : Singleton_PrefabUI<PopupMessageBox_
 
 	private void ShowQuest(QuestInfo Info)
 	{
-		ResQuest quest = ResouceManager.instance.GetResQuest(Info.QuestIdx, Info.Qualification);
+		ResQuest quest = Info.type == ResQuest.EQuestType.StoryQuest ? ResouceManager.instance.GetResStoryQuest(Info.QuestIdx, Info.Qualification) : ResouceManager.instance.GetResQuest(Info.QuestIdx, Info.Qualification);
 		LbDesc.text = quest != null ? quest.Desc : string.Empty;
 		LbReward.text = quest != null ? string.Format(Localization.Get("QuestReward"), quest.RewardCount) : string.Empty;
 	}

@@ -101,7 +101,7 @@ public class GuildTests
 		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; });
 		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
 		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
-		Assert.Contains("LB_QuestDes \"StoryQuest1_3(3/3)\"", Session.Do("dump " + Quests + "#2"));
+		Assert.Contains("LB_QuestDes \"Clear three story stages(3/3)\"", Session.Do("dump " + Quests + "#2"));
 		Session.Do("click " + Quests + "#2/BT_MessageTake OnClickTake", "wait 1");
 		Assert.Equal(Localization.Get("QuestNotice01"), Session.Label(Message));
 		Assert.Equal(1, (int)Session.Server.State["story_quests"][0]["reward"]);

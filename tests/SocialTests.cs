@@ -86,7 +86,7 @@ public class SocialTests
 	[Fact]
 	public void ChatGoesThroughTheRelayAndCompletesTheChatStoryQuest()
 	{
-		Session.ToLobby(s => ((JArray)s["story_quests"]).Add(new JObject { ["quest_index"] = 2, ["quest_action"] = 32, ["qualification"] = 0, ["level"] = 1, ["complate"] = 0, ["reward"] = 0 }));
+		Session.ToLobby(s => { });
 		Session.Do("click LobbyUI OnClickChat", "wait 6");
 		Assert.Equal("Chat move channel: 1", Session.Label("PopupUI_Chat/ChatPanel/BT_MoveChannel/Label"));
 
@@ -96,6 +96,12 @@ public class SocialTests
 		Session.Do("wait 2");
 		Assert.EndsWith("Herohello all", Session.Label("PopupUI_Chat/ChatPanel/ChatBodyPanel/DragObj/ChatList"));
 		Assert.Equal(1, (int)Session.Server.State["story_quests"].Last()["complate"]);
+		// The chat quest's completion: its text and reward, then the quest screen lists it done (the second content).
+		Assert.Equal("Say something in the chat", Session.Label("PopupMessageBox_QuestComplete/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal("Quest reward: 5", Session.Label("PopupMessageBox_QuestComplete/Anchor_Center/Panel/Foreground/Label_Reward"));
+		Session.Do("click PopupMessageBox_QuestComplete OnClose", "click PopupUI_Chat OnClick_Close", "wait 1", "click MainLobbyController OnClickStoryQuest", "wait 2",
+			"click UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestContentList/PN_QuestContentDragList/ItemPrefab(Clone)#1", "wait 1");
+		Assert.Equal("Say something in the chat(1/1)", Session.Label("UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)/LB_QuestDes"));
 	}
 
 	[Fact]
@@ -105,6 +111,9 @@ public class SocialTests
 		Session.Do("click LobbyUI OnClickMessageBox", "wait 2");
 		const string List = "PopupUI_MessageBox/Anchor_Center/PnRoot/";
 		Assert.Equal("GM", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_Sender"));
+		string mails = Session.Do("dump " + List + "PN_DragMessage");
+		foreach (string body in new[] { "A present from the game", "A gift for your first steps", "Your daily check reward" })
+			Assert.Contains("LB_Body \"" + body + "\"", mails);
 		// Kept 7 days from the server's start: the time left, hours and minutes.
 		Assert.Equal("167:59", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_CoolTime"));
 
@@ -113,7 +122,9 @@ public class SocialTests
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
 		Assert.Equal("101000", Singleton<AccountInfo>.instance.Account.Gold);
 
-		Session.Do("click " + List + "ButtonTab02 OnClickHeartBox", "click " + List + "BT_MessageTakeAll OnClickTakeAll", "wait 1");
+		Session.Do("click " + List + "ButtonTab02 OnClickHeartBox");
+		Assert.Equal("A heart from a friend", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_Body"));
+		Session.Do("click " + List + "BT_MessageTakeAll OnClickTakeAll", "wait 1");
 		Assert.Equal(51, (int)Session.Server.State["account"]["heart"]);
 		Assert.Equal("51", Singleton<AccountInfo>.instance.Account.Heart);
 		Assert.DoesNotContain(Session.Server.State["mail"], m => (int)m["item_index"] == 3);

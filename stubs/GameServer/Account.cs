@@ -42,23 +42,23 @@ namespace GameServer
 			On(r => r.S("base_hero_seq") != "" ? SkillTransfer(r) : new JObject { ["recv_index"] = 0 }, 165);
 			On(r => Get("megaphone") <= 0 ? new JObject { ["result"] = 1 } : Done(() => Add("megaphone", -1)), 85);
 			// The review gift, once an account (788: taken already): crystals to the mailbox.
-			On(r => (int?)Acc["review_gift"] == 1 ? new JObject { ["result"] = 788 } : Done(() => { Acc["review_gift"] = 1; Mail(12, "Review", 2, 10); }), 108);
+			On(r => (int?)Acc["review_gift"] == 1 ? new JObject { ["result"] = 788 } : Done(() => { Acc["review_gift"] = 1; Mail(7, 1, "Review", 2, 10); }), 108);
 			On(r => null, 119, 249, 198, 129, 135, 2001, 250, 87);
-			// A story quest's reward, once it is complete: to the mailbox (ResMessage 1/1: gold).
+			// A story quest's reward, once it is complete: to the mailbox (ResMessage 7/3; ResStoryQuest's reward, 5 crystals).
 			On(r =>
 			{
 				var q = Arr("story_quests").OfType<JObject>().FirstOrDefault(x => (int)x["quest_index"] == r.I("quest_index"));
 				if (q == null || (int)q["complate"] != 1) return new JObject { ["result"] = 1344 };
 				if ((int)q["reward"] == 1) return new JObject { ["result"] = 1345 };
 				q["reward"] = 1;
-				return Mail(1, "Quest", 1, 1000);
+				return Mail(7, 3, "Quest", 2, 5);
 			}, 193);
 			On(r =>
 			{
 				if (r.S("coupon_seq") == "") return new JObject { ["result"] = 1613 };
 				if (Arr("used_coupons").Any(c => (string)c == r.S("coupon_seq"))) return new JObject { ["result"] = 1615 };
 				Arr("used_coupons").Add(r.S("coupon_seq"));
-				return Mail(2, "Coupon", 1, 1000);
+				return Mail(7, 2, "Coupon", 1, 1000);
 			}, 235);
 			On(r => new JObject { ["quest_list"] = Arr("quests") }, 248);
 			On(r => new JObject { ["storyquest"] = Arr("story_quests") }, 195);
@@ -150,7 +150,7 @@ namespace GameServer
 			{
 				Acc["daily_check_date"] = today;
 				day = (int)Add("daily_check_total", 1);
-				Mail(7, "Attendance", 1, 1000);
+				Mail(11, 1, "Attendance", 1, 1000);
 			}
 			return new JObject { ["day_count"] = day, ["total_day_count"] = Get("daily_check_total"), ["monthly_card_end"] = (string)Acc["monthly_card_end"] ?? "" };
 		}
@@ -184,10 +184,10 @@ namespace GameServer
 		// A mail is kept 7 days: recv_time is the end of its keeping, which the mailbox counts down (the seed's mails arrive as the server starts).
 		string Kept => DateTime.Parse(Now).AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
 
-		// Puts a present in the mailbox (ResMessage category/type; item_index of ItemRes with amount in message_body).
-		JObject Mail(int category, string sender, int itemIndex, int amount)
+		// Puts a present in the mailbox (ResMessage category, as ResMessage.ECategory names it, and type; item_index of ItemRes with amount in message_body).
+		JObject Mail(int category, int type, string sender, int itemIndex, int amount)
 		{
-			Arr("mail").Add(new JObject { ["id"] = NewSeq(), ["category"] = category, ["sender"] = sender, ["message_type"] = 1,
+			Arr("mail").Add(new JObject { ["id"] = NewSeq(), ["category"] = category, ["sender"] = sender, ["message_type"] = type,
 				["message_body"] = amount.ToString(), ["item_index"] = itemIndex, ["amount"] = amount, ["recv_time"] = Kept });
 			return null;
 		}
