@@ -99,7 +99,7 @@ public class GuildTests
 	{
 		const string Quests = "UICamera/QuestUI/Anchor_Center/PN_Center/RootQuestItemList/PN_QuestItemDragList/ItemPrefab(Clone)";
 		// The quest at its third step, done: the steps before it are taken, the third is to take.
-		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; s["quests"][1]["qualification"] = 1; });
+		Session.ToLobby(s => { var q = s["story_quests"][0]; q["level"] = 3; q["qualification"] = 3; q["complate"] = 1; });
 		int mail = ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count;
 		Session.Do("click MainLobbyController OnClickStoryQuest", "wait 2");
 		Assert.Contains("LB_QuestDes \"Clear three story stages(3/3)\"", Session.Do("dump " + Quests + "#2"));
