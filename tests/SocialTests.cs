@@ -56,7 +56,16 @@ public class SocialTests
 
 		Session.Do("click UICamera/FriendVisitUI OnClickFriendHeroList", "wait 2");
 		Assert.Equal("3", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList/Label_HeroCount"));
-		Assert.Equal("Level: 12", Session.Label("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroView/Panel_Center/Label_Level"));
+		const string View = "PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroView/";
+		Assert.Equal("Level: 12", Session.Label(View + "Panel_Center/Label_Level"));
+		// The seed's Archer: its medicines, and the max hp of its armor (30) and champion badge (5).
+		Assert.Equal("Medicine friend visit info: 4, 0, 2, 15, 15, 15", Session.Label(View + "Panel_Center/Label_MendicineInfo"));
+		Assert.Equal("Add item stat text: 1936, 35", Session.Label(View + "Left/HeroStat_Value/Label_Value_6"));
+
+		// The view is a screen of the lobby's stack (its close button hidden): the back returns to the visit, once the sign-in's notices are closed.
+		Session.Do("click PopupUI_MonthEvent OnClose", "click PopupUI_Notice OnClose", "click PopupUI_Daily OnClose", "click MainLobbyController ReturnLobby", "wait 1");
+		Assert.Equal("Rival", Session.Label("UICamera/FriendVisitUI/FriendVisitMain/Anchor_Top/PnAccountInfo/Label_Name"));
+		Assert.Null(Session.Label(View + "Panel_Center/Label_Level"));
 	}
 
 	[Fact]

@@ -121,10 +121,18 @@ namespace GameServer
 			};
 		}
 
+		// The friend's kept hero (hero_info: a list of one, as the client reads it) with the items and badges it wears (the user's "items", "badges");
+		// each badge is named in hero_info by its kind (badge_type 0-5: champion, cure, guardian, magicalpowers, heaven, hell).
 		JObject FriendVisitItem(Req r)
 		{
-			var h = (JObject)User(r.S("friend_seq"))?["heroes"]?.FirstOrDefault(x => (string)x["hero_seq"] == r.S("hero_seq"));
-			return new JObject { ["hero_info"] = h ?? new JObject(), ["item_info"] = new JArray(), ["badge_info"] = new JArray() };
+			var u = User(r.S("friend_seq"));
+			var h = (JObject)u?["heroes"]?.FirstOrDefault(x => (string)x["hero_seq"] == r.S("hero_seq"))?.DeepClone();
+			if (h == null)
+				return new JObject { ["result"] = 880 };
+			var badges = (u["badges"] ?? new JArray()).Where(b => (string)b["hero_seq"] == r.S("hero_seq")).ToList();
+			string[] kinds = { "champion", "cure", "guardian", "magicalpowers", "heaven", "hell" };
+			badges.ForEach(b => h[kinds[(int)b["badge_type"]] + "_badge_index"] = b["badge_index"]);
+			return new JObject { ["hero_info"] = new JArray(h), ["item_info"] = new JArray((u["items"] ?? new JArray()).Where(i => (string)i["hero_seq"] == r.S("hero_seq"))), ["badge_info"] = new JArray(badges) };
 		}
 
 		// board_type 1 hero, 2 guild; request_type 0 view, 1 register, 2 delete, 3 recommend.
