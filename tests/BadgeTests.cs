@@ -17,7 +17,7 @@ public class BadgeTests
 	static JObject ServerBadge(string seq) => (JObject)Session.Server.State["badges"].FirstOrDefault(b => (string)b["badge_index"] == seq);
 
 	// The badge box lists smelted badges first, then by grade: 201 (smelted), 310 (grade 3), the six of grade 2.
-	// 310 is smelted with a hammer; then the six grade-2 badges are combined into one of grade 3.
+	// 310 is smelted with the hammers of its kind (BadgeRes: 2); then the six grade-2 badges are combined into one of grade 3.
 	[Fact]
 	public void SmeltsABadgeAndCombinesSixIntoAHigherGrade()
 	{
@@ -36,7 +36,8 @@ public class BadgeTests
 			"click " + Cells + "Item3", "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
 		Assert.Equal("Smelt material count: 10", Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
 		Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
-		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal(8, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal("8", Singleton<AccountInfo>.instance.Account.Hammer);
 		Assert.Equal("Max HP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
 		Assert.False(UIButton.DisableAll);
 

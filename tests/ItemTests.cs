@@ -96,13 +96,16 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void SmeltsAnItemForAHammer()
+	public void SmeltsAnItemForTheHammersOfItsGrade()
 	{
-		ToItemScreen();
+		ToItemScreen(3);
 		string target = Uid(Cells + "Item2");
-		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt", "click PopupMessageBox OnClick_Confirm", "wait 1");
+		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt");
+		Assert.Equal("Notice smelt: 3", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Session.Do("click PopupMessageBox OnClick_Confirm", "wait 1");
 		Assert.Equal("11", (string)Item(target)["stat1"]);
-		Assert.Equal(9, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal(7, (int)Session.Server.State["account"]["hammer"]);
+		Assert.Equal("7", Singleton<AccountInfo>.instance.Account.Hammer);
 		Assert.Equal(11f, Singleton<AccountInfo>.instance.GetEquipment(target).OptionList[0].Option_Value);
 
 		// The smith hammers the gauges up (its clip's events), then the result shows.

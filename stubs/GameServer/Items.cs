@@ -122,17 +122,21 @@ namespace GameServer
 			return ack;
 		}
 
-		// Smelting raises both stats of an item by one, for a hammer (the former stats are kept for a revert).
+		// A smelt's hammers, a value of the game's tables as the client reads it (no row: 0).
+		static int SmeltCost(JToken row, string column, string key) => int.TryParse(Decrypt((string)row?[column], key), out int n) ? n : 0;
+
+		// Smelting raises both stats of an item by one, for the hammers of its grade (ResItemSmeltInfo) (the former stats are kept for a revert).
 		JObject ItemSmelt(Req r)
 		{
 			var i = Item(r.S("item_seq"));
-			if (i == null || Get("hammer") <= 0)
+			int cost = i == null ? 0 : SmeltCost(Table("ResItemSmeltInfo").FirstOrDefault(t => (string)t["grade"] == i["grade"].ToString()), "encryptedEquipmentCost", "gfkew2$");
+			if (i == null || Get("hammer") < cost)
 				return new JObject { ["result"] = 1 };
 			i["last_stat1"] = i["stat1"];
 			i["last_stat2"] = i["stat2"];
 			i["stat1"] = (float.Parse((string)i["stat1"]) + 1).ToString();
 			i["stat2"] = (float.Parse((string)i["stat2"]) + 1).ToString();
-			return new JObject { ["hammer"] = Add("hammer", -1), ["stat1"] = i["stat1"], ["stat2"] = i["stat2"] };
+			return new JObject { ["hammer"] = Add("hammer", -cost), ["stat1"] = i["stat1"], ["stat2"] = i["stat2"] };
 		}
 
 		// Reverting gives the item back the stats it had before its last smelting.
@@ -146,15 +150,17 @@ namespace GameServer
 			return new JObject { ["stat1_value"] = i["stat1"], ["stat2_value"] = i["stat2"] };
 		}
 
+		// A badge's smelt takes the hammers of its kind (BadgeRes).
 		JObject BadgeSmelt(Req r)
 		{
 			var b = Badge(r.S("badge_index"));
-			if (b == null || Get("hammer") <= 0)
+			int cost = b == null ? 0 : SmeltCost(Table("BadgeRes").FirstOrDefault(t => (string)t["index"] == b["item_index"].ToString()), "encryptedBadgeSmeltCost", "fsdfdsfdsf");
+			if (b == null || Get("hammer") < cost)
 				return new JObject { ["result"] = 1 };
 			b["stat1"] = (float.Parse((string)b["stat1"] ?? "0") + 1).ToString();
 			b["stat_type1"] = (int?)b["stat_type1"] ?? 1;
 			var info = (JObject)b.DeepClone();
-			info["updated_hammer_count"] = Add("hammer", -1);
+			info["updated_hammer_count"] = Add("hammer", -cost);
 			return new JObject { ["badge_info"] = info };
 		}
 
