@@ -123,22 +123,49 @@ public class HeroTests
 		["medicine_hp_use"] = 0, ["immortal_change_time"] = "", ["feature_skill_1"] = 0, ["feature_skill_2"] = 0, ["costume_index"] = 0,
 	};
 
+	// Two grade-3 heroes at level 30 and +5, out of the party (the 5th and 6th of the list), give offers of grade 4 (ResCreature: the Mage); the third offer
+	// is opened for the gold the screen shows. Then two grade-2 militias give offers of grade 3.
 	[Fact]
 	public void HeroCombineTakesTwoFullHeroesAndGivesTheChosenOne()
 	{
-		// Two grade-3 heroes at level 30 and +5, out of the party: the 5th and 6th of the list.
-		HeroScreen(s => { ((JArray)s["heroes"]).Add(Hero("7", 1002, 30, 5)); ((JArray)s["heroes"]).Add(Hero("8", 1003, 30, 5)); });
-		const string Pick = "PopupMessageBox_CombineSelect/Anchor_Center/Panel/Panel_Center/HeroItemButton1";
-		Session.Do("click " + Item + "5 OnClick_HeroItem", "wait 1", "click HeroWindow OnClick_Combine", "wait 2",
+		HeroScreen(s =>
+		{
+			((JArray)s["heroes"]).Add(Hero("7", 1002, 30, 5));
+			((JArray)s["heroes"]).Add(Hero("8", 1003, 30, 5));
+			for (int i = 9; i <= 10; i++)
+			{
+				JObject h = Hero(i.ToString(), 1006, 30, 5);
+				h["grade"] = 2;
+				((JArray)s["heroes"]).Add(h);
+			}
+		});
+		const string Pick = "PopupMessageBox_CombineSelect/Anchor_Center/Panel/Panel_Center/HeroItemButton";
+		string[] combine = { "click HeroWindow OnClick_Combine", "wait 2",
 			"click HeroCombineMgrUI/Anchor_Center/Panel_CombineMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0 OnClick_HeroItem",
-			"click HeroCombineMgrUI OnClick_Combine", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
+			"click HeroCombineMgrUI OnClick_Combine", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2" };
+		Session.Do("click " + Item + "5 OnClick_HeroItem", "wait 1");
+		Session.Do(combine);
 		Assert.Null(ServerHero("7"));
 		Assert.Null(ServerHero("8"));
-		Assert.Equal("Mage", Session.Label(Pick + "/LB_HeroName"));
-		Session.Do("click " + Pick + " OnClick_HeroItem", "click PopupMessageBox_CombineSelect OnClick_Confirm", "wait 3");
+		Assert.Equal("Mage", Session.Label(Pick + "1/LB_HeroName"));
+		Session.Do("click PopupMessageBox_CombineSelect OnClickPlusOpen");
+		Assert.Equal("Hero combine success tip 3: 4000", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Session.Do("click PopupMessageBox OnClick_Confirm", "wait 5");
+		Assert.Equal(96000, Gold);
+		Assert.Equal("96000", Singleton<AccountInfo>.instance.Account.Gold);
+		Session.Do("click " + Pick + "3 OnClick_HeroItem", "click PopupMessageBox_CombineSelect OnClick_Confirm", "wait 3");
 		JToken reward = Session.Server.State["heroes"].Last;
 		Assert.Equal(1005, (int)reward["hero_index"]);
 		Assert.Equal(4, (int)reward["grade"]);
+
+		// The militias follow the party and the two mages.
+		string[] third = { "Knight", "Swordsman", "Archer", "Healer" };
+		Session.Do("click MainLobbyController ButtonClick_Hero", "wait 2", "click " + Item + "6 OnClick_HeroItem", "wait 1");
+		Session.Do(combine);
+		Assert.Contains(Session.Label(Pick + "1/LB_HeroName"), third);
+		Assert.Contains(Session.Label(Pick + "2/LB_HeroName"), third);
+		Session.Do("click " + Pick + "2 OnClick_HeroItem", "click PopupMessageBox_CombineSelect OnClick_Confirm", "wait 3");
+		Assert.Equal(3, (int)Session.Server.State["heroes"].Last["grade"]);
 	}
 
 	[Fact]

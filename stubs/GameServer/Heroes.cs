@@ -31,7 +31,7 @@ namespace GameServer
 			On(HeroSell, 17);
 			On(HeroCombine, 45);
 			On(HeroCombineSelected, 46);
-			On(r => new JObject { ["hero_index"] = 1005, ["crystal"] = Get("crystal"), ["gold"] = Get("gold"), ["heart"] = Get("heart"), ["evloution_point"] = (Acc["evolution_point"] = 0), ["evloution_count"] = Get("evolution_count") }, 154);
+			On(HeroCombineOpen, 154);
 			On(r => new JObject { ["share_hero_seq"] = (string)(Acc["hero_share_seq"] = r.S("hero_seq")) }, 47);
 			On(HeroResurrect, 136);
 			On(MedicineDivide, 158);
@@ -135,9 +135,22 @@ namespace GameServer
 			return ack;
 		}
 
+		// The heroes of a grade (ResCreature's characters): what a combine offers.
+		static List<int> HeroesOfGrade(int grade) => Table("ResCreature").Where(c => (string)c["CharType"] == "Character" && int.Parse(Creature(c, c["encyptedGrade"])) == grade)
+			.Select(c => int.Parse(Decrypt((string)c["encryptedIndex"]))).ToList();
+
+		// Two heroes of a grade offer two heroes of the grade above, drawn from the table (the combine screen takes its grade from the offers:
+		// ResHeroPlusOpenInfo's CombineGrade 2-7, 6 for the free choice of grade-5 heroes). The grade and the opens counted as the screen counts them
+		// (evolution_count, 1 at the offers) are kept for the third offer and the choice.
 		JObject HeroCombine(Req r)
 		{
-			var ack = new JObject { ["reward_hero_index1"] = "1005", ["reward_hero_index2"] = "1004" };
+			var h = Hero(r.S("hero_seq"));
+			var pool = HeroesOfGrade(((int?)h?["grade"] ?? 0) + 1).OrderBy(i => rng.Next()).ToList();
+			if (pool.Count == 0)
+				return new JObject { ["result"] = 1 };
+			State["combine_grade"] = (int)h["grade"] + 1;
+			Acc["evolution_count"] = 1;
+			var ack = new JObject { ["reward_hero_index1"] = pool[0].ToString(), ["reward_hero_index2"] = pool[1 % pool.Count].ToString() };
 			int n = 1;
 			foreach (var seq in new[] { r.S("hero_seq"), r.S("material_seq") })
 			{
@@ -152,9 +165,32 @@ namespace GameServer
 			return ack;
 		}
 
+		// type 1: the third offer, a hero of the combine's grade for the price the screen shows (ResHeroPlusOpenInfo: the last row of that grade
+		// whose Repeat the next open reaches); type 2: the free choice of hero_index, for the combine points.
+		JObject HeroCombineOpen(Req r)
+		{
+			int grade = (int?)State["combine_grade"] ?? 0;
+			var pool = HeroesOfGrade(grade);
+			var row = Table("ResHeroPlusOpenInfo").LastOrDefault(t => (int)t["CombineGrade"] == grade && (int)t["Repeat"] <= Get("evolution_count") + 1);
+			string cost = (string)row?["ConsumeType"] == "CType_Crystal" ? "crystal" : "gold";
+			int price = (int?)row?["NeedsPrice"] ?? 0, index = r.I("hero_index");
+			if (r.I("type") == 2)
+				Acc["evolution_point"] = 0;
+			else if (pool.Count == 0 || Get(cost) < price)
+				return new JObject { ["result"] = cost == "crystal" ? 1150 : 1 };
+			else
+			{
+				Add(cost, -price);
+				Add("evolution_count", 1);
+				index = pool[rng.Next(pool.Count)];
+			}
+			return new JObject { ["hero_index"] = index, ["crystal"] = Get("crystal"), ["gold"] = Get("gold"), ["heart"] = Get("heart"), ["evloution_point"] = Get("evolution_point"), ["evloution_count"] = Get("evolution_count") };
+		}
+
+		// The chosen offer, of the combine's grade.
 		JObject HeroCombineSelected(Req r)
 		{
-			var h = NewHero(r.I("hero_index") > 0 ? r.I("hero_index") : 1005, 4);
+			var h = NewHero(r.I("hero_index") > 0 ? r.I("hero_index") : 1005, (int?)State["combine_grade"] ?? 4);
 			return new JObject
 			{
 				["reward_hero_seq"] = h["hero_seq"], ["reward_hero_index"] = h["hero_index"].ToString(), ["reward_hero_type"] = h["type"],
