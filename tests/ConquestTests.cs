@@ -69,18 +69,22 @@ public class ConquestTests
 		Assert.Equal(1, (int)raid["join_count"]);
 	}
 
-	// Space crevice time attack: the party clears the heaven camp's stages one after another (each reported), the last one shows the result.
+	// Space crevice time attack: the third party (Archer, Knight, Mage) clears the heaven camp's stages one after another (each reported, 20 exp for
+	// the party), the last one shows the result.
 	[Fact]
 	public void TimeAttackClearsEveryStageAndShowsTheResult()
 	{
-		Session.ToLobby();
+		Session.ToLobby(s => { string[] party = { "3", "1", "5" }; for (int i = 0; i < 3; i++) ((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = party[i], ["party"] = 2, ["slot"] = i }); });
 		Session.Do("click MainLobbyController OnClickSCMode", "wait 2", "click UICamera/ModeSpaceCreviceUI OnClickHeavenTimeAttack", "wait 1",
-			"click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 300", "wait 300", "wait 300");
+			"click PopupUI_SelectPartyAndHeros/Anchor_Center/Panel_Root/Panel_Left/PartyTabs/Button_Party3", "click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 300", "wait 300", "wait 300");
 		Assert.Equal("Battle_TimeAttack", Application.loadedLevelName);
 		Assert.Equal(string.Format(Localization.Get("SCModeResultEnd"), ResouceManager.instance.GetTimeAttackMaxLayer()),
 			Session.Label(Result + "PnBattleResultSCMode(Clone)/Parent/PN_ItemListBG/LB_Result"));
 		Assert.Equal(ResouceManager.instance.GetTimeAttackMaxLayer() + 1, (int)Session.Server.State["records"]["time_attack"]["best_stage"]);
 		Assert.Equal(1, (int)Session.Server.State["account"]["daily_timeattack_cnt"]);
+		Assert.Equal("1680 -> 1700", Session.Label(Result + "PnBattleResulUnit_SCMode(Clone)/BattleResultParty/Formation/Formation_3/LB_Exp"));
+		Assert.Equal(1700, (int)Session.Server.State["heroes"][4]["exp"]);
+		Assert.Equal(1600, (int)Session.Server.State["heroes"][1]["exp"]);
 
 		Session.Do("click " + Result + "PnBattleResultSCMode(Clone)/Parent OnClickOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);

@@ -80,8 +80,8 @@ namespace GameServer
 			return o;
 		}
 
-		// A battle's end: the account's exp, and exp for the heroes of the first party when won, in the modes whose end the client reads them from (heroes).
-		JObject End(JObject o, bool won, int exp = 20, bool heroes = false)
+		// A battle's end: the account's exp, and exp for the heroes of the party that fought (the first unless told) when won, in the modes whose end the client reads them from (heroes).
+		JObject End(JObject o, bool won, int exp = 20, bool heroes = false, int party = 0)
 		{
 			o["time"] = Now;
 			AddExp(won ? exp : exp / 4);
@@ -91,7 +91,7 @@ namespace GameServer
 			o["user_gold"] = Get("gold");
 			o["user_crystal"] = Get("crystal");
 			if (won && heroes)
-				o["user_update_heros"] = new JArray(PartyHeroes().Select(h => { AddHeroExp(h, exp); return h; }));
+				o["user_update_heros"] = new JArray(PartyHeroes(party).Select(h => { AddHeroExp(h, exp); return h; }));
 			return o;
 		}
 
@@ -306,22 +306,24 @@ namespace GameServer
 			return o;
 		}
 
-		// type: 0 start (a daily entry), 1 stage end (the clear is recorded, the next stage follows), 2 lobby info.
+		// type: 0 start (a daily entry), 1 stage end (the clear is recorded, the next stage of the camp's (stage_type) ResTimeAttack follows, none after
+		// the last: map 0, which ends the run once its answer is in; exp for the party sent), 2 lobby info.
 		JObject TimeAttack(Req r)
 		{
 			int stage = r.I("stage_count");
+			int next = (int?)Table("ResTimeAttack").FirstOrDefault(t => (int)t["Type"] == r.I("stage_type") && (int)t["Stage"] == stage + 1)?["MapIndex"] ?? 0;
 			var o = new JObject { ["daily_timeattack_count"] = Get("daily_timeattack_cnt"), ["daily_max_count"] = Get("daily_max_count"), ["min_key_count"] = Get("min_key_count"),
-				["sec_time"] = "300", ["stage_count"] = stage, ["map_index"] = 3301, ["game_key"] = Get("game_key"), ["next_stage_count"] = stage + 1, ["next_map_index"] = 3301 };
+				["sec_time"] = "300", ["stage_count"] = stage, ["map_index"] = 3301, ["game_key"] = Get("game_key"), ["next_stage_count"] = stage + 1, ["next_map_index"] = next };
 			if (r.I("type") == 0)
 				o["daily_timeattack_count"] = Add("daily_timeattack_cnt", 1);
 			if (r.I("type") != 1)
 				return Start(o);
 			var rec = Rec("time_attack");
 			rec["best_stage"] = Math.Max((int?)rec["best_stage"] ?? 0, stage + 1);
-			return End(o, true, heroes: true);
+			return End(o, true, heroes: true, party: r.I("party"));
 		}
 
-		// type: 1 lobby info, 2 start, 3 end (a clear opens the next layer of the camp's tower).
+		// type: 1 lobby info, 2 start (its party kept for the end), 3 end (a clear opens the next layer of the camp's tower).
 		JObject TowerAttack(Req r)
 		{
 			var rec = Rec("tower_attack");
@@ -336,7 +338,10 @@ namespace GameServer
 				o["buff_area" + a + "_gold"] = o["limited_area" + a + "_gold"] = 0;
 			}
 			if (r.I("type") == 2)
+			{
 				rec["playing_level"] = r.I("camp_level");
+				rec["party"] = r.I("party_index");
+			}
 			if (r.I("type") == 3 && r.I("is_clear") == 1)
 			{
 				rec[camp] = Math.Max((int?)rec[camp] ?? 0, (int?)rec["playing_level"] ?? 1);
@@ -344,7 +349,7 @@ namespace GameServer
 			}
 			if (r.I("type") == 3)
 				o["start_map_index"] = 0;		// a run is one layer: no next map
-			return r.I("type") == 3 ? End(o, r.I("is_clear") == 1, heroes: true) : o;
+			return r.I("type") == 3 ? End(o, r.I("is_clear") == 1, heroes: true, party: (int?)rec["party"] ?? 0) : o;
 		}
 
 		// 203 lobby, 204 difficulty, 205 refresh, 206 start / take reward, 207 end.

@@ -251,7 +251,7 @@ namespace GameServer
 			return o;
 		}
 
-		// Heroes in party 0 (the deck's first party), or the first heroes when the party is empty.
+		// Heroes in a party of the deck (0 its first), or the first heroes when the party is empty.
 		List<JObject> PartyHeroes(int party = 0)
 		{
 			var seqs = Arr("deck").Where(d => (int)d["party"] == party).OrderBy(d => (int)d["slot"]).Select(d => (string)d["hero_seq"]);
