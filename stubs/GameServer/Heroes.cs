@@ -70,6 +70,7 @@ namespace GameServer
 		// A material at a time, as the client reckons it: the chance of one step (10000 is sure) is the material's rate in the game's table
 		// (ResHeroEnchantRule, by the hero's grade and the material's grade and type; none: 0), the rebirths (5 at most) and the hero's
 		// enchant points; a success spends the points, a failure adds the material's (reinforce_count, the gauge the client adds to the rates, is kept).
+		// While the account's tutorial is at its enchant step (PopupUI_Tutorial.eTutorialStep.HeroEnchant, 5), it succeeds, as the client counts it.
 		JObject HeroEnchant(Req r)
 		{
 			var h = Hero(r.S("hero_seq"));
@@ -77,7 +78,7 @@ namespace GameServer
 				return new JObject { ["result"] = 1 };
 			var m = Hero(r.S("material_seq"));
 			var rule = Table("ResHeroEnchantRule").FirstOrDefault(e => (int)e["TargetGrade"] == (int)h["grade"] && (int)e["MaterialGrade"] == (int)m["grade"] && (int)e["MaterialType"] == (int)m["type"]);
-			bool success = rng.Next(10000) < ((int?)rule?["Rate"] ?? 0) + Math.Min(5, (int)h["rebirth_count"]) + (int)h["enchant_point"];
+			bool success = (string)Acc["tutorial_step"] == "5" || rng.Next(10000) < ((int?)rule?["Rate"] ?? 0) + Math.Min(5, (int)h["rebirth_count"]) + (int)h["enchant_point"];
 			h["enchant_point"] = success ? 0 : (int)h["enchant_point"] + ((int?)rule?["Point"] ?? 0);
 			var ack = new JObject { ["is_success"] = success ? "true" : "false" };
 			RemoveHero(r.S("material_seq"), ack, "delete_", false);
