@@ -17,7 +17,7 @@ public class BadgeTests
 	static JObject ServerBadge(string seq) => (JObject)Session.Server.State["badges"].FirstOrDefault(b => (string)b["badge_index"] == seq);
 
 	// The badge box lists smelted badges first, then by grade: 201 (smelted), 310 and 311 (grade 3), the six of grade 2.
-	// 310 and 311 are smelted one after the other, a hammer each (the second time the smith is already loaded); then the six grade-2
+	// 310 and 311 are smelted one after the other, with the hammers of their kind (BadgeRes: 2; the second time the smith is already loaded); then the six grade-2
 	// badges are combined into one of grade 3.
 	[Fact]
 	public void SmeltsABadgeAndCombinesSixIntoAHigherGrade()
@@ -38,9 +38,10 @@ public class BadgeTests
 		for (int i = 0; i < 2; i++)
 		{
 			Session.Do("click " + Cells + "Item" + (3 + i), "click PopupUI_ItemMenu OnClickBadgeSmelt", "wait 1");
-			Assert.Equal("Smelt material count: " + (10 - i), Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
+			Assert.Equal("Smelt material count: " + (10 - 2 * i), Session.Label("PopupUI_BadgeSmelt/Anchor_Center/PN_SmeltResult/SP_TopBG/LB_HammerCount"));
 			Session.Do("click PopupUI_BadgeSmelt OnClickSmeltRun", "wait 3");
-			Assert.Equal(9 - i, (int)Session.Server.State["account"]["hammer"]);
+			Assert.Equal(8 - 2 * i, (int)Session.Server.State["account"]["hammer"]);
+			Assert.Equal((8 - 2 * i).ToString(), Singleton<AccountInfo>.instance.Account.Hammer);
 			Assert.Equal("Max HP", Session.Label("PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/BadgeGroup/StatValueGroup/LB_StatusKey01"));
 			Assert.False(UIButton.DisableAll);
 			Session.Do("click PopupUI_ItemMenu OnClose");
