@@ -908,7 +908,10 @@ public class GameController : MonoBehaviour
 				UIBattleResult.SetTakeItem(Singleton<AccountInfo>.instance.GetItemByUID(ptc.gainedEquipments[0]));
 			}
 		}
-		UIBattleMessage.EndGame();
+		if (PopupUI_Tutorial.IsTutorial())
+			RequestTutorialStep();
+		else
+			UIBattleMessage.EndGame();
 	}
 
 	void MessageBoxCallback_ReturnLobby(bool bResult)
@@ -918,7 +921,7 @@ public class GameController : MonoBehaviour
 
 	protected void RequestTutorialStep()
 	{
-		Singleton_PrefabUI<PopupUI_Tutorial>.instance.ProcessStep();
+		Singleton<WebClientController>.instance.RequestProtocol(typeof(WebProtocol_TutorialUpdate));
 		UIBattleMessage.EndGame();
 	}
 

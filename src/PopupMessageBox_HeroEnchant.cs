@@ -22,6 +22,7 @@ public class PopupMessageBox_HeroEnchant : Singleton_PrefabUI<PopupMessageBox_He
 	public void OpenWindow(HeroInfo InHero, bool bSuccess, int OldEnchant, int OldEnchantScore, ResultDelegate result = null)
 	{
 		base.OpenWindow(result);
+		UIButton.DisableAll = false;	// the enchant screen locked the buttons for its gauge; the tutorial's result comes here without unlocking them
 		Hero.SetHeroInfo(InHero);
 		LbTitle.text = Localization.Get(bSuccess ? "HeroEnchantSuccess" : "HeroEnchantFail");
 		LbDesc.text = string.Format(Localization.Get("HeroEnchantResult"), OldEnchant, InHero.Enchant, OldEnchantScore, InHero.EnchantScore);

@@ -34,6 +34,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 	private UILabel LbGuide;
 	private GameObject GoIndicator;
 	private int SubIndex;
+	private eTutorialStep CurStep;
 
 	public static bool IsTutorial()
 	{
@@ -61,11 +62,26 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 	{
 	}
 
+	// 가이드는 팝업이 아니다: 열려 있어도 로비로 돌아가기(ReturnLobby)를 막지 않는다.
+	public override void OnEnable()
+	{
+	}
+
+	public override void OnDisable()
+	{
+	}
+
 	public void ProcessStep()
 	{
 		if (!IsTutorial())
 			return;
 		eTutorialStep step = Singleton<AccountInfo>.instance.Account.tutorialStep;
+		// 단계가 바뀌거나 로비 화면에서 부르면 가이드를 처음부터 센다 (다시 시작해도 로비에서 이어진다).
+		if (step != CurStep || ScreenChanger.StackFunc.Count <= 1)
+		{
+			CurStep = step;
+			SubIndex = 0;
+		}
 		string key = string.Format("Tutorial_{0}_{1}", step, ++SubIndex);
 		if (Localization.Exists(key))
 		{

@@ -6,6 +6,7 @@ using Xunit;
 public class BattleTests
 {
 	const string ResultTitle = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit(Clone)/LeftTitle/Label_PartyTitle";
+	const string Guide = "PopupUI_Tutorial/Anchor_Bottom/Panel/LB_Guide";
 
 	// The story map is fought by the AI alone; the result is reported and shown; OK goes back to the lobby.
 	[Fact]
@@ -32,6 +33,7 @@ public class BattleTests
 
 	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on,
 	// and a restart (the same prefs and server) goes by it to the lobby: the title reads the step that the server kept.
+	// The lobby guides the first lobby step (JoinParty); a visit to the party screen and back, or the restart, moves nothing on.
 	[Fact]
 	public void NewAccountFightsTheTutorialBattleAndReachesTheLobby()
 	{
@@ -52,9 +54,16 @@ public class BattleTests
 
 		Session.Do("click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Assert.Equal("Tap Hero to open your party.", Session.Label(Guide));
+		Session.Do("click PopupUI_Daily OnClose", "click MainLobbyController ButtonClick_Hero", "wait 2");
+		Assert.Equal("Tap a hero who is not in the party.", Session.Label(Guide));
+		Session.Do("click MainLobbyController ReturnLobby", "wait 2");
+		Assert.Equal("Tap Hero to open your party.", Session.Label(Guide));
 		Player.Program.Boot(Host.PrefsPath);
 		Session.Do("wait 10");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Assert.Equal("Tap Hero to open your party.", Session.Label(Guide));
+		Assert.Equal(PopupUI_Tutorial.eTutorialStep.JoinParty.ToString("d"), (string)state["account"]["tutorial_step"]);
 		Session.Boot();		// the next test's lobby is not this tutorial account's
 	}
 }
