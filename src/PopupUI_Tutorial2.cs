@@ -18,8 +18,7 @@ public class PopupUI_Tutorial2 : Singleton_PrefabUI<PopupUI_Tutorial2>
 
 	private static PopupUI_Tutorial.eTutorialStep NextStep()
 	{
-		int step2 = Singleton<AccountInfo>.instance.Account.TutorialStep2;
-		return (PopupUI_Tutorial.eTutorialStep)((int)PopupUI_Tutorial.eTutorialStep.HeroEvolution + step2);
+		return Singleton<AccountInfo>.instance.Account.tutorialStep + 1;
 	}
 
 	public static bool CheckTutorial()
@@ -37,6 +36,15 @@ public class PopupUI_Tutorial2 : Singleton_PrefabUI<PopupUI_Tutorial2>
 	}
 
 	public override void PressBackKey()
+	{
+	}
+
+	// 가이드는 팝업이 아니다: 열려 있어도 로비로 돌아가기(ReturnLobby)를 막지 않는다.
+	public override void OnEnable()
+	{
+	}
+
+	public override void OnDisable()
 	{
 	}
 
@@ -60,9 +68,9 @@ public class PopupUI_Tutorial2 : Singleton_PrefabUI<PopupUI_Tutorial2>
 		bStartingNow = false;
 		CloseWindow(true);
 		WebProtocol_TutorialUpdate protocol = (WebProtocol_TutorialUpdate)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TutorialUpdate));
-		if (protocol != null)
+		if (protocol != null && NextStep() == CurStep)
 		{
-			protocol.SubStep = Singleton<AccountInfo>.instance.Account.TutorialStep2 + 1;
+			protocol.SubStep = 0;
 			protocol.Request(null, null);
 		}
 	}
@@ -81,12 +89,19 @@ public class PopupUI_Tutorial2 : Singleton_PrefabUI<PopupUI_Tutorial2>
 	{
 		EquipmentInfo eInfo = new EquipmentInfo();
 		eInfo.UID = "TutorialDummy";
+		eInfo.ResID = 201;
+		eInfo.Grade = 2;
+		ResItemStataus res = ResouceManager.instance.GetItemStatus(eInfo.ResID);
+		eInfo.OptionList.Add(new ItemOptionInfo(res.Status01, 10f));
+		eInfo.OptionList.Add(new ItemOptionInfo(res.Status02, 5f));
 		return eInfo;
 	}
 
 	public EquipmentInfo MakeItemEvolutionDummy()
 	{
-		return MakeItemSmeltDummy();
+		EquipmentInfo eInfo = MakeItemSmeltDummy();
+		eInfo.Enchant = 7;
+		return eInfo;
 	}
 
 	public EquipmentInfo MakeItemDivideDummy()
