@@ -91,6 +91,12 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 			ShowIndicator(true);
 			return;
 		}
+		// 로비의 단계는 그 단계의 일이 끝낸다 (파티 참가, 전투, 강화, 우편, 장착이 TutorialUpdate 를 보낸다): 가이드가 다해도 마지막 가이드가 남는다.
+		if (step >= eTutorialStep.JoinParty && step < eTutorialStep.Shop)
+		{
+			--SubIndex;
+			return;
+		}
 		SubIndex = 0;
 		ShowIndicator(false);
 		CloseWindow(true);

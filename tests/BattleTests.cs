@@ -33,7 +33,7 @@ public class BattleTests
 
 	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on,
 	// and a restart (the same prefs and server) goes by it to the lobby: the title reads the step that the server kept.
-	// The lobby guides the first lobby step (JoinParty); a visit to the party screen and back, or the restart, moves nothing on.
+	// The lobby guides the first lobby step (JoinParty); a visit to the party screen and back, or the restart, moves nothing on; the join does.
 	[Fact]
 	public void NewAccountFightsTheTutorialBattleAndReachesTheLobby()
 	{
@@ -64,6 +64,16 @@ public class BattleTests
 		Assert.Equal("MainLobby", Application.loadedLevelName);
 		Assert.Equal("Tap Hero to open your party.", Session.Label(Guide));
 		Assert.Equal(PopupUI_Tutorial.eTutorialStep.JoinParty.ToString("d"), (string)state["account"]["tutorial_step"]);
+
+		// The step's own action ends it: the hero the tutorial battle gave joins the party's empty slot.
+		const string Deck = "DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/";
+		Session.Do("click MainLobbyController ButtonClick_Hero", "wait 2", "click " + Deck + "Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)#2", "wait 1",
+			"click HeroWindow/Anchor_Center/Panel/Bottom/Button_ChangeFormation", "wait 1");
+		Assert.Equal(PopupUI_Tutorial.eTutorialStep.JoinParty.ToString("d"), (string)state["account"]["tutorial_step"]);
+		Session.Do("click " + Deck + "Panel_PartyFormation/Formation/Panel/Formation_1 OnClick_Formation1", "wait 2");
+		Assert.Equal(3, state["deck"].Count());
+		Assert.Equal(PopupUI_Tutorial.eTutorialStep.Battle.ToString("d"), (string)state["account"]["tutorial_step"]);
+		Assert.Equal("Tap Battle in the lobby.", Session.Label(Guide));
 		Session.Boot();		// the next test's lobby is not this tutorial account's
 	}
 }

@@ -160,13 +160,19 @@ namespace GameServer
 			Acc["tutorial_step"] = r.S("step");
 			Acc["tutorial_re_step"] = r.I("step2");
 			var rewards = new JArray();
-			// The hero chosen at the start of the tutorial: the client shows it from reward_info.
-			if (r.I("step") == 2 && !Arr("heroes").Any())
+			// What the tutorial gives, as the title counts it when it resumes (TitleController.Initializing): the hero chosen at its start,
+			// a third after the tutorial battle (JoinParty), a fourth after each story battle (HeroEnchant, JoinParty2: the enchant uses one up),
+			// an item to equip after the mail (ItemEquipEnchant) and a fifth hero at its end, each a hero it has not (a party takes one of a kind).
+			// The client takes them from reward_info (ItemRes.EItemType).
+			int heroes = r.I("step") switch { 2 => 1, 3 => 3, 5 => 4, 7 => 4, 11 => 5, _ => 0 };
+			while (Arr("heroes").Count < heroes)
 			{
-				var h = NewHero(1001);
-				rewards.Add(new JObject { ["type"] = 0, ["hero_seq"] = h["hero_seq"], ["hero_index"] = h["hero_index"], ["hero_type"] = "0",
+				var h = NewHero(Enumerable.Range(1001, 5).FirstOrDefault(i => !Arr("heroes").Any(x => (int)x["hero_index"] == i)));
+				rewards.Add(new JObject { ["type"] = 3, ["hero_seq"] = h["hero_seq"], ["hero_index"] = h["hero_index"], ["hero_type"] = "0",
 					["transcend"] = 0, ["level"] = 1, ["grade"] = h["grade"], ["enchant"] = 0, ["make_time"] = h["make_time"] });
 			}
+			if (r.I("step") == 9 && !Arr("items").Any())
+				rewards.Add(new JObject(NewItem(201)) { ["type"] = 0 });
 			return new JObject { ["reward_info"] = rewards };
 		}
 

@@ -282,6 +282,8 @@ namespace GameServer
 				var i = NewItem(resId);
 				o["item_seq"] = i["item_seq"];
 				o["grade"] = i["grade"];
+				o["stat1"] = i["stat1"];
+				o["stat2"] = i["stat2"];
 			}
 			else if (resId == 301 || resId == 302)
 			{
