@@ -145,11 +145,11 @@ namespace GameServer
 		// (evolution_count, 1 at the offers) are kept for the third offer and the choice.
 		JObject HeroCombine(Req r)
 		{
-			var h = Hero(r.S("hero_seq"));
-			var pool = HeroesOfGrade(((int?)h?["grade"] ?? 0) + 1).OrderBy(i => rng.Next()).ToList();
+			int grade = ((int?)Hero(r.S("hero_seq"))?["grade"] ?? 0) + 1;
+			var pool = HeroesOfGrade(grade).OrderBy(i => rng.Next()).ToList();
 			if (pool.Count == 0)
 				return new JObject { ["result"] = 1 };
-			State["combine_grade"] = (int)h["grade"] + 1;
+			State["combine_grade"] = grade;
 			Acc["evolution_count"] = 1;
 			var ack = new JObject { ["reward_hero_index1"] = pool[0].ToString(), ["reward_hero_index2"] = pool[1 % pool.Count].ToString() };
 			int n = 1;

@@ -65,10 +65,11 @@ namespace GameServer
 			var o = (JObject)Rec(mode).DeepClone();
 			// Each listed user, with its kept arena points, its rank among the players and the account (as the rankings order them; per: the rank's part in 100),
 			// and the result of the last fight against them (ArenaEnd).
-			var points = Users().Select(u => (long?)u["records"]?["arena"]?["point"] ?? 0).Append((long?)Rec("arena")["point"] ?? 0).ToList();
+			static long Point(JToken rec) => (long?)rec?["point"] ?? 0;
+			var points = Users().Select(u => Point(u["records"]?["arena"])).Append(Point(Rec("arena"))).ToList();
 			o["match_user_list"] = new JArray(Users().Take(3).Select(u =>
 			{
-				long point = (long?)u["records"]?["arena"]?["point"] ?? 0, rank = points.Count(p => p > point) + 1;
+				long point = Point(u["records"]?["arena"]), rank = points.Count(p => p > point) + 1;
 				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = point, ["rank"] = rank, ["per"] = rank * 100 / points.Count,
 					["grade"] = u["champions_grade"] ?? 0, ["match_result"] = 1, ["url_show"] = 0 };
 				m.Merge(o["results"]?[(string)u["user_seq"]]);
