@@ -85,8 +85,8 @@ namespace GameServer
 			return o;
 		}
 
-		// A battle's end: the account's exp, and exp for the heroes of the party that fought (the first unless told) when won, in the modes whose end the client reads them from (heroes).
-		JObject End(JObject o, bool won, int exp = 20, bool heroes = false, int party = 0)
+		// A battle's end: the account's exp, and exp for the heroes of the party that fought (the first unless told) when won (heroExp, or the account's where none is given), in the modes whose end the client reads them from (heroes).
+		JObject End(JObject o, bool won, int exp = 20, bool heroes = false, int party = 0, int? heroExp = null)
 		{
 			o["time"] = Now;
 			AddExp(won ? exp : exp / 4);
@@ -96,7 +96,7 @@ namespace GameServer
 			o["user_gold"] = Get("gold");
 			o["user_crystal"] = Get("crystal");
 			if (won && heroes)
-				o["user_update_heros"] = new JArray(PartyHeroes(party).Select(h => { AddHeroExp(h, exp); return h; }));
+				o["user_update_heros"] = new JArray(PartyHeroes(party).Select(h => { AddHeroExp(h, heroExp ?? exp); return h; }));
 			return o;
 		}
 
@@ -135,7 +135,9 @@ namespace GameServer
 				else
 					e["exp"] = (int)e["exp"] + 1;
 			}
-			var o = End(new JObject { ["insert_items"] = items }, areas > 0, AreaExp.Take(areas).Sum(), true);
+			// The account gets the map's account exp (ResMap AccountExp); the areas' exp is the heroes'.
+			int accountExp = (int?)Table("ResMap").FirstOrDefault(m => (string)m["sindex"] == map.ToString())?["AccountExp"] ?? 0;
+			var o = End(new JObject { ["insert_items"] = items }, areas > 0, accountExp, true, heroExp: AreaExp.Take(areas).Sum());
 			o["user_last_stage"] = Get("last_stage");
 			return o;
 		}
