@@ -35,6 +35,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 	private GameObject GoIndicator;
 	private int SubIndex;
 	private eTutorialStep CurStep;
+	private ScreenChanger.ECurrentUIState CurScreen;
 
 	public static bool IsTutorial()
 	{
@@ -76,13 +77,19 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 		if (!IsTutorial())
 			return;
 		eTutorialStep step = Singleton<AccountInfo>.instance.Account.tutorialStep;
-		// 단계가 바뀌거나 로비 화면에서 부르면 가이드를 처음부터 센다 (다시 시작해도 로비에서 이어진다).
-		if (step != CurStep || ScreenChanger.StackFunc.Count <= 1)
+		// 가이드는 보이는 화면의 것이다 (Tutorial_<단계>_<화면>_<n>): 단계나 화면이 바뀌면 그 화면의 가이드를 처음부터 센다 (어느 길로 왔든, 다시 시작해도 같다).
+		ScreenChanger.ECurrentUIState screen = ScreenChanger.StackFunc.Count > 0 ? ScreenChanger.StackFunc.Peek().state : ScreenChanger.ECurrentUIState.Lobby;
+		ScreenChanger changer = FindObjectOfType(typeof(ScreenChanger)) as ScreenChanger;
+		if (step != CurStep || screen != CurScreen)
 		{
 			CurStep = step;
+			CurScreen = screen;
 			SubIndex = 0;
 		}
-		string key = string.Format("Tutorial_{0}_{1}", step, ++SubIndex);
+		// 화면이 바뀌는 동안 같은 화면에서 온 부름(떠나는 화면의 버튼, 새 화면을 여는 두 번째 부름)은 가이드를 넘기지 않는다.
+		else if (changer != null && changer.isFadeOut)
+			return;
+		string key = string.Format("Tutorial_{0}_{1}_{2}", step, screen, ++SubIndex);
 		if (Localization.Exists(key))
 		{
 			if (!gameObject.activeSelf)
@@ -91,8 +98,8 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 			ShowIndicator(true);
 			return;
 		}
-		// 로비의 단계는 그 단계의 일이 끝낸다 (파티 참가, 전투, 강화, 우편, 장착이 TutorialUpdate 를 보낸다): 가이드가 다해도 마지막 가이드가 남는다.
-		if (step >= eTutorialStep.JoinParty && step < eTutorialStep.Shop)
+		// 로비의 단계는 그 단계의 일이 끝낸다 (파티 참가, 전투, 강화, 우편, 장착이 TutorialUpdate 를 보낸다): 화면의 가이드가 다해도 마지막 가이드가 남는다. 상점 단계는 상점 화면이 끝낸다.
+		if (step >= eTutorialStep.JoinParty && !(step == eTutorialStep.Shop && screen == ScreenChanger.ECurrentUIState.Shop))
 		{
 			--SubIndex;
 			return;

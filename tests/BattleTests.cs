@@ -34,6 +34,8 @@ public class BattleTests
 	// A new account before the tutorial battle (step None, under 3 heroes) is sent into it from the title; its end moves the tutorial on,
 	// and a restart (the same prefs and server) goes by it to the lobby: the title reads the step that the server kept.
 	// The lobby guides the first lobby step (JoinParty); a visit to the party screen and back, or the restart, moves nothing on; the join does.
+	// Each guide is the shown screen's. The first story battle gives the account the map's exp (ResMap AccountExp, 20: it stays at level 1),
+	// so a restart after it resumes at HeroEnchant with its guide (the title ends the tutorial of an account of level 2).
 	[Fact]
 	public void NewAccountFightsTheTutorialBattleAndReachesTheLobby()
 	{
@@ -73,7 +75,18 @@ public class BattleTests
 		Session.Do("click " + Deck + "Panel_PartyFormation/Formation/Panel/Formation_1 OnClick_Formation1", "wait 2");
 		Assert.Equal(3, state["deck"].Count());
 		Assert.Equal(PopupUI_Tutorial.eTutorialStep.Battle.ToString("d"), (string)state["account"]["tutorial_step"]);
-		Assert.Equal("Tap Battle in the lobby.", Session.Label(Guide));
+		Assert.Equal("Go back to the lobby and tap Battle.", Session.Label(Guide));
+
+		Session.Do("click MainLobbyController ReturnLobby", "wait 2", "click MainLobbyController OnClickStartBattle", "wait 2");
+		Assert.Equal("Tap the first map.", Session.Label(Guide));
+		Session.Do("click UICamera/NormalModeUI/Anchor_Center/PnActList/UINormalMapInfo01/Map01 OnClickButtonInMap", "wait 1",
+			"click PopupUI_SelectPartyAndFriend OnClick_Enter", "wait 90", "click UIMsgCamera/BattleMsgNormalAnchor/ResultParent/BtnOK OnClickOK", "wait 8");
+		Assert.Equal("Close the party window and go back to the lobby, then tap Hero.", Session.Label(Guide));
+		Assert.Equal(PopupUI_Tutorial.eTutorialStep.HeroEnchant.ToString("d"), (string)state["account"]["tutorial_step"]);
+		Player.Program.Boot(Host.PrefsPath);
+		Session.Do("wait 10");
+		Assert.Equal("Lv.1", Session.Label("LobbyUI/Anchor_TopLeft/LB_Level"));
+		Assert.Equal("Tap Hero to enchant a hero.", Session.Label(Guide));
 		Session.Boot();		// the next test's lobby is not this tutorial account's
 	}
 }
