@@ -124,12 +124,15 @@ public class HeroTests
 	};
 
 	// Two grade-3 heroes at level 30 and +5, out of the party (the 5th and 6th of the list), give offers of grade 4 (ResCreature: the Mage); the third offer
-	// is opened for the gold the screen shows. Then two grade-2 militias give offers of grade 3.
+	// is opened for the gold the screen shows. Then two grade-2 militias give offers of grade 3. The combine button opens past the story's map 4
+	// (the account has had the combine's first-use guide).
 	[Fact]
 	public void HeroCombineTakesTwoFullHeroesAndGivesTheChosenOne()
 	{
 		HeroScreen(s =>
 		{
+			s["account"]["last_stage"] = 5;
+			s["account"]["tutorial_step"] = "12";
 			((JArray)s["heroes"]).Add(Hero("7", 1002, 30, 5));
 			((JArray)s["heroes"]).Add(Hero("8", 1003, 30, 5));
 			for (int i = 9; i <= 10; i++)
@@ -140,7 +143,7 @@ public class HeroTests
 			}
 		});
 		const string Pick = "PopupMessageBox_CombineSelect/Anchor_Center/Panel/Panel_Center/HeroItemButton";
-		string[] combine = { "click HeroWindow OnClick_Combine", "wait 2",
+		string[] combine = { "click " + Win + "Right/Button_HeroCombine OnClick_Combine", "wait 2",
 			"click HeroCombineMgrUI/Anchor_Center/Panel_CombineMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0 OnClick_HeroItem",
 			"click HeroCombineMgrUI OnClick_Combine", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2" };
 		Session.Do("click " + Item + "5 OnClick_HeroItem", "wait 1");
