@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -109,9 +110,17 @@ public class GuildTests
 		Assert.Equal(mail + 1, ((Newtonsoft.Json.Linq.JArray)Session.Server.State["mail"]).Count);
 		Assert.Contains("SP_Complete", Session.Do("dump " + Quests + "#2"));
 
-		Session.Do(Ok, "click MainLobbyController ForceReturnLobby", "wait 1", "click MainLobbyController OnClickRewardInfo", "wait 1",
-			"click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward", "wait 1");
+		// The level rewards give what their ResNewbieReward rows name: 1000 gold, then 10 crystals; one the account took elsewhere is refused.
+		const string Take = "click PopupUI_TimeLevelReward/Anchor_Center/PnCenter/BT_Confirm OnClickTakeReward";
+		Session.Do(Ok, "click MainLobbyController ForceReturnLobby", "wait 1", "click MainLobbyController OnClickRewardInfo", "wait 1", Take, "wait 1");
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
+		Session.Do("click PopupMessageBox_TakeItem OnClose", Take, "wait 1");
+		Assert.Equal("x10", Session.Label("PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemCount"));
+		Assert.Equal(510, (int)Session.Server.State["account"]["crystal"]);
+		Session.Server.Handle(new Dictionary<string, string> { ["packet_type"] = "166", ["complete"] = "3" });
+		Session.Do("click PopupMessageBox_TakeItem OnClose", Take, "wait 1");
+		Assert.Equal(Localization.Get("FailedNewbieReward1"), Session.Label(Message));
+		Session.Do(Ok, "click PopupUI_TimeLevelReward OnClickClose");
 
 		// The achievements open on the daily tab; each tab lists its kind (EQuestType Normal, Day, Week, QEvent): the seed's achievement, its daily login.
 		const string Achieve = "PopupUI_Achieve/Anchor_Center/PnRoot/";
@@ -120,6 +129,12 @@ public class GuildTests
 		Assert.Equal(new[] { Localization.Get("QuestNormal"), Localization.Get("QuestDay"), "", "" }, lists);
 		Session.Do("click " + Achieve + "AchieveTabs/Tab0");
 		Assert.Equal("1/1", Session.Label(Achieve + "PN_AchieveList/AchieveGrid/AchieveItem_0/AchieveGuage/LB_Count"));
+
+		// A restart shows the three rewards taken, the fourth to take.
+		Application.LoadLevel(0);
+		Session.Do("wait 8", "click PopupUI_MonthEvent OnClose", "click PopupUI_Notice OnClose", "click MainLobbyController OnClickRewardInfo", "wait 1");
+		Assert.Contains("SpComplete", Session.Do("dump PopupUI_TimeLevelReward/Anchor_Center/PnCenter/MainBody/Grid/TimeRewardItem2"));
+		Assert.Contains("SpRewardTarget", Session.Do("dump PopupUI_TimeLevelReward/Anchor_Center/PnCenter/MainBody/Grid/TimeRewardItem3"));
 	}
 
 	[Fact]

@@ -130,6 +130,12 @@ public class SocialTests
 		Assert.Equal("x1000", Session.Label("PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemCount"));
 		Assert.Equal(101000, (int)Session.Server.State["account"]["gold"]);
 		Assert.Equal("101000", Singleton<AccountInfo>.instance.Account.Gold);
+		// The daily check's mail gives the crystals its row (ResMessage 11/1) names.
+		Session.Do("click PopupMessageBox_TakeItem OnClose");
+		Assert.Contains("LB_Body \"Your daily check reward\"", Session.Do("dump " + List + "PN_DragMessage/MessageGrid/MessageItem(Clone)#1"));
+		Session.Do("click " + List + "PN_DragMessage/MessageGrid/MessageItem(Clone)#1 OnClickTake", "wait 1");
+		Assert.Equal("Crystal", Session.Label("PopupMessageBox_TakeItem/Anchor_Center/Panel/LB_ItemName"));
+		Assert.Equal(510, (int)Session.Server.State["account"]["crystal"]);
 
 		Session.Do("click " + List + "ButtonTab02 OnClickHeartBox");
 		Assert.Equal("A heart from a friend", Session.Label(List + "PN_DragMessage/MessageGrid/MessageItem(Clone)/LB_Body"));

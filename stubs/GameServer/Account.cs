@@ -65,7 +65,20 @@ namespace GameServer
 			// A chat story quest done: type 0 normal, 1 guild, 2 whisper chat (quest_action 32, 36, 39).
 			On(r => new JObject { ["user_story_quest"] = new JArray(Arr("story_quests").Where(q => (int)q["quest_action"] == new[] { 32, 36, 39 }[Math.Clamp(r.I("type"), 0, 2)] && (int)q["complate"] == 0)
 				.Select(q => { q["complate"] = 1; q["qualification"] = (int)q["qualification"] + 1; return q; }).ToList()) }, 194);
-			On(r => { Acc["levelup_reward"] = r.I("complete"); return new JObject { ["insert_items"] = new JArray(Grant(1, 1000)) }; }, 166);
+			// A newbie reward taken: ResNewbieReward's row complete (1 the first) gives its item, as many as ItemRes names; one taken already: 1148.
+			// start 1 only starts the client's timer.
+			On(r =>
+			{
+				if (r.I("start") == 1)
+					return null;
+				if (r.I("complete") <= Get("levelup_reward"))
+					return new JObject { ["result"] = 1148 };
+				var row = Table("ResNewbieReward").ElementAtOrDefault(r.I("complete") - 1);
+				if (row == null)
+					return new JObject { ["result"] = 1 };
+				Acc["levelup_reward"] = r.I("complete");
+				return new JObject { ["insert_items"] = new JArray(Grant((int)row["ItemIndex"], ItemAmount((int)row["ItemIndex"]))) };
+			}, 166);
 			On(InventoryExpand, 189);
 			foreach (JObject m in Arr("mail"))
 				m["recv_time"] ??= Kept;
@@ -150,7 +163,7 @@ namespace GameServer
 			{
 				Acc["daily_check_date"] = today;
 				day = (int)Add("daily_check_total", 1);
-				Mail(11, 1, "Attendance", 1, 1000);
+				Mail(11, 1, "Attendance", 2, ItemAmount(2));	// ResMessage 11/1: crystals
 			}
 			return new JObject { ["day_count"] = day, ["total_day_count"] = Get("daily_check_total"), ["monthly_card_end"] = (string)Acc["monthly_card_end"] ?? "" };
 		}

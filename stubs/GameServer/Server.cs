@@ -294,6 +294,9 @@ namespace GameServer
 			return o;
 		}
 
+		// The amount of an item of ItemRes index resId, as the client's table names it.
+		static int ItemAmount(int resId) => (int?)Table("ItemRes").FirstOrDefault(i => (string)i["sItemID"] == resId.ToString())?["Amount"] ?? 1;
+
 		// Account exp: 100 × level per level.
 		void AddExp(long exp)
 		{
