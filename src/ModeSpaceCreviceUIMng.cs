@@ -5,12 +5,60 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 	private ResSCModeInfo.ESCModeType eModeType;
 	private int iCampLevel;
 
+	// 진영별 도달 층은 타워의 로비 정보(진영마다 하나)가, 클리어 시간은 타워 종료의 기록(org_new_recode_time)과 랭킹의 내 기록이 채운다
 	public void OpenUI()
+	{
+		ShowRecord();
+		RequestLobbyInfo(WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven);
+	}
+
+	void ShowRecord()
 	{
 		Account account = Singleton<AccountInfo>.instance.Account;
 		transform.FindChild("Anchor_Center/Bt_Heaven/LB_Stage").GetComponent<UILabel>().text = string.Format(Localization.Get("LayerCount"), (int)account.SCModeTowerStageHeaven);
 		transform.FindChild("Anchor_Center/Bt_Hell/LB_Stage").GetComponent<UILabel>().text = string.Format(Localization.Get("LayerCount"), (int)account.SCModeTowerStageHell);
-		transform.FindChild("Anchor_Center/LB_ClearTime").GetComponent<UILabel>().text = account.SCModeTowerClearTime;
+		int iSec = 0;
+		int.TryParse(account.SCModeTowerClearTime, out iSec);
+		transform.FindChild("Anchor_Center/LB_ClearTime").GetComponent<UILabel>().text = string.Format(Localization.Get("ClearTime"), string.Format("{0}:{1:D2}", iSec / 60, iSec % 60));
+	}
+
+	void RequestLobbyInfo(WebProtocol_TowerAttack.ECampType InCamp)
+	{
+		WebProtocol_TowerAttack Protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TowerAttack)) as WebProtocol_TowerAttack;
+		if (Protocol == null || Protocol.bIsRequesting)
+			return;
+		Protocol.reqType = WebProtocol_TowerAttack.ReqType.RGameLobbyInfo;
+		Protocol.CampType = (int)InCamp;
+		Protocol.Request(AckLobbyInfo, AckLobbyInfo);
+	}
+
+	// 천계 다음 지옥, 그 다음 내 기록
+	void AckLobbyInfo(int iErrorCode)
+	{
+		WebProtocol_TowerAttack Protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TowerAttack)) as WebProtocol_TowerAttack;
+		if (iErrorCode != 0)
+			return;
+		if (Protocol.CampType == (int)WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven)
+		{
+			RequestLobbyInfo(WebProtocol_TowerAttack.ECampType.TowerAttack_Hell);
+			return;
+		}
+		WebProtocol_RankingSearch RankPtc = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch)) as WebProtocol_RankingSearch;
+		RankPtc.rankType = WebProtocol_RankingSearch.ERankSearchType.SCModeRank;
+		RankPtc.CampType = Protocol.CampType;
+		RankPtc.pageNum = 0;
+		RankPtc.rangeMin = 1;
+		RankPtc.rangeMax = 1;
+		RankPtc.searchScope = WebProtocol_RankingSearch.ESearchScope.AllUser;
+		RankPtc.Request(AckMyRecord, AckMyRecord);
+	}
+
+	void AckMyRecord(int iErrorCode)
+	{
+		WebProtocol_RankingSearch RankPtc = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch)) as WebProtocol_RankingSearch;
+		if (iErrorCode == 0 && !string.IsNullOrEmpty(RankPtc.myRankInfo.UID))
+			Singleton<AccountInfo>.instance.Account.SCModeTowerClearTime = RankPtc.myRankInfo.SCModePlayTime;
+		ShowRecord();
 	}
 
 	public void OnClickHeavenTower()

@@ -1,5 +1,10 @@
-public class UserRankInfo
+// 값 형식: 순위 검색은 default(UserRankInfo) 로 비우고, 목록의 복사본을 고쳐 되돌려 넣는다 (RankList[i] = kInfo)
+public struct UserRankInfo
 {
+	public UserRankInfo()
+	{
+	}
+
 	public string UID = string.Empty;
 	public string NickName = string.Empty;
 	public int Level;

@@ -70,23 +70,35 @@ public class ConquestTests
 	}
 
 	// Space crevice time attack: the third party (Archer, Knight, Mage) clears the heaven camp's stages one after another (each reported, 20 exp for
-	// the party), the last one shows the result.
+	// the party), the last one shows the result. It was the third run of the day: a fourth is refused.
 	[Fact]
 	public void TimeAttackClearsEveryStageAndShowsTheResult()
 	{
-		Session.ToLobby(s => { string[] party = { "3", "1", "5" }; for (int i = 0; i < 3; i++) ((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = party[i], ["party"] = 2, ["slot"] = i }); });
+		Session.ToLobby(s =>
+		{
+			string[] party = { "3", "1", "5" };
+			for (int i = 0; i < 3; i++)
+				((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = party[i], ["party"] = 2, ["slot"] = i });
+			s["account"]["daily_timeattack_cnt"] = 2;
+			s["account"]["daily_timeattack_date"] = System.DateTime.Now.ToString("yyyy-MM-dd");
+		});
 		Session.Do("click MainLobbyController OnClickSCMode", "wait 2", "click UICamera/ModeSpaceCreviceUI OnClickHeavenTimeAttack", "wait 1",
 			"click PopupUI_SelectPartyAndHeros/Anchor_Center/Panel_Root/Panel_Left/PartyTabs/Button_Party3", "click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 300", "wait 300", "wait 300");
 		Assert.Equal("Battle_TimeAttack", Application.loadedLevelName);
 		Assert.Equal(string.Format(Localization.Get("SCModeResultEnd"), ResouceManager.instance.GetTimeAttackMaxLayer()),
 			Session.Label(Result + "PnBattleResultSCMode(Clone)/Parent/PN_ItemListBG/LB_Result"));
 		Assert.Equal(ResouceManager.instance.GetTimeAttackMaxLayer() + 1, (int)Session.Server.State["records"]["time_attack"]["best_stage"]);
-		Assert.Equal(1, (int)Session.Server.State["account"]["daily_timeattack_cnt"]);
+		Assert.Equal(3, (int)Session.Server.State["account"]["daily_timeattack_cnt"]);
 		Assert.Equal("1680 -> 1700", Session.Label(Result + "PnBattleResulUnit_SCMode(Clone)/BattleResultParty/Formation/Formation_3/LB_Exp"));
 		Assert.Equal(1700, (int)Session.Server.State["heroes"][4]["exp"]);
 		Assert.Equal(1600, (int)Session.Server.State["heroes"][1]["exp"]);
 
 		Session.Do("click " + Result + "PnBattleResultSCMode(Clone)/Parent OnClickOK", "wait 8");
+		Assert.Equal("MainLobby", Application.loadedLevelName);
+		Session.Do("click MainLobbyController OnClickSCMode", "wait 2", "click UICamera/ModeSpaceCreviceUI OnClickHeavenTimeAttack", "wait 1");
+		Assert.Equal("3/3", Session.Label("PopupUI_SelectPartyAndHeros/Anchor_Center/Panel_Root/Panel_Right/Button_Enter/LbKey"));
+		Session.Do("click PopupUI_SelectPartyAndHeros OnClick_Enter", "wait 3");
+		Assert.Equal(Localization.Get("ErrorTimeAttack_OverCount"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
 		Assert.Equal("MainLobby", Application.loadedLevelName);
 	}
 }

@@ -311,10 +311,24 @@ namespace GameServer
 			return o;
 		}
 
-		// type: 0 start (a daily entry), 1 stage end (the clear is recorded, the next stage of the camp's (stage_type) ResTimeAttack follows, none after
-		// the last: map 0, which ends the run once its answer is in; exp for the party sent), 2 lobby info.
+		// True once a day: the first call of a day keeps the day under key, so a daily count starts anew.
+		static bool NewDay(JObject o, string key)
+		{
+			string today = DateTime.Now.ToString("yyyy-MM-dd");
+			if ((string)o[key] == today)
+				return false;
+			o[key] = today;
+			return true;
+		}
+
+		// type: 0 start (a daily entry; none left of the day's daily_max_count: 1321), 1 stage end (the clear is recorded, the next stage of the camp's (stage_type)
+		// ResTimeAttack follows, none after the last: map 0, which ends the run once its answer is in; exp for the party sent), 2 lobby info.
 		JObject TimeAttack(Req r)
 		{
+			if (NewDay(Acc, "daily_timeattack_date"))
+				Acc["daily_timeattack_cnt"] = 0;
+			if (r.I("type") == 0 && Get("daily_timeattack_cnt") >= Get("daily_max_count"))
+				return new JObject { ["result"] = 1321 };
 			int stage = r.I("stage_count");
 			int next = (int?)Table("ResTimeAttack").FirstOrDefault(t => (int)t["Type"] == r.I("stage_type") && (int)t["Stage"] == stage + 1)?["MapIndex"] ?? 0;
 			var o = new JObject { ["daily_timeattack_count"] = Get("daily_timeattack_cnt"), ["daily_max_count"] = Get("daily_max_count"), ["min_key_count"] = Get("min_key_count"),
@@ -328,12 +342,17 @@ namespace GameServer
 			return End(o, true, heroes: true, party: r.I("party"));
 		}
 
-		// type: 1 lobby info, 2 start (its party kept for the end), 3 end (a clear opens the next layer of the camp's tower).
+		// type: 1 lobby info (the entries left today, of max_count a day), 2 start (an entry, none left: 1323; its party kept for the end), 3 end (a clear opens
+		// the next layer of the camp's tower; its play time, the first or faster than the kept one, is the new record: the clear time the client shows).
 		JObject TowerAttack(Req r)
 		{
 			var rec = Rec("tower_attack");
 			string camp = "camp_level_" + r.I("camp_type");
-			var o = Start(new JObject { ["last_camp_level"] = rec[camp] ?? 0, ["max_clear_count"] = 10, ["item_index_pay_charge_fee"] = 2, ["gold"] = Get("gold"),
+			if (NewDay(rec, "date"))
+				rec["count"] = rec["max_count"];
+			if (r.I("type") == 2 && (int)rec["count"] <= 0)
+				return new JObject { ["result"] = 1323 };
+			var o = Start(new JObject { ["last_camp_level"] = rec[camp] ?? 0, ["max_clear_count"] = rec["count"], ["item_index_pay_charge_fee"] = 2, ["gold"] = Get("gold"),
 				["start_stage"] = 1, ["start_map_index"] = r.I("map_index") > 0 ? r.I("map_index") : 3401, ["reward_item_info"] = new JArray(), ["reward_buff_info"] = new JArray(),
 				["org_new_recode_time"] = rec["play_time"] ?? "0", ["play_time"] = r.S("play_time"), ["is_new_recode"] = 0 });
 			for (int a = 1; a <= 3; a++)
@@ -346,11 +365,18 @@ namespace GameServer
 			{
 				rec["playing_level"] = r.I("camp_level");
 				rec["party"] = r.I("party_index");
+				rec["count"] = (int)rec["count"] - 1;
 			}
 			if (r.I("type") == 3 && r.I("is_clear") == 1)
 			{
 				rec[camp] = Math.Max((int?)rec[camp] ?? 0, (int?)rec["playing_level"] ?? 1);
 				o["last_camp_level"] = rec[camp];
+				int kept = int.Parse((string)rec["play_time"] ?? "0");
+				if (kept == 0 || r.I("play_time") < kept)
+				{
+					rec["play_time"] = o["org_new_recode_time"] = r.I("play_time").ToString();
+					o["is_new_recode"] = 1;
+				}
 			}
 			if (r.I("type") == 3)
 				o["start_map_index"] = 0;		// a run is one layer: no next map
