@@ -80,11 +80,24 @@ public class CostumeUIMng : MainUIParent
 		}
 		else if (cell.eCostumeState == ResCostumeInfo.ECostumeType.ECT_PurchaseON)
 		{
+			// 크리스탈이 모자라면 충전을 권한다
+			ResShop shop = ResouceManager.instance.GetResShopCostume(ResouceManager.instance.GetCostumeInfo(cell.CostumeID).ProductID);
+			if (int.Parse(Singleton<AccountInfo>.instance.Account.Gem) < shop.Price)
+			{
+				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Both, Localization.Get("CostumeNotice04"), MessageBoxCallBack_NotEnoughCrystal);
+				return;
+			}
 			WebProtocol_ShopBuy protocol = (WebProtocol_ShopBuy)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ShopBuy));
 			protocol.ChangeName = 0;
 			protocol.ShopIndex = ResouceManager.instance.GetCostumeInfo(cell.CostumeID).ProductID;
 			protocol.Request(AckChanged, AckChanged);
 		}
+	}
+
+	void MessageBoxCallBack_NotEnoughCrystal(bool bResult)
+	{
+		if (bResult)
+			Singleton_PrefabUI<PopupUI_Recharge>.instance.OpenShop(false);
 	}
 
 	void AckChanged(int iErrorCode)

@@ -61,18 +61,21 @@ public class BadgeTests
 
 	const string Costumes = "CostumeItemUI/Anchor_Center/Grid/CostumeItem(Clone)";
 
+	// The seed's Knight, an immortal warrior (seq 9).
+	static void ImmortalKnight(JObject s)
+	{
+		JObject hero = (JObject)s["heroes"][0].DeepClone();
+		hero["hero_seq"] = "9";
+		hero["grade"] = 11;
+		((JArray)s["heroes"]).Add(hero);
+	}
+
 	// An immortal Knight's hero window opens its costume screen: the default skin (worn) and the Knight costume (for sale).
 	// The costume is bought, worn, then taken off again; the costume book counts it as obtained.
 	[Fact]
 	public void BuysWearsAndTakesOffACostume()
 	{
-		Session.ToLobby(s =>
-		{
-			JObject hero = (JObject)s["heroes"][0].DeepClone();
-			hero["hero_seq"] = "9";
-			hero["grade"] = 11;
-			((JArray)s["heroes"]).Add(hero);
-		});
+		Session.ToLobby(ImmortalKnight);
 		Session.Do("click MainLobbyController OnClickCostumeBookUI", "wait 1");
 		Assert.Equal("Costume book count: 0, 1", Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
 		Session.Do("click PopupUI_CostumeBook OnClose");
@@ -95,6 +98,20 @@ public class BadgeTests
 		Assert.Equal(1001, Singleton<AccountInfo>.instance.GetHero("9").ResID);
 		Session.Do("click MainLobbyController OnClickCostumeBookUI", "wait 1");
 		Assert.Equal("Costume book count: 1, 1", Session.Label("PopupUI_CostumeBook/Anchor_Center/Panel/LB_Count"));
+	}
+
+	// With fewer crystals than the costume's 50 the costume screen refuses with its message and offers the recharge shop.
+	[Fact]
+	public void ACostumeIsNotBoughtWithTooFewCrystals()
+	{
+		Session.ToLobby(s => { ImmortalKnight(s); s["account"]["crystal"] = 40; });
+		Session.TapHero("9");
+		Session.Do("click HeroWindow OnClick_Costume", "wait 2", "click " + Costumes + "1", "wait 1");
+		Assert.Equal(Localization.Get("CostumeNotice04"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Session.Do("click PopupMessageBox OnClick_Confirm", "wait 1");
+		Assert.NotNull(GameObject.Find("PopupUI_Recharge"));
+		Assert.Equal(40, (int)Session.Server.State["account"]["crystal"]);
+		Assert.Equal(0, (int)Session.Server.State["heroes"].Last["costume_index"]);
 	}
 
 	// A twice-transcended grade-6 Swordsman (level 35, +5) and a grade-6 Goblin of the same (melee) class become one immortal warrior: the confirm

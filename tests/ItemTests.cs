@@ -10,10 +10,9 @@ public class ItemTests
 
 	// A fresh account in the lobby (the seed's unequipped items 103 and 104), with the item screen open on its equipment box
 	// (the screen reopens on the box last shown while the game runs).
-	static void ToItemScreen(int grade = 2, int enchant = 0)
+	static void ToItemScreen(int grade = 2, int enchant = 0, System.Action<JObject> seed = null)
 	{
-		Session.Boot();
-		Session.ToLobby();
+		Session.ToLobby(seed ?? (s => { }));
 		EquipmentInfo sword = Singleton<AccountInfo>.instance.GetEquipment("104");
 		sword.Grade = (int)(Item("104")["grade"] = grade);
 		sword.Enchant = (int)(Item("104")["enchant"] = enchant);
@@ -88,8 +87,14 @@ public class ItemTests
 		Assert.Equal(490, (int)Session.Server.State["account"]["crystal"]);
 		Assert.Equal("Item mng evolution", Session.Label(EnchantUI + "LB_Result"));
 
+		// With fewer runes than the transcend's 10, the game's message; then with the seed's 100.
+		string[] transcend = { "click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentTransced", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1" };
+		ToItemScreen(6, 7, s => s["account"]["rune"] = 5);
+		Session.Do(transcend);
+		Assert.Equal(Localization.Get("ItemTranscendDesc2"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal(0, (int)Item("104")["transcend_value"]);
 		ToItemScreen(6, 7);
-		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentTransced", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Session.Do(transcend);
 		Assert.Equal(1, (int)Item("104")["transcend_value"]);
 		Assert.Equal(90, (int)Session.Server.State["account"]["rune"]);
 		Assert.Equal("Item mng transcend", Session.Label(EnchantUI + "LB_Result"));

@@ -167,8 +167,10 @@ namespace GameServer
 		JObject ItemTranscend(Req r)
 		{
 			var i = Item(r.S("item_seq"));
-			if (i == null || Get("rune") < 10)
+			if (i == null)
 				return new JObject { ["result"] = 1 };
+			if (Get("rune") < 10)
+				return new JObject { ["result"] = 1366 };	// too few runes
 			i["transcend_value"] = (int)i["transcend_value"] + 1;
 			i["stat3"] = "5";
 			i["stat_type3"] = 1;

@@ -35,8 +35,8 @@ namespace GameServer
 			On(r => End(new JObject { ["infinite_tower_stage"] = r.I("end_type") >= 3 ? Acc["infinite_tower"] = Math.Max(Get("infinite_tower"), r.I("map_index") + 1) : Acc["infinite_tower"] }, r.I("end_type") >= 3), 81);
 			On(r => new JObject { ["item_index_pay_charge_fee"] = 2, ["skill_pay_type"] = 0, ["pay_count"] = 10, ["count"] = Get("relic_ticket"), ["key_time"] = 0 }, 121);
 			On(r => new JObject { ["friend_hero_list"] = new JArray(new[] { r.S("friend_seq1"), r.S("friend_seq2") }.Select(User).Where(u => u != null).Select(u => u["heroes"][0])), ["target_buff_info"] = new JArray() }, 122);
-			// The exploration's start: a ticket for the chosen hero (none chosen: refused).
-			On(r => Get("relic_ticket") <= 0 || Hero(r.S("hero_seq")) == null ? new JObject { ["result"] = 1 } : new JObject { ["count"] = Add("relic_ticket", -1), ["time"] = Now }, 123);
+			// The exploration's start: a ticket for the chosen hero (none left: 1153; none chosen: refused, which the party popup's confirm, OnClickViewParty, keeps from being sent).
+			On(r => Get("relic_ticket") <= 0 ? new JObject { ["result"] = 1153 } : Hero(r.S("hero_seq")) == null ? new JObject { ["result"] = 1 } : new JObject { ["count"] = Add("relic_ticket", -1), ["time"] = Now }, 123);
 			On(AntiqueEnd, 124);
 			On(WeeklyDungeon, 152);
 			// type 1: the event (open this week), 2: its dungeon's clears (StoryEnd counts them) and the most allowed.
