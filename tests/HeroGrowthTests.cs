@@ -14,11 +14,18 @@ public class HeroGrowthTests
 
 	static JObject ServerHero(string seq) => (JObject)((JArray)Session.Server.State["heroes"]).FirstOrDefault(h => (string)h["hero_seq"] == seq);
 
-	// The hero window of a hero out of the party (a tap in the party screen's hero list), then its transcend button.
+	// The hero window of a hero out of the party (a tap in the party screen's hero list), then its transcend button,
+	// open to an account past story map 10 and the hero window's first-use guides (HeroWindow.SetBlock).
 	static void TranscendScreenFor(string seq)
 	{
 		Session.TapHero(seq);
-		Session.Do("click HeroWindow OnClick_Transcend", "wait 1");
+		Session.Do("click HeroWindow/Anchor_Center/Panel/Right/Button_HeroTranscend OnClick_Transcend", "wait 1");
+	}
+
+	static void TranscendOpen(JObject s)
+	{
+		s["account"]["last_stage"] = 11;
+		s["account"]["tutorial_step"] = "15";
 	}
 
 	const string Material = "UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0";
@@ -28,6 +35,7 @@ public class HeroGrowthTests
 	{
 		Session.ToLobby(s =>
 		{
+			TranscendOpen(s);
 			JArray heroes = (JArray)s["heroes"];
 			heroes.Add(Hero("7", 1002, 30, 5));
 			heroes.Add(Hero("8", 1002, 1, 0));
@@ -45,7 +53,7 @@ public class HeroGrowthTests
 	[Fact]
 	public void SecondTranscendGoesThroughItsConfirmPopup()
 	{
-		Session.ToLobby(s => { ((JArray)s["heroes"]).Add(Hero("9", 1003, 30, 8, 6, 1)); ((JArray)s["heroes"]).Add(Hero("10", 1003, 1, 0, 6)); });
+		Session.ToLobby(s => { TranscendOpen(s); ((JArray)s["heroes"]).Add(Hero("9", 1003, 30, 8, 6, 1)); ((JArray)s["heroes"]).Add(Hero("10", 1003, 1, 0, 6)); });
 		TranscendScreenFor("9");
 		Session.Do("click " + Material, "click UICamera/HeroTranscendMgrUI OnClick_Transcend", "wait 1", "click PopupUI_Hero2ndTranscend OnClick_Transcend2ndReq", "wait 4");
 		Assert.Equal(2, (int)ServerHero("9")["transcend"]);

@@ -10,9 +10,10 @@ public class HeroTests
 	const string Win = "HeroWindow/Anchor_Center/Panel/";
 
 	// A fresh account (the seed changed first) and its hero screen. The list: shared hero, party heroes, then by grade, level.
+	// The account is past story map 10 and the hero window's first-use guides, so its combine, divide, exp exchange and transcend buttons are open (HeroWindow.SetBlock).
 	static void HeroScreen(System.Action<JObject> seed = null)
 	{
-		Session.ToLobby(seed ?? (s => { }));
+		Session.ToLobby(s => { s["account"]["last_stage"] = 11; s["account"]["tutorial_step"] = "15"; seed?.Invoke(s); });
 		Session.Do("click MainLobbyController ButtonClick_Hero", "wait 2");
 	}
 
@@ -80,7 +81,7 @@ public class HeroTests
 		Assert.Equal(4, (int)Session.Server.State["account"]["potion_m"]);
 		Assert.Equal("LV5 55.56%", Session.Label(Win + "Right_EXPUPInfo/Center/SP_BeforeEXP/Label"));
 
-		Session.Do("click HeroWindow OnClick_HeroInfo", "click HeroWindow OnClick_Divide", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
+		Session.Do("click HeroWindow OnClick_HeroInfo", "click " + Win + "Right/Button_HeroDivide OnClick_Divide", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
 		Assert.Null(ServerHero("5"));
 		Assert.Equal("Level: 1", Session.Label("PopupMessageBox_WithHero/Anchor_Center/Panel/HeroGrid/Hero01/LB_HeroLevel"));
 		Assert.Equal("6/100", Session.Label(Deck + "Panel_HeroList/Label_HeroCount"));
@@ -107,7 +108,7 @@ public class HeroTests
 	{
 		HeroScreen();
 		const string Ui = "HeroChangeExpUI/Anchor_Center/PnChangeExpMng/";
-		Session.Do("click " + Item + "4 OnClick_HeroItem", "wait 1", "click HeroWindow OnClick_ChangeExp", "wait 2",
+		Session.Do("click " + Item + "4 OnClick_HeroItem", "wait 1", "click " + Win + "Right/Button_ChangeEXP OnClick_ChangeExp", "wait 2",
 			"click " + Ui + "PnRight/PnHeroList/HeroTable/HeroItemButton(Clone)#0 OnClick_HeroItem", "click " + Ui + "PnLeft/BtChangeExp", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 9");
 		Assert.Equal(10, (int)ServerHero("5")["level"]);
 		Assert.Equal(5, (int)ServerHero("1")["level"]);
@@ -124,15 +125,12 @@ public class HeroTests
 	};
 
 	// Two grade-3 heroes at level 30 and +5, out of the party (the 5th and 6th of the list), give offers of grade 4 (ResCreature: the Mage); the third offer
-	// is opened for the gold the screen shows. Then two grade-2 militias give offers of grade 3. The combine button opens past the story's map 4
-	// (the account has had the combine's first-use guide).
+	// is opened for the gold the screen shows. Then two grade-2 militias give offers of grade 3.
 	[Fact]
 	public void HeroCombineTakesTwoFullHeroesAndGivesTheChosenOne()
 	{
 		HeroScreen(s =>
 		{
-			s["account"]["last_stage"] = 5;
-			s["account"]["tutorial_step"] = "12";
 			((JArray)s["heroes"]).Add(Hero("7", 1002, 30, 5));
 			((JArray)s["heroes"]).Add(Hero("8", 1003, 30, 5));
 			for (int i = 9; i <= 10; i++)
@@ -175,7 +173,7 @@ public class HeroTests
 	public void DividingASecondTranscendHeroGivesMedicines()
 	{
 		HeroScreen(s => { JObject h = Hero("7", 1002, 10, 0); h["transcend"] = 2; ((JArray)s["heroes"]).Add(h); });
-		Session.Do("click " + Item + "5 OnClick_HeroItem", "wait 1", "click HeroWindow OnClick_Divide", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
+		Session.Do("click " + Item + "5 OnClick_HeroItem", "wait 1", "click " + Win + "Right/Button_HeroDivide OnClick_Divide", "wait 1", "click PopupMessageBox_WithHero OnClick_Confirm", "wait 2");
 		Assert.Null(ServerHero("7"));
 		Assert.Equal(4, (int)Session.Server.State["account"]["medicine_hp"]);
 		Assert.Equal(4f, Singleton<AccountInfo>.instance.Account.MedicineHPCount);

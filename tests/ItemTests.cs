@@ -7,12 +7,14 @@ public class ItemTests
 {
 	const string Cells = "ItemMngUI/Item_AnchorCenter/RootItemList/PN_DragItemList/ItemListGrid/ItemPrefab(Clone)/";
 	const string EnchantUI = "ItemEnchantUI/Item_AnchorCenter/";
+	const string Menu = "PopupUI_ItemMenu/Anchor_Center/Panel/ItemPopupRoot/EquipmentGroup/";
 
 	// A fresh account in the lobby (the seed's unequipped items 103 and 104), with the item screen open on its equipment box
-	// (the screen reopens on the box last shown while the game runs).
+	// (the screen reopens on the box last shown while the game runs). The account is past story map 14 and the item menu's first-use
+	// guides, so its evolution, smelt and divide buttons are open (PopupUI_ItemMenu.SetBlock).
 	static void ToItemScreen(int grade = 2, int enchant = 0, System.Action<JObject> seed = null)
 	{
-		Session.ToLobby(seed ?? (s => { }));
+		Session.ToLobby(s => { s["account"]["last_stage"] = 15; s["account"]["tutorial_step"] = "17"; seed?.Invoke(s); });
 		EquipmentInfo sword = Singleton<AccountInfo>.instance.GetEquipment("104");
 		sword.Grade = (int)(Item("104")["grade"] = grade);
 		sword.Enchant = (int)(Item("104")["enchant"] = enchant);
@@ -50,10 +52,10 @@ public class ItemTests
 	public void DividesTwoItemsForHammers()
 	{
 		ToItemScreen();
-		Session.Do("click ItemMngUI/Item_AnchorCenter/RootHeroList/PN_HeroList/ItemPrefab(Clone)/EquipmentGroup/SP_ItemSlot01", "click PopupUI_ItemMenu OnClickEquipmentDivide");
+		Session.Do("click ItemMngUI/Item_AnchorCenter/RootHeroList/PN_HeroList/ItemPrefab(Clone)/EquipmentGroup/SP_ItemSlot01", "click " + Menu + "BT_ItemDivide OnClickEquipmentDivide");
 		Assert.Equal("Item not divide", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
 		const string List = EnchantUI + "RootItemList/PN_EnchantDragItemList/ItemPrefab(Clone)/";
-		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_ItemMenu OnClose", "click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentDivide", "wait 1",
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_ItemMenu OnClose", "click " + Cells + "Item2", "click " + Menu + "BT_ItemDivide OnClickEquipmentDivide", "wait 1",
 			"click " + List + "Item1", "click " + List + "Item2", "click ItemEnchantUI OnClick_Confirm", "wait 1");
 		Assert.Null(Item("103"));
 		Assert.Null(Item("104"));
@@ -81,7 +83,7 @@ public class ItemTests
 	public void EvolvesAndTranscendsAFullyEnchantedItem()
 	{
 		ToItemScreen(5, 7);
-		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentEvolution", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
+		Session.Do("click " + Cells + "Item2", "click " + Menu + "BT_ItemSum OnClickEquipmentEvolution", "wait 1", "click ItemEnchantUI OnClick_Confirm", "wait 1");
 		Assert.Null(Item("104"));
 		Assert.Equal(6, (int)Session.Server.State["items"].Last["grade"]);
 		Assert.Equal(490, (int)Session.Server.State["account"]["crystal"]);
@@ -105,7 +107,7 @@ public class ItemTests
 	{
 		ToItemScreen(3);
 		string target = Uid(Cells + "Item2");
-		Session.Do("click " + Cells + "Item2", "click PopupUI_ItemMenu OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt");
+		Session.Do("click " + Cells + "Item2", "click " + Menu + "BT_ItemSmelt OnClickEquipmentSmelt", "wait 1", "click ItemSmeltUI OnClickItemSmelt");
 		Assert.Equal("Notice smelt: 3", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
 		Session.Do("click PopupMessageBox OnClick_Confirm", "wait 1");
 		Assert.Equal("11", (string)Item(target)["stat1"]);
