@@ -25,7 +25,10 @@ public class TowerAttackTests
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label("UIMsgCamera/BattleMsgNormalAnchor/ResultParent/PnBattleResulUnit_SCMode(Clone)/LeftTitle/Label_PartyTitle"));
 		Assert.Equal(1, (int)Session.Server.State["records"]["tower_attack"]["camp_level_1"]);
 
-		string time = string.Format(Localization.Get("ClearTime"), Session.Label(Result + "/PN_ItemListBG/LB_Time").Replace(" ", ""));
+		// The clear time kept (the seconds the end reported: the result's clock may show a second less).
+		int sec = int.Parse((string)Session.Server.State["records"]["tower_attack"]["play_time"]);
+		Assert.True(sec > 0);
+		string time = string.Format(Localization.Get("ClearTime"), sec / 60 + ":" + (sec % 60).ToString("D2"));
 
 		Session.Do("click " + Result + " OnClickOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
