@@ -84,7 +84,6 @@ public class AccountInfo : Singleton<AccountInfo>
 	public DateTime RefreshMenteeTime = DateTime.MinValue;
 	public DateTime RefreshApplicantTime = DateTime.MinValue;
 	public DateTime RefreshFriendTime = DateTime.MinValue;
-	public DateTime RefreshChampLeagueTime = DateTime.MinValue;
 	public DateTime RefreshDominionModeLandStateCheckTime = DateTime.MinValue;
 	public DateTime RefreshEventDungeonCheckTime = DateTime.MinValue;
 	public DateTime RefreshGuildVSFortressCheckTime = DateTime.MinValue;
@@ -408,7 +407,7 @@ public class AccountInfo : Singleton<AccountInfo>
 	public bool IsRefreshTimeGuildFriends() { return Passed(RefreshGuildInfoTime, DateTime.Now, 600); }
 	public bool IsRefreshTimeRecGuildList() { return Passed(RefreshRecGuildListTime, DateTime.Now, MaxRecGuildListSec); }
 	public bool IsRefreshTimeWeekyDungeon() { return Passed(RefreshWeeklyDungeonTime, DateTime.Now, 300); }
-	public bool IsRefreshTimeGetDataChampLeague() { bool b = Passed(RefreshChampLeagueTime, DateTime.Now, 60); if (b) RefreshChampLeagueTime = DateTime.Now; return b; }
+	public bool IsRefreshTimeGetDataChampLeague() { return Passed(((WebProtocol_ArenaEnter)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ArenaEnter))).RefreshTime, serverTime, 60); }
 	public bool IsRefreshTimeWorldBossCheck() { return Passed(RefreshWorldBossCheckTime, serverTime, 60); }
 	public bool IsRefreshTimeDominoinModeLandState() { return Passed(RefreshDominionModeLandStateCheckTime, serverTime, 60); }
 	public bool IsRefreshTimeGuildVSFortress() { return Passed(RefreshGuildVSFortressCheckTime, serverTime, 30); }
