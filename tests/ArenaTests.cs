@@ -41,13 +41,16 @@ public class ArenaTests
 	{
 		const string Info = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/";
 		string[] open = { "click MainLobbyController OnClickStartVS", "wait 2", "click MainLobbyController OnClickModeHeroUI", "wait 2" };
-		Session.ToLobby(s => { s["records"]["hero_battle"]["stamina"] = 1; s["records"]["hero_battle"]["win"] = 4; });
+		Session.ToLobby(s => { s["records"]["hero_battle"]["stamina"] = 1; s["records"]["hero_battle"]["win"] = 4; s["users"][0]["records"]["hero_battle"] = new JObject { ["point"] = 1100 }; });
 		Session.Do(open);
 		Assert.Equal("01/10", Session.Label(Info + "LBHeroModeInfoSet/LbCount"));
-		// The second list tab shows the ranking (RankingSearch).
+		// The second list tab shows the ranking (RankingSearch): the seed's Rival, then the account, at the rank and per (of 5 players) the screen shows.
 		const string List = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/RootHeroModeList/";
 		Session.Do("click " + List + "HeroModeInfoTabs/Tab1", "wait 1");
-		Assert.Equal(string.Format(Localization.Get("SharedHeroDisplay"), 10, "Hero"), Session.Label(List + "PN_DragRankList/GridRankList/HeroModeInfoRank(Clone)/LB_HeroLvName"));
+		string[] rows = GameObject.Find(List + "PN_DragRankList/GridRankList").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.FindChild("LB_HeroLvName").GetComponent<UILabel>().text).ToArray();
+		Assert.Equal(5, rows.Length);
+		Assert.Equal(string.Format(Localization.Get("SharedHeroDisplay"), 10, "Hero"), rows[1]);
+		Assert.Equal(string.Format(Localization.Get("HeroModeRankPointAndPer"), 2, 40), Session.Label(Info + "LBHeroModeInfoSet/LbRank"));
 		Session.Do("click " + Info + "BT_ModeStartButton", "click PopupMessageBox OnClick_Confirm", "wait 3");
 		Assert.Equal("Battle_HeroVS", Application.loadedLevelName);
 		Assert.NotNull(FightToTheEnd());
@@ -89,8 +92,12 @@ public class ArenaTests
 		Assert.Equal(4, (int)arena["count"]);
 		int result = (int)arena["results"]["20001"]["match_result"];
 		Assert.Equal(result == 2 ? 1010 : 1000, (int)arena["point"]);
-		// The lobby opens the champions league again, with the ticket gone; its tabs show the rewards, the total and the friends' ranking.
+		// The lobby opens the champions league again, asked anew (ArenaEnter): the ticket gone, the new score, the fight's result on the opponent's row,
+		// and the account's rank and per (of 5 players) where its ranking tab places it; its tabs show the rewards, the total and the friends' ranking.
 		Assert.Equal(string.Format(Localization.Get("RemainedCount"), 4, 10), Session.Label(Champ + "MyInfoGruop/LB_BattleCount"));
+		Assert.Equal(string.Format(Localization.Get("HeroModeItemPoint"), (int)arena["point"]), Session.Label(Champ + "MyInfoGruop/LB_Score"));
+		Assert.StartsWith(result == 2 ? "[00BFFF]" + Localization.Get("WinMsg") : "[DC143C]" + Localization.Get("LoseMsg"), Session.Label(Champ + "PN_FighterList/FighterGrid/ItemPrefab(Clone)/BT_Battle/Label"));
+		string myRank = Session.Label(Champ + "MyInfoGruop/LB_Rank");
 		string[] Tab(int i, string list, string label)
 		{
 			Session.Do("click UICamera/ModeChampLeagueUI/Anchor_Center/RankTabSet/BT_Tab0" + i, "wait 1");
@@ -98,6 +105,7 @@ public class ArenaTests
 		}
 		Assert.Equal(15, Tab(1, "PN_RewardList", "LB_Reward").Length);
 		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, Tab(2, "PN_FighterList/FighterGrid", "LB_UserName").Select(n => n.Split(']')[1]));
+		Assert.Equal(Localization.Get("RankTitle") + " " + string.Format(Localization.Get("HeroModeItemRank"), 3) + " [00FF00](60%)", myRank);
 		Assert.Equal(new[] { "Rival", "Hero", "Buddy" }, Tab(3, "PN_FighterList/FighterGrid", "LB_UserName").Select(n => n.Split(']')[1]));
 	}
 

@@ -50,7 +50,7 @@ public class GuildTests
 		Assert.Equal("Hello guild", (string)Session.Server.State["guild"]["guildmessage"]);
 		Session.Do("click PopupUI_MakeGuild OnClose", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1", "wait 1",
 			"click GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3", "wait 1");
-		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, Shown("GuildUI/GuildAnchor_Center/PN_GuildRank/PN_GuildRankList/GuildRankGrid", "LB_GuildName"));
+		Assert.Equal(new[] { "Open Gate" }, Shown("GuildUI/GuildAnchor_Center/PN_GuildRank/PN_GuildRankList/GuildRankGrid", "LB_GuildName"));
 		Assert.Contains("Selected", Session.Do("dump GuildUI/GuildAnchor_Center/PN_GuildRank/GuildLandTabSet/BtLandSelect3"));
 
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1", "click UIStickerManager OnClickGuildGift", "click PopupMessageBox_WithImage OnClick_Confirm", "wait 1");
@@ -128,17 +128,24 @@ public class GuildTests
 		const string Set = "HallOfFrameUI/GuildAnchor_Center/PN_RankSet/";
 		// A fresh account (the seed's arena points: earlier tests may have changed them); the screen is closed before the checks, for its
 		// closing takes back the visit callbacks it gave the list items (the guild list's visit button calls them while set).
-		Session.ToLobby(s => { });
+		// The guild war's points kept (its enemy: Open Gate).
+		Session.ToLobby(s => s["records"]["guild_vs"] = new Newtonsoft.Json.Linq.JObject { ["ally_point"] = 300, ["enemy_point"] = 200 });
 		Session.Do("click MainLobbyController OnClickHallOfFrame", "wait 2");
-		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), points = Shown(Set + "PN_UserRankList", "LB_Point");
-		// The guild tab lists the guilds; another league rank (the dominion war's, by land) and another land are chosen from their pop-up lists.
+		string[] names = Shown(Set + "PN_UserRankList", "LB_NickName"), points = Shown(Set + "PN_UserRankList", "LB_Point"), userGuilds = Shown(Set + "PN_UserRankList", "LB_GuildName");
+		// The guild tab lists the guilds; another league rank (the dominion war's, by land) and another land are chosen from their pop-up lists:
+		// the land's guilds (the seed's Open Gate holds land 3, Closed Door land 4).
 		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab1", "wait 1");
 		string[] guilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
-		string land3 = string.Format(Localization.Get("DominionModeOrder"), 3);
-		Session.Do("type " + Set + "PopupList_SelectLeagueRank DominionModePreRank", "wait 1", "type " + Set + "PopupList_LandSelect " + land3, "wait 1");
+		string Land(int n) => string.Format(Localization.Get("DominionModeOrder"), n);
+		Session.Do("type " + Set + "PopupList_SelectLeagueRank DominionModePreRank", "wait 1", "type " + Set + "PopupList_LandSelect " + Land(3), "wait 1");
 		string title = Session.Label(Set + "SP_ListTitle/GuildRankTitleGroup/LB_TowerPoint"), land = Session.Label(Set + "PopupList_LandSelect/Label");
 		int asked = ((WebProtocol_RankingSearch)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch))).LandIndex;
 		string[] landGuilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		Session.Do("type " + Set + "PopupList_LandSelect " + Land(4), "wait 1");
+		string[] land4Guilds = Shown(Set + "PN_GuildRankList", "LB_GuildName");
+		// The guild war's ranking: the account's guild and its enemy, with their points.
+		Session.Do("type " + Set + "PopupList_SelectLeagueRank GuildVSPreRank", "wait 1");
+		string[] vs = new[] { "LB_GuildName1", "LB_TowerPoint1", "LB_GuildName2", "LB_TowerPoint2" }.Select(l => Shown(Set + "PN_GuildVSRankList", l).Single()).ToArray();
 		Session.Do("click HallOfFrameUI/GuildAnchor_Center/RankTabSet/Tab0", "wait 1");
 		// A name searched (the screen takes a search half a second of the machine's time after its last list): that player's row, at its rank.
 		System.Threading.Thread.Sleep(600);
@@ -147,9 +154,12 @@ public class GuildTests
 		Session.Do("click MainLobbyController ForceReturnLobby", "wait 1");
 		Assert.Equal(new[] { "Rival", "Stranger", "Hero", "Buddy", "Pupil" }, names);
 		Assert.Equal(new[] { "1200", "1100", "1000", "900", "700" }, points);
+		Assert.Equal(new[] { "Stand-ins", "Open Gate", "Stand-ins", "", "" }, userGuilds);
 		Assert.Equal(new[] { "Open Gate", "Closed Door", "Stand-ins" }, guilds);
-		Assert.Equal((Localization.Get("PreDominionModeScore"), land3, 3), (title, land, asked));
-		Assert.Equal(guilds, landGuilds);
+		Assert.Equal((Localization.Get("PreDominionModeScore"), Land(3), 3), (title, land, asked));
+		Assert.Equal(new[] { "Open Gate" }, landGuilds);
+		Assert.Equal(new[] { "Closed Door" }, land4Guilds);
+		Assert.Equal(new[] { "Stand-ins", "300", "Open Gate", "200" }, vs);
 		Assert.Equal(new[] { "Stranger" }, found);
 		Assert.Equal(new[] { "2" }, foundRank);
 		Assert.Null(UIGuildInfoItem.NotifyVisit);

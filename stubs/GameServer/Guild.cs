@@ -1,5 +1,6 @@
 // Stands in for the game's server: the account's guild (seed.json "guild", with members), the other guilds, and the guild war lobby.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -42,15 +43,17 @@ namespace GameServer
 			return o;
 		}
 
-		static JObject GuildRow(JObject g)
+		// Every guild (the account's and the others) as a row of the guild lists, with its members counted and its points, ranked as the guild rankings rank them.
+		List<JObject> GuildRows(bool byLand = false) => Ranked(Arr("other_guilds").Append(Obj("guild")).Where(g => (string)g["guild_seq"] != null).Select(g =>
 		{
-			var o = GuildInfo(g);
+			var o = GuildInfo((JObject)g);
 			int n = ((JArray)g["members"])?.Count ?? 0;
 			o["count"] = o["member_count"] = n;
 			o["point"] = g["gtdpoint"];
-			o["rank"] = g["guildranking"];
 			return o;
-		}
+		}), byLand);
+
+		JObject GuildRow(JObject g) => GuildRows().First(o => (string)o["guild_seq"] == (string)g["guild_seq"]);
 
 		JObject GuildMembers(Req r)
 		{

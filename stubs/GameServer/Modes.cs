@@ -1,5 +1,6 @@
 // Stands in for the game's server: the battle modes (story, hero battle, arena, boss defence, towers, relics, dungeons...), their records (seed.json "records") and rankings.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -63,14 +64,15 @@ namespace GameServer
 		JObject Record(string mode)
 		{
 			var o = (JObject)Rec(mode).DeepClone();
-			// Each listed user, with its kept arena points, its rank among the players and the account (as the rankings order them; per: the rank's part in 100),
+			// The account's rank and per, and each listed user with its kept arena points, rank and per, as the ranking shows them,
 			// and the result of the last fight against them (ArenaEnd).
-			static long Point(JToken rec) => (long?)rec?["point"] ?? 0;
-			var points = Users().Select(u => Point(u["records"]?["arena"])).Append(Point(Rec("arena"))).ToList();
+			var ranked = Players(mode, "point");
+			JObject Of(JToken u) => ranked.First(p => (string)p["user_seq"] == (string)u["user_seq"]);
+			o["rank"] = Of(Acc)["rank"];
+			o["per"] = Of(Acc)["per"];
 			o["match_user_list"] = new JArray(Users().Take(3).Select(u =>
 			{
-				long point = Point(u["records"]?["arena"]), rank = points.Count(p => p > point) + 1;
-				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = point, ["rank"] = rank, ["per"] = rank * 100 / points.Count,
+				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = Of(u)["point"], ["rank"] = Of(u)["rank"], ["per"] = Of(u)["per"],
 					["grade"] = u["champions_grade"] ?? 0, ["match_result"] = 1, ["url_show"] = 0 };
 				m.Merge(o["results"]?[(string)u["user_seq"]]);
 				return m;
@@ -223,15 +225,17 @@ namespace GameServer
 		{
 			var hb = Rec("hero_battle");
 			var bd = Rec("boss_defence");
+			// The account's ranks and pers, as the modes' rankings show them (the guild tower's: the dominion's players).
+			JObject arena = MyRank("hero_battle"), defence = MyRank("boss_defence"), tower = MyRank("dominion", "score");
 			return new JObject
 			{
-				["arena_spare_point"] = hb["spare_point"] ?? 0, ["arena_point"] = hb["point"], ["arena_rank"] = 10, ["arena_per"] = 10, ["arena_win"] = hb["win"], ["arena_count"] = hb["count"],
+				["arena_spare_point"] = hb["spare_point"] ?? 0, ["arena_point"] = hb["point"], ["arena_rank"] = arena["rank"], ["arena_per"] = arena["per"], ["arena_win"] = hb["win"], ["arena_count"] = hb["count"],
 				["arena_last_rank"] = 0, ["arena_last_point"] = 0, ["arena_last_per"] = 0, ["stamina"] = hb["stamina"] ?? 10, ["stamina_time"] = 0,
-				["defence_point"] = bd["point"], ["defence_rank"] = 10, ["defence_per"] = 10, ["defence_win"] = 0, ["defence_count"] = bd["count"],
+				["defence_point"] = bd["point"], ["defence_rank"] = defence["rank"], ["defence_per"] = defence["per"], ["defence_win"] = 0, ["defence_count"] = bd["count"],
 				["defence_last_rank"] = 0, ["defence_last_point"] = 0, ["defence_last_per"] = 0, ["boss_index"] = "2005", ["boss_hp"] = bd["boss_hp"], ["boss_max_hp"] = bd["boss_max_hp"],
 				["start_date"] = DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"), ["end_date"] = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"),
 				["defence_last_start_date"] = DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd HH:mm:ss"), ["map_index"] = type == "57" ? 1003 : type == "72" ? 1004 : 1001,
-				["guild_tower_point"] = 0, ["guild_tower_rank"] = 0, ["guild_tower_per"] = 0, ["guild_tower_join_count"] = "0", ["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000,
+				["guild_tower_point"] = tower["point"], ["guild_tower_rank"] = tower["rank"], ["guild_tower_per"] = tower["per"], ["guild_tower_join_count"] = (Rec("dominion")["join_count"] ?? 0).ToString(), ["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000,
 			};
 		}
 
@@ -440,31 +444,84 @@ namespace GameServer
 			["info"] = new JObject { ["nickname"] = m["nickname"], ["level"] = m["level"], ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0, ["last_cl_per"] = 0 } };
 
 		// rank_type picks the list: the guild ranks (2, 3, 6) every guild by its points; the others the account and the other players (b_is_friend: the friends)
-		// by their record of that mode (0 hero battle, 1, 13, 14 tower defence, 4, 9, 10 dominion, 12 a space crevice camp's level, else the arena).
-		// search_string keeps the rows of the names that hold it, with their ranks.
+		// by their record of that mode (0 hero battle, 1, 13, 14 tower defence, 4, 9, 10 dominion, 12 a space crevice camp's level, else the arena);
+		// 11 the guild war: the account's guild and its enemy (GuildVSLobby's) with their points and their guild ranks. The lists by land (2 the guilds',
+		// 9 the dominion's players) keep the rows of the land asked (no_territory: a guild's, a player's guild's), each ranked within its land.
+		// search_string keeps the rows of the names that hold it, with their ranks (in the lists by land, of any land: the row names its land).
 		JObject Ranking(Req r)
 		{
 			string find = r.S("search_string");
-			if (new[] { 2, 3, 6 }.Contains(r.I("rank_type")))
+			int type = r.I("rank_type");
+			bool byLand = type == 2 || type == 9;
+			bool Shown(JToken o, string name) => find != "" ? name.Contains(find, StringComparison.OrdinalIgnoreCase) && (!byLand || (int)o["no_territory"] > 0)
+				: !byLand || (int)o["no_territory"] == r.I("no_territory");
+			if (type == 11)
 			{
-				var guilds = Arr("other_guilds").Append(Obj("guild")).Where(g => (string)g["guild_seq"] != null).Select(g => GuildRow((JObject)g)).OrderByDescending(g => (long)g["point"]).ToList();
-				for (int i = 0; i < guilds.Count; i++)
+				var guilds = GuildRows();
+				JObject ally = InGuild ? guilds.FirstOrDefault(g => (string)g["guild_seq"] == (string)Acc["guild_seq"]) : null;
+				JObject enemy = guilds.FirstOrDefault(g => (string)g["guild_seq"] == (string)Arr("other_guilds").FirstOrDefault()?["guild_seq"]);
+				if (ally == null || enemy == null || !Shown(ally, (string)ally["guildname"]) && !Shown(enemy, (string)enemy["guildname"]))
+					return new JObject { ["rank_list"] = new JArray() };
+				var match = new JObject();
+				foreach (var (i, g, point) in new[] { (1, ally, "ally_point"), (2, enemy, "enemy_point") })
 				{
-					guilds[i]["rank"] = guilds[i]["chams_rank"] = i + 1;
-					guilds[i]["chams_point"] = guilds[i]["point"];
+					match["guild_seq_" + i] = g["guild_seq"];
+					match["guild_name_" + i] = g["guildname"];
+					match["guild_mark_" + i] = g["guildmark"];
+					match["guild_point_" + i] = Rec("guild_vs")[point] ?? 0;
+					match["guild_rank_" + i] = g["rank"];
+					match["guild_per_" + i] = g["per"];
 				}
-				return new JObject { ["rank_list"] = new JArray(guilds.Where(g => ((string)g["guildname"]).Contains(find, StringComparison.OrdinalIgnoreCase))) };
+				return new JObject { ["rank_list"] = new JArray(match) };
 			}
-			string mode = r.I("rank_type") switch { 0 => "hero_battle", 1 or 13 or 14 => "boss_defence", 4 or 9 or 10 => "dominion", 12 => "tower_attack", _ => "arena" };
+			if (new[] { 2, 3, 6 }.Contains(type))
+			{
+				var guilds = GuildRows(byLand);
+				foreach (var g in guilds)
+				{
+					g["chams_rank"] = g["rank"];
+					g["chams_point"] = g["point"];
+				}
+				return new JObject { ["rank_list"] = new JArray(guilds.Where(g => Shown(g, (string)g["guildname"]))) };
+			}
+			string mode = type switch { 0 => "hero_battle", 1 or 13 or 14 => "boss_defence", 4 or 9 or 10 => "dominion", 12 => "tower_attack", _ => "arena" };
 			string key = mode == "dominion" ? "score" : mode == "tower_attack" ? "camp_level_" + r.I("camp_type") : "point";
-			JObject Row(JToken u, JToken rec) => new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
-				["point"] = rec?[key] ?? 0, ["camp_level"] = rec?[key] ?? 0, ["play_time"] = rec?["play_time"] ?? "0", ["grade"] = u["champions_grade"] ?? 0, ["buff_index"] = 0 };
+			var all = Players(mode, key, r.I("b_is_friend") != 0, byLand);
+			return new JObject { ["rank_list"] = new JArray(all.Where(o => Shown(o, (string)o["nickname"]))), ["my_rank"] = all.First(o => (string)o["user_seq"] == Uid) };
+		}
+
+		// The rankings' order: the rows by their points, each with its rank and per (the rank's part in 100) among the rows of its land (byLand) or among all.
+		static List<JObject> Ranked(IEnumerable<JObject> rows, bool byLand = false)
+		{
+			var all = rows.OrderByDescending(o => (long)o["point"]).ToList();
+			foreach (var land in all.GroupBy(o => byLand ? (int)o["no_territory"] : 0))
+			{
+				int rank = 0, n = land.Count();
+				foreach (var o in land)
+				{
+					o["rank"] = o["ranking"] = ++rank;
+					o["per"] = rank * 100 / n;
+				}
+			}
+			return all;
+		}
+
+		// The account and the other players (friends: the friends only), each a row of its record of the mode (its points: key) with its guild and the guild's land, ranked.
+		List<JObject> Players(string mode, string key, bool friends = false, bool byLand = false)
+		{
+			JObject Row(JToken u, JToken rec)
+			{
+				var g = AnyGuild((string)u["guild_seq"] ?? "");
+				return new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
+					["point"] = rec?[key] ?? 0, ["camp_level"] = rec?[key] ?? 0, ["play_time"] = rec?["play_time"] ?? "0", ["grade"] = u["champions_grade"] ?? 0, ["buff_index"] = 0,
+					["guildname"] = g?["guildname"] ?? "", ["guildmark"] = g?["guildmark"] ?? "", ["no_territory"] = g?["no_territory"] ?? 0 };
+			}
 			var me = Row(Acc, Rec(mode));
 			me["hero_index"] = Hero((string)Acc["hero_share_seq"])?["hero_index"];
-			var all = Users().Where(u => r.I("b_is_friend") == 0 || IsFriend(u)).Select(u => Row(u, u["records"]?[mode])).Append(me).OrderByDescending(o => (long)o["point"]).ToList();
-			for (int i = 0; i < all.Count; i++)
-				all[i]["rank"] = all[i]["ranking"] = i + 1;
-			return new JObject { ["rank_list"] = new JArray(all.Where(o => ((string)o["nickname"]).Contains(find, StringComparison.OrdinalIgnoreCase))), ["my_rank"] = me };
+			return Ranked(Users().Where(u => !friends || IsFriend(u)).Select(u => Row(u, u["records"]?[mode])).Append(me), byLand);
 		}
+
+		// The account's row of a mode's ranking (its rank and per as the ranking shows them).
+		JObject MyRank(string mode, string key = "point") => Players(mode, key).First(o => (string)o["user_seq"] == Uid);
 	}
 }
