@@ -9,7 +9,7 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 	public void OpenUI()
 	{
 		ShowRecord();
-		RequestLobbyInfo(WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven);
+		RequestLobbyInfo((int)WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven, AckLobbyInfo);
 	}
 
 	void ShowRecord()
@@ -22,14 +22,14 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 		transform.FindChild("Anchor_Center/LB_ClearTime").GetComponent<UILabel>().text = string.Format(Localization.Get("ClearTime"), string.Format("{0}:{1:D2}", iSec / 60, iSec % 60));
 	}
 
-	void RequestLobbyInfo(WebProtocol_TowerAttack.ECampType InCamp)
+	void RequestLobbyInfo(int InCamp, OnAckDelegate InOnAck)
 	{
 		WebProtocol_TowerAttack Protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TowerAttack)) as WebProtocol_TowerAttack;
 		if (Protocol == null || Protocol.bIsRequesting)
 			return;
 		Protocol.reqType = WebProtocol_TowerAttack.ReqType.RGameLobbyInfo;
-		Protocol.CampType = (int)InCamp;
-		Protocol.Request(AckLobbyInfo, AckLobbyInfo);
+		Protocol.CampType = InCamp;
+		Protocol.Request(InOnAck, InOnAck);
 	}
 
 	// 천계 다음 지옥, 그 다음 내 기록
@@ -40,7 +40,7 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 			return;
 		if (Protocol.CampType == (int)WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven)
 		{
-			RequestLobbyInfo(WebProtocol_TowerAttack.ECampType.TowerAttack_Hell);
+			RequestLobbyInfo((int)WebProtocol_TowerAttack.ECampType.TowerAttack_Hell, AckLobbyInfo);
 			return;
 		}
 		WebProtocol_RankingSearch RankPtc = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch)) as WebProtocol_RankingSearch;
@@ -83,12 +83,7 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 	void OpenTower(ResSCModeInfo.ESCModeType InType)
 	{
 		eModeType = InType;
-		WebProtocol_TowerAttack Protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TowerAttack)) as WebProtocol_TowerAttack;
-		if (Protocol == null || Protocol.bIsRequesting)
-			return;
-		Protocol.reqType = WebProtocol_TowerAttack.ReqType.RGameLobbyInfo;
-		Protocol.CampType = (int)InType;
-		Protocol.Request(AckTowerLobbyInfo, AckTowerLobbyInfo);
+		RequestLobbyInfo((int)InType, AckTowerLobbyInfo);
 	}
 
 	void AckTowerLobbyInfo(int iErrorCode)
