@@ -21,8 +21,8 @@ namespace GameServer
 			On(r => SetGrade(r.S("select_user_seq"), 1), 31);
 			On(r => SetGrade(r.S("select_user_seq"), 2), 32);
 			On(r => Done(() => { Members().Where(m => (string)m["user_seq"] == Uid).ToList().ForEach(m => m.Remove()); Acc["guild_seq"] = ""; }), 33);
-			On(r => new JObject { ["search_guild"] = new JArray(Arr("other_guilds").Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase)).Select(g => GuildRow((JObject)g))) }, 36);
-			On(r => new JObject { ["search_guild_list"] = new JArray(Arr("other_guilds").Select(g => GuildRow((JObject)g))) }, 155);
+			On(r => new JObject { ["search_guild"] = new JArray(OtherGuildRows().Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase))) }, 36);
+			On(r => new JObject { ["search_guild_list"] = new JArray(OtherGuildRows()) }, 155);
 			On(r => { Obj("guild")["guildmessage"] = r.S("message"); return new JObject { ["gold"] = Get("gold") }; }, 105);
 			On(PresentOpen, 83);
 			On(r => new JObject { ["ready_count"] = 0, ["fortress_info"] = new JArray(), ["ally_fortress"] = new JArray(), ["ally_point"] = 0, ["enemy_fortress"] = new JArray(),
@@ -53,7 +53,8 @@ namespace GameServer
 			return o;
 		}), byLand);
 
-		JObject GuildRow(JObject g) => GuildRows().First(o => (string)o["guild_seq"] == (string)g["guild_seq"]);
+		// The other guilds' rows (the account's guild left out), ranked once for all of them.
+		IEnumerable<JObject> OtherGuildRows() => GuildRows().Where(o => Arr("other_guilds").Any(g => (string)g["guild_seq"] == (string)o["guild_seq"]));
 
 		JObject GuildMembers(Req r)
 		{

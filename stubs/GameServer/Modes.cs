@@ -68,11 +68,13 @@ namespace GameServer
 			// and the result of the last fight against them (ArenaEnd).
 			var ranked = Players(mode, "point");
 			JObject Of(JToken u) => ranked.First(p => (string)p["user_seq"] == (string)u["user_seq"]);
-			o["rank"] = Of(Acc)["rank"];
-			o["per"] = Of(Acc)["per"];
+			JObject me = Of(Acc);
+			o["rank"] = me["rank"];
+			o["per"] = me["per"];
 			o["match_user_list"] = new JArray(Users().Take(3).Select(u =>
 			{
-				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = Of(u)["point"], ["rank"] = Of(u)["rank"], ["per"] = Of(u)["per"],
+				JObject p = Of(u);
+				var m = new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["point"] = p["point"], ["rank"] = p["rank"], ["per"] = p["per"],
 					["grade"] = u["champions_grade"] ?? 0, ["match_result"] = 1, ["url_show"] = 0 };
 				m.Merge(o["results"]?[(string)u["user_seq"]]);
 				return m;
