@@ -4,6 +4,8 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 {
 	private ResSCModeInfo.ESCModeType eModeType;
 	private int iCampLevel;
+	// 클리어 시간을 보여 줄 진영 : 마지막으로 시작한 타워의 진영 (처음엔 천계)
+	private static int iRecordCamp = (int)WebProtocol_TowerAttack.ECampType.TowerAttack_Heaven;
 
 	// 진영별 도달 층은 타워의 로비 정보(진영마다 하나)가, 클리어 시간은 타워 종료의 기록(org_new_recode_time)과 랭킹의 내 기록이 채운다
 	public void OpenUI()
@@ -45,7 +47,7 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 		}
 		WebProtocol_RankingSearch RankPtc = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch)) as WebProtocol_RankingSearch;
 		RankPtc.rankType = WebProtocol_RankingSearch.ERankSearchType.SCModeRank;
-		RankPtc.CampType = Protocol.CampType;
+		RankPtc.CampType = iRecordCamp;
 		RankPtc.pageNum = 0;
 		RankPtc.rangeMin = 1;
 		RankPtc.rangeMax = 1;
@@ -116,6 +118,7 @@ public class ModeSpaceCreviceUIMng : MainUIParent
 		else
 		{
 			WebProtocol_TowerAttack Protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_TowerAttack)) as WebProtocol_TowerAttack;
+			iRecordCamp = (int)eModeType;
 			Protocol.reqType = WebProtocol_TowerAttack.ReqType.RGameStart;
 			Protocol.CampLevel = iCampLevel;
 			Protocol.MapIndex = ResouceManager.instance.GetTowerAttackMapList((int)eModeType, iCampLevel).Find(m => true);

@@ -28,8 +28,8 @@ public class GuildWarTests
 	}
 
 	// Guild war: seven heroes in the arena party; attacking the enemy's outer fortress takes the formation, a guardian of our guild
-	// and two enemy guardians turned over from the cards; the rounds are fought until a side has 30 kills, the end takes the
-	// fortress's hp and pays points, and the result's OK goes back to the lobby.
+	// and two enemy guardians turned over from the cards (the seed's enemy guild has one member: it guards every card); the rounds
+	// are fought until a side has 30 kills, the end takes the fortress's hp and pays points, and the result's OK goes back to the lobby.
 	[Fact]
 	public void GuildWarAttackIsFoughtOverRoundsAndTakesFortressHp()
 	{
@@ -46,13 +46,14 @@ public class GuildWarTests
 				}
 				((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = heroes[i]["hero_seq"], ["party"] = 4, ["slot"] = i });
 			}
-			((JArray)s["other_guilds"][0]["members"]).Add(new JObject { ["user_seq"] = "20003", ["nickname"] = "Second", ["level"] = 9, ["champions_grade"] = 1 });
 		});
 		Session.Do("click MainLobbyController OnClick_GuildVS", "wait 2", "click UICamera/GuildVSUI OnClickTheirsTeamAttack1", "wait 2",
 			"click UICamera/ModeGuildVSArenaUI OnClick_ModeArenaStart", "wait 1", "click ArenaPartyFormation EnterArenaMap", "wait 1");
 		Assert.Equal("Rival", Session.Label("PopupUI_GuardianList/Anchor_Center/RootPanel/PnDragList/ItemPrefab(Clone)/LB_UserName"));
 		Session.Do("click PopupUI_GuardianList OnClick_Enter", "wait 1", "click " + Cards + "1/LockBG OnClick_OpenCard", "wait 2",
-			"click " + Cards + "2/LockBG OnClick_OpenCard", "wait 5");
+			"click " + Cards + "2/LockBG OnClick_OpenCard", "wait 1");
+		Assert.Equal("Stranger", Session.Label(Cards + "2/UserGroup/LB_UserName"));
+		Session.Do("wait 4");
 		for (int i = 0; i < 40 && GameObject.Find(Result + "PnBattleResultGuildVS(Clone)") == null; i++)
 			Session.Do("wait 10");
 		bool won = Session.Label(Result + "PnBattleResultGuildVS(Clone)/LeftWindow/OurTeamKillCount") == "30";

@@ -13,6 +13,9 @@ public class StartTests
 			"type PopupMessageBox_NickName/Anchor_Center/Panel/Input A", "click PopupMessageBox_NickName OnClick_Confirm");
 		Assert.StartsWith(Localization.Get("ShortNickName"), Session.Label("PopupMessageBox_NickName/Anchor_Center/Panel/Foreground/Label_Desc"));
 		Assert.Equal(0, (int)Session.Server.State["account"]["created"]);
+		// A name another player has is refused.
+		Session.Do("type PopupMessageBox_NickName/Anchor_Center/Panel/Input Rival", "click PopupMessageBox_NickName OnClick_Confirm", "wait 2");
+		Assert.StartsWith(Localization.Get("ExistNickName"), Session.Label("PopupMessageBox_NickName/Anchor_Center/Panel/Foreground/Label_Desc"));
 
 		Session.Do("type PopupMessageBox_NickName/Anchor_Center/Panel/Input Hero", "click PopupMessageBox_NickName OnClick_Confirm", "wait 3",
 			"click PopupMessageBox_MentorRegister OnClick_Close", "wait 3", "click Button_Cancel", "wait 5");

@@ -26,7 +26,7 @@ public class TowerAttackTests
 		Assert.Equal(1, (int)Session.Server.State["records"]["tower_attack"]["camp_level_1"]);
 
 		// The clear time kept (the seconds the end reported: the result's clock may show a second less).
-		int sec = int.Parse((string)Session.Server.State["records"]["tower_attack"]["play_time"]);
+		int sec = int.Parse((string)Session.Server.State["records"]["tower_attack"]["play_time_camp_level_1"]);
 		Assert.True(sec > 0);
 		string time = string.Format(Localization.Get("ClearTime"), sec / 60 + ":" + (sec % 60).ToString("D2"));
 

@@ -20,9 +20,11 @@ namespace GameServer
 			On(r => SetGrade(r.S("select_user_seq"), 0), 30);
 			On(r => SetGrade(r.S("select_user_seq"), 1), 31);
 			On(r => SetGrade(r.S("select_user_seq"), 2), 32);
-			On(r => Done(() => { Members().Where(m => (string)m["user_seq"] == Uid).ToList().ForEach(m => m.Remove()); Acc["guild_seq"] = ""; }), 33);
+			// The guild left goes back among the other guilds.
+			On(r => Done(() => { Members().Where(m => (string)m["user_seq"] == Uid).ToList().ForEach(m => m.Remove()); Acc["guild_seq"] = ""; Arr("other_guilds").Add(Obj("guild")); State["guild"] = new JObject(); }), 33);
 			On(r => new JObject { ["search_guild"] = new JArray(OtherGuildRows().Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase))) }, 36);
-			On(r => new JObject { ["search_guild_list"] = new JArray(OtherGuildRows()) }, 155);
+			// The guilds of the land asked (no_territory; 0: of every land).
+			On(r => new JObject { ["search_guild_list"] = new JArray(OtherGuildRows().Where(g => r.I("no_territory") == 0 || (int)g["no_territory"] == r.I("no_territory"))) }, 155);
 			On(r => { Obj("guild")["guildmessage"] = r.S("message"); return new JObject { ["gold"] = Get("gold") }; }, 105);
 			On(PresentOpen, 83);
 			On(r => new JObject { ["ready_count"] = 0, ["fortress_info"] = new JArray(), ["ally_fortress"] = new JArray(), ["ally_point"] = 0, ["enemy_fortress"] = new JArray(),
@@ -35,18 +37,21 @@ namespace GameServer
 
 		JObject AnyGuild(string seq) => (string)Obj("guild")["guild_seq"] == seq && seq != "" ? Obj("guild") : Find(Arr("other_guilds"), "guild_seq", seq);
 
-		static JObject GuildInfo(JObject g)
+		// A guild's info, with its week rank as the guild rankings give it (ranked: false for the rows that rank them).
+		JObject GuildInfo(JObject g, bool ranked = true)
 		{
 			var o = (JObject)g.DeepClone();
 			o.Remove("members");
 			o["uid"] = g["guild_seq"];
+			if (ranked)
+				o["guildranking"] = GuildRows().FirstOrDefault(x => (string)x["guild_seq"] == (string)g["guild_seq"])?["rank"] ?? 0;
 			return o;
 		}
 
 		// Every guild (the account's and the others) as a row of the guild lists, with its members counted and its points, ranked as the guild rankings rank them.
 		List<JObject> GuildRows(bool byLand = false) => Ranked(Arr("other_guilds").Append(Obj("guild")).Where(g => (string)g["guild_seq"] != null).Select(g =>
 		{
-			var o = GuildInfo((JObject)g);
+			var o = GuildInfo((JObject)g, false);
 			int n = ((JArray)g["members"])?.Count ?? 0;
 			o["count"] = o["member_count"] = n;
 			o["point"] = g["gtdpoint"];

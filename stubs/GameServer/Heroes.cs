@@ -15,7 +15,8 @@ namespace GameServer
 		{
 			On(r => new JObject { ["hero_list"] = new JArray(Arr("heroes").Select(h => new JObject { ["hero_seq"] = h["hero_seq"] })) }, 141);
 			On(r => new JObject { ["load_hero_inventory"] = new JArray(r.Seq("hero").Select(Hero).Where(h => h != null)) }, 142);
-			On(r => new JObject { ["load_pictorialbook"] = Arr("book"), ["cur_immortal_count"] = 0, ["max_immortal_count"] = 10 }, 56);
+			// The immortal warriors of the tables, and how many of them the account has.
+			On(r => { var all = Immortals().ToList(); return new JObject { ["load_pictorialbook"] = Arr("book"), ["cur_immortal_count"] = all.Count(i => Arr("heroes").Any(h => (int)h["hero_index"] == i)), ["max_immortal_count"] = all.Count }; }, 56);
 			On(r => Party(r, () => { LeaveSlot(r.I("party"), r.I("slot")); LeaveHero(r.S("hero_seq"), r.I("party")); Arr("deck").Add(new JObject { ["hero_seq"] = r.S("hero_seq"), ["party"] = r.I("party"), ["slot"] = r.I("slot") }); }), 25);
 			On(r => Party(r, () => LeaveSlot(r.I("party"), r.I("slot"))), 26);
 			On(r => Party(r, () => { foreach (var d in Arr("deck").Where(d => (string)d["hero_seq"] == r.S("hero_seq")).ToList()) d.Remove(); }), 42);

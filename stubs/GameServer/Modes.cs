@@ -146,8 +146,8 @@ namespace GameServer
 			return o;
 		}
 
-		// The matched opponent: the first other player, with its heroes.
-		JObject Opponent(JObject o, string prefix, string seq = "")
+		// The matched opponent: the first other player, with its heroes, and its rank and per in the mode's list (mode).
+		JObject Opponent(JObject o, string prefix, string seq = "", string mode = "arena")
 		{
 			var u = User(seq) ?? Users().FirstOrDefault() ?? new JObject { ["user_seq"] = "0", ["heroes"] = new JArray() };
 			var heroes = ((JArray)u["heroes"] ?? new JArray()).OfType<JObject>().Select((h, i) => { var c = (JObject)h.DeepClone(); c["slot"] = i; return c; }).ToList();
@@ -161,8 +161,9 @@ namespace GameServer
 			o["match_user_seq"] = u["user_seq"];
 			o["match_user_nickname"] = u["nickname"];
 			o["match_user_level"] = u["level"];
-			o["match_user_rank"] = 10;
-			o["match_user_per"] = 10;
+			var ranked = Players(mode, "point").FirstOrDefault(p => (string)p["user_seq"] == (string)u["user_seq"]);
+			o["match_user_rank"] = ranked?["rank"] ?? 0;
+			o["match_user_per"] = ranked?["per"] ?? 0;
 			o["match_user_grade"] = u["champions_grade"] ?? 0;
 			o["match_user_formation"] = 0;
 			o["match_user_hero_index"] = u["hero_index"];
@@ -177,14 +178,14 @@ namespace GameServer
 		// 50 hero battle, 133 arena (an arena ticket; the chosen opponent), 63 a friend battle (the friend's heroes; no ticket).
 		JObject MatchStart(Req r)
 		{
-			string type = r.S("packet_type");
+			string type = r.S("packet_type"), mode = type == "50" ? "hero_battle" : "arena";
 			if (type == "133" && RecordAdd("arena", "count", 0) <= 0)
 				return new JObject { ["result"] = 1128 };
 			if (type == "63" && r.S("battle_type") == "1" && Arr("deck").Count(d => (int)d["party"] == 4) < 7)
 				return new JObject { ["result"] = 1130 };
 			var o = Start(new JObject { ["count"] = type == "133" ? RecordAdd("arena", "count", -1) : Rec("arena")["count"], ["key_time"] = 0,
-				["point"] = Rec(type == "50" ? "hero_battle" : "arena")["point"], ["my_formation"] = Rec("arena")["formation"] ?? 0, ["formation"] = 0 });
-			return Opponent(o, "match_user_", type == "63" ? r.S("friend_seq") : r.S("match_user_seq"));
+				["point"] = Rec(mode)["point"], ["my_formation"] = Rec("arena")["formation"] ?? 0, ["formation"] = 0 });
+			return Opponent(o, "match_user_", type == "63" ? r.S("friend_seq") : r.S("match_user_seq"), mode);
 		}
 
 		// A hero battle's end: a ticket used, the count and wins, 10 points for a win.
@@ -254,10 +255,18 @@ namespace GameServer
 				RecordAdd("dominion", "score", r.I("point"));
 				RecordAdd("dominion", "join_count", 1);
 			}
+			// The raid's start and training take the guild hearts that the party popup shows: 20 for each guild member called.
+			if (r.I("type") == 3 || r.I("type") == 6)
+				Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] - 20 * r.Seq("member", 1, 3).Count(s => s != "0");
+			// The guilds ranked within their lands, as the guild rankings by land rank them: each land is held by its first guild.
+			var lands = GuildRows(true);
+			var mine = lands.FirstOrDefault(g => InGuild && (string)g["guild_seq"] == (string)Acc["guild_seq"]);
+			var held = new JArray(lands.Where(g => (int)g["no_territory"] > 0 && (int)g["rank"] == 1).Select(g => new JObject { ["no_territory"] = g["no_territory"], ["guild_name"] = g["guildname"],
+				["guild_mark"] = g["guildmark"], ["point"] = g["point"], ["destoryed_date"] = "" }));
 			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
-				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = 1, ["rank_per"] = 1, ["score"] = (rec["score"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
+				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = mine?["rank"] ?? 0, ["rank_per"] = mine?["per"] ?? 0, ["score"] = (rec["score"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
 				["boss_hp"] = rec["boss_hp"] ?? 100000, ["boss_max_hp"] = 100000, ["join_count"] = (rec["join_count"] ?? 0).ToString(), ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = MemberHeroes(r),
-				["member_list_score"] = new JArray(), ["territory"] = new JArray(), ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
+				["member_list_score"] = new JArray(), ["territory"] = held, ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
 				["guild_tower_boss_hp"] = rec["boss_hp"] ?? 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = (rec["score"] ?? 0).ToString() };
 			if (r.S("gold") != "")
 				Add("gold", r.I("gold"));
@@ -351,18 +360,18 @@ namespace GameServer
 		}
 
 		// type: 1 lobby info (the entries left today, of max_count a day), 2 start (an entry, none left: 1323; its party kept for the end), 3 end (a clear opens
-		// the next layer of the camp's tower; its play time, the first or faster than the kept one, is the new record: the clear time the client shows).
+		// the next layer of the camp's tower; its play time, the first or faster than the camp's kept one, is its new record: the clear time the client shows).
 		JObject TowerAttack(Req r)
 		{
 			var rec = Rec("tower_attack");
-			string camp = "camp_level_" + r.I("camp_type");
+			string camp = "camp_level_" + r.I("camp_type"), time = "play_time_" + camp;	// each camp's layer and clear time
 			if (NewDay(rec, "date"))
 				rec["count"] = rec["max_count"];
 			if (r.I("type") == 2 && (int)rec["count"] <= 0)
 				return new JObject { ["result"] = 1323 };
 			var o = Start(new JObject { ["last_camp_level"] = rec[camp] ?? 0, ["max_clear_count"] = rec["count"], ["item_index_pay_charge_fee"] = 2, ["gold"] = Get("gold"),
 				["start_stage"] = 1, ["start_map_index"] = r.I("map_index") > 0 ? r.I("map_index") : 3401, ["reward_item_info"] = new JArray(), ["reward_buff_info"] = new JArray(),
-				["org_new_recode_time"] = rec["play_time"] ?? "0", ["play_time"] = r.S("play_time"), ["is_new_recode"] = 0 });
+				["org_new_recode_time"] = rec[time] ?? "0", ["play_time"] = r.S("play_time"), ["is_new_recode"] = 0 });
 			for (int a = 1; a <= 3; a++)
 			{
 				o["area" + a + "_gold"] = o["original_area" + a + "_gold"] = AreaGold[a - 1].ToString();
@@ -379,10 +388,10 @@ namespace GameServer
 			{
 				rec[camp] = Math.Max((int?)rec[camp] ?? 0, (int?)rec["playing_level"] ?? 1);
 				o["last_camp_level"] = rec[camp];
-				int kept = int.Parse((string)rec["play_time"] ?? "0");
+				int kept = int.Parse((string)rec[time] ?? "0");
 				if (kept == 0 || r.I("play_time") < kept)
 				{
-					rec["play_time"] = o["org_new_recode_time"] = r.I("play_time").ToString();
+					rec[time] = o["org_new_recode_time"] = r.I("play_time").ToString();
 					o["is_new_recode"] = 1;
 				}
 			}
@@ -442,7 +451,9 @@ namespace GameServer
 				["before_enemyfortress_hp"] = 0, ["after_enemyfortress_hp"] = 0, ["fortress_destroy_point"] = 0 });
 			var enemy = (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
 			o["arrycooltime"] = new JArray(Members().Select(m => Guardian(m, "use_cooltime")));
-			o["enemycooltime"] = new JArray(((JArray)enemy["members"] ?? new JArray()).Select(m => Guardian(m, "use_enemy_cooltime")));
+			// The enemy fortress's full list of guardians (the choice popup's 10 cards, Utility.Game.GUILD_VS_MAX_GUARDIAN_COUNT): the enemy guild's members, again from its first where it has fewer.
+			var guards = ((JArray)enemy["members"] ?? new JArray()).ToList();
+			o["enemycooltime"] = new JArray(Enumerable.Range(0, guards.Count > 0 ? 10 : 0).Select(i => Guardian(guards[i % guards.Count], "use_enemy_cooltime")));
 			if (r.S("packet_type") == "182")
 				rec["fortress"] = r.I("enemy_fortress");
 			if (r.S("packet_type") == "186")
@@ -543,7 +554,7 @@ namespace GameServer
 			{
 				var g = AnyGuild((string)u["guild_seq"] ?? "");
 				return new JObject { ["user_seq"] = u["user_seq"], ["nickname"] = u["nickname"], ["level"] = u["level"], ["hero_index"] = u["hero_index"],
-					["point"] = rec?[key] ?? 0, ["camp_level"] = rec?[key] ?? 0, ["play_time"] = rec?["play_time"] ?? "0", ["grade"] = u["champions_grade"] ?? 0, ["buff_index"] = 0,
+					["point"] = rec?[key] ?? 0, ["camp_level"] = rec?[key] ?? 0, ["play_time"] = rec?["play_time_" + key] ?? "0", ["grade"] = u["champions_grade"] ?? 0, ["buff_index"] = 0,
 					["guildname"] = g?["guildname"] ?? "", ["guildmark"] = g?["guildmark"] ?? "", ["no_territory"] = g?["no_territory"] ?? 0 };
 			}
 			var me = Row(Acc, Rec(mode));
