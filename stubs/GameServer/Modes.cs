@@ -257,7 +257,7 @@ namespace GameServer
 			}
 			// The raid's start and training take the guild hearts that the party popup shows: 20 for each guild member called.
 			if (r.I("type") == 3 || r.I("type") == 6)
-				Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] - 20 * r.Seq("member", 1, 3).Count(s => s != "0");
+				Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] - 20 * Called(r).Count();
 			// The guilds ranked within their lands, as the guild rankings by land rank them: each land is held by its first guild.
 			var lands = GuildRows(true);
 			var mine = lands.FirstOrDefault(g => InGuild && (string)g["guild_seq"] == (string)Acc["guild_seq"]);
@@ -274,8 +274,11 @@ namespace GameServer
 			return r.I("type") == 4 ? End(o, true) : Start(o);
 		}
 
-		// The guild members chosen for the raid (member1-3, "0" for none), in their order: each one's first hero fights beside the party.
-		JArray MemberHeroes(Req r) => new JArray(r.Seq("member", 1, 3).Where(s => s != "0").Select(User).Where(u => u != null).Select(u => u["heroes"][0]));
+		// The guild members chosen for the raid (member1-3, "0" for none), in their order.
+		static IEnumerable<string> Called(Req r) => r.Seq("member", 1, 3).Where(s => s != "0");
+
+		// Each chosen member's first hero fights beside the party.
+		JArray MemberHeroes(Req r) => new JArray(Called(r).Select(User).Where(u => u != null).Select(u => u["heroes"][0]));
 
 		JObject AntiqueEnd(Req r)
 		{
@@ -428,11 +431,14 @@ namespace GameServer
 			return o;
 		}
 
-		// The guild war's lobby: the two guilds' four fortresses (their hp) and points; the enemy is the first other guild.
+		// The guild war's enemy: the first other guild.
+		JObject EnemyGuild => (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
+
+		// The guild war's lobby: the two guilds' four fortresses (their hp) and points.
 		JObject GuildVSLobby(Req r)
 		{
 			var rec = Rec("guild_vs");
-			var enemy = (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
+			var enemy = EnemyGuild;
 			var o = new JObject { ["ally_fortress"] = rec["ally_fortress"] ?? new JArray(10000, 10000, 10000, 10000), ["enemy_fortress"] = rec["enemy_fortress"] ?? new JArray(10000, 10000, 10000, 10000),
 				["ally_point"] = rec["ally_point"] ?? 0, ["enemy_point"] = rec["enemy_point"] ?? 0, ["enemy_name"] = enemy["guildname"], ["enemy_guildmark"] = enemy["guildmark"],
 				["my_fortress"] = 4, ["daily_max_play_count"] = 3, ["total_max_play_count"] = 10, ["ally_participation_rate"] = 0, ["enemy_participation_rate"] = 0 };
@@ -449,7 +455,7 @@ namespace GameServer
 			var o = Start(new JObject { ["rank"] = 0, ["win_count"] = rec["win_count"] ?? 0, ["contribution"] = rec["ally_point"] ?? 0, ["fight_count"] = rec["fight_count"] ?? 0,
 				["after_honor_point"] = Get("honor_point"), ["add_honor_point"] = 0, ["contribution_point"] = 0, ["destroyed_fortress_attack_point"] = 0,
 				["before_enemyfortress_hp"] = 0, ["after_enemyfortress_hp"] = 0, ["fortress_destroy_point"] = 0 });
-			var enemy = (JObject)Arr("other_guilds").FirstOrDefault() ?? new JObject();
+			var enemy = EnemyGuild;
 			o["arrycooltime"] = new JArray(Members().Select(m => Guardian(m, "use_cooltime")));
 			// The enemy fortress's full list of guardians (the choice popup's 10 cards, Utility.Game.GUILD_VS_MAX_GUARDIAN_COUNT): the enemy guild's members, again from its first where it has fewer.
 			var guards = ((JArray)enemy["members"] ?? new JArray()).ToList();
@@ -500,7 +506,7 @@ namespace GameServer
 			{
 				var guilds = GuildRows();
 				JObject ally = InGuild ? guilds.FirstOrDefault(g => (string)g["guild_seq"] == (string)Acc["guild_seq"]) : null;
-				JObject enemy = guilds.FirstOrDefault(g => (string)g["guild_seq"] == (string)Arr("other_guilds").FirstOrDefault()?["guild_seq"]);
+				JObject enemy = guilds.FirstOrDefault(g => (string)g["guild_seq"] == (string)EnemyGuild["guild_seq"]);
 				if (ally == null || enemy == null || !Shown(ally, (string)ally["guildname"]) && !Shown(enemy, (string)enemy["guildname"]))
 					return new JObject { ["rank_list"] = new JArray() };
 				var match = new JObject();
