@@ -31,23 +31,26 @@ public class ConquestTests
 
 	const string Result = "UIMsgCamera/BattleMsgNormalAnchor/ResultParent/";
 
-	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin), then raids that land from the dominion screen with the party
-	// (the screen shows the second party on its tab, the first is taken) and a guild member; the boss fight runs until the party falls, the result shows the
-	// boss's lost HP, and leaving it reports the damage and points.
+	// Dominion war: the guild master picks the guild's land (GuildRaidLandJoin; a second pick the same day is refused), then raids that land from the dominion
+	// screen with the party (the screen shows the second party on its tab, the first is taken) and a guild member; the boss fight runs until the party falls, the
+	// result shows the boss's lost HP, and leaving it reports the damage and points: they lift the guild past the land's first guild (Open Gate, 200).
 	[Fact]
 	public void DominionRaidIsFoughtAndItsDamageReported()
 	{
 		const string Parties = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/";
 		Session.ToLobby(s => ((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = "5", ["party"] = 1, ["slot"] = 0 }));
 		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI OnClickJoinDominionMode", "wait 1",
-			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land2 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
+			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land3 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
 			"click PopupMessageBox OnClick_Confirm", "wait 2");
-		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(2, false), "Stand-ins"),
+		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(3, false), "Stand-ins"),
 			Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
-		Assert.Equal(2, (int)Session.Server.State["guild"]["no_territory"]);
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land4 OnClickLandSelect",
+			"click PopupUI_LandSelect OnClickJoinLand", "wait 1", "click PopupMessageBox OnClick_Confirm", "wait 2");
+		Assert.Equal(Localization.Get("DominionModeMessageBox_AleayJoin"), Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		Assert.Equal(3, (int)Session.Server.State["guild"]["no_territory"]);
 
 		Session.Do("click PopupMessageBox OnClick_Confirm", "click PopupUI_LandSelect OnClose", "wait 1",
-			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap02 OnClickJoinLand", "wait 3", "click " + Parties + "PartyTabs/PartyTab02");
+			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap03 OnClickJoinLand", "wait 3", "click " + Parties + "PartyTabs/PartyTab02");
 		Assert.Equal("Mage", Session.Label(Parties + "Formation/Panel/Formation_1/LB_HeroName"));
 		Session.Do("click " + Parties + "PartyTabs/PartyTab01", "click " + Parties + "SharedHero_Desc/BT_ModeStartButton", "wait 1",
 			"click PopupUI_GuildTowerSelectParty/Anchor_Center/Panel_Root/Panel_Right/Panel_FriendList/Grid/ItemPrefab(Clone)", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 10",
@@ -67,6 +70,8 @@ public class ConquestTests
 		Assert.True((long)raid["score"] > 0);
 		Assert.True((long)raid["boss_hp"] < 100000);
 		Assert.Equal(1, (int)raid["join_count"]);
+		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap03 OnClickJoinLand", "wait 3");
+		Assert.Equal(string.Format(Localization.Get("HeroModeRankPointAndPer"), 1, 50), Session.Label(Parties + "SharedHero_Desc/LBHeroModeInfoSet/LbRank"));
 	}
 
 	// Space crevice time attack: the third party (Archer, Knight, Mage) clears the heaven camp's stages one after another (each reported, 20 exp for

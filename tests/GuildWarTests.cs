@@ -63,7 +63,13 @@ public class GuildWarTests
 		Assert.Equal(won ? 1 : 0, (int)war["win_count"]);
 		Assert.Equal(won ? 7500 : 10000, (int)(war["enemy_fortress"] ?? new JArray(10000, 10000, 10000, 10000))[3]);
 
+		string kills = Session.Label(Result + "PnBattleResultGuildVS(Clone)/LeftWindow/OurTeamKillCount") + ", " + Session.Label(Result + "PnBattleResultGuildVS(Clone)/LeftWindow/TheirTeamKillCount");
+
 		Session.Do("click " + Result + "PnBattleResultGuildVS(Clone) OnClickOK", "wait 8");
 		Assert.Equal("MainLobby", Application.loadedLevelName);
+		// The guild war's log keeps the fight: our pair, the fortress, the loser's kills and the points.
+		Session.Do("click MainLobbyController OnClick_GuildVS", "wait 2", "click UICamera/GuildVSUI OnClickBattleHistory", "wait 2");
+		Assert.EndsWith(", Stand-ins, Hero, Rival, 4, " + kills + ", " + (won ? 100 : 10),
+			Session.Label("PopupUI_GuildVSLog/Anchor_Center/BattlePanel/PN_GuildVSLogList/ItemPrefab(Clone)/LB_ResultMessage"));
 	}
 }

@@ -124,13 +124,15 @@ namespace GameServer
 			return o;
 		}
 
+		// The dominion war's day of the week (seed.json "dominion_week", 0 Sunday ... 6 Saturday; none: every day is its day), all day long.
+		string DominionWeek => (string)State["dominion_week"] ?? ((int)DateTime.Now.DayOfWeek).ToString();
+
 		JObject StartLoadInfo(Req r)
 		{
 			var u = ValueState((JObject)Acc.DeepClone());
-			string week = (string)State["dominion_week"] ?? ((int)DateTime.Now.DayOfWeek).ToString();
 			foreach (var k in new[] { "domination_apply", "domination_battle" })
 			{
-				u[k + "_start_time"] = "00:00:00"; u[k + "_end_time"] = "23:59:59"; u[k + "_week"] = week;
+				u[k + "_start_time"] = "00:00:00"; u[k + "_end_time"] = "23:59:59"; u[k + "_week"] = DominionWeek;
 			}
 			// The guild war's week: today is its battle day (request and matching are over, the keeping starts at midnight).
 			foreach (var (k, from, to) in new[] { ("request", "00:00:00", "00:00:00"), ("matching", "00:00:00", "00:00:00"), ("battle", "00:00:00", "23:59:59"), ("keep", "23:59:59", "23:59:59") })

@@ -22,13 +22,22 @@ namespace GameServer
 			On(r => SetGrade(r.S("select_user_seq"), 2), 32);
 			// The guild left goes back among the other guilds.
 			On(r => Done(() => { Members().Where(m => (string)m["user_seq"] == Uid).ToList().ForEach(m => m.Remove()); Acc["guild_seq"] = ""; Arr("other_guilds").Add(Obj("guild")); State["guild"] = new JObject(); }), 33);
-			On(r => new JObject { ["search_guild"] = new JArray(OtherGuildRows().Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase))) }, 36);
-			// The guilds of the land asked (no_territory; 0: of every land).
-			On(r => new JObject { ["search_guild_list"] = new JArray(OtherGuildRows().Where(g => r.I("no_territory") == 0 || (int)g["no_territory"] == r.I("no_territory"))) }, 155);
+			// The guilds of the land asked, by name (36) or all (155).
+			On(r => new JObject { ["search_guild"] = new JArray(LandGuildRows(r).Where(g => ((string)g["guildname"]).Contains(r.S("guild_name"), StringComparison.OrdinalIgnoreCase))) }, 36);
+			On(r => new JObject { ["search_guild_list"] = new JArray(LandGuildRows(r)) }, 155);
 			On(r => { Obj("guild")["guildmessage"] = r.S("message"); return new JObject { ["gold"] = Get("gold") }; }, 105);
 			On(PresentOpen, 83);
-			On(r => new JObject { ["ready_count"] = 0, ["fortress_info"] = new JArray(), ["ally_fortress"] = new JArray(), ["ally_point"] = 0, ["enemy_fortress"] = new JArray(),
-				["contribution_list"] = new JArray(), ["history"] = new JObject { ["show_page"] = 1, ["total_count"] = 0, ["history_list"] = new JArray() } }, 177, 178, 183, 184);
+			On(r => new JObject { ["ready_count"] = 0, ["fortress_info"] = new JArray(), ["ally_fortress"] = new JArray(), ["ally_point"] = 0, ["enemy_fortress"] = new JArray() }, 177, 178);
+			// The guild war's contribution list: each member with the points and the number of its own fights.
+			On(r => new JObject { ["contribution_list"] = new JArray(Members().Select(m =>
+			{
+				var fights = History().Where(h => (string)h["user_seq"] == (string)m["user_seq"]).ToList();
+				return new JObject { ["nickname"] = (string)m["user_seq"] == Uid ? Acc["nickname"] : m["nickname"], ["level"] = m["level"], ["membergrade"] = m["membergrade"],
+					["contribution"] = fights.Sum(h => (int)h["get_point"]), ["play_count"] = fights.Count, ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0 };
+			})) }, 183);
+			// The guild war's log by page (req_page), 20 rows a page as the client counts them.
+			On(r => { int page = Math.Max(1, r.I("req_page")); return new JObject { ["history"] = new JObject { ["show_page"] = page, ["total_count"] = History().Count,
+				["history_list"] = new JArray(History().Skip((page - 1) * 20).Take(20)) } }; }, 184);
 		}
 
 		bool InGuild => (string)Acc["guild_seq"] != "";
@@ -60,6 +69,9 @@ namespace GameServer
 
 		// The other guilds' rows (the account's guild left out), ranked once for all of them.
 		IEnumerable<JObject> OtherGuildRows() => GuildRows().Where(o => Arr("other_guilds").Any(g => (string)g["guild_seq"] == (string)o["guild_seq"]));
+
+		// The other guilds' rows of the land asked (no_territory; 0 or none: of every land).
+		IEnumerable<JObject> LandGuildRows(Req r) => OtherGuildRows().Where(g => r.I("no_territory") == 0 || (int)g["no_territory"] == r.I("no_territory"));
 
 		JObject GuildMembers(Req r)
 		{

@@ -29,7 +29,17 @@ namespace GameServer
 			On(r => Start(new JObject { ["defence_count"] = 1, ["guild_heart"] = Obj("guild")["guildheart"], ["map_index"] = 1004, ["member_heros"] = MemberHeroes(r),
 				["guild_tower_boss_hp"] = 100000, ["guild_tower_boss_max_hp"] = 100000 }), 73);
 			On(Dominion, 161);
-			On(r => { Obj("guild")["no_territory"] = r.I("no_territory"); return new JObject(); }, 157);	// the guild's land for the dominion war
+			// The guild's land for the dominion war: chosen on the dominion's day (StartLoadInfo's domination_apply_week), once that day.
+			On(r =>
+			{
+				if (DominionWeek != ((int)DateTime.Now.DayOfWeek).ToString())
+					return new JObject { ["result"] = 708 };
+				if (((string)Obj("guild")["territory_select_time"] ?? "").StartsWith(DateTime.Now.ToString("yyyy-MM-dd")))
+					return new JObject { ["result"] = 709 };
+				Obj("guild")["no_territory"] = r.I("no_territory");
+				Obj("guild")["territory_select_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				return new JObject();
+			}, 157);
 			On(r => new JObject { ["user_stage"] = Get("infinite_tower"), ["kakao_stage"] = new JArray(), ["friend_stage"] = new JArray(), ["guild_stage"] = new JArray() }, 79);
 			On(r => Get("game_key") < 1 ? new JObject { ["result"] = 1 } : Start(new JObject { ["game_key"] = Add("game_key", -1) }), 80);
 			// end_type: the areas cleared; all 3 clear the floor and open the next.
@@ -254,6 +264,10 @@ namespace GameServer
 				rec["boss_hp"] = Math.Max(0, ((long?)rec["boss_hp"] ?? 100000) - (long)double.Parse(r.S("damage") == "" ? "0" : r.S("damage"), System.Globalization.CultureInfo.InvariantCulture));
 				RecordAdd("dominion", "score", r.I("point"));
 				RecordAdd("dominion", "join_count", 1);
+				// The points are the guild's too, and the account's among its members.
+				Obj("guild")["gtdpoint"] = (long)Obj("guild")["gtdpoint"] + r.I("point");
+				if (Find(Members(), "user_seq", Uid) is JObject me)
+					me["gtdpoint"] = ((long)me["gtdpoint"] + r.I("point")).ToString();
 			}
 			// The raid's start and training take the guild hearts that the party popup shows: 20 for each guild member called.
 			if (r.I("type") == 3 || r.I("type") == 6)
@@ -264,10 +278,10 @@ namespace GameServer
 			var held = new JArray(lands.Where(g => (int)g["no_territory"] > 0 && (int)g["rank"] == 1).Select(g => new JObject { ["no_territory"] = g["no_territory"], ["guild_name"] = g["guildname"],
 				["guild_mark"] = g["guildmark"], ["point"] = g["point"], ["destoryed_date"] = "" }));
 			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
-				["territory_select_time"] = "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = mine?["rank"] ?? 0, ["rank_per"] = mine?["per"] ?? 0, ["score"] = (rec["score"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
+				["territory_select_time"] = Obj("guild")["territory_select_time"] ?? "", ["map_index"] = "4021", ["guild"] = new JObject { ["rank"] = mine?["rank"] ?? 0, ["rank_per"] = mine?["per"] ?? 0, ["score"] = (Obj("guild")["gtdpoint"] ?? 0).ToString(), ["join_count"] = (rec["join_count"] ?? 0).ToString() },
 				["boss_hp"] = rec["boss_hp"] ?? 100000, ["boss_max_hp"] = 100000, ["join_count"] = (rec["join_count"] ?? 0).ToString(), ["guild_heart"] = Obj("guild")["guildheart"] ?? 0, ["member_heros"] = MemberHeroes(r),
-				["member_list_score"] = new JArray(), ["territory"] = held, ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
-				["guild_tower_boss_hp"] = rec["boss_hp"] ?? 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = (rec["score"] ?? 0).ToString() };
+				["member_list_score"] = new JArray(Members().Select(m => new JObject { ["member_seq"] = m["user_seq"], ["score"] = m["gtdpoint"] })), ["territory"] = held, ["target_buff_info"] = new JArray(), ["guild_tower_raid_clear_crystal"] = 0,
+				["guild_tower_boss_hp"] = rec["boss_hp"] ?? 100000, ["guild_tower_boss_max_hp"] = 100000, ["personal_point"] = r.S("point") == "" ? "0" : r.S("point"), ["guild_tower_point"] = (Obj("guild")["gtdpoint"] ?? 0).ToString() };
 			if (r.S("gold") != "")
 				Add("gold", r.I("gold"));
 			o["gold"] = Get("gold");
@@ -461,7 +475,11 @@ namespace GameServer
 			var guards = ((JArray)enemy["members"] ?? new JArray()).ToList();
 			o["enemycooltime"] = new JArray(Enumerable.Range(0, guards.Count > 0 ? 10 : 0).Select(i => Guardian(guards[i % guards.Count], "use_enemy_cooltime")));
 			if (r.S("packet_type") == "182")
+			{
 				rec["fortress"] = r.I("enemy_fortress");
+				// The fight's two pairs, for its log row: me and the guild member beside me, the two enemy guardians.
+				rec["fighters"] = new JArray(new[] { Uid, r.S("guild_member_seq"), r.S("enemy_seq_one"), r.S("enemy_seq_two") }.Select(s => s == Uid ? Acc["nickname"] : User(s)?["nickname"] ?? ""));
+			}
 			if (r.S("packet_type") == "186")
 				rec["round"] = r.I("round");
 			if (r.S("packet_type") == "187")
@@ -483,9 +501,18 @@ namespace GameServer
 				o["after_honor_point"] = Add("honor_point", point / 10);
 				o["before_enemyfortress_hp"] = before;
 				o["after_enemyfortress_hp"] = hp[f];
+				// The fight's log row (newest first): a win that empties the fortress destroys it (type 1), else a battle (0); the winners' pair named first.
+				var names = (JArray)rec["fighters"] ?? new JArray("", "", "", "");
+				int w = won ? 0 : 2, l = 2 - w;
+				History().Insert(0, new JObject { ["time"] = Now, ["type"] = won && (int)hp[f] == 0 ? 1 : 0, ["user_seq"] = Uid, ["attack_guild_seq"] = Acc["guild_seq"],
+					["win_guild_seq"] = won ? Acc["guild_seq"] : EnemyGuild["guild_seq"], ["lose_score"] = won ? r.I("enemy_score") : r.I("ally_score"), ["get_point"] = point,
+					["fortress_num"] = f + 1, ["win_user_name_1"] = names[w], ["win_user_name_2"] = names[w + 1], ["lose_user_name_1"] = names[l], ["lose_user_name_2"] = names[l + 1] });
 			}
 			return o;
 		}
+
+		// The guild war's fights, newest first (187 keeps them; the log and the contribution list read them).
+		JArray History() => (JArray)(Rec("guild_vs")["history"] ??= new JArray());
 
 		static JObject Guardian(JToken m, string used) => new JObject { ["user_seq"] = m["user_seq"], [used] = 0,
 			["info"] = new JObject { ["nickname"] = m["nickname"], ["level"] = m["level"], ["champions_grade"] = m["champions_grade"] ?? 0, ["last_cl_rank"] = 0, ["last_cl_per"] = 0 } };

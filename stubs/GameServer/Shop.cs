@@ -23,6 +23,13 @@ namespace GameServer
 			var p = Find(Arr("shop"), "product_index", r.S("product_index"));
 			if (p == null || (int)p["consume_type"] == 3)
 				return new JObject { ["result"] = 896 };
+			// Renames (buy_type 7, 8): not to a kept player's name (1107) or another guild's (1108); the guild's only by its master (1105).
+			if ((int)p["buy_type"] == 7 && Users().Any(u => (string)u["nickname"] == r.S("nickname")))
+				return new JObject { ["result"] = 1107 };
+			if ((int)p["buy_type"] == 8 && (int?)Find(Members(), "user_seq", Uid)?["membergrade"] != 0)
+				return new JObject { ["result"] = 1105 };
+			if ((int)p["buy_type"] == 8 && Arr("other_guilds").Any(g => (string)g["guildname"] == r.S("guildname")))
+				return new JObject { ["result"] = 1108 };
 			string cost = (string)p["cost"];
 			int price = (int)p["price"];
 			if (cost != null && Get(cost) < price)
