@@ -99,7 +99,7 @@ namespace GameServer
 					return new JObject { ["result"] = 1603 };
 				if (nick.Any(c => !char.IsLetterOrDigit(c)))
 					return new JObject { ["result"] = 1604 };
-				if (Users().Any(u => (string)u["nickname"] == nick))
+				if (NickTaken(nick))
 					return new JObject { ["result"] = 1601 };
 				Acc["nickname"] = nick;
 				Acc["created"] = 1;

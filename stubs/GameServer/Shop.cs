@@ -24,11 +24,12 @@ namespace GameServer
 			if (p == null || (int)p["consume_type"] == 3)
 				return new JObject { ["result"] = 896 };
 			// Renames (buy_type 7, 8): not to a kept player's name (1107) or another guild's (1108); the guild's only by its master (1105).
-			if ((int)p["buy_type"] == 7 && Users().Any(u => (string)u["nickname"] == r.S("nickname")))
+			int type = (int)p["buy_type"];
+			if (type == 7 && NickTaken(r.S("nickname")))
 				return new JObject { ["result"] = 1107 };
-			if ((int)p["buy_type"] == 8 && (int?)Find(Members(), "user_seq", Uid)?["membergrade"] != 0)
+			if (type == 8 && (int?)Find(Members(), "user_seq", Uid)?["membergrade"] != 0)
 				return new JObject { ["result"] = 1105 };
-			if ((int)p["buy_type"] == 8 && Arr("other_guilds").Any(g => (string)g["guildname"] == r.S("guildname")))
+			if (type == 8 && Arr("other_guilds").Any(g => (string)g["guildname"] == r.S("guildname")))
 				return new JObject { ["result"] = 1108 };
 			string cost = (string)p["cost"];
 			int price = (int)p["price"];
@@ -39,7 +40,7 @@ namespace GameServer
 			int res = (int)p["item_index"];
 			var ack = new JObject { ["type"] = p["buy_type"] };
 			var got = Grant(res, (int?)p["amount"] ?? 1);
-			switch ((int)p["buy_type"])
+			switch (type)
 			{
 			case 0:
 				ack["insert_info"] = new JArray(Hero((string)got["item_seq"]));

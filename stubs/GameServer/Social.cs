@@ -59,6 +59,8 @@ namespace GameServer
 		JArray Ids(string key) => Arr(key);
 		System.Collections.Generic.IEnumerable<JObject> Users() => Arr("users").OfType<JObject>();
 		JObject User(string seq) => Find(Arr("users"), "user_seq", seq);
+		// A kept player has this nickname (the sign-up and the shop's rename refuse it).
+		bool NickTaken(string nick) => Users().Any(u => (string)u["nickname"] == nick);
 		bool IsFriend(JObject u) => Ids("friends").Any(t => (string)t == (string)u["user_seq"]);
 		System.Collections.Generic.IEnumerable<JObject> Friends() => Users().Where(IsFriend);
 
