@@ -434,8 +434,8 @@ public class AccountInfo : Singleton<AccountInfo>
 	static bool Within(DateTime now, DateTime start, DateTime end) { return start <= now && now <= end; }
 	public bool IsDominionModeDay() { return serverTime.DayOfWeek == dominionModePlayStartDate.DayOfWeek; }
 	public bool IsAccountTimeDominionMode() { return Within(serverTime, dominionModeJoinStartDate, dominionModeJoinEndDate); }
-	public bool IsJoinGuildDominionMode() { return Account.HasGuild() && Guild.SelectedCurLandNumber != Utility.Game.DOMINION_MODE_LAND_NONE; }
-	public bool IsCanPlayGuildDominionMode() { return IsJoinGuildDominionMode() && Within(serverTime, dominionModePlayStartDate, dominionModePlayEndDate); }
+	public bool IsJoinGuildDominionMode() { return Within(serverTime, dominionModeJoinStartDate, dominionModeJoinEndDate); }
+	public bool IsCanPlayGuildDominionMode() { return Account.HasGuild() && Guild.SelectedCurLandNumber != Utility.Game.DOMINION_MODE_LAND_NONE && Within(serverTime, dominionModePlayStartDate, dominionModePlayEndDate); }
 
 	public float GetWorldBossHPRate()
 	{

@@ -38,8 +38,18 @@ public class ConquestTests
 	public void DominionRaidIsFoughtAndItsDamageReported()
 	{
 		const string Parties = "UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/";
+		const string Rank = Parties + "SharedHero_Desc/LBHeroModeInfoSet/LbRank";
 		Session.ToLobby(s => ((JArray)s["deck"]).Add(new JObject { ["hero_seq"] = "5", ["party"] = 1, ["slot"] = 0 }));
-		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI OnClickJoinDominionMode", "wait 1",
+		// On the dominion's day the guild's rankings tab is refused with the time left.
+		Session.Do("click PopupUI_MonthEvent OnClose", "click PopupUI_Notice OnClose", "click PopupUI_Daily OnClose",
+			"click MainLobbyController OnClickGuildUI", "wait 2", "click GuildUI/GuildAnchor_Center/GuildTabSet/Tab1", "wait 1");
+		Assert.Matches(@"^Dominion mode account time: \d+, \d+$", Session.Label("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc"));
+		// Before its choice, the guild has no rank on a land (Closed Door's 4).
+		Session.Do("click PopupMessageBox OnClick_Confirm", "click MainLobbyController ReturnLobby", "wait 1", "click MainLobbyController OnClickModeDominionUI", "wait 3",
+			"click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap04 OnClickJoinLand", "wait 3");
+		Assert.Equal("-", Session.Label(Rank));
+		Session.Do("click PopupUI_GuildRaidBossView/Anchor_Center/Pn_Root/BT_Close OnCloseButton", "click MainLobbyController ReturnLobby", "wait 1",
+			"click UICamera/ModeDominionUI/Anchor_TopLeft/Panel/BT_DominionModeJoin OnClickJoinDominionMode", "wait 1",
 			"click PopupUI_LandSelect/PnLandMain/LandSelectGroup/BT_Land3 OnClickLandSelect", "click PopupUI_LandSelect OnClickJoinLand", "wait 1",
 			"click PopupMessageBox OnClick_Confirm", "wait 2");
 		Assert.Equal(string.Format(Localization.Get("DominionModeMessageBox_GuildRaidLandJoinComplete"), Utility.Game.GetDominionModeLandName(3, false), "Stand-ins"),
@@ -71,7 +81,7 @@ public class ConquestTests
 		Assert.True((long)raid["boss_hp"] < 100000);
 		Assert.Equal(1, (int)raid["join_count"]);
 		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap03 OnClickJoinLand", "wait 3");
-		Assert.Equal(string.Format(Localization.Get("HeroModeRankPointAndPer"), 1, 50), Session.Label(Parties + "SharedHero_Desc/LBHeroModeInfoSet/LbRank"));
+		Assert.Equal(string.Format(Localization.Get("HeroModeRankPointAndPer"), 1, 50), Session.Label(Rank));
 	}
 
 	// Space crevice time attack: the third party (Archer, Knight, Mage) clears the heaven camp's stages one after another (each reported, 20 exp for

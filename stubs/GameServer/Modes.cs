@@ -273,8 +273,9 @@ namespace GameServer
 			if (r.I("type") == 3 || r.I("type") == 6)
 				Obj("guild")["guildheart"] = (int)Obj("guild")["guildheart"] - 20 * Called(r).Count();
 			// The guilds ranked within their lands, as the guild rankings by land rank them: each land is held by its first guild.
+			// The guild's rank is answered for the land it chose only (none: 0).
 			var lands = GuildRows(true);
-			var mine = lands.FirstOrDefault(g => InGuild && (string)g["guild_seq"] == (string)Acc["guild_seq"]);
+			var mine = lands.FirstOrDefault(g => InGuild && (string)g["guild_seq"] == (string)Acc["guild_seq"] && (int)g["no_territory"] > 0 && (int)g["no_territory"] == r.I("no_territory"));
 			var held = new JArray(lands.Where(g => (int)g["no_territory"] > 0 && (int)g["rank"] == 1).Select(g => new JObject { ["no_territory"] = g["no_territory"], ["guild_name"] = g["guildname"],
 				["guild_mark"] = g["guildmark"], ["point"] = g["point"], ["destoryed_date"] = "" }));
 			var o = new JObject { ["membergrade"] = (int?)Find(Members(), "user_seq", Uid)?["membergrade"] ?? 0, ["no_territory"] = Obj("guild")["no_territory"] ?? 0,
