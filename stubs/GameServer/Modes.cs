@@ -506,7 +506,7 @@ namespace GameServer
 				var names = (JArray)rec["fighters"] ?? new JArray("", "", "", "");
 				int w = won ? 0 : 2, l = 2 - w;
 				History().Insert(0, new JObject { ["time"] = Now, ["type"] = won && (int)hp[f] == 0 ? 1 : 0, ["user_seq"] = Uid, ["attack_guild_seq"] = Acc["guild_seq"],
-					["win_guild_seq"] = won ? Acc["guild_seq"] : EnemyGuild["guild_seq"], ["lose_score"] = won ? r.I("enemy_score") : r.I("ally_score"), ["get_point"] = point,
+					["win_guild_seq"] = won ? Acc["guild_seq"] : enemy["guild_seq"], ["lose_score"] = won ? r.I("enemy_score") : r.I("ally_score"), ["get_point"] = point,
 					["fortress_num"] = f + 1, ["win_user_name_1"] = names[w], ["win_user_name_2"] = names[w + 1], ["lose_user_name_1"] = names[l], ["lose_user_name_2"] = names[l + 1] });
 			}
 			return o;
