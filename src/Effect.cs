@@ -97,6 +97,7 @@ public class Effect : MonoBehaviour
 		bool bTargetChanged = (Owner != InOwner);
 
 		Owner = InOwner;
+		UnitOwner = (Owner != null) ? Owner.GetComponent<Unit>() : null;
 		cachedTransform.localScale = Vector3.one;
 
 		if (Owner != null && bUpdateScale)
