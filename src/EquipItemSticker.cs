@@ -86,8 +86,10 @@ public class EquipItemSticker : MonoBehaviour
         string text = string.Empty;
         int Height = DefaultHeight;
 
-        LabelParty.text = text;
-        BackgroundParty.height = Height;
+        if (LabelParty != null)
+            LabelParty.text = text;
+        if (BackgroundParty != null)
+            BackgroundParty.height = Height;
         if (SharedSticker.activeSelf != bSharedHero)
             SharedSticker.SetActive(bSharedHero);
     }
