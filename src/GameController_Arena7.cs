@@ -654,7 +654,7 @@ public class GameController_Arena7 : GameController
 			{
 				ProtocolFriendBattleEnd.type = ArenaStartPtc.fInfo.Type;
 				ProtocolFriendBattleEnd.friendUID = ArenaStartPtc.fInfo.UID;
-				ProtocolFriendBattleEnd.battleResult = (ArenaEndPtc.wn/10) > 0 ? "1" : "0";
+				ProtocolFriendBattleEnd.battleResult = (int)(ArenaEndPtc.wn/10) > 0 ? "1" : "0";
 				ProtocolFriendBattleEnd.Request(NetworkCallback_EndFriendMode, NetworkCallback_EndFriendMode);
 				ArenaStartPtc.fInfo = null;
 			}
