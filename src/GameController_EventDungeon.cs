@@ -118,7 +118,7 @@ public class GameController_EventDungeon : GameController
 
 	protected override void NetworkCallback_EndStoryMode(int iErrorCode)
 	{
-		if ( iErrorCode == 0 )
+		if ( CheckEndError(iErrorCode) )
 		{
             WebProtocol_StoryMode_End kStoryModeEnd = (WebProtocol_StoryMode_End)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StoryMode_End));
 
