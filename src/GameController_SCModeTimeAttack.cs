@@ -528,6 +528,13 @@ public class GameController_SCModeTimeAttack : GameController
 				IsRetryBattle = false;
 			}
 		}
+		else
+		{
+			CheckEndError(iErrorCode);
+			Protocol.MapIndex = 0;
+			battleState = BattleState.BattleEnd;
+			IsRetryBattle = false;
+		}
 	}
 
 	protected override IEnumerator MoveNextStage()
