@@ -125,6 +125,8 @@ public class HeroBookUI : MainUIParent
 
         ImmortalBookTableFixed.Reposition();
 
+        eBookView = EBookViewType.EViewType_Immortal;
+
 
 
 
@@ -148,6 +150,8 @@ public class HeroBookUI : MainUIParent
         {
             return;
         }
+
+        eBookView = EBookViewType.EViewType_Immortal;
 
         UpdateHeroBookItem();
 
