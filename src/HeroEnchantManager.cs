@@ -861,9 +861,9 @@ public class HeroEnchantManager : MainUIParent
                     heroType = 0;
                 }
 
-                iEnchantRate += ResouceManager.instance.GetEnchantRate((int)TargetHero.Grade, (int)info.Grade, heroType);
+                iEnchantRate += Mathf.Min(10000, ResouceManager.instance.GetEnchantRate((int)TargetHero.Grade, (int)info.Grade, heroType) + iBonusPoint + Mathf.Min(5, TargetHero.RebirthCount));
                 MaterialRegistrationItems[i].SetHeroInfo(info);
-                iEnchantScore = iEnchantRate + iBonusPoint;
+                iEnchantScore = iEnchantRate;
                 IsMaterialLock = iEnchantScore >= 10000 ? true : false;
                 iBonusPoint += ResouceManager.instance.GetEnchantPoint((int)TargetHero.Grade, (int)info.Grade, heroType);
             }
