@@ -439,12 +439,12 @@ public class HeroTranscendImmortalManager : MainUIParent
 			ResSkill rs1 = ResouceManager.instance.GetResSkill((int)TargetHero.ImmortalSkillIndex1);
 			ResSkill rs2 = ResouceManager.instance.GetResSkill((int)TargetHero.ImmortalSkillIndex2);
 
-			if (rs1 != null && int.Parse(selectedSkill.GroupSkillID) == int.Parse(rs1.GroupSkillID))
+			if (rs1 != null && !string.IsNullOrEmpty(rs1.GroupSkillID) && int.Parse(selectedSkill.GroupSkillID) == int.Parse(rs1.GroupSkillID))
 			{
 				return false;
 			}
 
-			if (rs2 != null && int.Parse(selectedSkill.GroupSkillID) == int.Parse(rs2.GroupSkillID))
+			if (rs2 != null && !string.IsNullOrEmpty(rs2.GroupSkillID) && int.Parse(selectedSkill.GroupSkillID) == int.Parse(rs2.GroupSkillID))
 			{
 				return false;
 			}
@@ -778,6 +778,7 @@ public class HeroTranscendImmortalManager : MainUIParent
 
 	public void Ack_HeroTranscendImmortal(int iError)
 	{
+		UIButton.DisableAll = false;
 		if (iError == 0)
 		{
 			WebProtocol_ImmortalWarrior heroProtocol = (WebProtocol_ImmortalWarrior)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ImmortalWarrior));
