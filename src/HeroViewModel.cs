@@ -15,6 +15,9 @@ public class HeroViewModel : MonoBehaviour
 
     public void Reset()
     {
+        if (!Application.isPlaying)
+            return;
+
         gameObject.transform.localEulerAngles = SavedRot = InitRot;
 
         if (gameObject.transform.childCount > 0)

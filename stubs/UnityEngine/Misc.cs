@@ -36,6 +36,7 @@ namespace UnityEngine
 		public static int loadedLevel => Host.LoadedLevel;
 		public static string loadedLevelName => Host.LoadedLevelName;
 		public static bool isLoadingLevel => Host.IsLoadingLevel;
+		public static bool isPlaying => true;
 		public static void LoadLevel(int index) => Host.RequestLoad(index, null);
 		public static void LoadLevel(string name) => Host.RequestLoad(name, null);
 		public static AsyncOperation LoadLevelAsync(int index) { AsyncOperation op = new AsyncOperation(); Host.RequestLoad(index, op); return op; }
