@@ -1193,6 +1193,7 @@ public class HeroWindow : Singleton_PrefabUI<HeroWindow>
             }
         }
         RightMenu.SetActive(true);
+        UpdateSwitchContents();
 
         GmRight_MedicineInfo.SetActive(false);
         GmRight_EXPUPInfo.SetActive(false);
