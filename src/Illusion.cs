@@ -91,6 +91,10 @@ public class Illusion : Unit
 		{
 			this.fHP = GetMaxHP();
 		}
+		else
+		{
+			this.fHP = (float)InHp;
+		}
 
 		if (Owner != null)
 		{
