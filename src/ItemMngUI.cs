@@ -445,6 +445,7 @@ public class ItemMngUI : MainUIParent
 		}
 		else
 		{
+			PnDragHeroList.enabled = true;
 			GotoShopButton.SetActive(true);
 			StartCoroutine(CheckFreeShopCool());
 		}
