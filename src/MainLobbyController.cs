@@ -2670,7 +2670,8 @@ public class MainLobbyController : MonoBehaviour
             int giIdleAnimCount = 0;
             for (giIdleAnimCount = 0; giIdleAnimCount < TempArray.Length; giIdleAnimCount++)
             {
-                if (TempArray[giIdleAnimCount] == "Run" ||
+                if (string.IsNullOrEmpty(TempArray[giIdleAnimCount]) ||
+                    TempArray[giIdleAnimCount] == "Run" ||
                     TempArray[giIdleAnimCount] == "Idle" ||
                     TempArray[giIdleAnimCount] == "LobbyIdle" ||
                     TempArray[giIdleAnimCount] == "Die")
@@ -2679,7 +2680,7 @@ public class MainLobbyController : MonoBehaviour
                 }
                 break;
             }
-            touchAnim = TempArray[giIdleAnimCount];
+            touchAnim = giIdleAnimCount < TempArray.Length ? TempArray[giIdleAnimCount] : idleAnim;
         }
 
         TouchedModel.animation.CrossFade(touchAnim);
