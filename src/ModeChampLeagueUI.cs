@@ -40,6 +40,7 @@ public class ModeChampLeagueUI : MainUIParent
 	private bool					bNextPage = true;
 	private int						MinFriendRank = 0;
 	private int						CurFriendScore = int.MaxValue;
+	private int						MinFriendScore = int.MaxValue;
 	private int						MaxFriendRank = 0;
 	private float					LastDragPos = 0.0f;
 		
@@ -356,6 +357,8 @@ public class ModeChampLeagueUI : MainUIParent
 			{
 				int iNewRank = MaxFriendRank;
 				int CurScore = CurFriendScore;
+				int iFirstRank = MaxFriendRank;
+				int iFirstScore = CurFriendScore;
 				
 				for(int i = 0; i < RankSearchPtc.RankList.Count; ++i)
 				{
@@ -371,17 +374,26 @@ public class ModeChampLeagueUI : MainUIParent
 						kInfo.Rank = iNewRank;
 					}
 					
+					if(i == 0)
+					{
+						iFirstRank = kInfo.Rank;
+						iFirstScore = kInfo.Point;
+					}
+					
 					RankSearchPtc.RankList[i] = kInfo;
 				}
 				
-				MinFriendRank = MaxFriendRank;
+				MinFriendRank = iFirstRank;
+				MinFriendScore = iFirstScore;
 				MaxFriendRank = iNewRank;
 				CurFriendScore = CurScore;
 			}
 			else
 			{
 				int iNewRank = MinFriendRank;
-				int CurScore = CurFriendScore;
+				int CurScore = MinFriendScore;
+				int iLastRank = MinFriendRank;
+				int iLastScore = MinFriendScore;
 				
 				for(int i = RankSearchPtc.RankList.Count-1; i >= 0; --i)
 				{
@@ -398,12 +410,19 @@ public class ModeChampLeagueUI : MainUIParent
 						kInfo.Rank = iNewRank;
 					}
 					
+					if(i == RankSearchPtc.RankList.Count-1)
+					{
+						iLastRank = kInfo.Rank;
+						iLastScore = kInfo.Point;
+					}
+					
 					RankSearchPtc.RankList[i] = kInfo;
 				}
 				
-				MaxFriendRank = MinFriendRank;
+				MaxFriendRank = iLastRank;
 				MinFriendRank = iNewRank;
-				CurFriendScore = CurScore;
+				MinFriendScore = CurScore;
+				CurFriendScore = iLastScore;
 			}
 			
 			PnFighterList.Init(RankSearchPtc.RankList.Count, NotifyUpdateRankItem, NotifyCreateFighter, null);
