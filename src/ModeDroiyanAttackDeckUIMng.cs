@@ -361,8 +361,6 @@ public class ModeDroiyanAttackDeckUIMng : MainUIParent
 
 	public void SelectFormation(int Index)
 	{
-		if((int)SelFormType == Index)	return;
-
 		QSelFormType = (ArenaFormationTable.EFormationType)Index;
 		for(int i = 0; i < FormationTables.transform.childCount; i++)
 		{
