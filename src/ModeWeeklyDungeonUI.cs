@@ -481,10 +481,12 @@ public class ModeWeeklyDungeonUI : MainUIParent
 				// 마지막으로 클리어한 던전 시간은 오늘이 아니야..
 				return false;
 			}
+
+			// 오늘 클리어 했다..
+			return true;
 		}
 		
-		// 오늘 클리어 했다..
-		return true;
+		return false;
 	}
 
 	// Weekly Dungeon Notice
@@ -554,6 +556,7 @@ public class ModeWeeklyDungeonUI : MainUIParent
 			{
 				DefaultDungeonLevel = ResWeeklyDungeonInfo.EDifficulty.VeryHard;
 				DungeonLevel = DefaultDungeonLevel;
+				UpdateBossDeck();
 			}
 
 			UpdateStartState();
