@@ -1215,6 +1215,9 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
+        if (SkillItems[iIndex] != null)
+            SkillItems[iIndex].SetActive(true);
+
         if (Background_Skill[iIndex] != null)
             Background_Skill[iIndex].SetActive(true);
 

@@ -20,7 +20,11 @@ public class BattleTests
 			"click UICamera/NormalModeUI/Anchor_Center/PnActList/UINormalMapInfo01/Map01 OnClickButtonInMap", "wait 1");
 		Assert.Equal("Forest 1", Session.Label("PopupUI_SelectPartyAndFriend/Anchor_Center/Panel_Root/Panel_Right/Label_MapName"));
 
-		Session.Do("click PopupUI_SelectPartyAndFriend OnClick_Enter", "wait 90");
+		// The fourth hero has no active skill: its skill slot is hidden while it is chosen, and shown again for the first.
+		Session.Do("click PopupUI_SelectPartyAndFriend OnClick_Enter", "wait 4", "click Panel_Party/Party4/Button", "click Panel_Party/Party1/Button");
+		Assert.Equal("ok (OnClick_ActiveSkill1 on GameController)",
+			Session.Do("click UICamera/Anchor_BottomRight/Panel_BottomRight/SkillSet/ActiveSkillSet(Clone)/ActiveSkill OnClick_ActiveSkill1"));
+		Session.Do("wait 86");
 		Assert.Equal("Battle_Story", Application.loadedLevelName);
 		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Session.Label(ResultTitle));
 		Assert.Equal(gold + 80, (long)Session.Server.State["account"]["gold"]);
