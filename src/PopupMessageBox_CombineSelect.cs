@@ -379,8 +379,7 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
                 OpenedHero.Enchant = 0;
                 OpenedHero.Grade = ResouceManager.instance.GetRes(OpenedHero.ResID).Grade; ;                
 
-                if(!IsActiveFreeSelect)
-                    IsActiveFreeSelect = IsAcitveFreeSelect();
+                IsActiveFreeSelect = IsAcitveFreeSelect();
 
                 ShowHeroItem3rd(false);
                 SetHeroItem3rd(OpenedHero);
