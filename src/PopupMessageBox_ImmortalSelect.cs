@@ -35,9 +35,16 @@ public class PopupMessageBox_ImmortalSelect : Singleton_PrefabUI<PopupMessageBox
 		SelectType = InType;
 		selectedHeroInfo = InHeroes.Length > 0 ? InHeroes[0] : null;
 		LbTitle.text = Localization.Get(InType == eImmortalSelectType.ImmortalTranscend ? "UITopInfoHeroTranscendImmortal" : "ImmortalChange");
-		for (int i = 0; i < InHeroes.Length; ++i)
+		for (int i = 0; i < Mathf.Max(InHeroes.Length, HeroGrid.childCount); ++i)
 		{
 			Transform slot = HeroGrid.FindChild(string.Format("Hero{0:D2}", i + 1));
+			if (i >= InHeroes.Length)
+			{
+				if (slot != null)
+					slot.gameObject.SetActive(false);
+				continue;
+			}
+			slot.gameObject.SetActive(true);
 			slot.GetComponent<FormationButton>().SetHeroInfo(InHeroes[i]);
 			slot.GetComponent<UIButtonTabIndex>().TabIndex = i;
 		}

@@ -144,6 +144,12 @@ public class BadgeTests
 		Assert.DoesNotContain(Session.Server.State["heroes"], h => (string)h["hero_seq"] == "7" || (string)h["hero_seq"] == "8");
 		Assert.True(Singleton<AccountInfo>.instance.GetHero((string)immortal["hero_seq"]).IsImmortalWarrior);
 		Assert.Equal("MainLobby", Application.loadedLevelName);
+
+		// The new immortal's change offers only the other immortal: the choice popup opens again with one slot, not the transcend's second.
+		Session.TapHero((string)immortal["hero_seq"]);
+		Session.Do("click HeroWindow/Anchor_Center/Panel/Right_Immortal/Button_ImmortalChange", "wait 1", "click PopupMessageBox/Anchor_Center/Panel/Button_Confirm", "wait 2");
+		Assert.Equal("Immortal Mage", Session.Label("PopupMessageBox_ImmortalSelect/Anchor_Center/Panel/HeroGrid/Hero01/LB_HeroName"));
+		Assert.Null(GameObject.Find("PopupMessageBox_ImmortalSelect/Anchor_Center/Panel/HeroGrid/Hero02"));
 	}
 
 	// An immortal warrior (level 30) is enchanted on its screen with a badge, which is used up.
