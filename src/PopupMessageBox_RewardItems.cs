@@ -351,6 +351,7 @@ public class PopupMessageBox_RewardItems : Singleton_PrefabUI<PopupMessageBox_Re
 						itemobj.SetTakeETC( "ItemEXP_B10", itemInfo.gainedCount, itemInfo.rewardToMsgBox );
 						break;
 					default:
+						NGUITools.DestroyImmediate( itemobj.gameObject );
 						itemobj = null;
 						break;
 				}
