@@ -653,6 +653,16 @@ public class PopupUI_GuildInfo : Singleton_PrefabUI<PopupUI_GuildInfo> {
 					GuildUserList[i].ChangeGrade(GuildUserInfo.EGrade.Master);
 				}
 			}
+
+			for(int i = 0; i < SortMemberList.Count; i++) {
+				if(SortMemberList[i].GuildGrade == GuildUserInfo.EGrade.Master && SortMemberList[i].fInfo.UID != SelectedUserInfo.gUserInfo.fInfo.UID) {
+					SortMemberList[i].GuildGrade = GuildUserInfo.EGrade.Normal;
+				}
+			}
+
+			if(Singleton<AccountInfo>.instance.Account.Guild_MyGrade == GuildUserInfo.EGrade.Master && Singleton<AccountInfo>.instance.Account.UID != SelectedUserInfo.gUserInfo.fInfo.UID) {
+				Singleton<AccountInfo>.instance.Account.Guild_MyGrade = GuildUserInfo.EGrade.Normal;
+			}
 			
 			sb.AppendFormat(Localization.Get("GuildSetGradeMessage"), SelectedUserInfo.gUserInfo.fInfo.NickName, Localization.Get("GuildGradeMasterBt")); 
 			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, sb.ToString(), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
