@@ -47,6 +47,8 @@ public class PopupUI_GuildRaidBossView : Singleton_PrefabUI<PopupUI_GuildRaidBos
 	{
 		OpenWindow(InResultDelegate);
 		
+		UpdateMosterInfo(EUIType.Dominion, MapIdx);
+		
 		string TitleString = string.Empty;
 		if(Singleton<AccountInfo>.instance.IsDominionModeDay())
 		{
