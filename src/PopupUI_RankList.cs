@@ -77,6 +77,7 @@ public class PopupUI_RankList : Singleton_PrefabUI<PopupUI_RankList>
         eModeType                   = eType;
         ParentUI                    = parentUI;
         ActiveItemCount				= 0;
+        preActiveItemCount			= 0;
 
         RankSearchPtc				= (WebProtocol_RankingSearch)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_RankingSearch));
 
@@ -178,6 +179,11 @@ public class PopupUI_RankList : Singleton_PrefabUI<PopupUI_RankList>
 
                 RankRange = PreRankRange;
             }
+        }
+        else
+        {
+            RestorationRankItemInfo();
+            RankRange = PreRankRange;
         }
         bGetList = false;
     }
