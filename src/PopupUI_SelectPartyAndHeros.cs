@@ -152,7 +152,7 @@ public class PopupUI_SelectPartyAndHeros : Singleton_PrefabUI<PopupUI_SelectPart
 
 				HeroElement_Select helem = HeroGrid.transform.GetChild(j).gameObject.GetComponent<HeroElement_Select>();
 
-				if (HeroList[i].UID == helem.UID) {
+				if (HeroList[i].UID == helem.UID && Array.IndexOf(SelectedHeros, helem.UID) < 0) {
 					OnClick_Hero(helem.gameObject);
 				}
 			}
