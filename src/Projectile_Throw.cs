@@ -40,7 +40,7 @@ public class Projectile_Throw : Projectile
 	{
         float t = Time.time - ProjStartTime;
         Vector3 Pos = Target.GetFeetPosition();
-        Pos.y = Target.GetHeight() * 0.5f;
+        Pos.y += Target.GetHeight() * 0.5f;
 
         if (Vector3.Distance(tr.position, Pos) <= (Target.GetRadius() + Res_Proj.fImpactRadius))
         {
@@ -58,7 +58,7 @@ public class Projectile_Throw : Projectile
 			EffProjectile.transform.rotation = Quaternion.LookRotation(Dir);
 		}
 
-		if(totalT/0.5f < t)
+		if(totalT*0.5f < t)
 		{
 			tr.position = tr.position + Dir.normalized * Speed * Time.fixedDeltaTime;
 		}
