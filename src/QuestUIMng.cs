@@ -282,11 +282,12 @@ public class QuestUIMng : MainUIParent {
 		UIQuestItem PIC = item.Target.GetComponent<UIQuestItem>() ;
 		if( PIC != null )
 		{
-			if( NewQuestIndex == QuestItemList[index].Index && NewQuestLevel == QuestItemList[index].Level )
+			bool bNewItem = ( NewQuestIndex == QuestItemList[index].Index && NewQuestLevel == QuestItemList[index].Level ) ;
+			if( bNewItem )
 			{
 				IsNewQuestLevel = true ;
 			}
-			PIC.SetData( QuestItemList[index], IsNewQuestLevel ) ;
+			PIC.SetData( QuestItemList[index], bNewItem ) ;
 			listQuestItem.Add(PIC) ;
 		}
 	}
