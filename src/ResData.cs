@@ -168,15 +168,15 @@ public class ResCreature
 	public string ResModelPath {get{return Utility.AES.AESDecrypt128(encryptedResModelPath, key+encryptedIndex+key1);}}
 	public string ResMtrlPath{get{return Utility.AES.AESDecrypt128(encryptedResMtrlPath, key+encryptedIndex+key1);}}
 
-	public float HP{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedHP, key+encryptedIndex+key1));}}
-	public float CritcalMultiple{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedCritcalMultiple, key+encryptedIndex+key1));}}
-	public float CriticalRate{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalRate, key+encryptedIndex+key1));}}
-	public float AtkSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkSpd, key+encryptedIndex+key1));}}
-	public float AtkFrequency{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkFrequency, key+encryptedIndex+key1));}}
-	public float MoveSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedMoveSpd, key+encryptedIndex+key1));}}
-	public float Atk{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtk, key+encryptedIndex+key1));}}
-	public float BattleMoveSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedBattleMoveSpd, key+encryptedIndex+key1));}}
-	public float SightRange{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedSightRange, key+encryptedIndex+key1));}}
+	public float HP{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedHP, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float CritcalMultiple{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedCritcalMultiple, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float CriticalRate{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalRate, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float AtkSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkSpd, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float AtkFrequency{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkFrequency, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float MoveSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedMoveSpd, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float Atk{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtk, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float BattleMoveSpd{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedBattleMoveSpd, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float SightRange{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedSightRange, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
 
 	public float DodgeRateDecrease
 	{
@@ -185,7 +185,7 @@ public class ResCreature
 			if(string.IsNullOrEmpty(encryptedDodgeRateDecrease))
 				return 0.0f;
 			
-			return float.Parse(Utility.AES.AESDecrypt128(encryptedDodgeRateDecrease, key+encryptedIndex+key1));
+			return float.Parse(Utility.AES.AESDecrypt128(encryptedDodgeRateDecrease, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 
@@ -196,7 +196,7 @@ public class ResCreature
 			if(string.IsNullOrEmpty(encryptedCriticalRateDecrease))
 				return 0.0f;
 			
-			return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalRateDecrease, key+encryptedIndex+key1));
+			return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalRateDecrease, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 
@@ -207,14 +207,14 @@ public class ResCreature
 			if(string.IsNullOrEmpty(encryptedCriticalDamageDecrease))
 				return 0.0f;
 			
-			return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalDamageDecrease, key+encryptedIndex+key1));
+			return float.Parse(Utility.AES.AESDecrypt128(encryptedCriticalDamageDecrease, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 
-	public float SightAngle{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedSightAngle, key+encryptedIndex+key1));}}
-	public float AtkRange{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkRange, key+encryptedIndex+key1));}}
-	public float Def{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedDef, key+encryptedIndex+key1));}}
-	public float AtkAngle{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkAngle, key+encryptedIndex+key1));}}
+	public float SightAngle{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedSightAngle, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float AtkRange{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkRange, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float Def{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedDef, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
+	public float AtkAngle{get{return float.Parse(Utility.AES.AESDecrypt128(encryptedAtkAngle, key+encryptedIndex+key1), System.Globalization.CultureInfo.InvariantCulture);}}
 	public int ProjectileID{get{return Int32.Parse(Utility.AES.AESDecrypt128(encryptedProjectileID, key+encryptedIndex+key1));}}
 	
 	public int GetSkill(int aIndex)
@@ -458,14 +458,14 @@ public class ResItemStataus
 	public string encryptedMulti02;
 
 	public int Index { get { return Int32.Parse(Utility.AES.AESDecrypt128(encryptedIndex, ResItemStataus.key));} }
-	public float ValueMin01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMin01, encryptedIndex));} }
-	public float ValueMax01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMax01, encryptedIndex));} }
-	public float Random01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedRandom01, encryptedIndex));} }
-	public float Multi01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedMulti01, encryptedIndex));} }
-	public float ValueMin02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMin02, encryptedIndex));} }
-	public float ValueMax02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMax02, encryptedIndex));} }
-	public float Random02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedRandom02, encryptedIndex));} }
-	public float Multi02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedMulti02, encryptedIndex));} }
+	public float ValueMin01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMin01, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float ValueMax01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMax01, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Random01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedRandom01, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Multi01 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedMulti01, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float ValueMin02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMin02, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float ValueMax02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValueMax02, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Random02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedRandom02, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Multi02 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedMulti02, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
 }
 
 
@@ -808,9 +808,9 @@ public class ResGlobalBuff
 	public string encryptedBuffDesc;
 
 	public int Index { get { return Int32.Parse(Utility.AES.AESDecrypt128(encryptedIndex, Key));} }
-	public float Value1 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue1, encryptedIndex));} }
-	public float Value2 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue2, encryptedIndex));} }
-	public float Value3 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue3, encryptedIndex));} }
+	public float Value1 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue1, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Value2 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue2, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
+	public float Value3 { get { return float.Parse(Utility.AES.AESDecrypt128(encryptedValue3, encryptedIndex), System.Globalization.CultureInfo.InvariantCulture);} }
 	public string BuffImage { get { return Utility.AES.AESDecrypt128(encryptedBuffImage, encryptedIndex);} }
 	public string BuffDesc { get { return Utility.AES.AESDecrypt128(encryptedBuffDesc, encryptedIndex);} }
 	
