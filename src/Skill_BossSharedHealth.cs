@@ -27,12 +27,21 @@ public class Skill_BossSharedHealth : Skill
 			return true;
 		}
 		float fShared = fDamage * (1f - fHPRate);
+		int nShare = 0;
 		for (int i = 0; i < GC.GetUnitNum(); ++i)
 		{
 			Unit ut = GC.GetUnit(i);
 			if (ut != Owner && !ut.bIsDied && ut.GetTeamIndex() == Owner.GetTeamIndex() && ut.Res_Creature.CharType == Owner.Res_Creature.CharType)
 			{
-				ut.fHP = System.Math.Max(1.0, ut.fHP - fShared);
+				++nShare;
+			}
+		}
+		for (int i = 0; i < GC.GetUnitNum(); ++i)
+		{
+			Unit ut = GC.GetUnit(i);
+			if (ut != Owner && !ut.bIsDied && ut.GetTeamIndex() == Owner.GetTeamIndex() && ut.Res_Creature.CharType == Owner.Res_Creature.CharType)
+			{
+				ut.fHP = System.Math.Max(1.0, ut.fHP - fShared / nShare);
 			}
 		}
 		fDamage -= fShared;
