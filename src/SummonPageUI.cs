@@ -583,7 +583,7 @@ public class SummonPageUI : MainUIParent
             {
                 InCount = (int)(fMaxSummonStoneCnt - fCurSummonStoneCnt);
             }
-            else if (iMySummonStoneCnt[(int)InType] < InCount)
+            if (iMySummonStoneCnt[(int)InType] < InCount)
             {
                 InCount = (int)iMySummonStoneCnt[(int)InType];
             }

@@ -47,4 +47,17 @@ public class SummonTests
 		Assert.Null(Session.Label(Result));
 		Assert.Equal("X0", Session.Label("SummonPageUI/PnSummonMain/SummonList/SummonStoneItem01/LB_Ambount"));
 	}
+
+	// A stone button adds no more than the summon has room for (10) and no more than the account has: three defence stones, then
+	// the four melee stones (room for seven) leave none of either.
+	[Fact]
+	public void AStoneButtonAddsAtMostTheStonesOwned()
+	{
+		Session.ToLobby(s => { s["account"]["level"] = 25; s["account"]["defence_stone"] = 3; s["account"]["melee_stone"] = 4; });
+		Session.Do("click LobbyUI OnClickStartVS", "wait 1", "click ModeUI OnClickModeWeekyDungeonUI", "wait 2",
+			"click ModeWeeklyDungeonUI OnClick_Summon", "wait 3", "click SummonPageUI OnClick_SummonGraph",
+			"click " + Graph + "BT_DefencePlus OnPressed", "click " + Graph + "BT_DefencePlus OnClick_DefencePlus", "click " + Graph + "BT_DefencePlus OnRelease",
+			"click " + Graph + "BT_MeleePlus OnPressed", "click " + Graph + "BT_MeleePlus OnClick_MeleePlus", "click " + Graph + "BT_MeleePlus OnRelease");
+		Assert.Equal(new[] { "X0", "X0" }, new[] { 1, 2 }.Select(i => Session.Label("SummonPageUI/PnSummonMain/SummonList/SummonStoneItem0" + i + "/LB_Ambount")));
+	}
 }
