@@ -92,6 +92,10 @@ public class UIDraggablePanelEx : UIScrollView
 		--ItemCount;
 		for (int i = index; i < Items.Count; ++i)
 			RefreshItem(i);
+		removed.Target.transform.SetAsLastSibling();
+		UIGrid uiGrid = GetGrid().GetComponent<UIGrid>();
+		if (uiGrid != null)
+			uiGrid.Reposition();
 	}
 
 	public void RemoveAllItem()

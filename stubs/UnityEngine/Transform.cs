@@ -76,6 +76,7 @@ namespace UnityEngine
 		public int childCount => m_Children.Count;
 		public int GetChildCount() => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
+		public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
 		public Transform FindChild(string name) => Find(name);
