@@ -167,7 +167,8 @@ public class UIGuildUserInfo : MonoBehaviour
 
 	public void ChangeGrade(GuildUserInfo.EGrade grade)
 	{
-		gUserInfo.GuildGrade = grade;
+		if(gUserInfo != null)
+			gUserInfo.GuildGrade = grade;
 		
 		switch(grade)
 		{
