@@ -65,6 +65,7 @@ public class UIRandObjectMove : MonoBehaviour {
             Deactive.Add(Active[iCnt]);
         }
         Active.Clear();
+        ActiveNum = 0;
     }
 
     IEnumerator PickObject()
