@@ -406,7 +406,7 @@ public class WebProtocol_StartLoadInfo : WebProtocol
 			}	
 
 			if(isInsert)
-				Notices.Add( nIndex, item["content"].Value );
+				Notices[nIndex] = item["content"].Value;
 		}
 
 		return true;
