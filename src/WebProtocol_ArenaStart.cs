@@ -362,6 +362,10 @@ public class WebProtocol_ArenaStart : WebProtocol
                 int buffIndex = hNode["buff_index"].AsInt;
                 int slot = hNode["slot"].AsInt;
 
+				if (!string.Equals(UID, EnemyUserUID))
+				{
+					continue;
+				}
 				for (int j = 0; j < EnemyHerosInfo.Length; j++ )
 				{
 					if (EnemyHerosInfo[j] != null)
