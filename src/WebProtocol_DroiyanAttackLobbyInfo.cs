@@ -252,6 +252,7 @@ public class WebProtocol_DroiyanAttackLobbyInfo : WebProtocol
 				Parameters.Add(new Parameter("heal_count", GameController.TotHealCount.ToString()));
 				Parameters.Add(new Parameter("max_our_healed", ((int)GameController.MaxHealPoint).ToString()));
 
+				EndLocalTime = System.DateTime.Now;
 				StartCoroutine(httpPost(Parameters, AckBattleEnd));
 				break;
 			case ReqType.BattleStart:
