@@ -37,6 +37,7 @@ public class WebProtocol_EventRegister : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			this.ErrorCode = WebProtocol.ErrorCode_CannotConnect;
