@@ -45,6 +45,11 @@ public class WebProtocol_FriendAccept : WebProtocol
 	private void AckAcceptFriend(bool bError, string result)
 	{
 		Ack(bError, result);
+		if (ErrorCode != 0)
+		{
+			this.Succeed(result);
+			return;
+		}
 
 		
 		JSONNode owner_data = this.JsonData_Ack["friends_info"];
