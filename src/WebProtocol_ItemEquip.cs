@@ -69,7 +69,10 @@ public class WebProtocol_ItemEquip : WebProtocol
         }
 
         if (ErrorCode != 0)
+        {
             ErrorCode = ErrorCode_HandledException;
+            Failed(result);
+        }
 
         return ErrorCode;
     }
