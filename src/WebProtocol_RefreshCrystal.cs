@@ -22,8 +22,10 @@ public class WebProtocol_RefreshCrystal : WebProtocol
 
 	private void AckRefreshCrystal(bool bError, string result)
 	{
-		Ack(bError, result);
-		Singleton<AccountInfo>.instance.Account.Gem = JsonData_Ack["crystal"].Value;
-		Succeed(result);
+		if (Ack(bError, result) == 0)
+		{
+			Singleton<AccountInfo>.instance.Account.Gem = JsonData_Ack["crystal"].Value;
+			Succeed(result);
+		}
 	}
 }
