@@ -84,6 +84,10 @@ public class WebProtocol_AntiqueFriendInfo : WebProtocol
 		Ack(bError, result);
 		if (ErrorCode != 0)
 		{
+			if (ErrorCode == ErrorCode_HandledException)
+			{
+				Succeed(result);
+			}
 			return;
 		}
 		Singleton<AccountInfo>.instance.battleFriends.Clear();
@@ -692,12 +696,15 @@ public class WebProtocol_ArenaEnd : WebProtocol
 			EndLocalTime = DateTime.Now;
 		}
 		StartCoroutine(httpPost(formData, AckArenaEnd));
-		MatchUserSeq = string.Empty;
 		return true;
 	}
 
 	private void AckArenaEnd(bool bError, string result)
 	{
+		if (!bError)
+		{
+			MatchUserSeq = string.Empty;
+		}
 		Ack(bError, result);
 		if (ErrorCode != 0)
 		{
