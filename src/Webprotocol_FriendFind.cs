@@ -39,7 +39,7 @@ public class Webprotocol_FriendFind : WebProtocol {
 
 		JSONNode jsonSearchList = JsonData_Ack["search_friend"];
 
-		if (jsonSearchList.Count > 0) {
+		if (FindList != null) {
 			FindList.Clear();
 		}
 
