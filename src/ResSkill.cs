@@ -31,16 +31,16 @@ public class ResSkill
     public eActionType			Type;					// 스킬 타입 (액션인지 스테이형인지).
 	public string Sound_Active;
     public string encryptedParam_1;			// 스킬 조건 1.
-    public float Param_1 { get { if (string.IsNullOrEmpty(encryptedParam_1)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_1, key + encryptedIndex)); } }
+    public float Param_1 { get { if (string.IsNullOrEmpty(encryptedParam_1)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_1, key + encryptedIndex), System.Globalization.CultureInfo.InvariantCulture); } }
     public string encryptedParam_2;			// 스킬 조건 2.
-    public float Param_2 { get { if (string.IsNullOrEmpty(encryptedParam_2)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_2, key + encryptedIndex)); } }
+    public float Param_2 { get { if (string.IsNullOrEmpty(encryptedParam_2)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_2, key + encryptedIndex), System.Globalization.CultureInfo.InvariantCulture); } }
     public string encryptedParam_3;			// 스킬 조건 3.
-    public float Param_3 { get { if (string.IsNullOrEmpty(encryptedParam_3)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_3, key + encryptedIndex)); } }
+    public float Param_3 { get { if (string.IsNullOrEmpty(encryptedParam_3)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_3, key + encryptedIndex), System.Globalization.CultureInfo.InvariantCulture); } }
     public string encryptedParam_4;			// 스킬 조건 4.
-    public float Param_4 { get { if (string.IsNullOrEmpty(encryptedParam_4)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_4, key + encryptedIndex)); } }
+    public float Param_4 { get { if (string.IsNullOrEmpty(encryptedParam_4)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_4, key + encryptedIndex), System.Globalization.CultureInfo.InvariantCulture); } }
     public string Sound_EnterBuffer;
 	public string encryptedParam_5;			// 스킬 조건 5.
-    public float Param_5 { get { if (string.IsNullOrEmpty(encryptedParam_5)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_5, key + encryptedIndex)); } }
+    public float Param_5 { get { if (string.IsNullOrEmpty(encryptedParam_5)) return 0.0f; else return float.Parse(Utility.AES.AESDecrypt128(encryptedParam_5, key + encryptedIndex), System.Globalization.CultureInfo.InvariantCulture); } }
 
     [System.NonSerialized]
     private CryptoFloat CryptoCoolTime = null;
@@ -49,7 +49,7 @@ public class ResSkill
         if( CryptoCoolTime == null )
         {
             CryptoCoolTime = new CryptoFloat( "Skill_CoolTime" );
-            CryptoCoolTime.value = float.Parse( Utility.AES.AESDecrypt128( encryptedCoolTime, key + encryptedIndex ) );
+            CryptoCoolTime.value = float.Parse( Utility.AES.AESDecrypt128( encryptedCoolTime, key + encryptedIndex ), System.Globalization.CultureInfo.InvariantCulture );
         }
         else
             CryptoCoolTime.ReassignValue();
@@ -62,7 +62,7 @@ public class ResSkill
         if( CryptoGlobal_CoolTime == null )
         {
             CryptoGlobal_CoolTime = new CryptoFloat( "Skill_GlobalCoolTime" );
-            CryptoGlobal_CoolTime.value = float.Parse( Utility.AES.AESDecrypt128( encryptedGlobal_CoolTime, key + encryptedIndex ) );
+            CryptoGlobal_CoolTime.value = float.Parse( Utility.AES.AESDecrypt128( encryptedGlobal_CoolTime, key + encryptedIndex ), System.Globalization.CultureInfo.InvariantCulture );
         }
         else
             CryptoGlobal_CoolTime.ReassignValue();
