@@ -300,6 +300,11 @@ public class PlayerController_SCModeTimeAttack : PlayerController
             return;
         }
 
+        if (SkillItems[iIndex] != null)
+        {
+            SkillItems[iIndex].SetActive(true);
+        }
+
         if (Background_Skill[iIndex] != null)
         {
             Background_Skill[iIndex].SetActive(true);

@@ -238,6 +238,11 @@ public class PlayerController_SCModeTowerAttack : PlayerController
             return;
         }
 
+        if (SkillItems[iIndex] != null)
+        {
+            SkillItems[iIndex].SetActive(true);
+        }
+
         if (Background_Skill[iIndex] != null)
         {
             Background_Skill[iIndex].SetActive(true);
