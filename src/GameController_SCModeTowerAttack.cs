@@ -303,6 +303,8 @@ public class GameController_SCModeTowerAttack : GameController {
     protected override void NetworkCallback_EndStoryMode( int iErrorCode ) {
         if( 0 == iErrorCode ) {
             RetryNextStage();
+        } else {
+            RetryEnterStart( iErrorCode );
         }
     }
 
