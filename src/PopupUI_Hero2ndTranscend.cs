@@ -138,6 +138,7 @@ public class PopupUI_Hero2ndTranscend : Singleton_PrefabUI<PopupUI_Hero2ndTransc
         else
         {
             bIsEffect = false;
+            UIButton.DisableAll = false;
         }
     }
 
