@@ -568,12 +568,12 @@ public class FriendVisitUI : MonoBehaviour {
 
 		for (padding = 0; padding < Anistr.Length; padding++)
 		{
-			if (Anistr[padding] == "Run" || Anistr[padding] == "Idle" || Anistr[padding] == "LobbyIdle"  || Anistr[padding] == "Die")
+			if (string.IsNullOrEmpty(Anistr[padding]) || Anistr[padding] == "Run" || Anistr[padding] == "Idle" || Anistr[padding] == "LobbyIdle"  || Anistr[padding] == "Die")
 				continue;
 			break;
 		}
 
-		TouchedModel.animation.CrossFade(Anistr[padding]);
+		TouchedModel.animation.CrossFade(padding < Anistr.Length ? Anistr[padding] : defAni);
 		TouchedModel.animation.CrossFadeQueued(defAni, 0.5f, QueueMode.CompleteOthers);
 	}
 }
