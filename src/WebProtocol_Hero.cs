@@ -93,6 +93,7 @@ public class WebProtocol_MedicineDivideHero : WebProtocol
 		Ack(bError, result);
 		if (ErrorCode != ErrorCode_NoError) 
 		{
+			Succeed( result );
 			return;
 		}
 		if(Singleton<AccountInfo>.instance.DeleteHero(JsonData_Ack["remove_hero_seq"].Value))
@@ -186,7 +187,10 @@ public class WebProtocol_MedicineUse : WebProtocol
 	{
 		Ack(bError, result);
 		if (ErrorCode != ErrorCode_NoError) 
+		{
+			Succeed( result );
 			return;
+		}
 
 		HeroInfo hero = Singleton<AccountInfo>.instance.GetHero((string)JsonData_Ack["hero_seq"]);
 		if (hero != null)

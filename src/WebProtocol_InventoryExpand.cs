@@ -70,7 +70,10 @@ public class WebProtocol_InventoryExpand : WebProtocol
 		
 		// 에러처리
 		if(ErrorCode != 0) 
+		{
+			Succeed(result);
 			return; // fail
+		}
 		
 		RequestedCrystalCount = JsonData_Ack["required_crystal"].AsInt;
 		
@@ -83,7 +86,10 @@ public class WebProtocol_InventoryExpand : WebProtocol
 		
 		// 에러처리
 		if(ErrorCode != 0) 
+		{
+			Succeed(result);
 			return; // fail
+		}
 		
 		// 갱신
 		EInvenType invenType = (EInvenType)JsonData_Ack["updated_inventory_type"].AsInt;

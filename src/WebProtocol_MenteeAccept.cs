@@ -91,7 +91,10 @@ public class WebProtocol_MenteeAccept : WebProtocol
 	{
 		Ack(bError, result);
 		if (ErrorCode != ErrorCode_NoError) 
+		{
+			Succeed( result );
 			return;
+		}
 		
 		MenteeInfo newMentee = Singleton<AccountInfo>.instance.FindMentee(MenteeInfo.MenteeType.Applicant, MenteeUID);
 		newMentee.Type = MenteeInfo.MenteeType.Mentee;

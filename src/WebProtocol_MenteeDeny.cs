@@ -82,7 +82,10 @@ public class WebProtocol_MenteeDeny : WebProtocol
 	{
 		Ack(bError, result);
 		if (ErrorCode != ErrorCode_NoError) 
+		{
+			Succeed( result );
 			return;
+		}
 		
 		Singleton<AccountInfo>.instance.RemoveMentee(MenteeInfo.MenteeType.Applicant, MenteeUID);
 		
