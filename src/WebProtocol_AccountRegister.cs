@@ -67,6 +67,7 @@ public class WebProtocol_AccountRegister : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if(bError == true)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -53,6 +53,7 @@ public class WebProtocol_AccountWithdrawal : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if(bError == true)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

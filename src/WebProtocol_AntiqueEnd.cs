@@ -121,6 +121,7 @@ public class WebProtocol_AntiqueEnd : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if(bError == true)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

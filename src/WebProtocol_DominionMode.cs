@@ -165,6 +165,7 @@ public class WebProtocol_DominionMode : WebProtocol
 
 	protected override int Ack (bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if(bError)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

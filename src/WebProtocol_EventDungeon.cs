@@ -107,6 +107,7 @@ public class WebProtocol_EventDungeon : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			this.ErrorCode = WebProtocol.ErrorCode_CannotConnect;

@@ -27,6 +27,7 @@ public class WebProtocol_GuildChangeElder : WebProtocol
     }
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = WebProtocol.ErrorCode_CannotConnect;

@@ -30,6 +30,7 @@ public class WebProtocol_GuildChangeMaster : WebProtocol
 
 	protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

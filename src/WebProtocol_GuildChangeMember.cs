@@ -21,6 +21,7 @@ public class WebProtocol_GuildChangeMember : WebProtocol
 
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

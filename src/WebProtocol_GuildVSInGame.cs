@@ -471,6 +471,7 @@ public class WebProtocol_GuildVSInGame : WebProtocol
 	
 	protected override int Ack (bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

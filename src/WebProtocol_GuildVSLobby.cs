@@ -427,6 +427,7 @@ public class WebProtocol_GuildVSLobby : WebProtocol
 	
 	protected override int Ack(bool bError, string result) 
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			ErrorCode	= ErrorCode_CannotConnect;

@@ -31,6 +31,7 @@ public class WebProtocol_MedicineDivideHero : WebProtocol
 	}
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError) 
 		{
 			ErrorCode = ErrorCode_CannotConnect;
@@ -129,6 +130,7 @@ public class WebProtocol_MedicineUse : WebProtocol
 	
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError) 
 		{
 			ErrorCode = ErrorCode_CannotConnect;

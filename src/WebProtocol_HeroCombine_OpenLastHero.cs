@@ -107,6 +107,7 @@ public class WebProtocol_HeroCombine_OpenLastHero : WebProtocol
     //
     protected override int Ack (bool bError, string result)
     {
+        Reason = FailedReason.None;
         base.Ack(bError, result);
        
         switch (ErrorCode) 

@@ -141,6 +141,7 @@ public class WebProtocol_InfiniteTowerEnd : WebProtocol {
 	
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if(bError) {	
 			ErrorCode = ErrorCode_CannotConnect;
 			// 전송 실패는 persistent connection이 자연히 끊어지는 현상으로 간주한다.

@@ -45,6 +45,7 @@ public class WebProtocol_ItemEquip : WebProtocol
 
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

@@ -56,6 +56,7 @@ public class WebProtocol_ItemSmelt : WebProtocol
 
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

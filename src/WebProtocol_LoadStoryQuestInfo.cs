@@ -119,6 +119,7 @@ public class WebProtocol_LoadStoryQuestInfo : WebProtocol
 
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

@@ -52,6 +52,7 @@ public class WebProtocol_MenteeAccept : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError) 
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -46,6 +46,7 @@ public class WebProtocol_MenteeDeny : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError) 
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -49,6 +49,7 @@ public class WebProtocol_MentorRegister : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError) 
 		{
 			ErrorCode = ErrorCode_CannotConnect;

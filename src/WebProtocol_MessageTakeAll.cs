@@ -31,6 +31,7 @@ public class WebProtocol_MessageTakeAll : WebProtocol
 	
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

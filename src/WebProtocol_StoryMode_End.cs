@@ -330,6 +330,7 @@ public class WebProtocol_StoryMode_End : WebProtocol
 
 	protected override int Ack( bool bError, string result )
 	{
+		Reason = FailedReason.None;
 		if( bError )
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -85,6 +85,7 @@ public class WebProtocol_StoryQuestChatComplete : WebProtocol
 	
 	protected override int Ack( bool bError, string result )
 	{
+		Reason = FailedReason.None;
 		if( bError )
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -77,6 +77,7 @@ public class WebProtocol_StoryQuestReward : WebProtocol
 	
 	protected override int Ack( bool bError, string result )
 	{
+		Reason = FailedReason.None;
 		if( bError )
 		{
 			ErrorCode = ErrorCode_CannotConnect;

@@ -247,6 +247,7 @@ public class WebProtocol_TimeAttack : WebProtocol
 
     protected override int Ack(bool bError, string result)
     {
+        Reason = FailedReason.None;
         if (bError)
         {
             ErrorCode = ErrorCode_CannotConnect;

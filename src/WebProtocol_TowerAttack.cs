@@ -305,6 +305,7 @@ public class WebProtocol_TowerAttack : WebProtocol
 	
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if( bError )
 		{
 			ErrorCode = WebProtocol.ErrorCode_CannotConnect;

@@ -382,6 +382,7 @@ public class WebProtocol_TreasureShop : WebProtocol
 	
 	protected override int Ack(bool bError, string result)
 	{		
+		Reason = FailedReason.None;
 		if (bError == true)
 		{
 			ErrorCode = ErrorCode_CannotConnect;

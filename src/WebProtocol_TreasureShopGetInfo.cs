@@ -137,6 +137,7 @@ public class WebProtocol_TreasureShopGetInfo : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		// 연결 실패.
 		if( bError )
 		{

@@ -359,6 +359,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol {
 	}
 
 	override protected int Ack(bool bError, string result) {
+		Reason = FailedReason.None;
 		if (bError) {
 			ErrorCode = ErrorCode_CannotConnect;
 			Failed(result);

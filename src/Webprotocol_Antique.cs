@@ -37,6 +37,7 @@ public class WebProtocol_AntiqueFriendInfo : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			ErrorCode = ErrorCode_CannotConnect;
@@ -455,6 +456,7 @@ public class WebProtocol_AntiqueStart : WebProtocol
 
 	protected override int Ack(bool bError, string result)
 	{
+		Reason = FailedReason.None;
 		if (bError)
 		{
 			ErrorCode = ErrorCode_CannotConnect;
