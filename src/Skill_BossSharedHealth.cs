@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 //// 보스들이 체력을 나눠 가짐 (Param_1 : 나눠 가지는 체력 비율 %)
@@ -27,22 +28,18 @@ public class Skill_BossSharedHealth : Skill
 			return true;
 		}
 		float fShared = fDamage * (1f - fHPRate);
-		int nShare = 0;
+		List<Unit> sharers = new List<Unit>();
 		for (int i = 0; i < GC.GetUnitNum(); ++i)
 		{
 			Unit ut = GC.GetUnit(i);
 			if (ut != Owner && !ut.bIsDied && ut.GetTeamIndex() == Owner.GetTeamIndex() && ut.Res_Creature.CharType == Owner.Res_Creature.CharType)
 			{
-				++nShare;
+				sharers.Add(ut);
 			}
 		}
-		for (int i = 0; i < GC.GetUnitNum(); ++i)
+		foreach (Unit ut in sharers)
 		{
-			Unit ut = GC.GetUnit(i);
-			if (ut != Owner && !ut.bIsDied && ut.GetTeamIndex() == Owner.GetTeamIndex() && ut.Res_Creature.CharType == Owner.Res_Creature.CharType)
-			{
-				ut.fHP = System.Math.Max(1.0, ut.fHP - fShared / nShare);
-			}
+			ut.fHP = System.Math.Max(1.0, ut.fHP - fShared / sharers.Count);
 		}
 		fDamage -= fShared;
 		return true;
