@@ -73,10 +73,10 @@ public class UIBattleMsg_DominionMode : MonoBehaviour, IUIBattleResult {
 
         GuildRaidMsg = ResultParent.transform.FindChild("GuildRaidMsg").gameObject;
 
+        BossKill = ResultParent.transform.FindChild("LB_BossKill").gameObject;
         double BossHPRate = Singleton<AccountInfo>.instance.Guild.GuildBossHP / Singleton<AccountInfo>.instance.Guild.GuildBossMaxHP;
         if (BossHPRate > 0)
         {
-            BossKill = ResultParent.transform.FindChild("LB_BossKill").gameObject;
             BossNewHP = GuildRaidMsg.transform.FindChild("LB_NewBossHP").GetComponent<UILabel>();
             BossOldHP = GuildRaidMsg.transform.FindChild("LB_OldBossHP").GetComponent<UILabel>();
 

@@ -82,6 +82,11 @@ public class ConquestTests
 		Assert.Equal(1, (int)raid["join_count"]);
 		Session.Do("click MainLobbyController OnClickModeDominionUI", "wait 3", "click UICamera/ModeDominionUI/Anchor_Center/PnMapList/UIMapInfoList/BtMap03 OnClickJoinLand", "wait 3");
 		Assert.Equal(string.Format(Localization.Get("HeroModeRankPointAndPer"), 1, 50), Session.Label(Rank));
+
+		// Once the land's boss has fallen, its raid is the bonus stage, and its result shows the boss killed.
+		Session.Server.State["records"]["dominion"]["boss_hp"] = 0;
+		Session.Do("click " + Parties + "SharedHero_Desc/BT_ModeStartButton", "wait 1", "click PopupUI_GuildTowerSelectParty OnClick_Confirm", "wait 200");
+		Assert.Contains("LB_BossKill", Session.Do("dump " + Result + "PnBattleResultDominion(Clone)/Parent"));
 	}
 
 	// Space crevice time attack: the third party (Archer, Knight, Mage) clears the heaven camp's stages one after another (each reported, 20 exp for
