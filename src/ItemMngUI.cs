@@ -802,6 +802,10 @@ public class ItemMngUI : MainUIParent
 				{
 					uiItem.SetData(SortItemInfoList[realIndex]);
 				}
+				else
+				{
+					uiItem.SetEmpty();
+				}
 			}
 
 			if (uiItem.GmSharedDisplay != null)
