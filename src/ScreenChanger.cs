@@ -169,12 +169,19 @@ public class ScreenChanger : MonoBehaviour
 	{
 		while (m_ChangeQueue.Count > 0)
 		{
-			IEnumerator routine = m_ChangeQueue.Dequeue();
+			IEnumerator routine = m_ChangeQueue.Peek();
 			while (routine.MoveNext())
 			{
 				yield return routine.Current;
 			}
+			m_ChangeQueue.Dequeue();
 		}
+		m_bChanging = false;
+	}
+
+	// 꺼지면 코루틴이 멈춘다: 남은 전환(멈춘 것부터)은 다음 Change 가 이어서 한다.
+	void OnDisable()
+	{
 		m_bChanging = false;
 	}
 
